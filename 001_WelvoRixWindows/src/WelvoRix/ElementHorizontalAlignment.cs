@@ -1,0 +1,11 @@
+namespace WelvoRix {
+    /// <summary>
+    /// Stretch is a fourth choice beside the three edges; it is not an edge.
+    /// </summary>
+    public enum ElementHorizontalAlignment {
+        Left,
+        Center,
+        Right,
+        Stretch
+    }
+}

@@ -1,0 +1,10 @@
+namespace WelvoRix
+{
+    /// <summary>
+    /// Declares no members, so instances carry no state of their own.
+    /// </summary>
+    public class UnregisterProfile
+    {
+
+    }
+}

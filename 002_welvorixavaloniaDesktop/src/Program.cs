@@ -1,0 +1,124 @@
+using Avalonia;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Threading;
+using Prism.Ioc;
+using welvorix.avalonia.Services;
+using welvorix.core;
+using welvorix.services;
+using welvorix.services.interfaces;
+using welvorix.services.windows;
+using Windows.ApplicationModel;
+using Windows.ApplicationModel.Activation;
+
+namespace welvorix.avalonia.Desktop;
+
+class Program
+{
+    [STAThread]
+    public static void Main(string[] args)
+    {
+        // Protocol activation Uri (null when launched normally). It must be forwarded
+        // to an already-running instance because the protocol launches a brand-new
+        // process each time.
+        var activationUri = TryGetProtocolActivationUri();
+
+        if (!SingleInstance.TryAcquirePrimary())
+        {
+            if (!string.IsNullOrEmpty(activationUri))
+                SingleInstance.SendToPrimary(activationUri);
+            return; // this process hands off to the running instance and exits
+        }
+
+        // Listen for forwarded protocol links while we run.
+        SingleInstance.StartServer(HandleForwardedUri);
+
+        BuildAvaloniaApp(activationUri)
+            .StartWithClassicDesktopLifetime(args);
+    }
+
+    /// <summary>
+    /// The <c>welvorix://</c> Uri this process was activated with, or null.
+    /// </summary>
+    private static string? TryGetProtocolActivationUri()
+    {
+        try
+        {
+            if (AppInstance.GetActivatedEventArgs() is ProtocolActivatedEventArgs eventArgs)
+                return eventArgs.Uri?.AbsoluteUri;
+        }
+        catch
+        {
+            // Not packaged / no activation info available.
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// A forwarded <c>welvorix://</c> Uri from a newly-launched process. Feed it to the
+    /// credentials provider and fire the macOS provisioning event on the UI thread.
+    /// </summary>
+    private static void HandleForwardedUri(string uri)
+    {
+        try
+        {
+            var container = ContainerLocator.Container;
+            var appConfig = container.Resolve<IAppConfiguration>();
+            var credentialsProvider = container.Resolve<IInitialCredentialsProvider>();
+            var eventAggregator = container.Resolve<Prism.Events.IEventAggregator>();
+
+            // Build a provider that reads the Uri instead of the now-consumed activation
+            // args, and copy its captured values into the live credentials provider.
+            var provider = new CommandLineInitialCredentialsProvider(
+                new ProtocolActivationArgumentsProvider(uri), appConfig);
+            credentialsProvider.Scheme = provider.Scheme;
+            credentialsProvider.ProvisioningToken = provider.ProvisioningToken;
+            credentialsProvider.ProvisioningHost = provider.ProvisioningHost;
+            credentialsProvider.SipAccounts = provider.SipAccounts;
+            credentialsProvider.ProviderId = provider.ProviderId;
+            credentialsProvider.UserName = provider.UserName;
+            credentialsProvider.Password = provider.Password;
+            credentialsProvider.DialledNumber = provider.DialledNumber;
+
+            Dispatcher.UIThread.Post(() =>
+                eventAggregator.GetEvent<MacOSHandleURlEventProvisioning>().Publish());
+        }
+        catch
+        {
+            // A malformed forwarded link must not crash the running instance.
+        }
+    }
+
+    // Avalonia configuration, don't remove; also used by visual designer.
+    public static AppBuilder BuildAvaloniaApp() => BuildAvaloniaApp(null);
+
+    /// <param name="activationUri">
+    /// A <c>welvorix://</c> Uri this process was activated with, or null.
+    /// </param>
+    public static AppBuilder BuildAvaloniaApp(string? activationUri)
+    {
+        var containerRegistry = new DryIocContainerExtension();
+
+        // Services that will eb used here.
+        containerRegistry.RegisterSingleton<INativeLogger, DummyLogger>();
+        containerRegistry.RegisterSingleton<IToastNotificationService, ToastNotificationService>();
+        containerRegistry.RegisterSingleton<IAudioService, WindowsMediaService>();
+        containerRegistry.RegisterSingleton<ISipControl, WindowsSipControl>();
+        containerRegistry.RegisterSingleton<IRecordAudioService, WindowsRecordAudio>();
+        containerRegistry.RegisterSingleton<ICheckForUpdates, CheckForUpdates>();
+        containerRegistry.RegisterSingleton<IStoreContextAPI, StoreContextAPI>();
+        containerRegistry.RegisterSingleton<INetworkConnectivity, WindowsNetworkConnectivity>();
+        if (!string.IsNullOrEmpty(activationUri))
+            containerRegistry.RegisterInstance<ICommandLineArgumentsProvider>(
+                new ProtocolActivationArgumentsProvider(activationUri));
+        
+        App.ServiceContainerRegistry = containerRegistry;
+
+        FileVideoView.Implementation = new WindowsFileVideoPlayer();
+        VideoThumbnailConverter.Extractor = new WindowsVideoThumbnailExtractor();
+
+        return AppBuilder.Configure<App>()
+            .UsePlatformDetect()
+            .WithInterFont()
+            .LogToTrace();
+    }
+}

@@ -1,0 +1,11 @@
+namespace welvorix.services.interfaces
+{
+/// <summary>
+/// Starts or stops the Android background service for a call, whether it came by push or not.
+/// </summary>
+public interface IAndroidService
+{
+    void StartService(string callId, string sipId, bool push, string puship);
+    void StopService();
+}
+}

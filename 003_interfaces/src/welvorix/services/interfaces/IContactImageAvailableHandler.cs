@@ -1,0 +1,6 @@
+namespace welvorix.services.interfaces;
+
+public interface IContactImageAvailableHandler
+{
+    void OnContactImageAvailable(byte[]? image);
+}

@@ -1,0 +1,16 @@
+using Avalonia.Controls;
+using welvorix.avalonia.ViewModels;
+
+namespace welvorix.avalonia;
+
+public partial class BuddyRequestDialog : UserControl
+{
+    /// <summary>
+    /// Prism auto-wires the view model; reflection bindings mean renamed members break only at
+    /// runtime.
+    /// </summary>
+    public BuddyRequestDialog()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using Avalonia.Data;
+using Avalonia.Data.Converters;
+using welvorix.core;
+using Material.Icons;
+
+namespace welvorix.avalonia;
+
+/// <summary>
+/// Shows the call panel while a call is being placed, established, on hold or inactive.
+/// </summary>
+public class CallPanelStateVisibilityConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+    {
+        if (value != null)
+        {
+            // Parsed but never used; every parameter gets the same answer.
+            string param = ((string)parameter);
+            // A non-null value that is not a CallDisplayState throws InvalidCastException.
+            CallDisplayState callState = ((CallDisplayState)value);
+
+            switch(callState)
+            {
+                case CallDisplayState.calling:
+                    return true;
+
+                case CallDisplayState.initiated:
+                    return false;
+
+                case CallDisplayState.IncomingCall:
+                    return false;
+
+                case CallDisplayState.Established:
+                case CallDisplayState.RemoteHold:
+                    return true;
+
+
+                case CallDisplayState.LocalHold:
+                case CallDisplayState.Inactive:
+                    return true;
+
+
+                case CallDisplayState.EndCall:
+                    return false;
+            }
+            // States not listed, such as resumeCall or remoteResume, hide the panel.
+            return false;
+                
+        }
+        return false;
+    }
+
+
+    public object ConvertBack(object value, Type targetType, 
+        object parameter, System.Globalization.CultureInfo culture)
+    {
+        return BindingOperations.DoNothing;
+    }
+}

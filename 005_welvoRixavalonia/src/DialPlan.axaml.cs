@@ -1,0 +1,14 @@
+using welvorix.services;
+using Avalonia.Controls;
+using welvorix.avalonia.ViewModels;
+
+namespace welvorix.avalonia;
+
+public partial class DialPlan : UserControl
+{
+    public DialPlan()
+    {
+        // Loads the compiled DialPlan.axaml; without it the control renders empty.
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,25 @@
+using DynamicData;
+using DynamicData.Aggregation;
+using DynamicData.Binding;
+using Prism.Commands;
+using Prism.Events;
+using Prism.Mvvm;
+using Prism.Navigation;
+using Prism.Navigation.Regions;
+using Serilog;
+using welvorix.business;
+using welvorix.core;
+using welvorix.services.interfaces;
+using welvorix.services.Interfaces;
+using ShadUI;
+using static System.Runtime.InteropServices.JavaScript.JSType;
+
+namespace welvorix.avalonia
+{
+    public class MobileMainPageViewModel : ViewModelBase
+    {
+        public MobileMainPageViewModel()
+        {
+        }
+    }
+}

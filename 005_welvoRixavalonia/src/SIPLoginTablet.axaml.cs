@@ -1,0 +1,25 @@
+using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.Markup.Xaml;
+using Avalonia.Threading;
+using welvorix.avalonia.ViewModels;
+
+namespace welvorix.avalonia;
+
+public class SIPLoginTablet : UserControl
+{
+    public SIPLoginTablet()
+    {
+        InitializeComponent();
+    }
+
+    /// <summary>
+    /// Loads the markup, whose save-button bindings look up the Username, Password and Domain boxes
+    /// by name.
+    /// </summary>
+    private void InitializeComponent()
+    {
+        AvaloniaXamlLoader.Load(this);
+    }
+}

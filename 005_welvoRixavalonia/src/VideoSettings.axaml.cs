@@ -1,0 +1,65 @@
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
+using Prism.Mvvm;
+using welvorix.core;
+using System.CodeDom.Compiler;
+using System.Diagnostics.CodeAnalysis;
+using System.IO;
+
+namespace welvorix.avalonia
+{
+    public class VideoSettings : UserControl
+    {
+        [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.0.2.0")]
+        internal DockPanel SoundsDockLayout;
+        [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.0.2.0")]
+        internal ComboBox CameraItem;
+        public VideoSettings()
+        {
+            InitializeComponent();
+            DataContextChanged += (s, e) =>
+            {
+                try
+                {
+                    File.WriteAllText(@"C:\avalonia\vs_dc_debug.txt",
+                        $"DataContext type: {DataContext?.GetType().FullName ?? "NULL"}\n");
+                }
+                catch { }
+            };
+        }
+        private void CameraItem_OnSelectionChanged(object? sender, SelectionChangedEventArgs e)
+        {
+            if (sender is ComboBox comboBox)
+            {
+                VideoSettingsViewModel viewModel = (VideoSettingsViewModel)DataContext!;
+                
+                viewModel.CameraChangedCommand.Execute();
+            }
+        }
+
+        private void VideoQuality_OnSelectionChanged(object? sender, SelectionChangedEventArgs e)
+        {
+            if (sender is ComboBox comboBox)
+            {
+                VideoQuality selection = (VideoQuality)comboBox.SelectedValue!;
+                VideoSettingsViewModel viewModel = (VideoSettingsViewModel)DataContext!;
+
+                viewModel.VideoQualityCommand.Execute(selection);
+            }
+        }
+
+        [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.0.2.0")]
+        [ExcludeFromCodeCoverage]
+        public void InitializeComponent(bool loadXaml = true)
+        {
+            if (loadXaml)
+            {
+                global::Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+            }
+            
+            var nameScope = this.FindNameScope();
+            SoundsDockLayout = (global::Avalonia.Controls.DockPanel?)nameScope?.Find("SoundsDockLayout");
+            CameraItem = (global::Avalonia.Controls.ComboBox?)nameScope?.Find("CameraItem");
+        }
+    }
+}
