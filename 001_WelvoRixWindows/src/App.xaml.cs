@@ -2,6 +2,9 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Prism.Ioc;
 using Prism.Unity;
+using Notifications.Wpf.Core;
+using WelvoRix.Business;
+using WelvoRix.Core;
 using Serilog;
 using WelvoRix.Services;
 using WelvoRix.Services.Interfaces;
@@ -84,6 +87,87 @@ namespace WelvoRix.Windows
                 App.Current.Shutdown();
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Registers the services, the screens the "TabRegion" navigates to, the dialogs and the
+        /// named windows dialogs are shown in.
+        /// </summary>
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterInstance<ILoggerFactory>(CreateSeriLogger());
+            containerRegistry.Register(typeof(ILogger<>), typeof(Logger<>));
+
+            containerRegistry.RegisterSingleton<IStringResource, StringResource>();
+            containerRegistry.RegisterSingleton<IErrorMessageResource, ErrorMessageResource>();
+            containerRegistry.RegisterSingleton<ICSVStringResource, CSVStringResource>();
+            containerRegistry.RegisterSingleton<IDbContextService, DbContextService>();
+            containerRegistry.RegisterSingleton<IAppConfiguration, AppConfiguration>();
+            containerRegistry.RegisterSingleton<ICommandLineArgumentsProvider, EnvironmentCommandLineArgumentsProvider>();
+            containerRegistry.RegisterSingleton<IInitialCredentialsProvider, CommandLineInitialCredentialsProvider>();
+            containerRegistry.RegisterSingleton<ISipControl, SipControl>();
+            containerRegistry.RegisterSingleton<ISettingsService, SettingsService>();
+            containerRegistry.RegisterSingleton<IContactsService, ContactsService>();
+            containerRegistry.RegisterSingleton<IBackgroundService, BackgroundService>();
+            containerRegistry.RegisterSingleton<IParseService, ParseService>();
+            containerRegistry.RegisterSingleton<IPhoneNumberUtils, PhoneNumberUtils>();
+            containerRegistry.RegisterSingleton<ILookupContact, LookupContact>();
+            containerRegistry.RegisterSingleton<IAudioDetector, AudioDetector>();
+            containerRegistry.RegisterSingleton<IAudioService, AudioService>();
+            containerRegistry.RegisterSingleton<IRegistrationControl, RegistrationControl>();
+            containerRegistry.RegisterSingleton<IMakeCall, MakeCall>();
+            containerRegistry.RegisterSingleton<ICallControl, CallControl>();
+            containerRegistry.RegisterSingleton<ISIPProvisioning, SIPProvisioning>();
+            containerRegistry.RegisterSingleton<IMessageUtility, MessageUtility>();
+            containerRegistry.RegisterSingleton<IToastNotificationService, ToastNotificationService>();
+            containerRegistry.RegisterSingleton<ICheckForUpdates, CheckForUpdates>();
+            containerRegistry.RegisterSingleton<INotificationManager, NotificationManager>();
+            containerRegistry.RegisterSingleton<ITabScreenCommands, TabScreenCommands>();
+            containerRegistry.RegisterSingleton<ISaveAllProfilesCommands, SaveAllProfilesCommands>();
+            containerRegistry.RegisterSingleton<ISaveAllRulesCommands, SaveAllRulesCommands>();
+            containerRegistry.RegisterSingleton<IDeleteProfileCommands, DeleteProfileCommands>();
+            containerRegistry.RegisterSingleton<IDeleteRuleCommands, DeleteRuleCommands>();
+
+            // the screens of the main window's "TabRegion"
+            containerRegistry.RegisterForNavigation<TabScreen>();
+            containerRegistry.RegisterForNavigation<LoginScreen>();
+            containerRegistry.RegisterForNavigation<SIPLogin>();
+            containerRegistry.RegisterForNavigation<Setup>();
+            containerRegistry.RegisterForNavigation<IncomingCall>();
+            containerRegistry.RegisterForNavigation<InCallScreen>();
+
+            // dialogs, by the names the view models show them under
+            containerRegistry.RegisterDialog<ErrorMessage, ErrorMessageViewModel>();
+            containerRegistry.RegisterDialog<LicenseInvalid, LicenseInvalidViewModel>();
+            containerRegistry.RegisterDialog<AboutScreen, AboutScreenViewModel>();
+            containerRegistry.RegisterDialog<ContactsScreen, ContactsScreenViewModel>();
+            containerRegistry.RegisterDialog<Favourites, FavouritesViewModel>();
+            containerRegistry.RegisterDialog<RecentsScreen, RecentsScreenViewModel>();
+            containerRegistry.RegisterDialog<EditContact, EditContactViewModel>();
+            containerRegistry.RegisterDialog<DeleteContact, DeleteContactViewModel>();
+            containerRegistry.RegisterDialog<NewGroup, NewGroupViewModel>();
+            containerRegistry.RegisterDialog<RenameGroup, RenameGroupViewModel>();
+            containerRegistry.RegisterDialog<DeleteGroup, DeleteGroupViewModel>();
+            containerRegistry.RegisterDialog<Messaging, MessagingViewModel>();
+            containerRegistry.RegisterDialog<NewMessage, NewMessageViewModel>();
+            containerRegistry.RegisterDialog<ImportContacts, ImportContactsViewModel>();
+            containerRegistry.RegisterDialog<SIPAccounts, SIPAccountsViewModel>();
+            containerRegistry.RegisterDialog<SIPDetail, SIPDetailViewModel>();
+            containerRegistry.RegisterDialog<DeleteSIPAccount, DeleteSIPAccountViewModel>();
+            containerRegistry.RegisterDialog<EditRule, EditRuleViewModel>();
+            containerRegistry.RegisterDialog<DeleteDialRule, DeleteDialRuleViewModel>();
+            containerRegistry.RegisterDialog<PreferencesScreen, PreferencesScreenViewModel>();
+            containerRegistry.RegisterDialog<EditShortcutKey, EditShortcutKeyViewModel>();
+            containerRegistry.RegisterDialog<LogScreen, LogScreenViewModel>();
+            containerRegistry.RegisterDialog<TestVideoWindow, TestVideoWindowViewModel>();
+
+            // the windows dialogs name as their host
+            containerRegistry.RegisterDialogWindow<NoLogoWindow>(nameof(NoLogoWindow));
+            containerRegistry.RegisterDialogWindow<LogoWindow>(nameof(LogoWindow));
+            containerRegistry.RegisterDialogWindow<DockableWindow>(nameof(DockableWindow));
+            containerRegistry.RegisterDialogWindow<MessagingWindow>(nameof(MessagingWindow));
+            containerRegistry.RegisterDialogWindow<AboutWindow>(nameof(AboutWindow));
+            containerRegistry.RegisterDialogWindow<VideoWindowHolder>(nameof(VideoWindowHolder));
         }
 
         protected override void OnStartup(StartupEventArgs e) 

@@ -320,7 +320,7 @@ namespace WelvoRix.Windows
             }
 
 
-        public void SetRingingDevice()
+        public void SetRingtoneDevice()
             {
             var pref = _settings.UserPreferences.FirstOrDefault();
             var pdevices = new ObservableCollection<MediaDeviceInfo>();
@@ -534,6 +534,60 @@ namespace WelvoRix.Windows
         public void StopMicrophoneTest()
             {
             _capture?.StopRecording();
+            }
+
+        /// <summary>
+        /// Plays the two tones of a DTMF key (0-9, *, #, A-D) for 150 ms; other characters play
+        /// nothing.
+        /// </summary>
+        public void PlayDTMFTone(char digit)
+            {
+            const string keys = "123A456B789C*0#D";
+            int[] rows = { 697, 770, 852, 941 };
+            int[] columns = { 1209, 1336, 1477, 1633 };
+            var at = keys.IndexOf(char.ToUpperInvariant(digit));
+            if (at < 0)
+                {
+                return;
+                }
+            const int rate = 8000;
+            var samples = rate * 150 / 1000;
+            var wav = new System.IO.MemoryStream();
+            var writer = new System.IO.BinaryWriter(wav);
+            writer.Write(Encoding.ASCII.GetBytes("RIFF"));
+            writer.Write(36 + samples * 2);
+            writer.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+            writer.Write(16);
+            writer.Write((short)1);
+            writer.Write((short)1);
+            writer.Write(rate);
+            writer.Write(rate * 2);
+            writer.Write((short)2);
+            writer.Write((short)16);
+            writer.Write(Encoding.ASCII.GetBytes("data"));
+            writer.Write(samples * 2);
+            for (var i = 0; i < samples; i++)
+                {
+                var t = (double)i / rate;
+                writer.Write((short)(8000 * (Math.Sin(2 * Math.PI * rows[at / 4] * t) + Math.Sin(2 * Math.PI * columns[at % 4] * t))));
+                }
+            writer.Flush();
+            wav.Position = 0;
+            new SoundPlayer(wav).Play();
+            }
+
+        // Speakerphone, in-call audio modes and per-contact ring tones belong to the phone
+        // versions of this service; on the desktop the selected devices already decide.
+        public void SetSpeaker(bool on)
+            {
+            }
+
+        public void SetAudioModeInCall(IncallMode mode)
+            {
+            }
+
+        public void SelectMediaFile(PersonModel contact)
+            {
             }
 
         public void StopPlayingSound()

@@ -20,13 +20,13 @@ namespace WelvoRix.Windows
                     if (account.voicemail_info.available)
                             return "../Images/voicemail32.png";
                     else
-                        if (account.state == RegistrationDisplayState.OK)
+                        if (account.state == RegistrationDisplayState.REGISTERED)
                         return "../Images/check.png";
                     else
                         return "../Images/close.png";
                 }
                 else
-                    if (account.state == RegistrationDisplayState.OK)
+                    if (account.state == RegistrationDisplayState.REGISTERED)
                     return "../Images/check.png";
                 else
                     return "../Images/close.png";

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using MaterialDesignThemes.Wpf.Transitions;
 
 namespace WelvoRix.Windows {
     /// <summary>

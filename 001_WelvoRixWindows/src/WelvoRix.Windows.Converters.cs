@@ -5,6 +5,7 @@ using System.IO;
 using System.Windows.Media.Imaging;
 using System.Diagnostics;
 using WelvoRix.Core;
+using WelvoRix.Services.Interfaces;
 using System.Collections.ObjectModel;
 
 namespace WelvoRix.Windows
@@ -104,7 +105,7 @@ namespace WelvoRix.Windows
     {
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            if ((CallGroupMode)value == CallGroupMode.Group)
+            if ((CallGroupMode)value == CallGroupMode.MERGE)
             {
                 return "140";
             }
@@ -123,11 +124,11 @@ namespace WelvoRix.Windows
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             CallGroupMode group = (CallGroupMode)value;
-            if(group == CallGroupMode.Split)
+            if(group == CallGroupMode.SPLIT)
             {
                 return "PhonePlus";
             }
-            else if (group == CallGroupMode.Group)
+            else if (group == CallGroupMode.MERGE)
             {
                 return "CallMerge";
             }
@@ -149,7 +150,7 @@ namespace WelvoRix.Windows
             string myParameter = (string)parameter;
             if (myParameter == "SwapBtn")
             {
-                if (group == CallGroupMode.Group)
+                if (group == CallGroupMode.MERGE)
                 {
                     return Visibility.Visible;
                 }
@@ -160,7 +161,7 @@ namespace WelvoRix.Windows
             }
             if (myParameter == "AddCallBtn")
             {
-                if (group == CallGroupMode.Split)
+                if (group == CallGroupMode.SPLIT)
                 {
                     return Visibility.Visible;
                 }
@@ -186,7 +187,7 @@ namespace WelvoRix.Windows
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             CallMode group = (CallMode)value;
-            if (group == CallMode.Normal)
+            if (group == CallMode.CALL)
             {
                 return "Phone"; 
             }
@@ -239,23 +240,23 @@ namespace WelvoRix.Windows
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             CallType call = (CallType)value;
-            if (call == CallType.Outgoing)
+            if (call == CallType.OUTGOING)
             {
                 return "../Images/outgoingcall.png";
             }
-            if (call == CallType.Incoming)
+            if (call == CallType.INCOMING)
             {
                 return "../Images/incomingcall.png";
             }
-            if (call == CallType.Missed)
+            if (call == CallType.MISSED)
             {
                 return "../Images/missedcall.png";
             }
-            if (call == CallType.OutgoingRecord)
+            if (call == CallType.SECOND_OUTGOING_RECORD)
             {
                 return "../Images/outgoingcall_record.png";
             }
-            if (call == CallType.IncomingRecord)
+            if (call == CallType.SECOND_INCOMING_RECORD)
             {
                 return "../Images/incomingcall_record.png";
             }

@@ -11,7 +11,7 @@ using Prism.Events;
 using System.IO;
 using Microsoft.Extensions.Logging;
 using WelvoRix.Core;
-using WelvoRix.Core.Events;
+using static WelvoRix.Core.Events;
 using WelvoRix.Services.Interfaces;
 using WelvoRix.Services;
 using Microsoft.AspNetCore.WebUtilities;
@@ -180,7 +180,7 @@ namespace WelvoRix.Windows
         void SendDeclineEvent()
         {
             int callId = _callcontrol.GetCurrentCallId();
-            CallDisplayInfo info = _callcontrol.CallDisplayList[callId];
+            CallDisplayInfo info = _callcontrol.CallDisplayList.FindItem(callId);
 
 
             _log.LogInformation("ShowIncomingCallToastNotification::SendDeclineEvent " + callId.ToString());
@@ -200,7 +200,7 @@ namespace WelvoRix.Windows
             {
                 int callId = _callcontrol.GetCurrentCallId(); // app logic to get call id
                 _log.LogInformation("ShowIncomingCallToastNotification::AnswerCall " + callId.ToString());
-                CallDisplayInfo info = _callcontrol.CallDisplayList[callId];
+                CallDisplayInfo info = _callcontrol.CallDisplayList.FindItem(callId);
                 _ea.GetEvent<ShowCallScreenNotification>().Publish(info);
 
                 var eventData = new AcceptCallEvent(callId);

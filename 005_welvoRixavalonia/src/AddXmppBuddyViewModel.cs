@@ -207,11 +207,11 @@ namespace welvorix.avalonia
                     {
                         PresenceStatus = presence.State switch
                         {
-                            PresenceState.Available => AppResources.Available,
+                            PresenceState.Online => AppResources.Available,
                             PresenceState.Away => AppResources.Away,
                             PresenceState.Busy => AppResources.Busy,
                             PresenceState.OnThePhone => AppResources.OnThePhone,
-                            PresenceState.DND => AppResources.DoNotDisturb,
+                            PresenceState.DoNotDisturb => AppResources.DoNotDisturb,
                             PresenceState.Idle => AppResources.Idle,
                             PresenceState.Offline => AppResources.Offline,
                             _ => AppResources.Offline

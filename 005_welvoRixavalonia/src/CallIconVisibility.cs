@@ -40,19 +40,19 @@ public class CallIconVisibility : IMultiValueConverter
                         // "Call" covers both Dial and Direct modes.
                         if (param == "Call")
                         {
-                            return (call.Mode == CallMode.Dial || call.Mode == CallMode.Direct) ? true : false;
+                            return (call.Mode == CallMode.CALL || call.Mode == CallMode.CALL) ? true : false;
                         }
                         else
                         {
                             if (param == "Transfer")
                             {
-                                return (call.Mode == CallMode.Transfer) ? true : false;
+                                return (call.Mode == CallMode.TRANSFER) ? true : false;
                             }
                             else
                             {
                                 if (param == "Forwarding")
                                 {
-                                    return (call.Mode == CallMode.Forwarding) ? true : false;
+                                    return (call.Mode == CallMode.FORWARDING) ? true : false;
                                 }
                                 else
                                 {

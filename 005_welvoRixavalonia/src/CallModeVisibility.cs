@@ -30,19 +30,19 @@ public class CallModeVisibility : IMultiValueConverter
             string? param = (string)parameter!;
             if (param == "Call")
             {
-                return (call.Mode == CallMode.Dial || call.Mode == CallMode.Direct) ? true : false;
+                return (call.Mode == CallMode.CALL || call.Mode == CallMode.CALL) ? true : false;
             }
             else
             {
                 if (param == "Transfer")
                 {
-                    return (call.Mode == CallMode.Transfer) ? true : false;
+                    return (call.Mode == CallMode.TRANSFER) ? true : false;
                 }
                 else
                 {
                     if (param == "Forwarding")
                     {
-                        return (call.Mode == CallMode.Forwarding) ? true : false;
+                        return (call.Mode == CallMode.FORWARDING) ? true : false;
                     }
                     else
                     {

@@ -22,26 +22,26 @@ public class CallPanelStateVisibilityConverter : IValueConverter
 
             switch(callState)
             {
-                case CallDisplayState.calling:
+                case CallDisplayState.CALLING:
                     return true;
 
-                case CallDisplayState.initiated:
+                case CallDisplayState.ALERTING:
                     return false;
 
-                case CallDisplayState.IncomingCall:
+                case CallDisplayState.INCOMINGCALL:
                     return false;
 
-                case CallDisplayState.Established:
-                case CallDisplayState.RemoteHold:
+                case CallDisplayState.ESTABLISHED:
+                case CallDisplayState.REMOTEHOLD:
                     return true;
 
 
-                case CallDisplayState.LocalHold:
-                case CallDisplayState.Inactive:
+                case CallDisplayState.LOCALHOLD:
+                case CallDisplayState.INACTIVE:
                     return true;
 
 
-                case CallDisplayState.EndCall:
+                case CallDisplayState.CALL_ENDED:
                     return false;
             }
             // States not listed, such as resumeCall or remoteResume, hide the panel.

@@ -44,28 +44,28 @@ public class CallStateConverter : IMultiValueConverter
 
         switch (state)
         {
-            case CallDisplayState.calling:
-            case CallDisplayState.initiated:
+            case CallDisplayState.CALLING:
+            case CallDisplayState.ALERTING:
             // resumeCall is shown with the same text as an outgoing call.
-            case CallDisplayState.resumeCall:
+            case CallDisplayState.RESUMECALL:
                 return stringRes.GetString("Calling") ?? "";
 
-            case CallDisplayState.IncomingCall:
+            case CallDisplayState.INCOMINGCALL:
                 return stringRes.GetString("IncomingCall") ?? "";
 
-            case CallDisplayState.Established:
+            case CallDisplayState.ESTABLISHED:
                 return stringRes.GetString("Established") ?? "";
 
-            case CallDisplayState.LocalHold:
+            case CallDisplayState.LOCALHOLD:
                 return stringRes.GetString("LocalHold") ?? "";
 
-            case CallDisplayState.RemoteHold:
+            case CallDisplayState.REMOTEHOLD:
                 return stringRes.GetString("RemoteHold") ?? "";
 
-            case CallDisplayState.Inactive:
+            case CallDisplayState.INACTIVE:
                 return stringRes.GetString("Inactive") ?? "";
 
-            case CallDisplayState.EndCall:
+            case CallDisplayState.CALL_ENDED:
                 return stringRes.GetString("EndCall") ?? "";
         }
         // States without a case, such as remoteResume, give an empty label.

@@ -46,7 +46,7 @@ public class CallStateVisibilityConverter : IMultiValueConverter
             {
                 // An incoming call shows only the answer and forward controls, plus
                 // answer-with-video when the first call has video active.
-                case CallDisplayState.IncomingCall:
+                case CallDisplayState.INCOMINGCALL:
                     switch (param)
                     {
                         case "OptionButtons":
@@ -103,7 +103,7 @@ public class CallStateVisibilityConverter : IMultiValueConverter
 
                 // While an outgoing call is ringing, every control is hidden; the list is kept
                 // complete so each control name is visibly accounted for.
-                case CallDisplayState.calling:
+                case CallDisplayState.CALLING:
                     switch (param)
                     {
                         case "OptionButtons":
@@ -150,8 +150,8 @@ public class CallStateVisibilityConverter : IMultiValueConverter
 
                 // A remote hold is treated like a connected call because the local side can still
                 // hold, transfer or record.
-                case CallDisplayState.Established:
-                case CallDisplayState.RemoteHold:
+                case CallDisplayState.ESTABLISHED:
+                case CallDisplayState.REMOTEHOLD:
                     switch (param)
                     {
                         case "OptionButtons":
@@ -220,8 +220,8 @@ public class CallStateVisibilityConverter : IMultiValueConverter
                     }
 
                 // While on local hold or inactive, the user can only resume or open the more menu.
-                case CallDisplayState.LocalHold:
-                case CallDisplayState.Inactive:
+                case CallDisplayState.LOCALHOLD:
+                case CallDisplayState.INACTIVE:
                     switch (param)
                     {
                         case "OptionButtons":
@@ -267,7 +267,7 @@ public class CallStateVisibilityConverter : IMultiValueConverter
                     }
                 // After the remote side resumes, both hold and resume are shown, and other
                 // controls stay hidden.
-                case CallDisplayState.remoteResume:
+                case CallDisplayState.REMOTERESUME:
                     switch (param)
                     {
                         case "OptionButtons":
@@ -327,7 +327,7 @@ public class CallStateVisibilityConverter : IMultiValueConverter
                             return false;
                     }
                 // Once a call ends, every control is hidden, including any unknown control name.
-                case CallDisplayState.EndCall:
+                case CallDisplayState.CALL_ENDED:
                     switch (param)
                     {
                         case "OptionButtons":

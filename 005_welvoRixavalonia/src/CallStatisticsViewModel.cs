@@ -172,13 +172,13 @@ public class CallStatisticsViewModel : ViewModelBase, IDialogAware
 
         return _info?.state switch
         {
-            CallDisplayState.Incoming => Text("IncomingCall"),
-            CallDisplayState.Established => Text("Established"),
-            CallDisplayState.Held => Text("LocalHold"),
-            CallDisplayState.RemoteHeld => Text("RemoteHold"),
-            CallDisplayState.Inactive => Text("Inactive"),
-            CallDisplayState.Terminating or CallDisplayState.Terminated => Text("EndCall"),
-            CallDisplayState.Calling or CallDisplayState.Alerting or CallDisplayState.OutboundResolve => Text("Calling"),
+            CallDisplayState.INCOMINGCALL => Text("IncomingCall"),
+            CallDisplayState.ESTABLISHED => Text("Established"),
+            CallDisplayState.LOCALHOLD => Text("LocalHold"),
+            CallDisplayState.REMOTEHOLD => Text("RemoteHold"),
+            CallDisplayState.INACTIVE => Text("Inactive"),
+            CallDisplayState.CALL_ENDING or CallDisplayState.CALL_ENDED => Text("EndCall"),
+            CallDisplayState.CALLING or CallDisplayState.ALERTING or CallDisplayState.OTHERPROGRESS => Text("Calling"),
             _ => "-"
         };
     }

@@ -21,22 +21,22 @@ public class CallTypeToIconConverter : IValueConverter
         CallType calltype = (CallType)value;
         // FindResource is reached only through Application.Current, so the result is null before
         // the application exists.
-        if (calltype == CallType.outbound)
+        if (calltype == CallType.OUTGOING)
             return Application.Current?.FindResource("call_outbound_regular");
 
-        if (calltype == CallType.inbound)
+        if (calltype == CallType.INCOMING)
             return Application.Current?.FindResource("call_inbound_regular");
 
-        if (calltype == CallType.missed)
+        if (calltype == CallType.MISSED)
             return Application.Current?.FindResource("call_missed_regular"); 
 
-        if (calltype == CallType.outbound_forward)
+        if (calltype == CallType.OUTBOUND_FORWARD)
             return Application.Current?.FindResource("call_outbound_regular");
 
-        if (calltype == CallType.inbound_forward)
+        if (calltype == CallType.FORWARDED)
             return Application.Current?.FindResource("call_inbound_regular");
 
-        if (calltype == CallType.call_forward_always)
+        if (calltype == CallType.CALL_FORWARD_ALWAYS)
             return Application.Current?.FindResource("call_forward_regular");
 
         // Unlisted call types show the outbound icon.

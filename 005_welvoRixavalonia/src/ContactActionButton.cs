@@ -47,7 +47,7 @@ namespace welvorix.avalonia
                                     CallModeDetails details = (CallModeDetails)values[1];
                                     // Voice applies both while connected and while placing a call;
                                     // Transfer and Forwarding each match only their own mode.
-                                    return details.Mode == CallMode.Connected || details.Mode == CallMode.Call;
+                                    return details.Mode == CallMode.CONNECTED || details.Mode == CallMode.CALL;
                                 }
                                 else
                                     return false;
@@ -55,7 +55,7 @@ namespace welvorix.avalonia
                                 if (values[1] is CallModeDetails)
                                 {
                                     CallModeDetails details = (CallModeDetails)values[1];
-                                    return details.Mode == CallMode.Transfer;
+                                    return details.Mode == CallMode.TRANSFER;
                                 }
                                 else
                                     return false;
@@ -63,7 +63,7 @@ namespace welvorix.avalonia
                                 if (values[1] is CallModeDetails)
                                 {
                                     CallModeDetails details = (CallModeDetails)values[1];
-                                    return details.Mode == CallMode.Forward;
+                                    return details.Mode == CallMode.FORWARDING;
                                 }
                                 else
                                     return false;

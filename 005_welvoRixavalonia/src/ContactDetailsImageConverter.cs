@@ -22,7 +22,7 @@ namespace welvorix.avalonia
                     return MaterialIconKind.EmailOpen;
                 case PersonDetailType.File:
                     return MaterialIconKind.File;
-                case PersonDetailType.Phone:
+                case PersonDetailType.PhoneNumber:
                     // Phone details use the tablet icon and Facebook the generic web icon.
                     return MaterialIconKind.Tablet;
                 case PersonDetailType.Facebook:

@@ -92,8 +92,8 @@ namespace welvorix.avalonia
             // A phone detail flagged as primary wins. Otherwise the first phone detail is used,
             // and non-phone details are never returned. Empty means there is no dialable number,
             // and callers then do nothing.
-            var primary = Contact.ContactDetails.FirstOrDefault(x => x.PrimaryDetail && x.DetailType == PersonDetailType.Phone)
-                       ?? Contact.ContactDetails.FirstOrDefault(x => x.DetailType == PersonDetailType.Phone);
+            var primary = Contact.ContactDetails.FirstOrDefault(x => x.PrimaryDetail && x.DetailType == PersonDetailType.PhoneNumber)
+                       ?? Contact.ContactDetails.FirstOrDefault(x => x.DetailType == PersonDetailType.PhoneNumber);
             return primary?.Detail ?? string.Empty;
         }
 
@@ -258,9 +258,9 @@ namespace welvorix.avalonia
                         // "Offline".
                         string status = state switch
                         {
-                            BLFState.Available => "Available",
+                            BLFState.Idle => "Available",
                             BLFState.Ringing => "Ringing",
-                            BLFState.InCall => "In Call",
+                            BLFState.Talking => "In Call",
                             _ => "Offline",
                         };
                         BlfStatus = status ?? "Enabled";

@@ -19,7 +19,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 
 namespace welvorix.avalonia
 {

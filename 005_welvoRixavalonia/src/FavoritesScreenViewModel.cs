@@ -18,7 +18,7 @@ using Prism.Events;
 using Prism.Navigation;
 using Prism.Navigation.Regions;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services.interfaces;
 
 
@@ -205,7 +205,7 @@ namespace welvorix.avalonia
                 // Voice detail, and nothing here catches it.
                 if (ms.MessageNumbersList.Count > 0)
                 {
-                    if (ms.MessageNumbersList.First().Number == contact.ContactDetails.First(x => x.DetailType == PersonDetailType.Voice).Detail)
+                    if (ms.MessageNumbersList.First().Number == contact.ContactDetails.First(x => x.DetailType == PersonDetailType.PhoneNumber).Detail)
                     {
                          filtered.Add(ms);
                     }
@@ -379,7 +379,7 @@ namespace welvorix.avalonia
 
                 // Single requires exactly one primary Voice detail. With none or several it
                 // throws, the exception is swallowed and nothing is dialled.
-                dialledNumber = person.ContactDetails.Single(x => x.PrimaryDetail && x.DetailType == PersonDetailType.Voice).Detail;
+                dialledNumber = person.ContactDetails.Single(x => x.PrimaryDetail && x.DetailType == PersonDetailType.PhoneNumber).Detail;
                 if ((dialledNumber != null) && (dialledNumber.Length > 0))
                 {
                     _makecall.DialNumber(dialledNumber, person.FullName, Guid.Empty, dialledNumber, false, true);
@@ -403,7 +403,7 @@ namespace welvorix.avalonia
               
                 string dialledNumber = "";
              
-                 dialledNumber = person.ContactDetails.Single(x => x.PrimaryDetail && x.DetailType == PersonDetailType.Voice).Detail;
+                 dialledNumber = person.ContactDetails.Single(x => x.PrimaryDetail && x.DetailType == PersonDetailType.PhoneNumber).Detail;
                  if ((dialledNumber != null) && (dialledNumber.Length > 0))
                     {
                         _makecall.DialNumber(dialledNumber, person.FullName, person.ContactIdentifier, dialledNumber, false, false);
@@ -425,7 +425,7 @@ namespace welvorix.avalonia
             try
             {
                 string dialledNumber = "";
-                dialledNumber = person.ContactDetails.Single(x => x.PrimaryDetail && x.DetailType == PersonDetailType.Voice).Detail;
+                dialledNumber = person.ContactDetails.Single(x => x.PrimaryDetail && x.DetailType == PersonDetailType.PhoneNumber).Detail;
                 if ((dialledNumber != null) && (dialledNumber.Length > 0))
                 {
                     CallModeDetails? cmd = _callControl.GetCallMode();
@@ -443,7 +443,7 @@ namespace welvorix.avalonia
                     // The mode goes to full screen after sending. The trigger is toggled so
                     // bindings refresh, and the mode is stored in call control so other views read
                     // the same state.
-                    CallModeDetails md = new CallModeDetails { Mode = CallMode.FullScreen };
+                    CallModeDetails md = new CallModeDetails { Mode = CallMode.FULLSCREEN };
                     CallModeDetails = md;
                     CallModeTrigger = !CallModeTrigger;
                     _callControl.SetCallMode(md);
@@ -459,7 +459,7 @@ namespace welvorix.avalonia
             try
             {
                 string dialledNumber = "";
-                dialledNumber = person.ContactDetails.Single(x => x.PrimaryDetail && x.DetailType == PersonDetailType.Voice).Detail;
+                dialledNumber = person.ContactDetails.Single(x => x.PrimaryDetail && x.DetailType == PersonDetailType.PhoneNumber).Detail;
                 if ((dialledNumber != null) && (dialledNumber.Length > 0))
                 {
                     CallModeDetails? cmd = _callControl.GetCallMode();
@@ -481,7 +481,7 @@ namespace welvorix.avalonia
 
                     }
                 );
-                    CallModeDetails md = new CallModeDetails { Mode = CallMode.FullScreen };
+                    CallModeDetails md = new CallModeDetails { Mode = CallMode.FULLSCREEN };
                     CallModeDetails = md;
                     CallModeTrigger = !CallModeTrigger;
                     _callControl.SetCallMode(md);
@@ -526,11 +526,11 @@ namespace welvorix.avalonia
         {
             try
             {
-                if (menuItem.ItemName == ContextMenuItemName.Edit)
+                if (menuItem.ItemName == ContextMenuItemName.EditContact)
                 {
                     EditContact(menuItem.Contact);
                 }
-                else if (menuItem.ItemName == ContextMenuItemName.Delete)
+                else if (menuItem.ItemName == ContextMenuItemName.DeleteContact)
                 {
                     DeleteContact(menuItem.Contact);
                 }

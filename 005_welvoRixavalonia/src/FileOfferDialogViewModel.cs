@@ -58,7 +58,7 @@ public class FileOfferDialogViewModel : BindableBase, IDialogAware
             ProfileId = _profileId,
             Jid = _fromJid,
             Filename = _filename,
-            Status = MessageType.IncomingXferAccept
+            Status = MessageType.FileTransferAccepted
         };
         _ea.GetEvent<FileTransferStatusEvent>().Publish(status);
         CloseDialog("true");
@@ -72,7 +72,7 @@ public class FileOfferDialogViewModel : BindableBase, IDialogAware
             ProfileId = _profileId,
             Jid = _fromJid,
             Filename = _filename,
-            Status = MessageType.IncomingXferReject
+            Status = MessageType.FileTransferDeclined
         };
         _ea.GetEvent<FileTransferStatusEvent>().Publish(status);
         CloseDialog("false");

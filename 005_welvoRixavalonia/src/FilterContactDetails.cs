@@ -20,14 +20,14 @@ namespace welvorix.avalonia
                 return BindingOperations.DoNothing;
 
             if ((parameter as string) == "Detail")
-                return ((ObservableCollection<ContactDetail>)value).Where(x => x != ContactDetail.enableService).ToList();
+                return ((ObservableCollection<ContactDetail>)value).Where(x => x != ContactDetail.EnableService).ToList();
 
             // Any parameter other than "Detail", including none, casts to PersonDetail; a
             // different collection type throws here.
             var details = (ObservableCollection<PersonDetail>)value;
 
             if ((parameter as string) == "Phone")
-                return details.Where(x => x.DetailType == PersonDetailType.Telephone).ToList();
+                return details.Where(x => x.DetailType == PersonDetailType.PhoneNumber).ToList();
 
             if ((parameter as string) == "NotAddress")
                 return details.Where(x => x.DetailType != PersonDetailType.Address).ToList();

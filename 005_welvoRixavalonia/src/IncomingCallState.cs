@@ -22,7 +22,7 @@ namespace welvorix.avalonia
                 // The value must be a CallDisplayState; any other type throws.
                 CallDisplayState state = (CallDisplayState)value;
 
-                bool retVal = state == CallDisplayState.CallIncoming
+                bool retVal = state == CallDisplayState.INCOMINGCALL
                     ? ((parameter as string) == "Empty" ? true : false)
                     : ((parameter as string) == "Empty" ? false : true);
 

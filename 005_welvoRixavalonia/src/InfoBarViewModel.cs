@@ -792,7 +792,7 @@ namespace welvorix.avalonia
                 switch (stateStr)
                 {
                     case "Available":
-                        OwnPresenceState = PresenceState.Available;
+                        OwnPresenceState = PresenceState.Online;
                         msgState = "open";
                         msgNote = "available";
                         xmppNote = "Available";
@@ -899,7 +899,7 @@ namespace welvorix.avalonia
                 int presenceSelectedIndex;
                 switch (OwnPresenceState)
                 {
-                    case PresenceState.Available:
+                    case PresenceState.Online:
                         presenceSelectedIndex = 0;
                         break;
                     case PresenceState.Away:

@@ -22,7 +22,7 @@ using Prism.Navigation.Regions;
 
 using welvorix;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services.interfaces;
 using welvorix.business;
 using Microsoft.Extensions.Logging;

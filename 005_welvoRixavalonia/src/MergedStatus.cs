@@ -39,7 +39,7 @@ public class MergedStatusIconConverter : IMultiValueConverter
         {
             // Only the first BLF entry is looked at; later entries never affect the icon.
             var blfInfo = blfs.FirstOrDefault();
-            if (blfInfo != null && (blfInfo.State == BLFState.Ringing || blfInfo.State == BLFState.OnCall))
+            if (blfInfo != null && (blfInfo.State == BLFState.Ringing || blfInfo.State == BLFState.Talking))
                 return null; // Parent TextBlock icon is shown instead
         }
 
@@ -55,7 +55,7 @@ public class MergedStatusIconConverter : IMultiValueConverter
                 // tells them apart.
                 return presence.State switch
                 {
-                    PresenceState.Available => CheckGeometry,
+                    PresenceState.Online => CheckGeometry,
                     PresenceState.Busy => MinusGeometry,
                     PresenceState.OnThePhone => PhoneGeometry,
                     PresenceState.DoNotDisturb => MinusGeometry,
@@ -88,7 +88,7 @@ public class MergedStatusPhoneIconConverter : IMultiValueConverter
         if (blfEnabled && blfs != null)
         {
             var blfInfo = blfs.FirstOrDefault();
-            if (blfInfo != null && (blfInfo.State == BLFState.Ringing || blfInfo.State == BLFState.OnCall))
+            if (blfInfo != null && (blfInfo.State == BLFState.Ringing || blfInfo.State == BLFState.Talking))
                 return true;
         }
 
@@ -129,7 +129,7 @@ public class MergedStatusTextColorConverter : IMultiValueConverter
             if (blfInfo != null)
             {
                 if (blfInfo.State == BLFState.Ringing) return Orange;
-                if (blfInfo.State == BLFState.OnCall) return Green;
+                if (blfInfo.State == BLFState.Talking) return Green;
             }
         }
 
@@ -141,7 +141,7 @@ public class MergedStatusTextColorConverter : IMultiValueConverter
             {
                 return presence.State switch
                 {
-                    PresenceState.Available => Green,
+                    PresenceState.Online => Green,
                     PresenceState.Busy => Red,
                     PresenceState.OnThePhone => PhoneRed,
                     PresenceState.DoNotDisturb => DarkRed,
@@ -181,7 +181,7 @@ public class MergedStatusTextConverter : IMultiValueConverter
                 return blfInfo.State switch
                 {
                     BLFState.Ringing => "RINGING",
-                    BLFState.OnCall => "ON CALL",
+                    BLFState.Talking => "ON CALL",
                     _ => "OFF CALL"
                 };
             }
@@ -195,7 +195,7 @@ public class MergedStatusTextConverter : IMultiValueConverter
             {
                 var label = presence.State switch
                 {
-                    PresenceState.Available => AppResources.Available,
+                    PresenceState.Online => AppResources.Available,
                     PresenceState.Away => AppResources.Away,
                     PresenceState.Idle => AppResources.Idle,
                     PresenceState.Busy => AppResources.Busy,

@@ -18,11 +18,11 @@ namespace welvorix.avalonia {
 
             TextMessage message = (TextMessage)param;
 
-            if (message.Type == MessageType.File && AvailableTemplates.ContainsKey("FileOffer"))
+            if (message.Type == MessageType.FileOfferPending && AvailableTemplates.ContainsKey("FileOffer"))
                 return AvailableTemplates["FileOffer"].Build(param);
 
             // Every type other than Text and File counts as a status message.
-            if (message.Type != MessageType.Text && message.Type != MessageType.File && AvailableTemplates.ContainsKey("Status"))
+            if (message.Type != MessageType.Normal && message.Type != MessageType.FileOfferPending && AvailableTemplates.ContainsKey("Status"))
                 return AvailableTemplates["Status"].Build(param);
 
             if (message.Incoming)

@@ -12,7 +12,7 @@ using Prism.Navigation;
 using Prism.Navigation.Regions;
 using Prism.Ioc;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services;
 using welvorix.services.interfaces;
 
@@ -389,8 +389,8 @@ namespace welvorix.avalonia
                         // marked as a push call.
                         var pushPlaceholderInfo = new welvorix.core.CallDisplayInfo
                         {
-                            callDirection = welvorix.core.CallType.Incoming,
-                            state = welvorix.core.CallDisplayState.Ringing,
+                            callDirection = welvorix.core.CallType.INCOMING,
+                            state = welvorix.core.CallDisplayState.RINGING,
                             startDate = DateTime.Now,
                             calledPartyString = string.IsNullOrEmpty(pushCallerNameAtLoad) ? "Incoming Call" : pushCallerNameAtLoad,
                             dialledNumber = pushCallerNameAtLoad ?? string.Empty,

@@ -9,7 +9,7 @@ using Prism.Navigation;
 using Prism.Navigation.Regions;
 
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services.interfaces;
 
 namespace welvorix.avalonia

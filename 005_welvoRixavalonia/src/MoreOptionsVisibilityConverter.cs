@@ -30,19 +30,19 @@ public class MoreOptionsVisibilityConverter : IMultiValueConverter
             ObservableCollection<MultiIncallOption> mcOptions = Enum.GetValues(typeof(MultiIncallOption))
                 .Cast<MultiIncallOption>().ToObservableCollection();
 
-            if (theCollection.State != CallDisplayState.MultiInCall)
+            if (theCollection.State != CallDisplayState.MULTIINCALL)
             {
-                mcOptions.Remove(MultiIncallOption.Merge); // can't merge if not in multicall state
+                mcOptions.Remove(MultiIncallOption.MergeCalls); // can't merge if not in multicall state
                 mcOptions.Remove(MultiIncallOption.Single);
                 mcOptions.Remove(MultiIncallOption.Cancel);
-                mcOptions.Remove(MultiIncallOption.Conference);
+                mcOptions.Remove(MultiIncallOption.InviteConference);
             }
 
             // Conference also needs more than one displayed call and a group holding at most one
             // call.
             if (callControl.CallDisplayList.Count <= 1 || theCollection.CallList.Count > 1) // can't conference if a call already being conferenced
             {
-                mcOptions.Remove(MultiIncallOption.Conference);
+                mcOptions.Remove(MultiIncallOption.InviteConference);
             }
 
             return mcOptions;

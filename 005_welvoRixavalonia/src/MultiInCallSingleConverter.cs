@@ -25,7 +25,7 @@ public class MultiInCallSingleConverter : IMultiValueConverter
 
         if (values[0] is CallDisplayState state && values[1] is int count)
         {
-            if (count == 1 && state == CallDisplayState.MultiInCall)
+            if (count == 1 && state == CallDisplayState.MULTIINCALL)
             {
                 return true;
             }

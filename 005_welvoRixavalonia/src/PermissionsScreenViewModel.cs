@@ -10,7 +10,7 @@ using Prism.Events;
 using welvorix.core;
 using welvorix.services.interfaces;
 using welvorix.core.Contacts;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services;
 using NetSparkleUpdater;
 using NetSparkleUpdater.Enums;

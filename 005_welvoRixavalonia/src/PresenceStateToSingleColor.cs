@@ -19,7 +19,7 @@ public class PresenceStateToSingleColor : IValueConverter
             return state switch
             {
                 PresenceState.Unknown => new SolidColorBrush(Color.Parse("#B2BEB5")),
-                PresenceState.Open => new SolidColorBrush(Color.Parse("#00FF00")),
+                PresenceState.Online => new SolidColorBrush(Color.Parse("#00FF00")),
                 PresenceState.Away => new SolidColorBrush(Color.Parse("#FFA500")),
                 PresenceState.Busy => new SolidColorBrush(Color.Parse("#FF0000")),
                 PresenceState.OnThePhone  => new SolidColorBrush(Color.Parse("#FF0000")),

@@ -16,7 +16,7 @@ public class PresenceStateToStringConverter : IValueConverter
         {
             return state switch
             {
-                PresenceState.Open => "Available",
+                PresenceState.Online => "Available",
                 PresenceState.Busy => "Busy",
                 PresenceState.Away => "Away",
                 PresenceState.OnThePhone => "On the Phone",

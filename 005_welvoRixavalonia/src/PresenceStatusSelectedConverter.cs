@@ -19,7 +19,7 @@ public class PresenceStatusSelectedConverter : IValueConverter
             // to Unknown and matches a state that is Unknown.
             var target = str switch
             {
-                "Online" => PresenceState.Open,
+                "Online" => PresenceState.Online,
                 "Away" => PresenceState.Away,
                 "Busy" => PresenceState.Busy,
                 "DoNotDisturb" => PresenceState.DoNotDisturb,

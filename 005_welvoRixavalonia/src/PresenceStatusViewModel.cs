@@ -66,13 +66,13 @@ public class PresenceStatusViewModel : ViewModelBase
     {
         SelectedStatus = statusStr switch
         {
-            "Available" => PresenceState.Available,
+            "Available" => PresenceState.Online,
             "Away" => PresenceState.Away,
             "Busy" => PresenceState.Busy,
             "DoNotDisturb" => PresenceState.DoNotDisturb,
             "OnThePhone" => PresenceState.OnThePhone,
             "Offline" => PresenceState.Offline,
-            _ => PresenceState.Available
+            _ => PresenceState.Online
         };
         // The raw string is published, not the mapped enum, so an unrecognised value shows as
         // Available here while the receiver gets the original text.

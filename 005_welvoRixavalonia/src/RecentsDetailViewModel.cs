@@ -224,7 +224,7 @@ namespace welvorix.avalonia
                     // After sending, the mode drops back to Normal both locally and in call
                     // control. The trigger flip makes the view redraw its buttons.
                     CallModeDetails cmd = new CallModeDetails();
-                    cmd.Mode = CallMode.Normal;
+                    cmd.Mode = CallMode.CALL;
                     CallModeDetails = cmd;
                     CallModeTrigger = !CallModeTrigger;
                     _callControl.SetCallMode(cmd);
@@ -262,7 +262,7 @@ namespace welvorix.avalonia
                         }
                     });
                     CallModeDetails cmd = new CallModeDetails();
-                    cmd.Mode = CallMode.Normal;
+                    cmd.Mode = CallMode.CALL;
                     CallModeDetails = cmd;
                     CallModeTrigger = !CallModeTrigger;
                     _callControl.SetCallMode(cmd);
@@ -395,7 +395,7 @@ namespace welvorix.avalonia
                     // Compares against the contact's first Phone detail. First throws
                     // InvalidOperationException when the contact has no phone detail, and nothing
                     // here catches it.
-                    if (m.MessageNumbersList.First().Number == contact.ContactDetails.First(x => x.DetailType == PersonDetailType.Phone).Detail)
+                    if (m.MessageNumbersList.First().Number == contact.ContactDetails.First(x => x.DetailType == PersonDetailType.PhoneNumber).Detail)
                     {
                         OrderedCollection.Add(m);
                     }

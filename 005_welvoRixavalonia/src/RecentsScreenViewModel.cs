@@ -468,7 +468,7 @@ namespace welvorix.avalonia
                 if (message.MessageNumbersList.Count == 0) continue;
                 // The contact must have at least one Telephone detail, otherwise First throws.
                 // Only the first number of each message summary is compared.
-                if (message.MessageNumbersList.First().Number == contact.ContactDetails.First(x=> x.DetailType == PersonDetailType.Telephone).Detail)
+                if (message.MessageNumbersList.First().Number == contact.ContactDetails.First(x=> x.DetailType == PersonDetailType.PhoneNumber).Detail)
                 {
                     messages.Add(message);
                 }
@@ -625,7 +625,7 @@ namespace welvorix.avalonia
         private void AddToContacts(CallSummary cs)
         {
             PersonModel newPerson = PersonModel.CreatePerson();
-            PersonDetail tel = new PersonDetail(ContactDetail.TELEPHONE, cs.Number ?? string.Empty, PersonDetailType.Telephone);
+            PersonDetail tel = new PersonDetail(ContactDetail.Telephone, cs.Number ?? string.Empty, PersonDetailType.PhoneNumber);
             tel.PrimaryDetail = true;
             newPerson.ContactDetails.Add(tel);
         }
@@ -686,7 +686,7 @@ namespace welvorix.avalonia
             else if (SelectedCallType.Option == RecentsCallOption.Missed)
             {
                 // The summary is kept if any of its calls was missed.
-                if (cs.CallDetailList.Any(x => x.callType == CallType.Missed))
+                if (cs.CallDetailList.Any(x => x.callType == CallType.MISSED))
                 {
                     return cs.Name.Contains(Filter, StringComparison.CurrentCultureIgnoreCase) ||
                     (cs.Number ?? string.Empty).Contains(Filter, StringComparison.CurrentCultureIgnoreCase);

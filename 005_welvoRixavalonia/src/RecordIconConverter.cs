@@ -47,7 +47,7 @@ namespace welvorix.avalonia
                 if (paramString == "MissedCall")
                 {
                     var item = (CallSummary)value;
-                    return item.CallDetailList.FirstOrDefault(c => c.callType == CallType.MissedCall) != null;
+                    return item.CallDetailList.FirstOrDefault(c => c.callType == CallType.MISSED) != null;
                 }
                 
                 // Unknown parameters and null values leave the target unchanged.

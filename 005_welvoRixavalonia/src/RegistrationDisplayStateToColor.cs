@@ -18,9 +18,9 @@ namespace welvorix.avalonia
         {
             // A non-state value is treated as InProgress, so it shows red.
             var state = value is RegistrationDisplayState ? (RegistrationDisplayState)value : 
-                RegistrationDisplayState.InProgress;
+                RegistrationDisplayState.REGISTERING;
             
-            if (state == RegistrationDisplayState.Registered || state == RegistrationDisplayState.MultipleInstancesRegistered)
+            if (state == RegistrationDisplayState.REGISTERED || state == RegistrationDisplayState.MULTIPLE_INSTANCES_REGISTERED)
             {
                 return new SolidColorBrush { Color = Avalonia.Media.Color.Parse("#43A047") };
             }

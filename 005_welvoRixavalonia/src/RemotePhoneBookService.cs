@@ -495,7 +495,7 @@ namespace welvorix.avalonia
                         {
                             if (!Object.Equals(hn, ""))
                             {
-                                pm.ContactDetails.Add(new PersonDetail(ContactDetail.Home, (string)hn, PersonDetailType.Number));
+                                pm.ContactDetails.Add(new PersonDetail(ContactDetail.Home, (string)hn, PersonDetailType.PhoneNumber));
                             }
                         }
                     }
@@ -509,7 +509,7 @@ namespace welvorix.avalonia
                         {
                             if (!Object.Equals(mn, ""))
                             {
-                                pm.ContactDetails.Add(new PersonDetail(ContactDetail.Mobile, (string)mn, PersonDetailType.Number));
+                                pm.ContactDetails.Add(new PersonDetail(ContactDetail.Mobile, (string)mn, PersonDetailType.PhoneNumber));
                             }
                         }
                     }
@@ -522,7 +522,7 @@ namespace welvorix.avalonia
                         foreach (var wn in workNumbers)
                         {
                             // Unlike the other lists, empty work numbers are not filtered out.
-                            pm.ContactDetails.Add(new PersonDetail(ContactDetail.Work, (string)wn, PersonDetailType.Number));
+                            pm.ContactDetails.Add(new PersonDetail(ContactDetail.Work, (string)wn, PersonDetailType.PhoneNumber));
                         }
                     }
                 }
@@ -535,7 +535,7 @@ namespace welvorix.avalonia
                         {
                             if (!Object.Equals(sp, ""))
                             {
-                                pm.ContactDetails.Add(new PersonDetail(ContactDetail.Softphone, (string)sp, PersonDetailType.Number));
+                                pm.ContactDetails.Add(new PersonDetail(ContactDetail.Softphone, (string)sp, PersonDetailType.PhoneNumber));
                             }
                         }
                     }
@@ -558,7 +558,7 @@ namespace welvorix.avalonia
                 // detail.
                 if (pm.ContactDetails.Count > 0)
                 {
-                    var primary = pm.ContactDetails.FirstOrDefault(x => x.DetailType == PersonDetailType.Number);
+                    var primary = pm.ContactDetails.FirstOrDefault(x => x.DetailType == PersonDetailType.PhoneNumber);
                     if (primary != null)
                         primary.PrimaryDetail = true;
                 }

@@ -29,7 +29,7 @@ namespace welvorix.avalonia
                 // While transferring to an attended party, only AnswerCallButton and
                 // AnswerVideoButton are enabled. Every other known button and any unknown name is
                 // disabled.
-                if (state == core.CallDisplayState.TRANSFERRING_TO_ATTENDED)
+                if (state == core.CallDisplayState.REFERRING)
                 {
                     switch (str)
                     {
@@ -65,7 +65,7 @@ namespace welvorix.avalonia
                             return false;
                     }
                 }
-                else if (state == core.CallDisplayState.DISCONNECTED)
+                else if (state == core.CallDisplayState.CALL_ENDED)
                 {
                     switch (str)
                     {
@@ -101,7 +101,7 @@ namespace welvorix.avalonia
                             return false;
                     }
                 }
-                else if (state == core.CallDisplayState.INCOMING || state == core.CallDisplayState.INCOMING_VIDEO)
+                else if (state == core.CallDisplayState.INCOMINGCALL || state == core.CallDisplayState.INCOMING_VIDEO)
                 {
                     // In this branch AnswerCallButton, AnswerVideoButton, TransferNowButton and
                     // ResumeButton are disabled, and the rest of the listed buttons are enabled.
@@ -141,7 +141,7 @@ namespace welvorix.avalonia
                             return false;
                     }
                 }
-                else if (state == core.CallDisplayState.OUTGOING || state == core.CallDisplayState.OUTGOING_VIDEO)
+                else if (state == core.CallDisplayState.CALLING || state == core.CallDisplayState.OUTGOING_VIDEO)
                 {
                     switch (str)
                     {
@@ -179,7 +179,7 @@ namespace welvorix.avalonia
                             return false;
                     }
                 }
-                else if (state == core.CallDisplayState.HOLDING)
+                else if (state == core.CallDisplayState.LOCALHOLD)
                 {
                     switch (str)
                     {
@@ -215,7 +215,7 @@ namespace welvorix.avalonia
                             return false;
                     }
                 }
-                else if (state == core.CallDisplayState.IN_CONFERENCE)
+                else if (state == core.CallDisplayState.REPLACEDCALL)
                 {
                     switch (str)
                     {

@@ -44,7 +44,7 @@ namespace welvorix.avalonia
                     info = collection.FirstOrDefault();
                 }
 
-                if (state == core.CallDisplayState.TRANSFERRING_TO_ATTENDED)
+                if (state == core.CallDisplayState.REFERRING)
                 {
                     switch (str)
                     {
@@ -96,7 +96,7 @@ namespace welvorix.avalonia
                             return false;
                     }
                 }
-                else if (state == core.CallDisplayState.DISCONNECTED)
+                else if (state == core.CallDisplayState.CALL_ENDED)
                 {
                     switch (str)
                     {
@@ -136,7 +136,7 @@ namespace welvorix.avalonia
                             return false;
                     }
                 }
-                else if (state == core.CallDisplayState.INCOMING || state == core.CallDisplayState.INCOMING_VIDEO)
+                else if (state == core.CallDisplayState.INCOMINGCALL || state == core.CallDisplayState.INCOMING_VIDEO)
                 {
                     switch (str)
                     {
@@ -191,7 +191,7 @@ namespace welvorix.avalonia
                             return false;
                     }
                 }
-                else if (state == core.CallDisplayState.OUTGOING || state == core.CallDisplayState.OUTGOING_VIDEO)
+                else if (state == core.CallDisplayState.CALLING || state == core.CallDisplayState.OUTGOING_VIDEO)
                 {
                     switch (str)
                     {
@@ -231,7 +231,7 @@ namespace welvorix.avalonia
                             return false;
                     }
                 }
-                else if (state == core.CallDisplayState.HOLDING)
+                else if (state == core.CallDisplayState.LOCALHOLD)
                 {
                     switch (str)
                     {
@@ -271,7 +271,7 @@ namespace welvorix.avalonia
                             return false;
                     }
                 }
-                else if (state == core.CallDisplayState.IN_CONFERENCE)
+                else if (state == core.CallDisplayState.REPLACEDCALL)
                 {
                     switch (str)
                     {

@@ -103,18 +103,18 @@ namespace welvorix.avalonia
                 var result = await _subscription.PurchaseYearlyAsync();
                 StatusText = result switch
                 {
-                    SubscriptionPurchaseResult.Success => "Subscription active. Thanks!",
+                    SubscriptionPurchaseResult.Purchased => "Subscription active. Thanks!",
                     SubscriptionPurchaseResult.Restored => "Subscription restored.",
                     SubscriptionPurchaseResult.Cancelled => "Purchase cancelled.",
                     SubscriptionPurchaseResult.Failed => "Purchase failed. Try again later.",
-                    SubscriptionPurchaseResult.Unavailable => "Subscription is unavailable on this device.",
-                    SubscriptionPurchaseResult.Pending => "Awaiting approval (Ask to Buy).",
+                    SubscriptionPurchaseResult.NoProduct => "Subscription is unavailable on this device.",
+                    SubscriptionPurchaseResult.Deferred => "Awaiting approval (Ask to Buy).",
                     _ => string.Empty,
                 };
 
                 // Only a completed or restored subscription leaves this screen; cancelled, failed,
                 // pending and unavailable stay here so the status text is visible.
-                if (result == SubscriptionPurchaseResult.Success || result == SubscriptionPurchaseResult.Restored)
+                if (result == SubscriptionPurchaseResult.Purchased || result == SubscriptionPurchaseResult.Restored)
                     NavigateToManageView();
             }
             finally
@@ -134,7 +134,7 @@ namespace welvorix.avalonia
                 StatusText = result switch
                 {
                     SubscriptionPurchaseResult.Restored => "Subscription restored.",
-                    SubscriptionPurchaseResult.Unavailable => "No previous purchase found.",
+                    SubscriptionPurchaseResult.NoProduct => "No previous purchase found.",
                     SubscriptionPurchaseResult.Failed => "Restore failed. Try again later.",
                     _ => string.Empty,
                 };

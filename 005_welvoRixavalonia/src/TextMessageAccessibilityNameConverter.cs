@@ -26,7 +26,7 @@ namespace welvorix.avalonia
                 message.Text,
                 message.FileName,
                 string.IsNullOrWhiteSpace(message.ImageUrl) ? null : "Image",
-                message.Type != MessageType.TextMessage ? message.Type.ToString() : null,
+                message.Type != MessageType.Normal ? message.Type.ToString() : null,
                 "Message");
 
             return author + ": " + content;

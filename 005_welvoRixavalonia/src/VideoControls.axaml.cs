@@ -9,7 +9,7 @@ using Avalonia.VisualTree;
 using Prism.Dialogs;
 using Prism.Events;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 
 
 namespace welvorix.avalonia;

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services.interfaces;
 using Prism.Commands;
 using Prism.Dialogs;

@@ -161,7 +161,7 @@ namespace welvorix.avalonia
                 if (IsFileDeclinedMessage(info.Body, out var declinedFilename))
                 {
                     msg.Text = $"File transfer declined: {declinedFilename}";
-                    msg.Type = MessageType.DeclinedFileTransfer;
+                    msg.Type = MessageType.FileTransferDeclined;
                 }
                 // Check if this is a room invitation URL (pcr://host/room/join?roomName=...)
                 else if (info.Body?.TrimStart().StartsWith("pcr://", StringComparison.OrdinalIgnoreCase) == true)
@@ -632,7 +632,7 @@ namespace welvorix.avalonia
                 if (IsFileDeclinedMessage(info.Body, out var mamDeclinedFilename))
                 {
                     msg.Text = $"File transfer declined: {mamDeclinedFilename}";
-                    msg.Type = MessageType.DeclinedFileTransfer;
+                    msg.Type = MessageType.FileTransferDeclined;
                 }
                 // Detect file/image URLs in MAM
                 else if (ImageUrlDetector.IsImageUrl(info.Body))
@@ -646,7 +646,7 @@ namespace welvorix.avalonia
                     // Only incoming archived images get IncomingImage. Live incoming images and
                     // outgoing archived images keep the default type.
                     if (incoming)
-                        msg.Type = MessageType.IncomingImage;
+                        msg.Type = MessageType.Image;
                 }
                 else if (ImageUrlDetector.IsVideoUrl(info.Body))
                 {

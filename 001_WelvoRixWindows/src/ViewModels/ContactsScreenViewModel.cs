@@ -220,7 +220,7 @@ namespace WelvoRix.Windows.ViewModels
                     // Compares the first number of each summary with the contact's first number
                     // detail; First throws if the contact has no number, and that is not caught
                     // here.
-                    if (msum.MessageNumbersList.First().Number == contact.ContactDetails.First(x => x.DetailType == PersonDetailType.Number).Detail)
+                    if (msum.MessageNumbersList.First().Number == contact.ContactDetails.First(x => x.DetailType == PersonDetailType.PhoneNumber).Detail)
                     {
                         msums.Add(msum);
                     }
@@ -485,7 +485,7 @@ namespace WelvoRix.Windows.ViewModels
                 string dialledNumber = "";
                 // Single needs exactly one primary number; none or several throws and the catch
                 // silently skips the call.
-                dialledNumber = person.ContactDetails.Single(x => x.PrimaryDetail == true && x.DetailType == PersonDetailType.Number).Detail;
+                dialledNumber = person.ContactDetails.Single(x => x.PrimaryDetail == true && x.DetailType == PersonDetailType.PhoneNumber).Detail;
                 if (dialledNumber != null && dialledNumber.Length > 0)
                 {
                     _makecall.DialNumber(dialledNumber, person.FullName, Guid.Empty, dialledNumber, false, true);
@@ -506,7 +506,7 @@ namespace WelvoRix.Windows.ViewModels
             try
             {
                 string dialledNumber = "";
-                dialledNumber = person.ContactDetails.Single(x => x.PrimaryDetail == true && x.DetailType == PersonDetailType.Number).Detail;
+                dialledNumber = person.ContactDetails.Single(x => x.PrimaryDetail == true && x.DetailType == PersonDetailType.PhoneNumber).Detail;
                 if (dialledNumber != null && dialledNumber.Length > 0)
                 {
                     _makecall.DialNumber(dialledNumber, person.FullName, Guid.Empty, dialledNumber, false, false);

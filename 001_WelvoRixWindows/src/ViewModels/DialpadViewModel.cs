@@ -142,9 +142,9 @@ namespace WelvoRix.Windows.ViewModels
 
         #region Events
 
-        private void UpdateCallMode(CallMode mode)
+        private void UpdateCallMode(CallModeDetails details)
         {
-            CallModeType = mode;
+            CallModeType = details.Mode;
         }
 
       
@@ -315,7 +315,7 @@ namespace WelvoRix.Windows.ViewModels
                 // An outbound summary sets the number and ends the search.
                 foreach (CallSummary cs in sortlist)
                 {
-                    if (cs.Type == CallType.OutBound)
+                    if (cs.Type == CallType.OUTGOING)
                     {
                         DialNum = cs.Number;
                         break;
@@ -324,7 +324,7 @@ namespace WelvoRix.Windows.ViewModels
                     // maybe there's an outbound call segment that matches our criteria?
                     foreach (CallDetail cd in (cs.CallDetailList as System.Collections.ObjectModel.ObservableCollection<CallDetail>).FastReverse())
                     {
-                        if (cd.callType == CallType.OutBound)
+                        if (cd.callType == CallType.OUTGOING)
                         {
                             DialNum = cd.number;
                             break;

@@ -377,7 +377,7 @@ namespace WelvoRix.Windows.ViewModels
         {
             PersonDetailType ext = PersonDetailType.PhoneNumber;
 
-            if (ContactDetailSelection == ContactDetail.SIPAccount)
+            if (ContactDetailSelection == ContactDetail.Softphone)
                 ext = PersonDetailType.SipAccount;
             else if (ContactDetailSelection == ContactDetail.PhoneNumber)
                 ext = PersonDetailType.PhoneNumber;

@@ -181,7 +181,7 @@ namespace WelvoRix.Windows.ViewModels
                 {
                     // The contact's first Telephone detail is compared with each summary's first
                     // number; First throws if the contact has no telephone.
-                    if (item.MessageNumbersList.First().Number == contact.ContactDetails.First(x => x.DetailType == Core.PersonDetailType.Telephone).Detail)
+                    if (item.MessageNumbersList.First().Number == contact.ContactDetails.First(x => x.DetailType == Core.PersonDetailType.PhoneNumber).Detail)
                     {
                         MessageList.Add(item);
                     }
@@ -398,7 +398,7 @@ namespace WelvoRix.Windows.ViewModels
 
                 // Single throws unless exactly one primary Telephone detail exists, and the catch
                 // then drops the call silently.
-                dialledNumber = person.ContactDetails.Single(x => x.PrimaryDetail == true && x.DetailType == Core.PersonDetailType.Telephone).Detail;
+                dialledNumber = person.ContactDetails.Single(x => x.PrimaryDetail == true && x.DetailType == Core.PersonDetailType.PhoneNumber).Detail;
                 if (dialledNumber != null)
                 {
                     if (dialledNumber.Length > 0)
@@ -426,7 +426,7 @@ namespace WelvoRix.Windows.ViewModels
                 string dialledNumber = "";
 
 
-                dialledNumber = person.ContactDetails.Single(x => x.PrimaryDetail == true && x.DetailType == Core.PersonDetailType.Telephone).Detail;
+                dialledNumber = person.ContactDetails.Single(x => x.PrimaryDetail == true && x.DetailType == Core.PersonDetailType.PhoneNumber).Detail;
                 if (dialledNumber != null)
                 {
                     if (dialledNumber.Length > 0)

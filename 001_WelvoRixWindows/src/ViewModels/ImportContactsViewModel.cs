@@ -256,11 +256,11 @@ namespace WelvoRix.Windows.ViewModels
                     if (entry.Properties["mobile"].Value != null)
                         person.ContactDetails.Add(new PersonDetail(ContactDetail.Mobile, entry.Properties["mobile"].Value.ToString(), PersonDetailType.Personal));
                     if (entry.Properties["telephoneNumber"].Value != null)
-                        person.ContactDetails.Add(new PersonDetail(ContactDetail.Phone, entry.Properties["telephoneNumber"].Value.ToString(), PersonDetailType.Personal));
+                        person.ContactDetails.Add(new PersonDetail(ContactDetail.Home, entry.Properties["telephoneNumber"].Value.ToString(), PersonDetailType.Personal));
                     if (entry.Properties["homePhone"].Value != null)
-                        person.ContactDetails.Add(new PersonDetail(ContactDetail.Phone, entry.Properties["homePhone"].Value.ToString(), PersonDetailType.Personal));
+                        person.ContactDetails.Add(new PersonDetail(ContactDetail.Home, entry.Properties["homePhone"].Value.ToString(), PersonDetailType.Personal));
                     if (entry.Properties["otherHomePhone"].Value != null)
-                        person.ContactDetails.Add(new PersonDetail(ContactDetail.Phone, entry.Properties["otherHomePhone"].Value.ToString(), PersonDetailType.Personal));
+                        person.ContactDetails.Add(new PersonDetail(ContactDetail.Home, entry.Properties["otherHomePhone"].Value.ToString(), PersonDetailType.Personal));
                     if (entry.Properties["otherMobile"].Value != null)
                         person.ContactDetails.Add(new PersonDetail(ContactDetail.Mobile, entry.Properties["otherMobile"].Value.ToString(), PersonDetailType.Personal));
                     if (entry.Properties["otherTelephone"].Value != null)
@@ -555,7 +555,7 @@ namespace WelvoRix.Windows.ViewModels
                                     {
                                         if (number.Type == "home" || number.Type == "main")
                                         {
-                                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Phone, number.Value, PersonDetailType.Personal));
+                                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Home, number.Value, PersonDetailType.Personal));
                                         }
                                         else if (number.Type == "mobile")
                                         {
@@ -563,7 +563,7 @@ namespace WelvoRix.Windows.ViewModels
                                         }
                                         else if (number.Type == "work")
                                         {
-                                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Office, number.Value, PersonDetailType.Personal));
+                                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Work, number.Value, PersonDetailType.Personal));
                                         }
                                         // Primary is set only when the first detail added is
                                         // Personal; later numbers never become primary.
@@ -714,7 +714,7 @@ namespace WelvoRix.Windows.ViewModels
                     {
                         foreach (vCardLib.Models.PhoneNumber number in numbers)
                         {
-                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Phone, number.Number, PersonDetailType.Personal));
+                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Home, number.Number, PersonDetailType.Personal));
                         }
                         // The first detail added, which is the first email if there is one,
                         // becomes primary, but only when the card has a phone collection.
@@ -943,7 +943,7 @@ namespace WelvoRix.Windows.ViewModels
                                         {
                                             if (csv.GetField<string>(headervalue[c]) != null && csv.GetField<string>(headervalue[c]) != "")
                                             {
-                                                contact.ContactDetails.Add(new PersonDetail(ContactDetail.Phone, csv.GetField(headervalue[c]), PersonDetailType.Personal));
+                                                contact.ContactDetails.Add(new PersonDetail(ContactDetail.Home, csv.GetField(headervalue[c]), PersonDetailType.Personal));
                                             }
                                         }
                                         // The first detail in the contact becomes primary. This
@@ -1088,35 +1088,35 @@ namespace WelvoRix.Windows.ViewModels
                         }
                         if (items.Business2TelephoneNumber != null && items.Business2TelephoneNumber != "")
                         {
-                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Office, items.Business2TelephoneNumber, PersonDetailType.Personal));
+                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Work, items.Business2TelephoneNumber, PersonDetailType.Personal));
                         }
                         if (items.BusinessTelephoneNumber != null && items.BusinessTelephoneNumber != "")
                         {
-                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Office, items.BusinessTelephoneNumber, PersonDetailType.Personal));
+                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Work, items.BusinessTelephoneNumber, PersonDetailType.Personal));
                         }
                         if (items.HomeTelephoneNumber != null && items.HomeTelephoneNumber != "")
                         {
-                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Phone, items.HomeTelephoneNumber, PersonDetailType.Personal));
+                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Home, items.HomeTelephoneNumber, PersonDetailType.Personal));
                         }
                         if (items.Home2TelephoneNumber != null && items.Home2TelephoneNumber != "")
                         {
-                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Phone, items.Home2TelephoneNumber, PersonDetailType.Personal));
+                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Home, items.Home2TelephoneNumber, PersonDetailType.Personal));
                         }
                         if (items.OtherTelephoneNumber != null && items.OtherTelephoneNumber != "")
                         {
-                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Phone, items.OtherTelephoneNumber, PersonDetailType.Personal));
+                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Home, items.OtherTelephoneNumber, PersonDetailType.Personal));
                         }
                         if (items.PrimaryTelephoneNumber != null && items.PrimaryTelephoneNumber != "")
                         {
-                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Phone, items.PrimaryTelephoneNumber, PersonDetailType.Personal));
+                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Home, items.PrimaryTelephoneNumber, PersonDetailType.Personal));
                         }
                         if (items.CompanyMainTelephoneNumber != null && items.CompanyMainTelephoneNumber != "")
                         {
-                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Phone, items.CompanyMainTelephoneNumber, PersonDetailType.Personal));
+                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Home, items.CompanyMainTelephoneNumber, PersonDetailType.Personal));
                         }
                         if (items.TTYTDDTelephoneNumber != null && items.TTYTDDTelephoneNumber != "")
                         {
-                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Phone, items.TTYTDDTelephoneNumber, PersonDetailType.Personal));
+                            contact.ContactDetails.Add(new PersonDetail(ContactDetail.Home, items.TTYTDDTelephoneNumber, PersonDetailType.Personal));
                         }
                         if (items.BusinessFaxNumber != null && items.BusinessFaxNumber != "")
                         {

@@ -3,7 +3,7 @@ using Prism.Events;
 using Prism.Mvvm;
 using Prism.Regions;
 using WelvoRix.Core;
-using WelvoRix.Core.Events;
+using static WelvoRix.Core.Events;
 using WelvoRix.Services.Interfaces;
 using System;
 using System.Linq;
@@ -290,7 +290,7 @@ namespace WelvoRix.Windows.ViewModels
             // The current call is switched before the display is filled, so later reads of the
             // current id see the new call.
             _callcontrol.SetCurrentCall(alterCallIndex); //set current call
-            var info = _callcontrol.CallDisplayList[alterCallIndex];
+            var info = _callcontrol.CallDisplayList.FindItem(alterCallIndex);
             this.CalledParty = info.calledPartyString;
             FindPerson(info);
             this.CallState = info.stateString;
@@ -302,11 +302,11 @@ namespace WelvoRix.Windows.ViewModels
 
             // Only the two plain hold states change HoldState. Any other state leaves it as it was
             // for the previous call. A remote hold shows as not held locally.
-            if (info.state == CallDisplayState.PUB_STATE_HOLD_REMOTE)
+            if (info.state == CallDisplayState.REMOTEHOLD)
             {
                 HoldState = false;
             }
-            else if (info.state == CallDisplayState.PUB_STATE_HOLD_LOCAL)
+            else if (info.state == CallDisplayState.LOCALHOLD)
             {
                 HoldState = true;
             }
@@ -350,7 +350,7 @@ namespace WelvoRix.Windows.ViewModels
             try
             {
                 int id = _callcontrol.GetCurrentCallId();
-                if (!_callcontrol.CallDisplayList[id].videoActive)
+                if (!_callcontrol.CallDisplayList.FindItem(id).videoActive)
                 {
                     AddRemoveVideoText = _stringResource.GetString("RemoveVideo");
                     var evt = new AddVideoEvent(id);
@@ -407,17 +407,17 @@ namespace WelvoRix.Windows.ViewModels
         }
         private void AddCall(string navigatePath)
         {
-            if (CallGroupModeType == CallGroupMode.NormalAddCall)
+            if (CallGroupModeType == CallGroupMode.ADDCALL)
             {
-                _ea.GetEvent<CallModeNotification>().Publish(CallMode.TabMode);
+                _ea.GetEvent<CallModeNotification>().Publish(new CallModeDetails(CallMode.CALL, null));
                 _tabScreenCommands.CloseCallScreenCompositeCommand.Execute(navigatePath);
             }
-            else if (CallGroupModeType == CallGroupMode.MergeCallMode)
+            else if (CallGroupModeType == CallGroupMode.MERGE)
             {
                 var evt = new MergeCallEvent(_callcontrol.GetCurrentCallId());
                 _backgroundService.SendCallEvent(evt);
             }
-            else if (CallGroupModeType == CallGroupMode.SplitCallMode)
+            else if (CallGroupModeType == CallGroupMode.SPLIT)
             {
                 var evt = new SplitCallEvent(_callcontrol.GetCurrentCallId());
                 _backgroundService.SendCallEvent(evt);
@@ -641,19 +641,19 @@ namespace WelvoRix.Windows.ViewModels
             // once a conference group exists. With zero calls the mode is left unchanged.
             if (_callcontrol.CallDisplayList.Count == 1)
             {
-                CallGroupModeType = CallGroupMode.NormalAddCall;
+                CallGroupModeType = CallGroupMode.ADDCALL;
                 AddCallText = _stringResource.GetString("addcall");
             }
             else if (_callcontrol.CallDisplayList.Count > 1)// we are two calls so merge is possible
             {
                 if (_callcontrol.ConferenceGroupList.Count == 0)
                 {
-                    CallGroupModeType = CallGroupMode.MergeCallMode;
+                    CallGroupModeType = CallGroupMode.MERGE;
                     AddCallText = _stringResource.GetString("merge");
                 }
                 else
                 {
-                    CallGroupModeType = CallGroupMode.SplitCallMode;
+                    CallGroupModeType = CallGroupMode.SPLIT;
                     AddCallText = _stringResource.GetString("split");
 
                 }
@@ -696,11 +696,11 @@ namespace WelvoRix.Windows.ViewModels
         /// </summary>
         private void HandleCallState(CallDisplayState state)
         {
-            if (state == CallDisplayState.PUB_STATE_HOLD_REMOTE)
+            if (state == CallDisplayState.REMOTEHOLD)
             {
                 HoldState = false;
             }
-            else if (state == CallDisplayState.PUB_STATE_HOLD_LOCAL)
+            else if (state == CallDisplayState.LOCALHOLD)
             {
                 HoldState = true;
             }
@@ -733,7 +733,7 @@ namespace WelvoRix.Windows.ViewModels
             }
             else
             {
-                _ea.GetEvent<CallModeNotification>().Publish(CallMode.TransferMode);
+                _ea.GetEvent<CallModeNotification>().Publish(new CallModeDetails(CallMode.TRANSFER, null));
                 _tabScreenCommands.CloseCallScreenCompositeCommand.Execute(navigatePath);
             }
         }
@@ -741,7 +741,7 @@ namespace WelvoRix.Windows.ViewModels
         {
             // Tab mode is announced and the screen is closed before the end-call event is sent.
             // The end event always targets the current call id.
-            _ea.GetEvent<CallModeNotification>().Publish(CallMode.TabMode);
+            _ea.GetEvent<CallModeNotification>().Publish(new CallModeDetails(CallMode.CALL, null));
 
             // Only the view-model flag is cleared. No stop-recording request is sent from here.
             if (RecordingCall)
@@ -782,18 +782,18 @@ namespace WelvoRix.Windows.ViewModels
 
             if (_callcontrol.CallDisplayList.Count == 1)
             {
-                CallGroupModeType = CallGroupMode.NormalAddCall;
+                CallGroupModeType = CallGroupMode.ADDCALL;
                 TransferText = _stringResource.GetString("Transfer");
             }
             else if (_callcontrol.CallDisplayList.Count > 1)// we are two calls so merge is possible
             {
                 if (_callcontrol.ConferenceGroupList.Count == 0)
                 {
-                    CallGroupModeType = CallGroupMode.MergeCallMode;
+                    CallGroupModeType = CallGroupMode.MERGE;
                 }
                 else
                 {
-                    CallGroupModeType = CallGroupMode.SplitCallMode;
+                    CallGroupModeType = CallGroupMode.SPLIT;
                 }
 
                 // With more than one call, an alternate call is expected here. Unlike

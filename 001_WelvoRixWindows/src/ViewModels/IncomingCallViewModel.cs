@@ -3,7 +3,7 @@ using Prism.Events;
 using Prism.Mvvm;
 using Prism.Regions;
 using WelvoRix.Core;
-using WelvoRix.Core.Events;
+using static WelvoRix.Core.Events;
 using WelvoRix.Services.Interfaces;
 using System.Linq;
 using Windows.UI.Notifications;
@@ -118,7 +118,7 @@ namespace WelvoRix.Windows.ViewModels
             {
                 int id = _callcontrol.GetCurrentCallId();
 
-                if (info.callId == id)
+                if (info.callId.Contains(id))
 				{
 					FindPerson(info);
 
@@ -164,7 +164,7 @@ namespace WelvoRix.Windows.ViewModels
 
                 // Indexing throws when the current call id has no entry, and the empty catch below
                 // swallows it, leaving the screen unchanged.
-                CallDisplayInfo info = _callcontrol.CallDisplayList[callID];
+                CallDisplayInfo info = _callcontrol.CallDisplayList.FindItem(callID);
 
                 _tabScreenCommands.ShowCallScreenCompositeCommand.Execute(info);
 
@@ -193,7 +193,7 @@ namespace WelvoRix.Windows.ViewModels
                 // UpdateDisplay.
                 FindPerson(info);
 
-                if (info.callId == id)
+                if (info.callId.Contains(id))
                 {
                     if (info.code == -1)
                     {

@@ -8,10 +8,8 @@ using Prism.Events;
 using Prism.Mvvm;
 using Prism.Regions;
 using WelvoRix.Core;
-using WelvoRix.Core.Events;
+using static WelvoRix.Core.Events;
 using WelvoRix.Services.Interfaces;
-using WelvoRix.Windows.Configuration;
-using WelvoRix.Windows.Utilities;
 
 namespace WelvoRix.Windows.ViewModels
 {

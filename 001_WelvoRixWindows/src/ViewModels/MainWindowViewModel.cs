@@ -32,7 +32,7 @@ using System.Windows.Input;
 using Microsoft.Extensions.Configuration;
 using Reg = WelvoRix.Core.ProvisioningInfo;
 using Unity;
-using WelvoRix.Core.Events;
+using static WelvoRix.Core.Events;
 
 namespace WelvoRix.Windows.ViewModels
 {

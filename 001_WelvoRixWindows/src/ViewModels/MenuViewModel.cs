@@ -12,7 +12,6 @@ using Prism.Services.Dialogs;
 using WelvoRix.Core;
 using WelvoRix.Services.Interfaces;
 using WelvoRix.Windows.Views;
-using WelvoRix.Windows.Views.Dialogs;
 
 namespace WelvoRix.Windows.ViewModels
 {
@@ -472,7 +471,7 @@ namespace WelvoRix.Windows.ViewModels
 
             // The dialog is hosted in a window named after VideoWindowHolder, the same name the
             // lookup above searches for.
-            _dialogService.Show(nameof(VideoWindow), p, r =>
+            _dialogService.Show(WindowNames.VideoWindow, p, r =>
            {
 
                switch (r.Result)

@@ -157,7 +157,7 @@ namespace WelvoRix.Windows.ViewModels
                             default:
                                 break;
                         }
-                    }, nameof(NoLogoWindow));
+                    }, WindowNames.NoLogoWindow);
                 }
             }
         }
@@ -280,7 +280,7 @@ namespace WelvoRix.Windows.ViewModels
                     default:
                         break;
                 }
-            }, nameof(NoLogoWindow));
+            }, WindowNames.NoLogoWindow);
         }
 
         public string Title 

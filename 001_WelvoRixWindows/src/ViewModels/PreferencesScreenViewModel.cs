@@ -539,6 +539,15 @@ namespace WelvoRix.Windows.ViewModels
         }
 
         /// <summary>
+        /// The target path a startup shortcut points at.
+        /// </summary>
+        private string GetShortcutTargetFile(string shortcutFilename)
+        {
+            var shortcut = (IWshRuntimeLibrary.IWshShortcut)new IWshRuntimeLibrary.WshShellClass().CreateShortcut(shortcutFilename);
+            return shortcut.TargetPath;
+        }
+
+        /// <summary>
         /// This method deletes the file in startup folder
         /// </summary>
         private void UndoRunOnStartUp()

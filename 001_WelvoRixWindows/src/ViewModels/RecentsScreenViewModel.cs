@@ -217,7 +217,7 @@ namespace WelvoRix.Windows.ViewModels
                 if (messages.MessageNumbersList.Count == 0) continue;
                 // The contact must carry at least one phone detail, because First throws
                 // otherwise; its first phone detail is the number compared.
-                if (messages.MessageNumbersList.First().Number == contact.ContactDetails.First(x => x.DetailType == PersonDetailType.Phone).Detail)
+                if (messages.MessageNumbersList.First().Number == contact.ContactDetails.First(x => x.DetailType == PersonDetailType.PhoneNumber).Detail)
                 {
                     msgs.Add(messages);
                 }
@@ -502,7 +502,7 @@ namespace WelvoRix.Windows.ViewModels
             // The new contact is prefilled with the call's number as its primary phone detail
             // before the edit dialog opens.
             var p = PersonModel.CreatePerson();
-            var pd = new PersonDetail(ContactDetail.CompanyFullName, cs.Number, PersonDetailType.Phone) { PrimaryDetail = true };
+            var pd = new PersonDetail(ContactDetail.CompanyFullName, cs.Number, PersonDetailType.PhoneNumber) { PrimaryDetail = true };
             p.ContactDetails.Add(pd);
             var dialogParameters = new DialogParameters { { "person", p } };
             _dialogService.ShowDialog("EditContact", dialogParameters, r =>
@@ -557,14 +557,14 @@ namespace WelvoRix.Windows.ViewModels
 
             if (SelectedCallList == "Missed")
             {
-                return summary.CallDetailList.Any(x => x.callType == CallType.Missed) &&
+                return summary.CallDetailList.Any(x => x.callType == CallType.MISSED) &&
                        (summary.Name.IndexOf(Filter, StringComparison.CurrentCultureIgnoreCase) >= 0
                         || summary.Number.IndexOf(Filter, StringComparison.CurrentCultureIgnoreCase) >= 0);
             }
 
             if (SelectedCallList == "Recording")
             {
-                return summary.CallDetailList.Any(x => x.callType == CallType.RecordIn || x.callType == CallType.RecordOut) &&
+                return summary.CallDetailList.Any(x => x.callType == CallType.SECOND_INCOMING_RECORD || x.callType == CallType.SECOND_OUTGOING_RECORD) &&
                        (summary.Name.IndexOf(Filter, StringComparison.CurrentCultureIgnoreCase) >= 0
                         || summary.Number.IndexOf(Filter, StringComparison.CurrentCultureIgnoreCase) >= 0);
             }
@@ -618,7 +618,7 @@ namespace WelvoRix.Windows.ViewModels
             cl.profileId = info.profileId;
             cl.remoteUser = info.remoteUser;
             cl.sipAddress = info.sipAddress;
-            cl.callId = info.callId;
+            cl.callId = info.callId.FirstOrDefault();
             cl.recordFile = info.mp3File;
             cl.recordFileName = info.mp3FileName;
             cl.Position = 0;
@@ -628,9 +628,9 @@ namespace WelvoRix.Windows.ViewModels
             // Direct-voicemail calls are logged as ordinary outgoing or incoming calls, so the
             // filters and type icons treat them alike.
             if (cl.callType == CallType.DirectVoicemailOut)
-                cl.callType = CallType.CallOut;
+                cl.callType = CallType.OUTGOING;
             if (cl.callType == CallType.DirectVoicemailIn)
-                cl.callType = CallType.CallIn;
+                cl.callType = CallType.INCOMING;
 
             // A recorded call takes its length from the WAV file. maxVal becomes the slider
             // maximum in whole seconds. In and out calls are promoted to the Record types so the
@@ -639,10 +639,10 @@ namespace WelvoRix.Windows.ViewModels
             {
                 cl.Duration = _audioDetector.GetWavDuration(cl.recordFileName);
                 cl.maxVal = (int)cl.Duration.TotalSeconds;
-                if (cl.callType == CallType.CallOut)
-                    cl.callType = CallType.RecordOut;
-                if (cl.callType == CallType.CallIn)
-                    cl.callType = CallType.RecordIn;
+                if (cl.callType == CallType.OUTGOING)
+                    cl.callType = CallType.SECOND_OUTGOING_RECORD;
+                if (cl.callType == CallType.INCOMING)
+                    cl.callType = CallType.SECOND_INCOMING_RECORD;
             }
 
             try

@@ -9,7 +9,7 @@ using static System.Net.Mime.MediaTypeNames;
 using Serilog.Debugging;
 using Prism;
 using WelvoRix.Core;
-using WelvoRix.Core.Events;
+using static WelvoRix.Core.Events;
 using WelvoRix.Services;
 using WelvoRix.Services.Interfaces;
 using WelvoRix.Business;

@@ -12,12 +12,9 @@ using System.Windows.Media;
 using System.Windows;
 using System.Windows.Data;
 using WelvoRix.Windows.Views;
-using WelvoRix.Windows.Events;
 using WelvoRix.Core;
-using WelvoRix.Core.Events;
+using static WelvoRix.Core.Events;
 using WelvoRix.Services.Interfaces;
-using Organization = WelvoRix.Core.Organization;
-using DirectoryService = WelvoRix.Core.DirectoryService;
 using Microsoft.Extensions.Logging;
 using Serilog.Events;
 using Prism.Services.Dialogs;
@@ -428,7 +425,7 @@ namespace WelvoRix.Windows.ViewModels
                 // Indexes the display list by the current call id; a missing id throws and the
                 // catch leaves the screen unchanged.
                 int testid = _callcontrol.GetCurrentCallId();
-                CallDisplayInfo cdinfo = _callcontrol.CallDisplayList[testid];
+                CallDisplayInfo cdinfo = _callcontrol.CallDisplayList.FindItem(testid);
                 if (cdinfo != null)
                 {
                     if (_callcontrol.CallDisplayList.Count > 0)

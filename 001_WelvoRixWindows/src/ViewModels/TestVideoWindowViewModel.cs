@@ -2,7 +2,7 @@ using System;
 using Prism.Events;
 using Prism.Mvvm;
 using Prism.Services.Dialogs;
-using WelvoRix.Core.Events;
+using static WelvoRix.Core.Events;
 using WelvoRix.Core;
 using WelvoRix.Services.Interfaces;
 using System.Linq;

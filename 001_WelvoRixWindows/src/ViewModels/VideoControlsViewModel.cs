@@ -4,7 +4,7 @@ using Prism.Events;
 using Prism.Mvvm;
 using Prism.Regions;
 using WelvoRix.Core;
-using WelvoRix.Core.Events;
+using static WelvoRix.Core.Events;
 using WelvoRix.Services.Interfaces;
 using System;
 using System.Collections.ObjectModel;
@@ -210,7 +210,7 @@ namespace WelvoRix.Windows.ViewModels
                 // either.
                 if (ccallid != 0 && ccallid != -1)
                 {
-                    CallDisplayInfo c = _callcontrol.CallDisplayList[ccallid];
+                    CallDisplayInfo c = _callcontrol.CallDisplayList.FindItem(ccallid);
                     _ea.GetEvent<EndCallNotification>().Publish(c);
                 }
             }

@@ -4,7 +4,7 @@ using Prism.Mvvm;
 using Prism.Regions;
 using Prism.Services.Dialogs;
 using WelvoRix.Core;
-using WelvoRix.Core.Events;
+using static WelvoRix.Core.Events;
 using WelvoRix.Services.Interfaces;
 using System;
 using System.Linq;
@@ -69,7 +69,7 @@ namespace WelvoRix.Windows.ViewModels
         }
         public void CloseVideo(CallDisplayInfo info)
         {
-            if (CallId == info.callId)
+            if (info.callId.Contains(CallId))
             {
                 CloseDialog("true");
             }
@@ -129,9 +129,9 @@ namespace WelvoRix.Windows.ViewModels
                 CallId = parameters.GetValue<int>("callId");
                 // The title is set only when the call is in CallDisplayList; otherwise it stays
                 // "Video".
-                if (_cc.CallDisplayList.ContainsKey(CallId))
+                if (_cc.CallDisplayList.FindItem(CallId) != null)
                 {
-                    Title = _cc.CallDisplayList[CallId].remoteUser;
+                    Title = _cc.CallDisplayList.FindItem(CallId).remoteUser;
                 }
             }
             catch (Exception)

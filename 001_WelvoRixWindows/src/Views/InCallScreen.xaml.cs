@@ -66,7 +66,7 @@ namespace WelvoRix.Windows.Views
             {
                 // Notifications for other calls are ignored so that ending a different call leaves
                 // this screen open.
-                if (currentCallid == info.callId)
+                if (info.callId.Contains(currentCallid))
                 {
                     _endcallTapped = true;
                     Endcall.RaiseTapEvent();

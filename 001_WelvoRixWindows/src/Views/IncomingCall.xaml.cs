@@ -70,7 +70,7 @@ namespace WelvoRix.Windows.Views
             {
                 // Only a notification for the current call starts the closing animation; others
                 // are logged and dropped.
-                if (currentCallid == info.callId)
+                if (info.callId.Contains(currentCallid))
                 {
                     _endcallTapped = true;
                     Endcall.RaiseTapEvent();

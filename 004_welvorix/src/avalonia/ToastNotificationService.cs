@@ -1,6 +1,6 @@
 using Prism.Events;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services.interfaces;
 using System;
 using System.Reflection;

@@ -6,7 +6,7 @@ using NAudio.Wave;
 using Prism.Ioc;
 using welvorix.business;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services.interfaces;
 using System.Collections.ObjectModel;
 using Identifiers = welvorix.core.ConcurrentMessage.MessageId;
@@ -104,7 +104,7 @@ namespace welvorix.services.windows
 
                 // AUDIODETECT messages end in ProcessControl, which re-applies the preferred audio
                 // devices.
-                _backgroundService.RegisterMessageHandler( [ Identifiers.AUDIODETECT], this); 
+                _backgroundService.RegisterMessageHandler( [ Identifiers.Control], this); 
             }
             catch (Exception ex)
             {
@@ -133,7 +133,7 @@ namespace welvorix.services.windows
         public void ProcessEventHandler(ConcurrentMessage msg)
         {
             // All other message ids are ignored.
-            if (msg.MessageIdentifier == Identifiers.AUDIODETECT)
+            if (msg.MessageIdentifier == Identifiers.Control)
             {
                 ProcessControl();
             }

@@ -1,5 +1,5 @@
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services.interfaces;
 using System.Net;
 using System.Net.NetworkInformation;

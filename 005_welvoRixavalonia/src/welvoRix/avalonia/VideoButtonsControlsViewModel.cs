@@ -7,7 +7,7 @@ using Prism.Dialogs;
 using Prism.Events;
 using Prism.Mvvm;
 using WelvoRix.Core;
-using WelvoRix.Core.Events;
+using static WelvoRix.Core.Events;
 using WelvoRix.Services.Interfaces;
 
 namespace welvorix.avalonia

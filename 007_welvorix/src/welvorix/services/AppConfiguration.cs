@@ -76,5 +76,25 @@ namespace WelvoRix.Services
         {
             return AppSettings.Get<string>("password_placeholder");
         }
+
+        public string UpdateUrl()
+        {
+            return AppSettings.Get<string>("update_url");
+        }
+
+        public string UpdatePublicKey()
+        {
+            return AppSettings.Get<string>("update_public_key");
+        }
+
+        public bool QRCode()
+        {
+            return AppSettings.Get<bool>("qrcode");
+        }
+
+        public string Language()
+        {
+            return AppSettings.Get<string>("language");
+        }
     }
 }

@@ -13,9 +13,10 @@ namespace WelvoRix.Services
     /// Registered as the Core Audio notification client, so the device callbacks below run on
     /// system audio threads, not the UI thread.
     /// </summary>
-    public class AudioDetector : IMMNotificationClient, IAudioDetector
+    public class AudioDetector : IAudioDetector
     {
         private MMDeviceEnumerator _enumerator;
+        private MMDeviceNotificationClient _notificationClient;
         private IEventAggregator _ea;
 
         /// <summary>
@@ -35,7 +36,14 @@ namespace WelvoRix.Services
                 }
                 // Registration happens after the default device is captured; from here on, device
                 // add, remove and state changes publish AudioDetectEvent.
-                _enumerator.RegisterEndpointNotificationCallback(this);
+                // NAudio 3 keeps the notification callback interface internal; its notification
+                // client raises the same callbacks as events, on the audio threads.
+                _notificationClient = _enumerator.CreateNotificationClient(false);
+                _notificationClient.DeviceStateChanged += (s, e) => OnDeviceStateChanged(e.DeviceId, e.NewState);
+                _notificationClient.DeviceAdded += (s, e) => OnDeviceAdded(e.DeviceId);
+                _notificationClient.DeviceRemoved += (s, e) => OnDeviceRemoved(e.DeviceId);
+                _notificationClient.DefaultDeviceChanged += (s, e) => OnDefaultDeviceChanged(e.Flow, e.Role, e.DeviceId);
+                _notificationClient.PropertyValueChanged += (s, e) => OnPropertyValueChanged(e.DeviceId, e.PropertyKey);
 
                 // Publishes the cached Volume, which is still 0 at construction because nothing
                 // has read the device yet.
@@ -124,6 +132,14 @@ namespace WelvoRix.Services
         }
 
         private MMDevice _playbackDevice;
+
+        /// <summary>
+        /// True once a default playback device was found.
+        /// </summary>
+        public bool GetStatus()
+        {
+            return _playbackDevice != null;
+        }
 
         /// <summary>
         /// The input is headerless PCM taken as 16 kHz, 16-bit mono; any other raw format gives a

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Threading;
 using Microsoft.Extensions.Logging;
 using WelvoRix.Core;
-using WelvoRix.Core.Events;
+using static WelvoRix.Core.Events;
 using WelvoRix.Services.Interfaces;
 using Events = WelvoRix.Core;
 
@@ -75,7 +75,7 @@ namespace WelvoRix.Services
                 {
                     Events.ConcurrentMessage msg = new Events.ConcurrentMessage();
 
-                    msg.MessageIdentifier = Events.ConcurrentMessage.MessageId.SipiosStatus;
+                    msg.MessageIdentifier = Events.ConcurrentMessage.MessageId.SipTimer;
 
                     IConcurrentMessageHandler handler;
                     if (_messagehandlerMap.TryGetValue(msg.MessageIdentifier, out handler))
@@ -226,7 +226,7 @@ namespace WelvoRix.Services
         {
             Events.ConcurrentMessage msg = new Events.ConcurrentMessage();
             msg.Event = ev;
-            msg.MessageIdentifier = Events.ConcurrentMessage.MessageId.Data;
+            msg.MessageIdentifier = Events.ConcurrentMessage.MessageId.Control;
             
             IConcurrentMessageHandler handler;
             if (_messagehandlerMap.TryGetValue(msg.MessageIdentifier, out handler))
@@ -250,6 +250,22 @@ namespace WelvoRix.Services
 
                 SendMessage(msg);
             }
+        }
+
+        /// <summary>
+        /// Processes messages on a pool thread until stoppingToken is cancelled.
+        /// </summary>
+        public System.Threading.Tasks.Task ProcessMessage(CancellationToken stoppingToken)
+        {
+            return System.Threading.Tasks.Task.Run(() =>
+            {
+                while (!stoppingToken.IsCancellationRequested)
+                {
+                    ConcurrentMessage msg = _messageQueue.Take(stoppingToken);
+
+                    msg.MessageHandler?.ProcessEventHandler(msg);
+                }
+            }, stoppingToken);
         }
 
         //Processing messages from UI

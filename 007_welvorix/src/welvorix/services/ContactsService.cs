@@ -26,6 +26,7 @@ namespace WelvoRix.Services
 
                 return _groups;
             }
+            set { _groups = value; }
         }
 
         public ObservableCollection<WelvoRix.Core.PersonModel> Contacts
@@ -39,6 +40,7 @@ namespace WelvoRix.Services
 
                 return _contacts;
             }
+            set { _contacts = value; }
         }
 
         /// <summary>
@@ -73,6 +75,11 @@ namespace WelvoRix.Services
         public ContactsService(IDbContextService database) 
         {
             _database = database;
+        }
+
+        public void RemovePersonDetail(PersonDetail detail)
+        {
+            _database.RemovePersonDetail(detail);
         }
     }
 }

@@ -241,5 +241,205 @@ namespace WelvoRix.Services
          return _dbcontext.Config.Local.ToObservableCollection();
       }
 
+
+      // Added for the interface: like the methods above, these only mark changes until SaveChanges.
+      public void UpdateShortcutKey( ShortcutKey key )
+      {
+         try
+         {
+            _dbcontext.Update( key );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void UpdateCallDetail( CallDetail detail )
+      {
+         try
+         {
+            _dbcontext.Update( detail );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void UpdateDialRule( DialRule rule )
+      {
+         try
+         {
+            _dbcontext.Update( rule );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void RemoveDialRule( DialRule rule )
+      {
+         try
+         {
+            _dbcontext.Remove( rule );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void UpdateAudioCodec( AudioCodecView codec )
+      {
+         try
+         {
+            _dbcontext.Update( codec );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void RemoveAudioCodec( AudioCodecView codec )
+      {
+         try
+         {
+            _dbcontext.Remove( codec );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void UpdateAudioMobileCodec( AudioMobileCodecView codec )
+      {
+         try
+         {
+            _dbcontext.Update( codec );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void RemoveAudioMobileCodec( AudioMobileCodecView codec )
+      {
+         try
+         {
+            _dbcontext.Remove( codec );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void UpdateVideoCodec( VideoCodecView codec )
+      {
+         try
+         {
+            _dbcontext.Update( codec );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void RemoveVideoCodec( VideoCodecView codec )
+      {
+         try
+         {
+            _dbcontext.Remove( codec );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void UpdateVideoMobileCodec( VideoMobileCodecView codec )
+      {
+         try
+         {
+            _dbcontext.Update( codec );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void RemoveVideoMobileCodec( VideoMobileCodecView codec )
+      {
+         try
+         {
+            _dbcontext.Remove( codec );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void UpdateHelpLink( HelpLink h )
+      {
+         try
+         {
+            _dbcontext.Update( h );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void RemoveHelpLink( HelpLink h )
+      {
+         try
+         {
+            _dbcontext.Remove( h );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void RemovePersonDetail( PersonDetail detail )
+      {
+         try
+         {
+            _dbcontext.Remove( detail );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void RemoveAudioCodecs( int profileId )
+      {
+         try
+         {
+            _dbcontext.RemoveRange( _dbcontext.Set<AudioCodecView>().Where( c => c.AudioProfileId == profileId ) );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void RemoveVideoCodecs( int profileId )
+      {
+         try
+         {
+            _dbcontext.RemoveRange( _dbcontext.Set<VideoCodecView>().Where( c => c.VideoProfileId == profileId ) );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
+      public void RemoveCallSummaries()
+      {
+         try
+         {
+            _dbcontext.CallSummaries.RemoveRange( _dbcontext.CallSummaries );
+         }
+         catch ( Exception )
+         {
+         }
+      }
+
    }
 }

@@ -22,8 +22,16 @@ namespace WelvoRix.Services
         public IEnumerable<PersonModel> MatchPhoneNumber(string phoneNumber, string aor)
         {
             return _contactsService.Contacts.Where(c => c.ContactDetails
-                   .Any(pd => pd.DetailType == PersonDetailType.PhoneNum && pd.Detail == phoneNumber ||
+                   .Any(pd => pd.DetailType == PersonDetailType.PhoneNumber && pd.Detail == phoneNumber ||
                (pd.DetailType == PersonDetailType.SipAccount && pd.Detail == aor)));
+        }
+
+        /// <summary>
+        /// The contacts whose busy lamp is switched on.
+        /// </summary>
+        public IEnumerable<PersonModel> BLFContacts()
+        {
+            return _contactsService.Contacts.Where(c => c.BusyLamp);
         }
    }
 }

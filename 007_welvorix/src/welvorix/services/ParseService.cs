@@ -61,5 +61,10 @@ namespace WelvoRix.Services
          return _client.CallCloudCodeFunctionAsync<ParseObject>( "getWhitelabelWinApp", param );
       }
 
+      public Task<object> ParseRemotePhoneBook(IDictionary<string, object> param)
+      {
+         return _client.CallCloudCodeFunctionAsync<object>( "RemotePhoneBook", param );
+      }
+
    }
 }

@@ -144,7 +144,7 @@ namespace WelvoRix.Services
         /// </summary>
         /// <param name="code">The customer ID entered by the user.</param>
         /// <param name="password">The PIN entered by the user.</param>
-        public void SetupConfig(string code, string password, bool manualLogin, bool reprovision)
+        public void SetupConfig(string code, string password, bool manualLogin, bool reprovision, ProvisioningInfo[] sipaccounts = null, string scheme = null)
         {
             // Only exceptions thrown before a request is started end up here. Failures inside the
             // ContinueWith continuations are not caught by this block.
@@ -1754,7 +1754,7 @@ namespace WelvoRix.Services
 
                 // The brand profile is the template that UpdateSIP, UpdateSIPSettings and the
                 // Profile(brandProfile) copies read from.
-                config.brandProfile = profile;
+                config.brandProfile = new System.Collections.ObjectModel.ObservableCollection<Profile> { profile };
                 config.brandedConfig = Convert.ToInt32((long)provDict["brandedconfig"]);
 
                 // helplinks is cleared and filled through the dispatcher, so these changes happen
@@ -1870,48 +1870,48 @@ namespace WelvoRix.Services
         public void UpdateSIP(Profile profile)
         {
 
-            if (_config.brandProfile.CodecsWifiArray.Count == 0)
+            if (_config.GetProfile().CodecsWifiArray.Count == 0)
             {
                 _log.LogInformation($"UpdateSIP() No codecs found ");
             }
 
             //Add global parameters to each new SIP account
 
-            profile.AccountName = _config.brandProfile.AccountName;
-            profile.SubscribeMWI = _config.brandProfile.SubscribeMWI;
-            profile.Domain = _config.brandProfile.Domain;
-            profile.EncryptAudio = _config.brandProfile.EncryptAudio;
+            profile.AccountName = _config.GetProfile().AccountName;
+            profile.SubscribeMWI = _config.GetProfile().SubscribeMWI;
+            profile.Domain = _config.GetProfile().Domain;
+            profile.EncryptAudio = _config.GetProfile().EncryptAudio;
 
-            profile.Proxy = _config.brandProfile.Proxy;
-            profile.Transport = _config.brandProfile.Transport;
-            profile.balanceUrl = _config.brandProfile.balanceUrl;
+            profile.Proxy = _config.GetProfile().Proxy;
+            profile.Transport = _config.GetProfile().Transport;
+            profile.balanceUrl = _config.GetProfile().balanceUrl;
 
 
-            profile.StunServer = _config.brandProfile.StunServer;
-            profile.StunEnabled = _config.brandProfile.StunEnabled;
-            profile.Stun3GEnabled = _config.brandProfile.Stun3GEnabled;
+            profile.StunServer = _config.GetProfile().StunServer;
+            profile.StunEnabled = _config.GetProfile().StunEnabled;
+            profile.Stun3GEnabled = _config.GetProfile().Stun3GEnabled;
 
-            profile.EnableUdpKeepalives = _config.brandProfile.EnableUdpKeepalives;
+            profile.EnableUdpKeepalives = _config.GetProfile().EnableUdpKeepalives;
 
-            profile.VoicemailNo = _config.brandProfile.VoicemailNo;
-            profile.balanceCheck = _config.brandProfile.balanceCheck;
+            profile.VoicemailNo = _config.GetProfile().VoicemailNo;
+            profile.balanceCheck = _config.GetProfile().balanceCheck;
 
             //Dial rules and codecs will also be the same
             profile.DialRules = new System.Collections.ObjectModel.ObservableCollection<DialRule>();
             profile.VideoCodecsWifiArray = new SortableObservableCollection<VideoCodecView>(new System.Collections.ObjectModel.ObservableCollection<VideoCodecView>());
             profile.CodecsWifiArray = new SortableObservableCollection<AudioCodecView>(new System.Collections.ObjectModel.ObservableCollection<AudioCodecView>());
 
-            foreach (AudioCodecView c in _config.brandProfile.CodecsWifiArray)
+            foreach (AudioCodecView c in _config.GetProfile().CodecsWifiArray)
             {
                 profile.CodecsWifiArray.Add(new AudioCodecView(c.CodecName, c.CodecEnabled, c.SequenceNo));
             }
 
-            foreach (VideoCodecView c in _config.brandProfile.VideoCodecsWifiArray)
+            foreach (VideoCodecView c in _config.GetProfile().VideoCodecsWifiArray)
             {
                 profile.VideoCodecsWifiArray.Add(new VideoCodecView(c.CodecName, c.CodecEnabled, c.SequenceNo));
             }
 
-            foreach (DialRule d in _config.brandProfile.DialRules)
+            foreach (DialRule d in _config.GetProfile().DialRules)
             {
                 profile.DialRules.Add(new DialRule(d));
             }
@@ -1919,36 +1919,36 @@ namespace WelvoRix.Services
             // EnableTunnel is assigned twice. The later copy from brandProfile.EnableTunnel is the
             // one that stays.
             profile.EnableTunnel = _config.useTunnel;
-            profile.TunnelIP = _config.brandProfile.TunnelIP;
+            profile.TunnelIP = _config.GetProfile().TunnelIP;
 
-            profile.GlobalIP = _config.brandProfile.GlobalIP;
-            profile.GlobalIP3g = _config.brandProfile.GlobalIP3g;
+            profile.GlobalIP = _config.GetProfile().GlobalIP;
+            profile.GlobalIP3g = _config.GetProfile().GlobalIP3g;
 
-            profile.RegExpiry = _config.brandProfile.RegExpiry;
+            profile.RegExpiry = _config.GetProfile().RegExpiry;
 
-            profile.IncomingCalls = _config.brandProfile.IncomingCalls;
-            profile.PushSingleRegister = _config.brandProfile.PushSingleRegister;
+            profile.IncomingCalls = _config.GetProfile().IncomingCalls;
+            profile.PushSingleRegister = _config.GetProfile().PushSingleRegister;
 
-            profile.IPVersion = _config.brandProfile.IPVersion;
-            profile.DTMFMode = _config.brandProfile.DTMFMode;
-            profile.StaticIP = _config.brandProfile.StaticIP;
+            profile.IPVersion = _config.GetProfile().IPVersion;
+            profile.DTMFMode = _config.GetProfile().DTMFMode;
+            profile.StaticIP = _config.GetProfile().StaticIP;
 
-            profile.NAT64 = _config.brandProfile.NAT64;
+            profile.NAT64 = _config.GetProfile().NAT64;
 
-            profile.OfferSipVideo = _config.brandProfile.OfferSipVideo;
-            profile.AutoSpeakerOn = _config.brandProfile.AutoSpeakerOn;
-            profile.AutoSendVideo = _config.brandProfile.AutoSendVideo;
-            profile.EnableSipVideo = _config.brandProfile.EnableSipVideo;
-            profile.SipTraversal = _config.brandProfile.SipTraversal;
-            profile.EnableTunnel = _config.brandProfile.EnableTunnel;
+            profile.OfferSipVideo = _config.GetProfile().OfferSipVideo;
+            profile.AutoSpeakerOn = _config.GetProfile().AutoSpeakerOn;
+            profile.AutoSendVideo = _config.GetProfile().AutoSendVideo;
+            profile.EnableSipVideo = _config.GetProfile().EnableSipVideo;
+            profile.SipTraversal = _config.GetProfile().SipTraversal;
+            profile.EnableTunnel = _config.GetProfile().EnableTunnel;
 
-            profile.privateip = _config.brandProfile.privateip;
+            profile.privateip = _config.GetProfile().privateip;
 
-            profile.blockregpushcall = _config.brandProfile.blockregpushcall;
+            profile.blockregpushcall = _config.GetProfile().blockregpushcall;
 
-            profile.ignoreDisplayName = _config.brandProfile.ignoreDisplayName;
+            profile.ignoreDisplayName = _config.GetProfile().ignoreDisplayName;
 
-            profile.IncomingCallerId = _config.brandProfile.IncomingCallerId;
+            profile.IncomingCallerId = _config.GetProfile().IncomingCallerId;
         }
 
 
@@ -1962,24 +1962,24 @@ namespace WelvoRix.Services
             foreach (Profile profile in _settingsService.SIPAccounts)
             {
 
-                profile.AccountName = _config.brandProfile.AccountName;
-                profile.SubscribeMWI = _config.brandProfile.SubscribeMWI;
-                profile.Domain = _config.brandProfile.Domain;
-                profile.EncryptAudio = _config.brandProfile.EncryptAudio;
+                profile.AccountName = _config.GetProfile().AccountName;
+                profile.SubscribeMWI = _config.GetProfile().SubscribeMWI;
+                profile.Domain = _config.GetProfile().Domain;
+                profile.EncryptAudio = _config.GetProfile().EncryptAudio;
 
-                profile.Proxy = _config.brandProfile.Proxy;
-                profile.Transport = _config.brandProfile.Transport;
-                profile.balanceUrl = _config.brandProfile.balanceUrl;
+                profile.Proxy = _config.GetProfile().Proxy;
+                profile.Transport = _config.GetProfile().Transport;
+                profile.balanceUrl = _config.GetProfile().balanceUrl;
 
 
-                profile.StunServer = _config.brandProfile.StunServer;
-                profile.StunEnabled = _config.brandProfile.StunEnabled;
-                profile.Stun3GEnabled = _config.brandProfile.Stun3GEnabled;
+                profile.StunServer = _config.GetProfile().StunServer;
+                profile.StunEnabled = _config.GetProfile().StunEnabled;
+                profile.Stun3GEnabled = _config.GetProfile().Stun3GEnabled;
 
-                profile.EnableUdpKeepalives = _config.brandProfile.EnableUdpKeepalives;
+                profile.EnableUdpKeepalives = _config.GetProfile().EnableUdpKeepalives;
 
-                profile.VoicemailNo = _config.brandProfile.VoicemailNo;
-                profile.balanceCheck = _config.brandProfile.balanceCheck;
+                profile.VoicemailNo = _config.GetProfile().VoicemailNo;
+                profile.balanceCheck = _config.GetProfile().balanceCheck;
 
                 //Dial rules and codecs will also be the same
                 profile.DialRules = new System.Collections.ObjectModel.ObservableCollection<DialRule>();
@@ -1987,54 +1987,54 @@ namespace WelvoRix.Services
                 profile.CodecsWifiArray = new SortableObservableCollection<AudioCodecView>(new System.Collections.ObjectModel.ObservableCollection<AudioCodecView>());
 
 
-                foreach (AudioCodecView c in _config.brandProfile.CodecsWifiArray)
+                foreach (AudioCodecView c in _config.GetProfile().CodecsWifiArray)
                 {
                     profile.CodecsWifiArray.Add(new AudioCodecView(c.CodecName, c.CodecEnabled, c.SequenceNo));
                 }
 
-                foreach (VideoCodecView c in _config.brandProfile.VideoCodecsWifiArray)
+                foreach (VideoCodecView c in _config.GetProfile().VideoCodecsWifiArray)
                 {
                     profile.VideoCodecsWifiArray.Add(new VideoCodecView(c.CodecName, c.CodecEnabled, c.SequenceNo));
                 }
 
-                foreach (DialRule d in _config.brandProfile.DialRules)
+                foreach (DialRule d in _config.GetProfile().DialRules)
                 {
                     profile.DialRules.Add(new DialRule(d));
                 }
 
                 profile.EnableTunnel = _config.useTunnel;
-                profile.TunnelIP = _config.brandProfile.TunnelIP;
+                profile.TunnelIP = _config.GetProfile().TunnelIP;
 
-                profile.GlobalIP = _config.brandProfile.GlobalIP;
-                profile.GlobalIP3g = _config.brandProfile.GlobalIP3g;
+                profile.GlobalIP = _config.GetProfile().GlobalIP;
+                profile.GlobalIP3g = _config.GetProfile().GlobalIP3g;
 
-                profile.RegExpiry = _config.brandProfile.RegExpiry;
+                profile.RegExpiry = _config.GetProfile().RegExpiry;
 
-                profile.IncomingCalls = _config.brandProfile.IncomingCalls;
+                profile.IncomingCalls = _config.GetProfile().IncomingCalls;
 
-                profile.PushSingleRegister = _config.brandProfile.PushSingleRegister;
+                profile.PushSingleRegister = _config.GetProfile().PushSingleRegister;
 
-                profile.IPVersion = _config.brandProfile.IPVersion;
-                profile.DTMFMode = _config.brandProfile.DTMFMode;
-                profile.StaticIP = _config.brandProfile.StaticIP;
+                profile.IPVersion = _config.GetProfile().IPVersion;
+                profile.DTMFMode = _config.GetProfile().DTMFMode;
+                profile.StaticIP = _config.GetProfile().StaticIP;
 
-                profile.NAT64 = _config.brandProfile.NAT64;
+                profile.NAT64 = _config.GetProfile().NAT64;
 
-                profile.OfferSipVideo = _config.brandProfile.OfferSipVideo;
-                profile.AutoSpeakerOn = _config.brandProfile.AutoSpeakerOn;
-                profile.AutoSendVideo = _config.brandProfile.AutoSendVideo;
-                profile.EnableSipVideo = _config.brandProfile.EnableSipVideo;
-                profile.SipTraversal = _config.brandProfile.SipTraversal;
+                profile.OfferSipVideo = _config.GetProfile().OfferSipVideo;
+                profile.AutoSpeakerOn = _config.GetProfile().AutoSpeakerOn;
+                profile.AutoSendVideo = _config.GetProfile().AutoSendVideo;
+                profile.EnableSipVideo = _config.GetProfile().EnableSipVideo;
+                profile.SipTraversal = _config.GetProfile().SipTraversal;
 
-                profile.EnableTunnel = _config.brandProfile.EnableTunnel;
+                profile.EnableTunnel = _config.GetProfile().EnableTunnel;
 
                 //new
-                profile.privateip = _config.brandProfile.privateip;
-                profile.blockregpushcall = _config.brandProfile.blockregpushcall;
-                profile.ignoreDisplayName = _config.brandProfile.ignoreDisplayName;
-                profile.IncomingCallerId = _config.brandProfile.IncomingCallerId;
+                profile.privateip = _config.GetProfile().privateip;
+                profile.blockregpushcall = _config.GetProfile().blockregpushcall;
+                profile.ignoreDisplayName = _config.GetProfile().ignoreDisplayName;
+                profile.IncomingCallerId = _config.GetProfile().IncomingCallerId;
 
-                profile.stripDomain = _config.brandProfile.stripDomain;
+                profile.stripDomain = _config.GetProfile().stripDomain;
 
 
                 _settingsService.UpdateSIPAccount(profile);
@@ -2048,7 +2048,7 @@ namespace WelvoRix.Services
 
             foreach (Dictionary<string, object> externalsipaccount in _config.externalsip)
             {
-                Profile p = new Profile(_config.brandProfile);
+                Profile p = new Profile(_config.GetProfile());
 
                 if (p.CodecsWifiArray.Count == 0)
                 {
@@ -2222,7 +2222,7 @@ namespace WelvoRix.Services
             {
                 
                 //also global provisioning and other things like call recordign
-                Profile p = new Profile(_config.brandProfile);
+                Profile p = new Profile(_config.GetProfile());
 
                 p.Username = newaccount.SipUsername;
                 p.Password = newaccount.SipPassword;

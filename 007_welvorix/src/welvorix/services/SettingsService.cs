@@ -51,7 +51,7 @@ namespace WelvoRix.Services
             // MediaIndex, the same value the Set*Device methods take.
             for (int index = 0; index < NumCameraDevices(); index++)
             {
-                DeviceInfo info = new DeviceInfo();
+                WindowsDeviceInfo info = new WindowsDeviceInfo();
                 CameraDeviceName(index, ref info);
                 MediaDeviceInfo media = new MediaDeviceInfo
                 {
@@ -69,7 +69,7 @@ namespace WelvoRix.Services
         {
             for (int index = 0; index < NumPlayoutDevices(); index++)
             {
-                DeviceInfo info = new DeviceInfo();
+                WindowsDeviceInfo info = new WindowsDeviceInfo();
                 PlayoutDeviceName(index, ref info);
                 MediaDeviceInfo media = new MediaDeviceInfo
                 {
@@ -85,7 +85,7 @@ namespace WelvoRix.Services
         {
             for (int index = 0; index < NumRecordDevices(); index++)
             {
-                DeviceInfo info = new DeviceInfo();
+                WindowsDeviceInfo info = new WindowsDeviceInfo();
                 RecordDeviceName(index, ref info);
                 MediaDeviceInfo media = new MediaDeviceInfo
                 {
@@ -116,17 +116,17 @@ namespace WelvoRix.Services
             _sipControl.SetRecordingDevice(index);
         }
 
-        private void CameraDeviceName(int index, ref DeviceInfo info)
+        private void CameraDeviceName(int index, ref WindowsDeviceInfo info)
         {
             _sipControl.CameraDeviceName(index, ref info);
         }
 
-        private void PlayoutDeviceName(int index, ref DeviceInfo info)
+        private void PlayoutDeviceName(int index, ref WindowsDeviceInfo info)
         {
             _sipControl.PlayoutDeviceName(index, ref info);
         }
 
-        private void RecordDeviceName(int index, ref DeviceInfo info)
+        private void RecordDeviceName(int index, ref WindowsDeviceInfo info)
         {
             _sipControl.RecordDeviceName(index, ref info);
         }
@@ -173,6 +173,7 @@ namespace WelvoRix.Services
                     return _sipprofiles;
                 }
             }
+            set { _sipprofiles = value; }
         }
 
         // Preferences
@@ -190,6 +191,7 @@ namespace WelvoRix.Services
                     return _preferences;
                 }
             }
+            set { _preferences = value; }
         }
 
         // Config
@@ -207,6 +209,7 @@ namespace WelvoRix.Services
                     return _config;
                 }
             }
+            set { _config = value; }
         }
 
         // CallSummaries
@@ -224,6 +227,7 @@ namespace WelvoRix.Services
                     return _callsummaries;
                 }
             }
+            set { _callsummaries = value; }
         }
 
         // MessageSummaries
@@ -241,6 +245,7 @@ namespace WelvoRix.Services
                     return _messagesummaries;
                 }
             }
+            set { _messagesummaries = value; }
         }
 
         /// <summary>
@@ -255,7 +260,7 @@ namespace WelvoRix.Services
             {
                 foreach (Profile p in _sipprofiles)
                 {
-                    foreach (int id in p.PushProfileIdList)
+                    foreach (int id in PushProfileList.GetValueOrDefault(p.ProfileId) ?? new List<int>())
                     {
                         if (id == profileId)
                         {
@@ -379,5 +384,147 @@ namespace WelvoRix.Services
                 _database.SaveChanges();
             }
         }
+
+        /// <summary>
+        /// Push profile ids registered for each real profile, keyed by its ProfileId.
+        /// </summary>
+        public Dictionary<int, List<int>> PushProfileList { get; set; } = new Dictionary<int, List<int>>();
+
+        public void UpdateShortcutKey(ShortcutKey key)
+        {
+            lock (this)
+            {
+                _database.UpdateShortcutKey(key);
+            }
+        }
+
+        public void UpdateDialRule(DialRule rule)
+        {
+            lock (this)
+            {
+                _database.UpdateDialRule(rule);
+            }
+        }
+
+        public void RemoveDialRule(DialRule rule)
+        {
+            lock (this)
+            {
+                _database.RemoveDialRule(rule);
+            }
+        }
+
+        public void UpdateAudioCodecView(AudioCodecView codec)
+        {
+            lock (this)
+            {
+                _database.UpdateAudioCodec(codec);
+            }
+        }
+
+        public void RemoveAudioCodecView(AudioCodecView codec)
+        {
+            lock (this)
+            {
+                _database.RemoveAudioCodec(codec);
+            }
+        }
+
+        public void UpdateAudioMobileCodecView(AudioMobileCodecView codec)
+        {
+            lock (this)
+            {
+                _database.UpdateAudioMobileCodec(codec);
+            }
+        }
+
+        public void RemoveAudioMobileCodecView(AudioMobileCodecView codec)
+        {
+            lock (this)
+            {
+                _database.RemoveAudioMobileCodec(codec);
+            }
+        }
+
+        public void UpdateVideoCodecView(VideoCodecView codec)
+        {
+            lock (this)
+            {
+                _database.UpdateVideoCodec(codec);
+            }
+        }
+
+        public void RemoveVideoCodecView(VideoCodecView codec)
+        {
+            lock (this)
+            {
+                _database.RemoveVideoCodec(codec);
+            }
+        }
+
+        public void UpdateVideoMobileCodecView(VideoMobileCodecView codec)
+        {
+            lock (this)
+            {
+                _database.UpdateVideoMobileCodec(codec);
+            }
+        }
+
+        public void RemoveVideoMobileCodecView(VideoMobileCodecView codec)
+        {
+            lock (this)
+            {
+                _database.RemoveVideoMobileCodec(codec);
+            }
+        }
+
+        public void RemoveAudioCodecs(int profileId)
+        {
+            lock (this)
+            {
+                _database.RemoveAudioCodecs(profileId);
+            }
+        }
+
+        public void RemoveVideoCodecs(int profileId)
+        {
+            lock (this)
+            {
+                _database.RemoveVideoCodecs(profileId);
+            }
+        }
+
+        public void UpdateCallDetail(CallDetail detail)
+        {
+            lock (this)
+            {
+                _database.UpdateCallDetail(detail);
+            }
+        }
+
+        public void UpdateHelpLink(HelpLink h)
+        {
+            lock (this)
+            {
+                _database.UpdateHelpLink(h);
+            }
+        }
+
+        public void RemoveHelpLink(HelpLink h)
+        {
+            lock (this)
+            {
+                _database.RemoveHelpLink(h);
+            }
+        }
+
+        public void RemoveCallSummaries()
+        {
+            lock (this)
+            {
+                _database.RemoveCallSummaries();
+            }
+        }
+
     }
 }

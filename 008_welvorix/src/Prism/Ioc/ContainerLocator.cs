@@ -19,10 +19,10 @@ namespace Prism.Ioc
         /// The factory is kept so ResetContainer can build a fresh container later; it is invoked
         /// once right away.
         /// </summary>
-        public static void SetContainerExtension(Func<IContainerExtension> factory)
+        public static void SetContainerExtension(Func<IContainerExtension> extension)
         {
-            _factory = factory;
-            _container = factory();
+            _factory = extension;
+            _container = extension();
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace Prism.Ioc
     /// </summary>
     public interface IContainerExtension : IContainerRegistry, IContainerProvider
     {
-        DryIoc.IContainer Instance { get; }
+        global::DryIoc.IContainer Instance { get; }
         /// <summary>
         /// Called once registration is complete, before the container is used only for resolving.
         /// </summary>

@@ -1,3 +1,6 @@
+using System.Globalization;
+using Microsoft.Extensions.Configuration;
+
 namespace WelvoRix.Core
 {
     /// <summary>
@@ -15,6 +18,29 @@ namespace WelvoRix.Core
     /// </summary>
     public class AppSettings
     {
+        private static readonly IConfiguration Settings = new ConfigurationBuilder()
+            .SetBasePath(AppContext.BaseDirectory)
+            .AddJsonFile("appsettings.json", optional: true)
+            .Build()
+            .GetSection("Settings");
+
+        /// <summary>
+        /// One named setting from the "Settings" section of appsettings.json beside the program;
+        /// a missing or unparsable value gives default(T).
+        /// </summary>
+        public static T Get<T>(string key)
+        {
+            try
+            {
+                var value = Settings[key];
+                return value == null ? default : (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+            }
+            catch (FormatException)
+            {
+                return default;
+            }
+        }
+
         public bool SessionCloud { get; set; }
         public string SessionCloudType { get; set; }
         public string UpdateUrl { get; set; }

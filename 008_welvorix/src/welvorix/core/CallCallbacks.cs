@@ -65,6 +65,8 @@ public enum CallDisplayState
     DONTCARE,    // Some response codes can just be ignored
     REPLACEDCALL, // someone pressed merge and we replaced a call with a new combined call
     CALLING,     // we are indeed making a call
+    PUB_STATE_H450_HOLD_REMOTE,
+    PUB_STATE_H450_HOLD_LOCAL,
 }
 
 /// <summary>
@@ -121,5 +123,7 @@ public enum CallType
     SECOND_OUTGOING_RECORD,
     SECOND_INCOMING_RECORD,
     FORWARDED,
-    ANSWERED_ELSEWHERE
+    ANSWERED_ELSEWHERE,
+    DirectVoicemailOut,
+    DirectVoicemailIn
 };

@@ -18,7 +18,8 @@ namespace WelvoRix.Core
             Connection,
             Destroy,
             Call,
-            Control
+            Control,
+            AudioConfigChange
             
         }
 

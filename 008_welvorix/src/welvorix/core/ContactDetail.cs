@@ -32,5 +32,20 @@ public enum ContactDetail
     [LocalizedDescription("Other")]
     Other,
     [LocalizedDescription("Website")]
-    Website
+    Website,
+    // detail kinds the WPF program's contact screens and imports also use
+    [LocalizedDescription("PhoneNumber")]
+    PhoneNumber,
+    [LocalizedDescription("Company")]
+    Company,
+    [LocalizedDescription("CompanyFullName")]
+    CompanyFullName,
+    [LocalizedDescription("Notes")]
+    Notes,
+    [LocalizedDescription("HashTag")]
+    HashTag,
+    [LocalizedDescription("QuickDial")]
+    QuickDial,
+    [LocalizedDescription("Twitter")]
+    Twitter
 }

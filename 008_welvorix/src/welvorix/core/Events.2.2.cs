@@ -25,7 +25,7 @@ namespace WelvoRix.Core
             {
                 return info_;
             }
-            public AudioDetectControlEvent(MediaDeviceInfo info) : base(WelvoRixEvent.EventId.AUDIO_DETECT_EVENT_ID)
+            public AudioDetectControlEvent(MediaDeviceInfo info) : base(EventId.AUDIO_DETECT_EVENT_ID)
             {
                 info_ = info;
             }
@@ -35,7 +35,7 @@ namespace WelvoRix.Core
         // Application start, stop events sent on connection thread
         public class AppStart : ConnectionStateEvent
         {
-            public AppStart() : base(WelvoRixEvent.EventId.APPSTART)
+            public AppStart() : base(EventId.APPSTART)
             {
             }
         }
@@ -45,7 +45,7 @@ namespace WelvoRix.Core
         /// </summary>
         public class AppExit : ConnectionStateEvent
         {
-            public AppExit() : base(WelvoRixEvent.EventId.EXIT)
+            public AppExit() : base(EventId.EXIT)
             {
 
             }
@@ -57,14 +57,14 @@ namespace WelvoRix.Core
         /// </summary>
         public class DummyEvent : ConnectionStateEvent
         {
-            public DummyEvent() : base(WelvoRixEvent.EventId.DUMMY_EVENT_ID)
+            public DummyEvent() : base(EventId.DUMMY_EVENT_ID)
             { 
             }
         }
 
         public class TimerEvent : ConnectionStateEvent
         {
-            public TimerEvent() : base(WelvoRixEvent.EventId.TIMER_EVENT)
+            public TimerEvent() : base(EventId.TIMER_EVENT)
             {
             }
         }
@@ -72,7 +72,7 @@ namespace WelvoRix.Core
         // Push notification events sent on connection thread - register, push and appstart events.
         public class PushRegisterEvent : ConnectionStateEvent
         {
-            public PushRegisterEvent() : base(WelvoRixEvent.EventId.PUSH_REGISTER)
+            public PushRegisterEvent() : base(EventId.PUSH_REGISTER)
             {
             }
         }
@@ -81,7 +81,7 @@ namespace WelvoRix.Core
         {
             private Profile _profile;
 
-            public PushProfileRegisterEvent(Profile p) : base(WelvoRixEvent.EventId.PUSH_PROFILE_REGISTER)
+            public PushProfileRegisterEvent(Profile p) : base(EventId.PUSH_PROFILE_REGISTER)
             {
                 _profile = p;
             }
@@ -98,7 +98,7 @@ namespace WelvoRix.Core
             /// or set without an instance, and setting it affects all of them.
             /// </summary>
             public static bool Expired;
-            public PushExpiryEvent() : base(WelvoRixEvent.EventId.PUSH_EXPIRY)
+            public PushExpiryEvent() : base(EventId.PUSH_EXPIRY)
             {
             }
         }
@@ -112,7 +112,7 @@ namespace WelvoRix.Core
             private string callId_;
             private string puship_;
 
-            public PushAppStartEvent(int profId,string callId,string puship) : base(WelvoRixEvent.EventId.PUSH_APPSTART)
+            public PushAppStartEvent(int profId,string callId,string puship) : base(EventId.PUSH_APPSTART)
             {
                 profId_ = profId;
                 callId_ = callId;
@@ -144,7 +144,7 @@ namespace WelvoRix.Core
             public string callId_;
             public string puship_;
 
-            public PushConnectEvent(int profId, string callId, string puship) : base(WelvoRixEvent.EventId.PUSH_CONNECT)
+            public PushConnectEvent(int profId, string callId, string puship) : base(EventId.PUSH_CONNECT)
             {
                 profId_ = profId;
                 callId_ = callId;
@@ -182,7 +182,7 @@ namespace WelvoRix.Core
             /// Profile id comes first, then the message info. The info object is stored as passed,
             /// not copied.
             /// </summary>
-            public TextMessageEvent(int profId, TextMessageInfo info) : base(WelvoRixEvent.EventId.TEXT_MESSAGE)
+            public TextMessageEvent(int profId, TextMessageInfo info) : base(EventId.TEXT_MESSAGE)
             {
                 profile_ = profId;
                 info_ = info;
@@ -202,21 +202,21 @@ namespace WelvoRix.Core
         // Registration queue events.
         public class RegInitEvent : RegMachineEvent
         {
-            public RegInitEvent(int profileId) : base(WelvoRixEvent.EventId.REG_INIT, profileId)
+            public RegInitEvent(int profileId) : base(EventId.REG_INIT, profileId)
             {
             }
         }
 
         public class DeleteProfile : RegMachineEvent
         {
-            public DeleteProfile(int profileId) : base(WelvoRixEvent.EventId.DELETE_PROFILE, profileId)
+            public DeleteProfile(int profileId) : base(EventId.DELETE_PROFILE, profileId)
             {
             }
         }
 
         public class QueryStack : RegMachineEvent
         {
-            public QueryStack(int profileId) : base(WelvoRixEvent.EventId.QUERY_STACK, profileId)
+            public QueryStack(int profileId) : base(EventId.QUERY_STACK, profileId)
             {
             }
         }
@@ -229,7 +229,7 @@ namespace WelvoRix.Core
             /// p.ProfileId is read while calling the base constructor. A null profile therefore
             /// throws NullReferenceException before anything is stored.
             /// </summary>
-            public RegisterProfile(Profile p) : base(WelvoRixEvent.EventId.REG_PROFILE, p.ProfileId)
+            public RegisterProfile(Profile p) : base(EventId.REG_PROFILE, p.ProfileId)
             {
                 SipProfile = p;
             }
@@ -252,7 +252,7 @@ namespace WelvoRix.Core
 
         public class Unregister : RegMachineEvent
         {
-            public Unregister(int profileId) : base(WelvoRixEvent.EventId.UNREGISTER, profileId)
+            public Unregister(int profileId) : base(EventId.UNREGISTER, profileId)
             {
             }
         }
@@ -267,7 +267,7 @@ namespace WelvoRix.Core
             private string _aor;
             private bool _subscribe;
 
-            public BusyLampSubscribeEvent(int profileId, string aor, bool subscribe) : base(WelvoRixEvent.EventId.BUSY_LAMP_SUBSCRIBE)
+            public BusyLampSubscribeEvent(int profileId, string aor, bool subscribe) : base(EventId.BUSY_LAMP_SUBSCRIBE)
             {
                 _profileId = profileId;
                 _aor = aor;
@@ -292,7 +292,7 @@ namespace WelvoRix.Core
 
         public class BackgroundUnregisterEvent : RegMachineEvent
         {
-            public BackgroundUnregisterEvent(int profileId) : base(WelvoRixEvent.EventId.BACKGROUND_UNREGISTER, profileId)
+            public BackgroundUnregisterEvent(int profileId) : base(EventId.BACKGROUND_UNREGISTER, profileId)
             {
             }
         }
@@ -303,20 +303,20 @@ namespace WelvoRix.Core
         /// </summary>
         public class StartTunnelRegEvent : TunnelStateEvent
         {
-            public StartTunnelRegEvent(int profileId) : base(WelvoRixEvent.EventId.TUNNEL_REG_INIT, profileId)
+            public StartTunnelRegEvent(int profileId) : base(EventId.TUNNEL_REG_INIT, profileId)
             {
             }
         }
 
         public class TunnelRegRetryEvent : TunnelStateEvent
         {
-            public TunnelRegRetryEvent(int profileId) : base(WelvoRixEvent.EventId.TUNNEL_REGISTER_RETRY, profileId)
+            public TunnelRegRetryEvent(int profileId) : base(EventId.TUNNEL_REGISTER_RETRY, profileId)
             {
             }
         }
         public class TunnelRegReset : TunnelStateEvent
         {
-            public TunnelRegReset(int profileId) : base(WelvoRixEvent.EventId.TUNNEL_REG_RESET, profileId)
+            public TunnelRegReset(int profileId) : base(EventId.TUNNEL_REG_RESET, profileId)
             {
             }
         }
@@ -330,12 +330,12 @@ namespace WelvoRix.Core
             private RegistrationDisplayState mState;
             private int mError;
 
-            public Registration(int profileId, RegistrationDisplayState state) : base(WelvoRixEvent.EventId.REGISTRATION, profileId)
+            public Registration(int profileId, RegistrationDisplayState state) : base(EventId.REGISTRATION, profileId)
             {
                 mState = state;
             }
 
-            public Registration(int profileId, RegistrationDisplayState state, int code) : base(WelvoRixEvent.EventId.REGISTRATION, profileId)
+            public Registration(int profileId, RegistrationDisplayState state, int code) : base(EventId.REGISTRATION, profileId)
             {
                 mState = state;
                 mError = code;
@@ -358,12 +358,12 @@ namespace WelvoRix.Core
             private RegistrationDisplayState mState;
             private int mError;
 
-            public TunnelRegistration(int profileId, RegistrationDisplayState state) : base(WelvoRixEvent.EventId.TUNNEL_REGISTRATION, profileId)
+            public TunnelRegistration(int profileId, RegistrationDisplayState state) : base(EventId.TUNNEL_REGISTRATION, profileId)
             {
                 mState = state;
             }
 
-            public TunnelRegistration(int profileId, RegistrationDisplayState state, int code) : base(WelvoRixEvent.EventId.TUNNEL_REGISTRATION, profileId)
+            public TunnelRegistration(int profileId, RegistrationDisplayState state, int code) : base(EventId.TUNNEL_REGISTRATION, profileId)
             {
                 mState = state;
                 mError = code;
@@ -380,21 +380,21 @@ namespace WelvoRix.Core
 
         public class NetworkDisconnected : ConnectionStateEvent
         {
-            public NetworkDisconnected() : base(WelvoRixEvent.EventId.NETWORK_UNAVAIL)
+            public NetworkDisconnected() : base(EventId.NETWORK_UNAVAIL)
             {
             }
         }
 
         public class NetworkConnected : ConnectionStateEvent
         {
-            public NetworkConnected() : base(WelvoRixEvent.EventId.NETWORK_CONNECTED)
+            public NetworkConnected() : base(EventId.NETWORK_CONNECTED)
             {
             }
         }
 
         public class RegDelayTimerEvent : ConnectionStateEvent
         {
-            public RegDelayTimerEvent() : base(WelvoRixEvent.EventId.REG_DELAY_TIMER)
+            public RegDelayTimerEvent() : base(EventId.REG_DELAY_TIMER)
             {
             }
             /// <summary>
@@ -415,7 +415,7 @@ namespace WelvoRix.Core
         }
         public class ShutdownEvent : ConnectionStateEvent
         {
-            public ShutdownEvent() : base(WelvoRixEvent.EventId.SHUTDOWN_EVENT)
+            public ShutdownEvent() : base(EventId.SHUTDOWN_EVENT)
             {
             }
 
@@ -434,7 +434,7 @@ namespace WelvoRix.Core
         // Call queue events
         public class CallTimer : CallMachineEvent
         {
-            public CallTimer(int callId) : base(WelvoRixEvent.EventId.CALL_TIMER, callId)
+            public CallTimer(int callId) : base(EventId.CALL_TIMER, callId)
             {
             }
         }
@@ -446,7 +446,7 @@ namespace WelvoRix.Core
         {
             public VideoRenderInfo _info;
 
-            public StartVideoRender(int callId, VideoRenderInfo info) : base(WelvoRixEvent.EventId.START_VIDEO_RENDER, callId)
+            public StartVideoRender(int callId, VideoRenderInfo info) : base(EventId.START_VIDEO_RENDER, callId)
             {
 
                 _info = info;
@@ -459,7 +459,7 @@ namespace WelvoRix.Core
         {
             public RenderInfo _info;
 
-            public RestartLocalVideoRender(int callId, RenderInfo info) : base(WelvoRixEvent.EventId.RESTART_LOCAL_VIDEO_RENDER, callId)
+            public RestartLocalVideoRender(int callId, RenderInfo info) : base(EventId.RESTART_LOCAL_VIDEO_RENDER, callId)
             {
                 _info = info;
             }
@@ -473,7 +473,7 @@ namespace WelvoRix.Core
         {
             public TestVideoRenderInfo _info;
 
-            public StartTestVideoRender(int callId, TestVideoRenderInfo info) : base(WelvoRixEvent.EventId.START_VIDEO_RENDER, callId)
+            public StartTestVideoRender(int callId, TestVideoRenderInfo info) : base(EventId.START_VIDEO_RENDER, callId)
             {
                 _info = info;
             }
@@ -481,21 +481,21 @@ namespace WelvoRix.Core
 
         public class TelephonyEvent : CallMachineEvent
         {
-            public TelephonyEvent(int callId) : base(WelvoRixEvent.EventId.TELEPHONY_EVENT, callId)
+            public TelephonyEvent(int callId) : base(EventId.TELEPHONY_EVENT, callId)
             {
             }
         }
 
         public class UnregisterTimer : RegMachineEvent
         {
-            private UnregisterTimer(int profileId) : base(WelvoRixEvent.EventId.UNREGISTER_TIMER, profileId)
+            private UnregisterTimer(int profileId) : base(EventId.UNREGISTER_TIMER, profileId)
             {
             }
         }
 
         public class ReregisterTimer : RegMachineEvent
         {
-            public ReregisterTimer(int profileId) : base(WelvoRixEvent.EventId.REGISTER_TIMER, profileId)
+            public ReregisterTimer(int profileId) : base(EventId.REGISTER_TIMER, profileId)
             {
 
             }
@@ -509,7 +509,7 @@ namespace WelvoRix.Core
         {
             private Dictionary<string, int> _messageStore;
 
-            public SubscriptionEvent(int profileId) : base(WelvoRixEvent.EventId.SUBSCRIPTION, profileId)
+            public SubscriptionEvent(int profileId) : base(EventId.SUBSCRIPTION, profileId)
             {
                 _messageStore = new Dictionary<string, int>();
             }
@@ -528,7 +528,7 @@ namespace WelvoRix.Core
             /// Destination comes before the call id here, unlike most events, which take the call
             /// id first.
             /// </summary>
-            public OutgoingCall(string dest, int callId) : base(WelvoRixEvent.EventId.OUTGOING_CALL, callId)
+            public OutgoingCall(string dest, int callId) : base(EventId.OUTGOING_CALL, callId)
             {
                 mDest = dest;
             }
@@ -549,7 +549,7 @@ namespace WelvoRix.Core
             /// The call id goes to the base event and is also kept in mCallId. CallId() returns
             /// that local copy.
             /// </summary>
-            public OutgoingSecondCallByReferEvent(ReferInfo info, int callId) : base(WelvoRixEvent.EventId.OUTGOING_2ND_CALL_BY_REFER, callId)
+            public OutgoingSecondCallByReferEvent(ReferInfo info, int callId) : base(EventId.OUTGOING_2ND_CALL_BY_REFER, callId)
             {
                 mReferInfo = info;
                 mCallId = callId;
@@ -580,7 +580,7 @@ namespace WelvoRix.Core
             /// Parameter order does not follow the field order: remoteAor precedes displayName, and
             /// callId sits in the middle. These strings share a type, so a swap still compiles.
             /// </summary>
-            public IncomingCallEvent(string remoteAor, string displayName, string accountName, int callId, string username, int profId, string remoteUser, bool videoActive) : base(WelvoRixEvent.EventId.INCOMING_CALL, callId)
+            public IncomingCallEvent(string remoteAor, string displayName, string accountName, int callId, string username, int profId, string remoteUser, bool videoActive) : base(EventId.INCOMING_CALL, callId)
             {
                 mRemoteDisplayName = displayName;
                 mRemoteAor = remoteAor;
@@ -638,7 +638,7 @@ namespace WelvoRix.Core
             /// Here remoteUser comes before displayName, unlike IncomingCallEvent, and callId is
             /// last.
             /// </summary>
-            public CallerIdUpdateEvent(string remoteAor, string remoteUser, string displayName, int profId, int callId) : base(WelvoRixEvent.EventId.INCOMING_CALLERID, callId)
+            public CallerIdUpdateEvent(string remoteAor, string remoteUser, string displayName, int profId, int callId) : base(EventId.INCOMING_CALLERID, callId)
             {
                 mRemoteDisplayName = displayName;
                 mRemoteAor = remoteAor;
@@ -681,7 +681,7 @@ namespace WelvoRix.Core
             /// callId comes before profile and origCallId. Only display name, AOR and remote user
             /// have accessors.
             /// </summary>
-            public ReferEvent(string remoteAor, string remoteUser, string displayName, int callId, int profile, int origCallId) : base(WelvoRixEvent.EventId.REFER_CALL, callId)
+            public ReferEvent(string remoteAor, string remoteUser, string displayName, int callId, int profile, int origCallId) : base(EventId.REFER_CALL, callId)
             {
                 mRemoteDisplayName = displayName;
                 mRemoteAor = remoteAor;
@@ -717,7 +717,7 @@ namespace WelvoRix.Core
             /// active and sending are separate flags, returned by VideoActive() and SendingVideo()
             /// in that order.
             /// </summary>
-            public CallStateChange(CallDisplayState state, int callId, int code, string text, bool active, bool sending) : base(WelvoRixEvent.EventId.CALL_STATE, callId)
+            public CallStateChange(CallDisplayState state, int callId, int code, string text, bool active, bool sending) : base(EventId.CALL_STATE, callId)
             {
                 mState = state;
                 mCallId = callId;
@@ -768,7 +768,7 @@ namespace WelvoRix.Core
             /// called comes before disp, so the called party is the fifth argument and the display
             /// name the sixth.
             /// </summary>
-            public CallStateChangeAlert(CallDisplayState state, int callId, int code, string text, string called, string disp, bool localring) : base(WelvoRixEvent.EventId.CALL_STATE_ALERT, callId)
+            public CallStateChangeAlert(CallDisplayState state, int callId, int code, string text, string called, string disp, bool localring) : base(EventId.CALL_STATE_ALERT, callId)
             {
                 mState = state;
                 mCallId = callId;

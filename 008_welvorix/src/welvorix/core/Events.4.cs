@@ -2,7 +2,6 @@ using Prism.Events;
 
 using System.Linq;
 using WelvoRix;
-using welvorix.core;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using Prism.Navigation;

@@ -28,11 +28,11 @@ namespace WelvoRix.Business
         WelvoRix.Services.Interfaces.IAudioDetector _audiodetector = null;
         WelvoRix.Services.Interfaces.IParseService _parseService = null;
         WelvoRix.Services.Interfaces.ILookupContact _lookupContact = null;
-        welvorix.services.interfaces.ICallKit _callManager;
+        WelvoRix.Services.Interfaces.ICallKit _callManager;
         readonly ILogger<CallControl> _log;
         WelvoRix.Services.Interfaces.IAppConfiguration _appConfig;
         WelvoRix.Services.Interfaces.IMakeCall _makecall;
-        welvorix.services.interfaces.INativeLogger _nativeLogger;
+        WelvoRix.Services.Interfaces.INativeLogger _nativeLogger;
         WelvoRix.Services.Interfaces.CallModeDetails? _callmode;
         int delayedtime = 2;
 
@@ -60,7 +60,7 @@ namespace WelvoRix.Business
         //
         //Constructor to call interfaces
         //
-        public CallControl(WelvoRix.Services.Interfaces.ISettingsService settings, WelvoRix.Core.IBackgroundService backgroundService, WelvoRix.Services.Interfaces.ISipControl sipcontrol, WelvoRix.Services.Interfaces.IRegistrationControl registrationControl, Prism.Events.IEventAggregator ea, WelvoRix.Core.IStringResource stringResource, welvorix.services.interfaces.ICallKit callManager, WelvoRix.Services.Interfaces.IAudioService audioService, WelvoRix.Services.Interfaces.IAudioDetector audiodetector, WelvoRix.Services.Interfaces.ILookupContact lookupContact, WelvoRix.Services.Interfaces.IParseService parseService, WelvoRix.Services.Interfaces.IAppConfiguration appConfig, WelvoRix.Services.Interfaces.IMakeCall makecall, welvorix.services.interfaces.INativeLogger nativeLogger, ILogger<CallControl> log)
+        public CallControl(WelvoRix.Services.Interfaces.ISettingsService settings, WelvoRix.Core.IBackgroundService backgroundService, WelvoRix.Services.Interfaces.ISipControl sipcontrol, WelvoRix.Services.Interfaces.IRegistrationControl registrationControl, Prism.Events.IEventAggregator ea, WelvoRix.Core.IStringResource stringResource, WelvoRix.Services.Interfaces.ICallKit callManager, WelvoRix.Services.Interfaces.IAudioService audioService, WelvoRix.Services.Interfaces.IAudioDetector audiodetector, WelvoRix.Services.Interfaces.ILookupContact lookupContact, WelvoRix.Services.Interfaces.IParseService parseService, WelvoRix.Services.Interfaces.IAppConfiguration appConfig, WelvoRix.Services.Interfaces.IMakeCall makecall, WelvoRix.Services.Interfaces.INativeLogger nativeLogger, ILogger<CallControl> log)
         {
             _backgroundService = backgroundService;
             _settings = settings;
@@ -79,7 +79,7 @@ namespace WelvoRix.Business
             _log = log;
             mStateMachineList = new Dictionary<int, CallStateMachine.ICallBase>();
             _makecall.SetCallControl(this);
-            _callmode = new WelvoRix.Services.Interfaces.CallModeDetails(WelvoRix.Services.Interfaces.CallMode.Normal, null, null);
+            _callmode = new WelvoRix.Services.Interfaces.CallModeDetails(WelvoRix.Services.Interfaces.CallMode.CALL, null, null);
             // The callback set is built once here, but it only reaches the engine when
             // SipStackStarted fires. That means a restarted stack gets the same delegates again.
             _callcontrolCallbacks = CreateCallingCallbacks();
@@ -95,7 +95,7 @@ namespace WelvoRix.Business
 
             // Only EngineEvent messages are routed to this handler. ProcessEventHandler ignores
             // any other id.
-            WelvoRix.Core.ConcurrentMessage.MessageId[] msginfo = { WelvoRix.Core.ConcurrentMessage.MessageId.EngineEvent };
+            WelvoRix.Core.ConcurrentMessage.MessageId[] msginfo = { WelvoRix.Core.ConcurrentMessage.MessageId.Call };
             _backgroundService.RegisterMessageHandler(msginfo, (WelvoRix.Core.IConcurrentMessageHandler)this);
 
             _userPreferences = _settings.UserPreferences.FirstOrDefault();
@@ -154,10 +154,10 @@ namespace WelvoRix.Business
 
         public WelvoRix.Services.Interfaces.ISettingsService SettingsService { get => _settings; set { } }
 
-        public welvorix.services.interfaces.ICallKit CallManager { get => _callManager; set { } }
+        public WelvoRix.Services.Interfaces.ICallKit CallManager { get => _callManager; set { } }
         public Prism.Events.IEventAggregator EventAggregator { get => _ea; set { } }
         public WelvoRix.Services.Interfaces.IRegistrationControl RegistrationControl { get => _registrationControl; set { } }
-        public void VideoWindowResize(welvorix.core.VideoSize size)
+        public void VideoWindowResize(WelvoRix.Core.VideoSize size)
         {
             if (OperatingSystem.IsMacOS())
             {
@@ -165,7 +165,7 @@ namespace WelvoRix.Business
             }
         }
 
-        public void SetVideoWindowSize(welvorix.core.VideoSize size)
+        public void SetVideoWindowSize(WelvoRix.Core.VideoSize size)
         {
             if (OperatingSystem.IsMacOS())
             {
@@ -174,6 +174,34 @@ namespace WelvoRix.Business
         }
 
         public ObservableCollection<WelvoRix.Services.Interfaces.CallCollection> CallDisplayList { get => _callDisplayList; set => _callDisplayList = value; }
+
+        /// <summary>
+        /// The current call is the call of the current call mode; -1 when there is none.
+        /// </summary>
+        public int GetCurrentCallId()
+        {
+            return _callmode?.Info?.callId.FirstOrDefault() ?? -1;
+        }
+
+        public void SetCurrentCall(int callId)
+        {
+            _callmode = new WelvoRix.Services.Interfaces.CallModeDetails(_callmode?.Mode ?? WelvoRix.Services.Interfaces.CallMode.CALL,
+                CallDisplayList.FindCollection(callId), CallDisplayList.FindItem(callId));
+        }
+
+        /// <summary>
+        /// Another listed call than callId, or -1 when there is none.
+        /// </summary>
+        public int GetAlternateCall(int callId)
+        {
+            return CallDisplayList.SelectMany(c => c.CallList).SelectMany(i => i.callId).Where(id => id != callId).DefaultIfEmpty(-1).First();
+        }
+
+        /// <summary>
+        /// The merged calls: each group holds more than one call.
+        /// </summary>
+        public ObservableCollection<WelvoRix.Services.Interfaces.CallCollection> ConferenceGroupList
+            => new ObservableCollection<WelvoRix.Services.Interfaces.CallCollection>(CallDisplayList.Where(c => c.CallList.Count > 1));
 
         public IEnumerable<WelvoRix.Core.PersonModel> MatchPhoneNumber(string number, string aor)
         {
@@ -202,7 +230,7 @@ namespace WelvoRix.Business
         //added for local video preview
         public void VideoResizeCallback(int width, int height)
         {
-            _ea.GetEvent<WelvoRix.Core.VideoWindowResize>().Publish(new welvorix.core.VideoSize(width, height, null));
+            _ea.GetEvent<WelvoRix.Core.VideoWindowResize>().Publish(new WelvoRix.Core.VideoSize(width, height, null));
 
         }
         /// <summary>
@@ -462,7 +490,7 @@ namespace WelvoRix.Business
         /// Every call id must go through here before ProcessEvent will handle it. The null entry is
         /// replaced by StateIdle on the first event.
         /// </summary>
-        public void NewCallResource(int callId, WelvoRix.Core.CallDisplayInfo info, WelvoRix.Services.Interfaces.CallCollection referId, welvorix.services.interfaces.INativeLogger log)
+        public void NewCallResource(int callId, WelvoRix.Core.CallDisplayInfo info, WelvoRix.Services.Interfaces.CallCollection referId, WelvoRix.Services.Interfaces.INativeLogger log)
         {
             try
             {
@@ -487,7 +515,7 @@ namespace WelvoRix.Business
                 // call its current call.
                 if (CallDisplayList.Count == 1)
                 {
-                    _callmode = new WelvoRix.Services.Interfaces.CallModeDetails(WelvoRix.Services.Interfaces.CallMode.Normal, cc, info);
+                    _callmode = new WelvoRix.Services.Interfaces.CallModeDetails(WelvoRix.Services.Interfaces.CallMode.CALL, cc, info);
                 }
                 _ea.GetEvent<WelvoRix.Services.Interfaces.RefreshCallListEvent>().Publish(cc);
             }
@@ -653,7 +681,7 @@ namespace WelvoRix.Business
 
         public void ProcessEventHandler(WelvoRix.Core.ConcurrentMessage msg)
         {
-            if (msg.MessageIdentifier == WelvoRix.Core.ConcurrentMessage.MessageId.EngineEvent)
+            if (msg.MessageIdentifier == WelvoRix.Core.ConcurrentMessage.MessageId.Call)
             {
                 ProcessEvent((WelvoRix.Core.CallMachineEvent)msg.Event);
             }
@@ -1138,7 +1166,7 @@ namespace WelvoRix.Business
                 DateTime now = System.DateTime.Now;
                 string time = System.DateTime.Now.ToString("h:mm:ss tt");
                 string fn;
-                if (info.callDirection == WelvoRix.Core.CallType.IncomingIntent)
+                if (info.callDirection == WelvoRix.Core.CallType.INCOMING)
                 {
 
 
@@ -1443,13 +1471,13 @@ namespace WelvoRix.Business
 
                     _nativeLogger.LogInfo("CallControl ... fillling info");
                     info.videoActive = useVideo;
-                    info.callDirection = WelvoRix.Core.CallType.IncomingIntent;
+                    info.callDirection = WelvoRix.Core.CallType.INCOMING;
                     info.calledPartyString = remoteUser;
                     info.callId.Add(callId);
                     info.pushOrigProfId = sipProfile.ProfileId;
                     info.callIdTag = callIdTag;
                     info.startDate = DateTime.Now;
-                    info.state = WelvoRix.Core.CallDisplayState.Ringing;
+                    info.state = WelvoRix.Core.CallDisplayState.RINGING;
 
                     _nativeLogger.LogInfo("CallControl ... calling NewCallResource");
                     // The current call in the call mode, if any, is linked as the partner of this
@@ -1689,7 +1717,7 @@ namespace WelvoRix.Business
             WelvoRix.Services.Interfaces.CallCollection cc = WelvoRix.Services.Interfaces.ExtensionMethods.FindCollection(CallDisplayList, callId);
             if (cc != null)
             {
-                var endstates = new List<WelvoRix.Core.CallDisplayState> { WelvoRix.Core.CallDisplayState.Ringing, WelvoRix.Core.CallDisplayState.Established, WelvoRix.Core.CallDisplayState.RemoteHold, WelvoRix.Core.CallDisplayState.LocalHold, WelvoRix.Core.CallDisplayState.Inactive, WelvoRix.Core.CallDisplayState.Canceled, WelvoRix.Core.CallDisplayState.Disconnected };
+                var endstates = new List<WelvoRix.Core.CallDisplayState> { WelvoRix.Core.CallDisplayState.RINGING, WelvoRix.Core.CallDisplayState.ESTABLISHED, WelvoRix.Core.CallDisplayState.REMOTEHOLD, WelvoRix.Core.CallDisplayState.LOCALHOLD, WelvoRix.Core.CallDisplayState.INACTIVE, WelvoRix.Core.CallDisplayState.CALL_ENDING, WelvoRix.Core.CallDisplayState.CALL_ENDING };
                 if (endstates.Contains(state))
                 {
                     cc.State = state;
@@ -1802,28 +1830,28 @@ namespace WelvoRix.Business
             //assume from native - pjsiphelpers.h
             switch (s)
             {
-                case 0: return WelvoRix.Core.CallDisplayState.Null;
-                case 1: return WelvoRix.Core.CallDisplayState.Incoming;
-                case 2: return WelvoRix.Core.CallDisplayState.Calling;
-                case 3: return WelvoRix.Core.CallDisplayState.Early;
-                case 4: return WelvoRix.Core.CallDisplayState.Confirmed;
-                case 5: return WelvoRix.Core.CallDisplayState.Established;
-                case 6: return WelvoRix.Core.CallDisplayState.LocalHold;
-                case 7: return WelvoRix.Core.CallDisplayState.RemoteHold;
-                case 8: return WelvoRix.Core.CallDisplayState.Inactive;
-                case 9: return WelvoRix.Core.CallDisplayState.Ringing;
-                case 10: return WelvoRix.Core.CallDisplayState.Connecting;
-                case 11: return WelvoRix.Core.CallDisplayState.Canceled;
-                case 12: return WelvoRix.Core.CallDisplayState.Disconnected;
-                case 13: return WelvoRix.Core.CallDisplayState.EndedLocal;
-                case 14: return WelvoRix.Core.CallDisplayState.EndedRemote;
-                case 15: return WelvoRix.Core.CallDisplayState.Declined;
-                case 16: return WelvoRix.Core.CallDisplayState.Replaced;
-                case 17: return WelvoRix.Core.CallDisplayState.Renew;
-                case 18: return WelvoRix.Core.CallDisplayState.Loading;
-                case 19: return WelvoRix.Core.CallDisplayState.Released;
-                case 20: return WelvoRix.Core.CallDisplayState.EndLocalTimeout;
-                default: return WelvoRix.Core.CallDisplayState.Disconnected;
+                case 0: return WelvoRix.Core.CallDisplayState.IDLE;
+                case 1: return WelvoRix.Core.CallDisplayState.INCOMINGCALL;
+                case 2: return WelvoRix.Core.CallDisplayState.CALLING;
+                case 3: return WelvoRix.Core.CallDisplayState.INCOMINGCALL;
+                case 4: return WelvoRix.Core.CallDisplayState.ACCEPTING;
+                case 5: return WelvoRix.Core.CallDisplayState.ESTABLISHED;
+                case 6: return WelvoRix.Core.CallDisplayState.LOCALHOLD;
+                case 7: return WelvoRix.Core.CallDisplayState.REMOTEHOLD;
+                case 8: return WelvoRix.Core.CallDisplayState.INACTIVE;
+                case 9: return WelvoRix.Core.CallDisplayState.RINGING;
+                case 10: return WelvoRix.Core.CallDisplayState.ALERTING;
+                case 11: return WelvoRix.Core.CallDisplayState.CALL_ENDING;
+                case 12: return WelvoRix.Core.CallDisplayState.CALL_ENDING;
+                case 13: return WelvoRix.Core.CallDisplayState.CALL_ENDED;
+                case 14: return WelvoRix.Core.CallDisplayState.CALL_ENDED;
+                case 15: return WelvoRix.Core.CallDisplayState.REJECTING;
+                case 16: return WelvoRix.Core.CallDisplayState.REPLACEDCALL;
+                case 17: return WelvoRix.Core.CallDisplayState.DONTCARE;
+                case 18: return WelvoRix.Core.CallDisplayState.DONTCARE;
+                case 19: return WelvoRix.Core.CallDisplayState.CALL_ENDED;
+                case 20: return WelvoRix.Core.CallDisplayState.CALL_ENDED;
+                default: return WelvoRix.Core.CallDisplayState.CALL_ENDING;
             }
         }
 
@@ -1857,7 +1885,7 @@ namespace WelvoRix.Business
             {
                 // With no display entry, only Stopped is still published, with null info, so push
                 // handling can clear the registration even after the app was closed.
-                if (state == WelvoRix.Core.CallDisplayState.Stopped)
+                if (state == WelvoRix.Core.CallDisplayState.CALL_ENDED)
                 {
                     //we send it for the push case where APP may have been closed so we can clear out the registration to proxy to dequeue the other call
                     WelvoRix.Core.CallUpdate obj = new WelvoRix.Core.CallUpdate(state, rc, callId);
@@ -1885,7 +1913,7 @@ namespace WelvoRix.Business
             }
             else
             {
-                if (state == WelvoRix.Core.CallDisplayState.Stopped)
+                if (state == WelvoRix.Core.CallDisplayState.CALL_ENDED)
                 {
                     WelvoRix.Core.CallUpdate obj = new WelvoRix.Core.CallUpdate(state, rc, callId);
                     _ea.GetEvent<WelvoRix.Core.CallStateNotification>().Publish(obj);
@@ -1911,7 +1939,7 @@ namespace WelvoRix.Business
             }
             else
             {
-                if (state == WelvoRix.Core.CallDisplayState.Stopped)
+                if (state == WelvoRix.Core.CallDisplayState.CALL_ENDED)
                 {
                     WelvoRix.Core.CallUpdate obj = new WelvoRix.Core.CallUpdate(state, rc, callId);
                     _ea.GetEvent<WelvoRix.Core.CallStateNotification>().Publish(obj);
@@ -1959,27 +1987,27 @@ namespace WelvoRix.Business
         {
             switch (info.state)
             {
-                case WelvoRix.Core.CallDisplayState.Calling:
-                case WelvoRix.Core.CallDisplayState.Confirmed:
+                case WelvoRix.Core.CallDisplayState.CALLING:
+                case WelvoRix.Core.CallDisplayState.ACCEPTING:
                     {
                         info.stateString = _stringResource.GetString("Calling");
                         break;
                     }
-                case WelvoRix.Core.CallDisplayState.Established:
+                case WelvoRix.Core.CallDisplayState.ESTABLISHED:
                     {
                         info.stateString = _stringResource.GetString("Established");
                         info.establishedState = true;
                         // Once established, a forwarded call is counted as incoming. Established
                         // calls of any other direction get "missed" as their end state.
-                        if (info.callDirection == WelvoRix.Core.CallType.Forwarded)
+                        if (info.callDirection == WelvoRix.Core.CallType.FORWARDED)
                         {
-                            info.callDirection = WelvoRix.Core.CallType.IncomingIntent;
+                            info.callDirection = WelvoRix.Core.CallType.INCOMING;
                         }
-                        if (info.callDirection == WelvoRix.Core.CallType.IncomingIntent)
+                        if (info.callDirection == WelvoRix.Core.CallType.INCOMING)
                         {
                             info.endCallState = _stringResource.GetString("accepted");
                         }
-                        else if (info.callDirection == WelvoRix.Core.CallType.OutgoingIntent)
+                        else if (info.callDirection == WelvoRix.Core.CallType.OUTGOING)
                         {
                             info.endCallState = _stringResource.GetString("answered");
                         }
@@ -1990,22 +2018,22 @@ namespace WelvoRix.Business
 
                         break;
                     }
-                case WelvoRix.Core.CallDisplayState.LocalHold:
+                case WelvoRix.Core.CallDisplayState.LOCALHOLD:
                     {
                         info.stateString = _stringResource.GetString("LocalHold");
                         break;
                     }
-                case WelvoRix.Core.CallDisplayState.RemoteHold:
+                case WelvoRix.Core.CallDisplayState.REMOTEHOLD:
                     {
                         info.stateString = _stringResource.GetString("RemoteHold");
                         break;
                     }
-                case WelvoRix.Core.CallDisplayState.Inactive:
+                case WelvoRix.Core.CallDisplayState.INACTIVE:
                     {
                         info.stateString = _stringResource.GetString("Inactive");
                         break;
                     }
-                case WelvoRix.Core.CallDisplayState.Disconnected:
+                case WelvoRix.Core.CallDisplayState.CALL_ENDING:
                     {
                         info.stateString = _stringResource.GetString("Endcall");
                         break;

@@ -1,9 +1,9 @@
-using CallStateMachine;
+using static welvorix.business.CallStateMachine;
 using Microsoft.Extensions.Logging;
 using Parse;
 using Prism.Events;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services.interfaces;
 using System;
 using System.Collections.Generic;
@@ -39,7 +39,7 @@ namespace welvorix.business {
         /// <summary>
         /// This starts with no mode, so GetCallMode is non-null before the first call.
         /// </summary>
-        private CallModeDetails? _callmode = new CallModeDetails(CallMode.NONE,null,null);
+        private CallModeDetails? _callmode = new CallModeDetails(CallMode.CALL,null,null);
         private Dictionary<int, CallStateMachine.ICallBase> mStateMachineList;
 
         public Preferences UserPreferences { get; set; }
@@ -171,7 +171,7 @@ namespace welvorix.business {
                     }
                 });
 
-            MessageId[] msgs = { MessageId.CALL_EVENT };
+            MessageId[] msgs = { MessageId.Call };
             _backgroundService.RegisterMessageHandler(msgs, this);
 
             UserPreferences = _settings.UserPreferences.FirstOrDefault();
@@ -327,6 +327,14 @@ namespace welvorix.business {
         public void ClearMissedCall(IntPtr callIdTag, int profileId)
         {
         }
+
+        public void DeviceRegistered(IntPtr aor, int profileId)
+        {
+        }
+
+        public void DeviceUnregistered(IntPtr aor, int profileId)
+        {
+        }
         /// <summary>
         /// The SendVideoEvent with false comes first. The renderer restart is sent after a 1-second
         /// delay on a pool thread, which gives the first event time to take effect before the local
@@ -435,7 +443,12 @@ namespace welvorix.business {
                 UpdateCallerId = (UpdateCallerIdCallback)del5,
                 ReferReceived = (ReferReceivedCallback)del6,
                 CodecsRecvObserver= (CodecsRecvObserverCallback)recvdel,
-                CodecsSendObserver= (CodecsSendObserverCallback)senddel
+                CodecsSendObserver= (CodecsSendObserverCallback)senddel,
+                MissedCallNotification = MissedCallNotification,
+                ClearMissedCall = ClearMissedCall,
+                DeviceRegistered = DeviceRegistered,
+                DeviceUnregistered = DeviceUnregistered,
+                IncomingCallCancelled = IncomingCallCancelled
             };
             }
             catch (System.Exception e)
@@ -571,7 +584,7 @@ namespace welvorix.business {
                 if (CallDisplayList.Count == 1)
                 {
                 
-                    _callmode = new CallModeDetails(CallMode.NONE, cc, info);
+                    _callmode = new CallModeDetails(CallMode.CALL, cc, info);
                 
                 }
 
@@ -838,7 +851,7 @@ namespace welvorix.business {
 
         public void ProcessEventHandler(ConcurrentMessage msg)
         {
-            if (msg.MessageIdentifier == MessageId.CALL_EVENT)
+            if (msg.MessageIdentifier == MessageId.Call)
             {
                 CallMachineEvent ev = (CallMachineEvent)msg.Event;
                 ProcessEvent(ev);
@@ -1329,7 +1342,7 @@ namespace welvorix.business {
 
 
                 String filePath;
-                if (info.callDirection == CallType.IN)
+                if (info.callDirection == CallType.INCOMING)
                 {
                     // A non-empty tag shorter than 10 characters makes Substring throw.
                     if (info.callIdTag != null && info.callIdTag!="")
@@ -1593,7 +1606,7 @@ namespace welvorix.business {
         /// copied into managed strings right away. Every exception is logged and swallowed, so
         /// nothing unwinds back into the native caller.
         /// </summary>
-        public void IncomingCallReceived(IntPtr IntPtrRemoteAor, IntPtr IntPtrRemoteUser, IntPtr IntPtrDisplayName, int profile, int callId, bool useVideo, IntPtr IntPtrCallIdTag, bool push)
+        public void IncomingCallReceived(IntPtr IntPtrRemoteAor, IntPtr IntPtrRemoteUser, IntPtr IntPtrDisplayName, int profile, int callId, bool push, IntPtr IntPtrCallIdTag, bool useVideo)
         {
             try
             {
@@ -1685,8 +1698,8 @@ namespace welvorix.business {
                                 {
                                     // A direct (non-push) call is already in the list for this profile.
                                     var dupState = existingDupCall.state;
-                                    if (dupState == CallDisplayState.EARLY ||
-                                        dupState == CallDisplayState.INCOMING ||
+                                    if (dupState == CallDisplayState.OTHERPROGRESS ||
+                                        dupState == CallDisplayState.INCOMINGCALL ||
                                         dupState == CallDisplayState.ESTABLISHED)
                                     {
                                         _nativeLogger.LogInfo($"[Push] IncomingCallReceived: multi-reg — direct leg already present, declining push fork callId={callId} from {RemoteUser}");
@@ -1715,7 +1728,7 @@ namespace welvorix.business {
                             if (existing != null && existing.pushOrigProfId == pm.ProfileId)
                             {
                                 var s = existing.state;
-                                if (s == CallDisplayState.INCOMING || s == CallDisplayState.EARLY || s == CallDisplayState.ESTABLISHED)
+                                if (s == CallDisplayState.INCOMINGCALL || s == CallDisplayState.OTHERPROGRESS || s == CallDisplayState.ESTABLISHED)
                                 {
                             // The 3-second window is measured from the existing record's
                             // startDate. An existing call from profile 5 started 2 seconds ago
@@ -1742,7 +1755,7 @@ namespace welvorix.business {
 
                     info.videoActive = useVideo;
 
-                    info.callDirection = CallType.IN;
+                    info.callDirection = CallType.INCOMING;
 
                     if (DisplayName!=null && DisplayName!="")
                         info.calledPartyString = DisplayName;
@@ -1759,7 +1772,7 @@ namespace welvorix.business {
                     info.callIdTag = CallIdTag;
                     info.startDate = DateTime.Now;
 
-                    info.state = DisplayState.INCOMING;
+                    info.state = DisplayState.INCOMINGCALL;
 
                     _nativeLogger.LogInfo("CallControl ... calling NewCallResource");
 
@@ -2111,12 +2124,12 @@ namespace welvorix.business {
 
                 // EARLY, CALLING and any other states are forwarded but never written to the
                 // collection. The collection only tracks these settled states.
-                if (state == CallDisplayState.INCOMING || state == CallDisplayState.ESTABLISHED ||
+                if (state == CallDisplayState.INCOMINGCALL || state == CallDisplayState.ESTABLISHED ||
                     state == CallDisplayState.REMOTEHOLD || state == CallDisplayState.LOCALHOLD ||
-                    state == CallDisplayState.INACTIVE || state == CallDisplayState.DISCONNECTING ||
-                    state == CallDisplayState.DISCONNECTED)
+                    state == CallDisplayState.INACTIVE || state == CallDisplayState.CALL_ENDING ||
+                    state == CallDisplayState.CALL_ENDED)
                 {
-                    if (state == CallDisplayState.INCOMING && callc.State == CallDisplayState.ESTABLISHED)
+                    if (state == CallDisplayState.INCOMINGCALL && callc.State == CallDisplayState.ESTABLISHED)
                     {
                         // Native may report INCOMING after the call was already accepted and
                         // ESTABLISHED; writing INCOMING back would undo the established state.
@@ -2144,8 +2157,8 @@ namespace welvorix.business {
 
                 // Safety net: if native fires DISCONNECTING/DISCONNECTED but cc was already
                 // removed from CallDisplayList, close the video window here directly.
-                if (callState == CallDisplayState.DISCONNECTED ||
-                    callState == CallDisplayState.DISCONNECTING)
+                if (callState == CallDisplayState.CALL_ENDED ||
+                    callState == CallDisplayState.CALL_ENDING)
                 {
                     // The window is destroyed by callId directly, because no CallDisplayInfo is
                     // left to check videoopen on.
@@ -2273,7 +2286,7 @@ namespace welvorix.business {
                     if (s >= 0 && s <= 17)
                         state = (DisplayState)s;
                     else
-                        state = DisplayState.DISCONNECTED;
+                        state = DisplayState.CALL_ENDED;
                     break;
 
             }
@@ -2328,11 +2341,11 @@ namespace welvorix.business {
                         callRecord.name = sipUsername;
                     }
                 }
-                if (info.callDirection == CallType.OUT)
+                if (info.callDirection == CallType.OUTGOING)
                 {
                     callRecord.number = info.dialledNumber;
                 }
-                else if(info.callDirection == CallType.IN)
+                else if(info.callDirection == CallType.INCOMING)
                 {
                     callRecord.number = info.remoteUser;
                 }
@@ -2370,10 +2383,10 @@ namespace welvorix.business {
 
                 // Missed types are folded into plain IN or OUT here. A recorded call is then
                 // retagged with the REC variants.
-                if (callRecord.callType == CallType.MISSED_IN)
-                    callRecord.callType = CallType.IN;
-                if (callRecord.callType == CallType.MISSED_OUT)
-                    callRecord.callType = CallType.OUT;
+                if (callRecord.callType == CallType.MISSED)
+                    callRecord.callType = CallType.INCOMING;
+                if (callRecord.callType == CallType.OUTGOING)
+                    callRecord.callType = CallType.OUTGOING;
 
 
                 if (callRecord.recordFile && !String.IsNullOrEmpty(callRecord.recordFileName))
@@ -2381,10 +2394,10 @@ namespace welvorix.business {
                     callRecord.Duration = _audiodetector.GetWavDuration(callRecord.recordFileName);
                     callRecord.maxVal = (int)callRecord.Duration.TotalSeconds;
 
-                    if (callRecord.callType == CallType.IN)
-                        callRecord.callType = CallType.MISSED_IN_REC;
-                    if (callRecord.callType == CallType.OUT)
-                        callRecord.callType = CallType.MISSED_OUT_REC;
+                    if (callRecord.callType == CallType.INCOMING)
+                        callRecord.callType = CallType.SECOND_INCOMING_RECORD;
+                    if (callRecord.callType == CallType.OUTGOING)
+                        callRecord.callType = CallType.SECOND_OUTGOING_RECORD;
                 }
 
                 // The check uses info.callDirection, not the folded record type, so the original
@@ -2490,7 +2503,7 @@ namespace welvorix.business {
             }
             else
             {
-                if (state == DisplayState.EARLY_TERMINATED) {
+                if (state == DisplayState.DISMISS) {
 
                     CallUpdate cu = new CallUpdate(state, info, callId);
 
@@ -2525,7 +2538,7 @@ namespace welvorix.business {
             }
             else
             {
-                if (state == DisplayState.EARLY_TERMINATED) {
+                if (state == DisplayState.DISMISS) {
 
                     CallUpdate cu = new CallUpdate(state, info, callId);
 
@@ -2559,7 +2572,7 @@ namespace welvorix.business {
             }
             else
             {
-                if (state == DisplayState.EARLY_TERMINATED) {
+                if (state == DisplayState.DISMISS) {
 
                     CallUpdate cu = new CallUpdate(state, info, callId);
 
@@ -2648,7 +2661,7 @@ namespace welvorix.business {
             switch (info.state)
             {                
 
-                case DisplayState.EARLY:
+                case DisplayState.OTHERPROGRESS:
                 case DisplayState.CALLING:  
                     info.stateString = _stringResource.GetString("Calling");
                     break;
@@ -2659,13 +2672,13 @@ namespace welvorix.business {
                     info.establishedState = true;
 
                     if (info.callDirection == CallType.MISSED)
-                        info.callDirection = CallType.IN;
+                        info.callDirection = CallType.INCOMING;
 
-                    if (info.callDirection == CallType.IN)
+                    if (info.callDirection == CallType.INCOMING)
                     {
                         info.endCallState = _stringResource.GetString("accepted");                       
                     }
-                    else if (info.callDirection == CallType.OUT)
+                    else if (info.callDirection == CallType.OUTGOING)
                     {
                         info.endCallState = _stringResource.GetString("answered");                        
                     }
@@ -2685,7 +2698,7 @@ namespace welvorix.business {
                     info.stateString = _stringResource.GetString("Inactive");
                     break;             
                 
-                case DisplayState.DISCONNECTED:
+                case DisplayState.CALL_ENDED:
                     info.stateString = _stringResource.GetString("Endcall");
                     break;
             }

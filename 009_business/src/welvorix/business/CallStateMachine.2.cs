@@ -7,9 +7,8 @@ using Parse;
 using Prism.Events;
 using Prism.Ioc;
 using WelvoRix.Core;
-using WelvoRix.Core.Events;
+using static WelvoRix.Core.Events;
 using WelvoRix.Services.Interfaces;
-using welvorix.services.interfaces;
 
 namespace WelvoRix.Business;
 
@@ -59,7 +58,7 @@ public class CallStateMachine
                 control.SetAudioDevice();
                 control.SetVideoDevice();
 
-                if (ev.Id() == EventId.Call)
+                if (ev.Id() == EventId.OUTGOING_CALL)
                 {
                     // A false return becomes an exception so that it takes the same catch path as
                     // every other failure and ends the call.
@@ -70,7 +69,7 @@ public class CallStateMachine
 
                     nextState = new StateTrying();
                 }
-                else if (ev.Id() == EventId.Refer)
+                else if (ev.Id() == EventId.REFER_CALL)
                 {
                     // For a refer the display item must already exist; a missing item throws here
                     // and the catch ends the call.
@@ -96,7 +95,7 @@ public class CallStateMachine
 
                     nextState = new StateTrying();
                 }
-                else if (ev.Id() == EventId.OutgoingCallByRefer)
+                else if (ev.Id() == EventId.OUTGOING_2ND_CALL_BY_REFER)
                 {
                     // The refer details are passed straight to control; unlike the plain Call
                     // case, a failure here is only caught if it throws.
@@ -104,7 +103,7 @@ public class CallStateMachine
                         ((OutgoingSecondCallByReferEvent)ev).GetReferInfo(), callId);
                     nextState = new StateTrying();
                 }
-                else if (ev.Id() == EventId.IncomingCall)
+                else if (ev.Id() == EventId.INCOMING_CALL)
                 {
                     // The ringing device is prepared first so the ringtone can start as soon as
                     // the Early state arrives.
@@ -162,10 +161,10 @@ public class CallStateMachine
                     // incoming call carries no earlier direction, video or end state.
                     if (callerInfo != null)
                     {
-                        callerInfo.state = CallDisplayState.Ringing;
+                        callerInfo.state = CallDisplayState.RINGING;
                         callerInfo.accountName = accountName;
                         callerInfo.username = username;
-                        callerInfo.callDirection = CallType.Inbound;
+                        callerInfo.callDirection = CallType.INCOMING;
                         callerInfo.sipAddress = remoteAOR;
                         callerInfo.profileId = ((IncomingCallEvent)ev).ProfileId();
                         callerInfo.endCallState = "";
@@ -215,20 +214,20 @@ public class CallStateMachine
 
                     nextState = new StateIncomingCall();
                 }
-                else if (ev.Id() == EventId.Disconnect)
+                else if (ev.Id() == EventId.END_CALL)
                 {
                     // Put in call To Account from app startup keypad .call case, whereby no call object events received
-                    control.InformObserverOfStatus(CallDisplayState.CallEnded, callId);
+                    control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                     nextState = new StateCallEnded();
                 }
-                else if (ev.Id() == EventId.Shutdown)
+                else if (ev.Id() == EventId.SHUTDOWN)
                 {
                     nextState = new StateCallShutdown();
                 }
             }
             catch (Exception ex)
             {
-                control.InformObserverOfStatus(CallDisplayState.CallEnded, callId);
+                control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                 nextState = new StateCallEnded();
             }
 
@@ -264,7 +263,7 @@ public class CallStateMachine
                 var callerInfo = control.CallDisplayList.FindItem(callId);
                 var collection = control.CallDisplayList.FindCollection(callId);
 
-                if (ev.Id() == EventId.CallStateChange)
+                if (ev.Id() == EventId.CALL_STATE)
                 {
                     var state = (CallStateChange)ev;
                     var videoActive = state.VideoActive();
@@ -274,7 +273,7 @@ public class CallStateMachine
                     // app's own UI is used when TelecomMode is Disabled, otherwise the system call
                     // manager; in the background Android shows the app's UI and ringtone unless
                     // the mode is SystemUI.
-                    if (state.CallState() == CallDisplayState.Early)
+                    if (state.CallState() == CallDisplayState.INCOMINGCALL)
                     {
                         callerInfo.stateString = "Incoming Call";
 
@@ -300,7 +299,7 @@ public class CallStateMachine
                                 // still has entries.
                                 if (control.CallDisplayList.Count != 0)
                                 {
-                                    control.InformObserverOfStatus(CallDisplayState.Ringing, callId, videoActive,
+                                    control.InformObserverOfStatus(CallDisplayState.RINGING, callId, videoActive,
                                         sendingVideo);
 
                                     if (OperatingSystem.IsAndroid())
@@ -323,58 +322,58 @@ public class CallStateMachine
                             control.HandleIncomingCall(callerInfo);
                         }
                     }
-                    else if (state.CallState() == CallDisplayState.Redirected)
+                    else if (state.CallState() == CallDisplayState.FORWARDING)
                     {
-                        callerInfo.callDirection = CallType.Forwarded;
+                        callerInfo.callDirection = CallType.FORWARDED;
                         callerInfo.startDate = DateTime.Now;
                         callerInfo.forwarded = true;
-                        control.InformObserverOfStatus(CallDisplayState.CallEnded, callId);
+                        control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                         nextState = new StateCallEnded();
                     }
-                    else if (state.CallState() == CallDisplayState.Confirmed)
+                    else if (state.CallState() == CallDisplayState.ACCEPTING)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.Confirmed, callId);
+                        control.InformObserverOfStatus(CallDisplayState.ACCEPTING, callId);
                         nextState = new StateEstablished();
                     }
-                    else if (state.CallState() == CallDisplayState.Connecting)
+                    else if (state.CallState() == CallDisplayState.ALERTING)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.Connecting, callId);
+                        control.InformObserverOfStatus(CallDisplayState.ALERTING, callId);
                         nextState = new StateEstablished();
                     }
-                    else if (state.CallState() == CallDisplayState.Connected)
+                    else if (state.CallState() == CallDisplayState.ESTABLISHED)
                     {
-                        collection.State = CallDisplayState.Connected;
-                        control.InformObserverOfStatus(CallDisplayState.Connected, callId, videoActive, sendingVideo);
+                        collection.State = CallDisplayState.ESTABLISHED;
+                        control.InformObserverOfStatus(CallDisplayState.ESTABLISHED, callId, videoActive, sendingVideo);
                         nextState = new StateEstablished();
                     }
-                    else if (state.CallState() == CallDisplayState.Disconnected)
+                    else if (state.CallState() == CallDisplayState.CALL_ENDING)
                     {
                         // Disconnected first goes to StateTerminating, which waits for the final
                         // CallEnded.
                         nextState = new StateTerminating();
                     }
-                    else if (state.CallState() == CallDisplayState.CallEnded ||
-                             state.CallState() == CallDisplayState.NullCall)
+                    else if (state.CallState() == CallDisplayState.CALL_ENDED ||
+                             state.CallState() == CallDisplayState.REJECTING)
                     {
-                        collection.State = CallDisplayState.CallEnded;
-                        control.InformObserverOfStatus(CallDisplayState.CallEnded, callId);
+                        collection.State = CallDisplayState.CALL_ENDED;
+                        control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                         nextState = new StateCallEnded();
                     }
                 }
-                else if (ev.Id() == EventId.CallStateChangeAlert)
+                else if (ev.Id() == EventId.CALL_STATE_ALERT)
                 {
-                    if (((CallStateChangeAlert)ev).CallState() == CallDisplayState.Connected)
+                    if (((CallStateChangeAlert)ev).CallState() == CallDisplayState.ESTABLISHED)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.Connected, callId);
+                        control.InformObserverOfStatus(CallDisplayState.ESTABLISHED, callId);
                         nextState = new StateEstablished();
                     }
                 }
-                else if (ev.Id() == EventId.StartVideoRender)
+                else if (ev.Id() == EventId.START_VIDEO_RENDER)
                 {
                     var startRenderEvent = (StartVideoRender)ev;
                     control.StartVideoRender(callId, startRenderEvent._info);
                 }
-                else if (ev.Id() == EventId.AcceptCall)
+                else if (ev.Id() == EventId.ACCEPT_CALL)
                 {
                     var acceptEvent = (AcceptCallEvent)ev;
 
@@ -393,7 +392,7 @@ public class CallStateMachine
                     // The keyboard is hidden so the answered-call screen is not covered.
                     control.EventAggregator.GetEvent<DismissSoftKeyboardEvent>()!.Publish();
                 }
-                else if (ev.Id() == EventId.ForwardCall)
+                else if (ev.Id() == EventId.FORWARD_CALL)
                 {
                     var forwardEvent = (ForwardCall)ev;
 
@@ -402,7 +401,7 @@ public class CallStateMachine
                     // the outcome.
                     control.StopRinging();
                 }
-                else if (ev.Id() == EventId.DeclineCall)
+                else if (ev.Id() == EventId.DECLINE_CALL)
                 {
                     control.DeclineCall(callId);
                     if (callerInfo.Connection != null)
@@ -415,23 +414,23 @@ public class CallStateMachine
                     control.StopRinging();
                     nextState = new StateCallEnded();
                 }
-                else if (ev.Id() == EventId.Disconnect)
+                else if (ev.Id() == EventId.END_CALL)
                 {
                     control.EndCall(callId);
 
                     if (callerInfo.Connection != null)
                     {
-                        control.CallManager.SetDisconnected(callerInfo, DisconnectReason.RemoteEnded);
+                        control.CallManager.SetDisconnected(callerInfo, DisconnectReason.Remote);
                     }
 
-                    control.InformObserverOfStatus(CallDisplayState.CallEnded, callId);
+                    control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                     nextState = new StateCallEnded();
                 }
-                else if (ev.Id() == EventId.Shutdown)
+                else if (ev.Id() == EventId.SHUTDOWN)
                 {
                     if (callerInfo.Connection != null)
                     {
-                        control.CallManager.SetDisconnected(callerInfo, DisconnectReason.RemoteEnded);
+                        control.CallManager.SetDisconnected(callerInfo, DisconnectReason.Remote);
                     }
 
                     nextState = new StateCallShutdown();
@@ -441,12 +440,12 @@ public class CallStateMachine
             {
                 // In this catch the ICallKit service is resolved directly from the container
                 // instead of through control.
-                control.InformObserverOfStatus(CallDisplayState.CallEnded, callId);
+                control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                 var callerInfo = control.CallDisplayList.FindItem(callId);
                 if (callerInfo.Connection != null)
                 {
                     var service = ContainerLocator.Container.Resolve<ICallKit>();
-                    service.SetDisconnected(callerInfo, DisconnectReason.RemoteEnded);
+                    service.SetDisconnected(callerInfo, DisconnectReason.Remote);
                 }
 
                 nextState = new StateCallEnded();
@@ -473,7 +472,7 @@ public class CallStateMachine
             {
                 var callerInfo = control.CallDisplayList.FindItem(callId);
 
-                if (ev.Id() == EventId.CallStateChangeAlert)
+                if (ev.Id() == EventId.CALL_STATE_ALERT)
                 {
                     // Local ringback plays only until the far end is known to be ringing; once
                     // remoteringing is set, later alerts only keep it stopped.
@@ -496,54 +495,54 @@ public class CallStateMachine
                     {
                     }
                 }
-                else if (ev.Id() == EventId.CallStateChange)
+                else if (ev.Id() == EventId.CALL_STATE)
                 {
                     var state = (CallStateChange)ev;
                     var code = state.Code();
                     var statusText = state.StatusText();
 
-                    if (state.CallState() == CallDisplayState.Connected)
+                    if (state.CallState() == CallDisplayState.ESTABLISHED)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.Connected, callId);
+                        control.InformObserverOfStatus(CallDisplayState.ESTABLISHED, callId);
                         nextState = new StateEstablished();
                     }
-                    else if (state.CallState() == CallDisplayState.Connecting)
+                    else if (state.CallState() == CallDisplayState.ALERTING)
                     {
                         nextState = new StateEstablished();
-                        control.InformObserverOfStatus(CallDisplayState.Connecting, callId);
+                        control.InformObserverOfStatus(CallDisplayState.ALERTING, callId);
                     }
-                    else if (state.CallState() == CallDisplayState.Confirmed)
+                    else if (state.CallState() == CallDisplayState.ACCEPTING)
                     {
                         nextState = new StateEstablished();
-                        control.InformObserverOfStatus(CallDisplayState.Confirmed, callId);
+                        control.InformObserverOfStatus(CallDisplayState.ACCEPTING, callId);
                     }
-                    else if (state.CallState() == CallDisplayState.Disconnected)
+                    else if (state.CallState() == CallDisplayState.CALL_ENDING)
                     {
                         // The SIP code and status text go with Disconnected and CallEnded so the
                         // user sees why the call failed.
-                        control.InformObserverOfStatus(CallDisplayState.Disconnected, callId, code, statusText);
+                        control.InformObserverOfStatus(CallDisplayState.CALL_ENDING, callId, code, statusText);
                         nextState = new StateTerminating();
                     }
-                    else if (state.CallState() == CallDisplayState.CallEnded)
+                    else if (state.CallState() == CallDisplayState.CALL_ENDED)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.CallEnded, callId, code, statusText);
+                        control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId, code, statusText);
                         nextState = new StateCallEnded();
                     }
                 }
-                else if (ev.Id() == EventId.Disconnect)
+                else if (ev.Id() == EventId.END_CALL)
                 {
                     control.EndCall(callId);
-                    control.InformObserverOfStatus(CallDisplayState.CallEnded, callId);
+                    control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                     nextState = new StateCallEnded();
                 }
-                else if (ev.Id() == EventId.Shutdown)
+                else if (ev.Id() == EventId.SHUTDOWN)
                 {
                     nextState = new StateCallShutdown();
                 }
             }
             catch (Exception ex)
             {
-                control.InformObserverOfStatus(CallDisplayState.CallEnded, callId);
+                control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                 nextState = new StateCallEnded();
             }
 
@@ -581,8 +580,8 @@ public class CallStateMachine
                 var callerInfo = control.CallDisplayList.FindItem(callId);
                 var collection = control.CallDisplayList.FindCollection(callId);
 
-                callerInfo.state = CallDisplayState.Connected;
-                collection.State = CallDisplayState.Connected;
+                callerInfo.state = CallDisplayState.ESTABLISHED;
+                collection.State = CallDisplayState.ESTABLISHED;
 
                 control.CancelNotifications();
 
@@ -630,7 +629,7 @@ public class CallStateMachine
             }
             catch (Exception ex)
             {
-                control.InformObserverOfStatus(CallDisplayState.CallEnded, callId);
+                control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                 state = new StateCallEnded();
             }
 
@@ -646,7 +645,7 @@ public class CallStateMachine
                 var callerInfo = control.CallDisplayList.FindItem(callId);
                 var collection = control.CallDisplayList.FindCollection(callId);
 
-                if (ev.Id() == EventId.CallStateChange)
+                if (ev.Id() == EventId.CALL_STATE)
                 {
                     var callState = (CallStateChange)ev;
                     var code = callState.Code();
@@ -656,7 +655,7 @@ public class CallStateMachine
                     callerInfo.videoActive = callState.VideoActive();
                     var sendingVideo = callState.SendingVideo();
 
-                    if (callState.CallState() == CallDisplayState.Disconnected)
+                    if (callState.CallState() == CallDisplayState.CALL_ENDING)
                     {
                         // On Disconnected the call timer stops at once; the collection timer stops
                         // only when this is its last call.
@@ -669,7 +668,7 @@ public class CallStateMachine
 
                         state = new StateTerminating();
                     }
-                    else if (callState.CallState() == CallDisplayState.Connected)
+                    else if (callState.CallState() == CallDisplayState.ESTABLISHED)
                     {
                         // A notify-refer recorded earlier is applied on the next Connected, so the
                         // new party's name and number appear only after the transfer completes.
@@ -713,7 +712,7 @@ public class CallStateMachine
                             control.LaunchVideo(callerInfo);
                         }
 
-                        control.InformObserverOfStatus(CallDisplayState.Connected, callId, videoActive, sendingVideo);
+                        control.InformObserverOfStatus(CallDisplayState.ESTABLISHED, callId, videoActive, sendingVideo);
                         // Video that is enabled but no longer active closes the local video view
                         // after the state is shown.
                         if (!callerInfo.videoActive && callerInfo.videoEnabled)
@@ -722,20 +721,20 @@ public class CallStateMachine
                             control.CloseVideo(callerInfo);
                         }
                     }
-                    else if (callState.CallState() == CallDisplayState.OnHold)
+                    else if (callState.CallState() == CallDisplayState.LOCALHOLD)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.OnHold, callId);
+                        control.InformObserverOfStatus(CallDisplayState.LOCALHOLD, callId);
 
                         if (!callerInfo.videoActive && callerInfo.videoEnabled)
                         {
                             control.CloseVideo(callerInfo);
                         }
                     }
-                    else if (callState.CallState() == CallDisplayState.Connecting)
+                    else if (callState.CallState() == CallDisplayState.ALERTING)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.Connecting, callId);
+                        control.InformObserverOfStatus(CallDisplayState.ALERTING, callId);
                     }
-                    else if (callState.CallState() == CallDisplayState.CallEnded)
+                    else if (callState.CallState() == CallDisplayState.CALL_ENDED)
                     {
                         control.CallTimerStop(callId);
 
@@ -744,55 +743,55 @@ public class CallStateMachine
                             control.CallCollectionTimerStop(collection);
                         }
 
-                        control.InformObserverOfStatus(CallDisplayState.CallEnded, callId, code, statusText);
+                        control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId, code, statusText);
                         state = new StateCallEnded();
                     }
-                    else if (callState.CallState() == CallDisplayState.Referring)
+                    else if (callState.CallState() == CallDisplayState.REFERRING)
                     {
                         // mReferring is set but not read in this class.
                         mReferring = true;
 
-                        control.InformObserverOfStatus(CallDisplayState.Referring, callId);
+                        control.InformObserverOfStatus(CallDisplayState.REFERRING, callId);
                     }
-                    else if (callState.CallState() == CallDisplayState.Confirmed)
+                    else if (callState.CallState() == CallDisplayState.ACCEPTING)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.Confirmed, callId);
+                        control.InformObserverOfStatus(CallDisplayState.ACCEPTING, callId);
 
                         if (!callerInfo.videoActive && callerInfo.videoEnabled)
                         {
                             control.CloseVideo(callerInfo);
                         }
                     }
-                    else if (callState.CallState() == CallDisplayState.LocalHold)
+                    else if (callState.CallState() == CallDisplayState.LOCALHOLD)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.LocalHold, callId);
+                        control.InformObserverOfStatus(CallDisplayState.LOCALHOLD, callId);
                     }
-                    else if (callState.CallState() == CallDisplayState.Error)
+                    else if (callState.CallState() == CallDisplayState.REJECTING)
                     {
                         // An error is reported, then the call is ended and reported as CallEnded,
                         // so the UI sees both states.
-                        control.InformObserverOfStatus(CallDisplayState.Error, callId);
+                        control.InformObserverOfStatus(CallDisplayState.REJECTING, callId);
                         control.EndEstablishedCall(callId);
-                        control.InformObserverOfStatus(CallDisplayState.CallEnded, callId);
+                        control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                         state = new StateCallEnded();
                     }
-                    else if (callState.CallState() == CallDisplayState.Resuming)
+                    else if (callState.CallState() == CallDisplayState.ESTABLISHED)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.Resuming, callId, code, statusText);
+                        control.InformObserverOfStatus(CallDisplayState.ESTABLISHED, callId, code, statusText);
                     }
                 }
-                else if (ev.Id() == EventId.CallStateChangeAlert)
+                else if (ev.Id() == EventId.CALL_STATE_ALERT)
                 {
                     var state2 = (CallStateChangeAlert)ev;
                     // A notify-refer only records the transfer target; nothing changes on screen
                     // until Connected.
-                    if (state2.CallState() == CallDisplayState.NotifyRefer)
+                    if (state2.CallState() == CallDisplayState.REFER_PROGRESSING)
                     {
                         posstransfer = true;
                         display = state2.DisplayName();
                         called = state2.CalledParty();
                     }
-                    else if (state2.CallState() == CallDisplayState.CallerIdUpdated)
+                    else if (state2.CallState() == CallDisplayState.ESTABLISHED)
                     {
                         // These locals hide the fields of the same name, so a caller ID update
                         // never changes a pending transfer.
@@ -810,37 +809,37 @@ public class CallStateMachine
 
                         callerInfo.dialledNumber = called;
 
-                        control.InformObserverOfStatus(CallDisplayState.Connected, callId);
+                        control.InformObserverOfStatus(CallDisplayState.ESTABLISHED, callId);
                     }
                 }
-                else if (ev.Id() == EventId.TransferCall)
+                else if (ev.Id() == EventId.TRANSFER_CALL)
                 {
                     var transfer = (TransferCall)ev;
                     control.Refer(transfer.DestinationAddress(), callId, transfer.AttendedTransfer(), transfer.AlternateId());
                 }
-                else if (ev.Id() == EventId.TargetRefresh)
+                else if (ev.Id() == EventId.TARGET_REFRESH)
                 {
                     // Target refresh
                     control.TargetRefreshCall(callId);
                 }
-                else if (ev.Id() == EventId.StartVideoRender)
+                else if (ev.Id() == EventId.START_VIDEO_RENDER)
                 {
                     var startRenderEvent = (StartVideoRender)ev;
                     control.StartVideoRender(callId, startRenderEvent._info);
                 }
-                else if (ev.Id() == EventId.RestartLocalVideoRender)
+                else if (ev.Id() == EventId.RESTART_LOCAL_VIDEO_RENDER)
                 {
                     var restartRenderEvent = (RestartLocalVideoRender)ev;
                     control.RestartLocalVideoRender(callId, restartRenderEvent._info);
                 }
-                else if (ev.Id() == EventId.RequestHold)
+                else if (ev.Id() == EventId.HOLD)
                 {
                     control.Hold(callId);
                     // Recording pauses on hold; false keeps it marked for resuming, which
                     // RemoveHold does when recording is still set.
                     control.StopCallRecording(callId, false);
                 }
-                else if (ev.Id() == EventId.CallerIdChanged)
+                else if (ev.Id() == EventId.INCOMING_CALLERID)
                 {
                     var callerEvent = (CallerIdUpdateEvent)ev;
                     var displayName = callerEvent.DisplayName();
@@ -851,9 +850,9 @@ public class CallStateMachine
                     callerInfo = control.CallDisplayList.FindItem(callId);
                     callerInfo.calledPartyString = displayName;
 
-                    control.InformObserverOfStatus(CallDisplayState.Connected, callId);
+                    control.InformObserverOfStatus(CallDisplayState.ESTABLISHED, callId);
                 }
-                else if (ev.Id() == EventId.RemoveHold)
+                else if (ev.Id() == EventId.UNHOLD)
                 {
                     control.UnHold(callId);
 
@@ -863,68 +862,68 @@ public class CallStateMachine
                         control.StartCallRecording(callId);
                     }
                 }
-                else if (ev.Id() == EventId.RequestMute)
+                else if (ev.Id() == EventId.MUTE)
                 {
                     control.MuteCall(true, callId);
                 }
-                else if (ev.Id() == EventId.AddVideo)
+                else if (ev.Id() == EventId.ADD_VIDEO)
                 {
                     control.AddVideo(callId);
                 }
-                else if (ev.Id() == EventId.RemoveVideo)
+                else if (ev.Id() == EventId.REMOVE_VIDEO)
                 {
                     control.RemoveVideo(callId);
                 }
-                else if (ev.Id() == EventId.SendVideo)
+                else if (ev.Id() == EventId.SEND_VIDEO)
                 {
                     var videoEvent = (SendVideoEvent)ev;
                     var enabled = videoEvent.SendingVideo();
                     control.SendVideoForCall(enabled, callId);
                 }
-                else if (ev.Id() == EventId.SetBackCamera)
+                else if (ev.Id() == EventId.TOGGLE_CAMERA)
                 {
                     control.SetEngineBackCamera();
                 }
-                else if (ev.Id() == EventId.RemoveMute)
+                else if (ev.Id() == EventId.UNMUTE)
                 {
                     control.MuteCall(false, callId);
                 }
-                else if (ev.Id() == EventId.SendDTMFToCall)
+                else if (ev.Id() == EventId.DTMF_DIGIT)
                 {
                     var dtmfEvent = (DTMFDigit)ev;
                     var digit = dtmfEvent.Digit();
                     control.SendInCallDTMF(callId, digit);
                 }
-                else if (ev.Id() == EventId.StopSendDTMFToCall)
+                else if (ev.Id() == EventId.DTMF_STOP)
                 {
                     control.StopDtmfChar(callId);
                 }
-                else if (ev.Id() == EventId.MergeCalls)
+                else if (ev.Id() == EventId.MERGE_CALL)
                 {
                     control.MergeCalls(callId);
                 }
-                else if (ev.Id() == EventId.SplitCalls)
+                else if (ev.Id() == EventId.SPLIT_CALL)
                 {
                     control.SplitCalls(callId);
                 }
-                else if (ev.Id() == EventId.Disconnect)
+                else if (ev.Id() == EventId.END_CALL)
                 {
                     control.EndEstablishedCall(callId);
-                    control.InformObserverOfStatus(CallDisplayState.CallEnded, callId);
+                    control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                     state = new StateCallEnded();
                 }
-                else if (ev.Id() == EventId.EndSendDTMFToCall)
+                else if (ev.Id() == EventId.DTMF_INFO)
                 {
                     control.ProcessDtmfInfoResponse(callId);
                 }
-                else if (ev.Id() == EventId.Shutdown)
+                else if (ev.Id() == EventId.SHUTDOWN)
                 {
                     state = new StateCallShutdown();
                 }
             }
             catch (Exception ex)
             {
-                control.InformObserverOfStatus(CallDisplayState.CallEnded, callId);
+                control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                 state = new StateCallEnded();
             }
 
@@ -962,31 +961,31 @@ public class CallStateMachine
             {
                 var callerInfo = control.CallDisplayList.FindItem(callId);
 
-                if (ev.Id() == EventId.CallStateChange)
+                if (ev.Id() == EventId.CALL_STATE)
                 {
                     var stateChange = (CallStateChange)ev;
                     var callState = stateChange.CallState();
 
-                    if (callState == CallDisplayState.CallEnded)
+                    if (callState == CallDisplayState.CALL_ENDED)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.CallEnded, callId);
+                        control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                         state = new StateCallEnded();
                     }
                 }
-                else if (ev.Id() == EventId.Disconnect)
+                else if (ev.Id() == EventId.END_CALL)
                 {
                     control.EndCall(callId);
-                    control.InformObserverOfStatus(CallDisplayState.CallEnded, callId);
+                    control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                     state = new StateCallEnded();
                 }
-                else if (ev.Id() == EventId.Shutdown)
+                else if (ev.Id() == EventId.SHUTDOWN)
                 {
                     state = new StateCallShutdown();
                 }
             }
             catch (Exception ex)
             {
-                control.InformObserverOfStatus(CallDisplayState.CallEnded, callId);
+                control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                 state = new StateCallEnded();
             }
 
@@ -1005,7 +1004,7 @@ public class CallStateMachine
             ICallBase? nextState = null;
             // CallEnded is reported again here, so observers may see it twice when the previous
             // state already sent it.
-            control.InformObserverOfStatus(CallDisplayState.CallEnded, callId);
+            control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
 
             try
             {
@@ -1020,7 +1019,7 @@ public class CallStateMachine
                 var callerInfo = control.CallDisplayList.FindItem(callId);
                 if (callerInfo.Connection != null)
                 {
-                    control.CallManager.SetDisconnected(callerInfo, DisconnectReason.RemoteEnded);
+                    control.CallManager.SetDisconnected(callerInfo, DisconnectReason.Remote);
                 }
 
                 var collection = control.CallDisplayList.FindCollection(callId);
@@ -1135,7 +1134,7 @@ public class CallStateMachine
         {
             ICallBase state;
 
-            if (ev.Id() == EventId.Shutdown)
+            if (ev.Id() == EventId.SHUTDOWN)
             {
                 state = new StateCallShutdown();
             }

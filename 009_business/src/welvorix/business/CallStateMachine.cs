@@ -11,7 +11,7 @@ using Parse.Infrastructure.Data;
 using System.Collections.Generic;
 using Prism.Navigation;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services.interfaces;
 
 public class CallStateMachine
@@ -49,7 +49,7 @@ public class CallStateMachine
                     throw new Exception("Make call failed");
                 newState = new StateTrying();
             }
-            else if (ev.Id() == EventId.REFER_EVENT) // blind xfer call
+            else if (ev.Id() == EventId.REFER_CALL) // blind xfer call
             {
                 var info = control.CallDisplayList.FindItem(callId);
                 var i = ((welvorix.core.Events.ReferEvent)ev);
@@ -62,7 +62,7 @@ public class CallStateMachine
                 info.dialledNumber = riu;
                 newState = new StateTrying();
             }
-            else if (ev.Id() == EventId.OUTGOING_2CALL_BY_REFER) // attended xfer call
+            else if (ev.Id() == EventId.OUTGOING_2ND_CALL_BY_REFER) // attended xfer call
             {
                 control.MakeOutgoingSecondCallByRefer(((welvorix.core.Events.OutgoingSecondCallByReferEvent)ev).GetReferInfo(), callId);
                 newState = new StateTrying();
@@ -111,7 +111,7 @@ public class CallStateMachine
                     info.state = CallDisplayState.RINGING;
                     info.accountName = an;
                     info.username = un;
-                    info.callDirection = CallType.CALL_IN;
+                    info.callDirection = CallType.INCOMING;
                     info.sipAddress = rai;
                     info.profileId = ((welvorix.core.Events.IncomingCallEvent)ev).ProfileId();
                     info.endCallState = "";
@@ -209,10 +209,10 @@ public class CallStateMachine
                 // StateMachineList entry is cleaned up.
                 if (info == null)
                 {
-                    if (ev.Id() == EventId.CALL_STATE_CHANGE)
+                    if (ev.Id() == EventId.CALL_STATE)
                     {
                         var cs = (welvorix.core.Events.CallStateChange)ev;
-                        if (cs.CallState() == CallDisplayState.CALL_ENDED || cs.CallState() == CallDisplayState.TERMINATING || cs.CallState() == CallDisplayState.FAILED)
+                        if (cs.CallState() == CallDisplayState.CALL_ENDED || cs.CallState() == CallDisplayState.CALL_ENDING || cs.CallState() == CallDisplayState.REJECTING)
                         {
                             control.StopRinging();
                             control.CancelNotifications();
@@ -231,13 +231,13 @@ public class CallStateMachine
                     return newState;
                 }
 
-                if (ev.Id() == EventId.CALL_STATE_CHANGE)
+                if (ev.Id() == EventId.CALL_STATE)
                 {
                     var cs = (welvorix.core.Events.CallStateChange)ev;
                     var vid = cs.VideoActive();
                     var sven = cs.SendingVideo();
 
-                    if (cs.CallState() == CallDisplayState.INCOMING)
+                    if (cs.CallState() == CallDisplayState.INCOMINGCALL)
                     {
                         control.NativeLogger.LogInfo((string)$"CSM RINGING: callId={callId} inBackground={control.GetInBackground()}");
 
@@ -337,11 +337,11 @@ public class CallStateMachine
                         }
 
                     }
-                    else if (cs.CallState() == CallDisplayState.REDIRECT)
+                    else if (cs.CallState() == CallDisplayState.FORWARDING)
                     {
                         // A redirected incoming call is recorded as forwarded, with the redirect
                         // time as its start, and then ends.
-                        info.callDirection = CallType.CALL_FORWARD;
+                        info.callDirection = CallType.FORWARDED;
                         info.startDate = DateTime.Now;
                         info.forwarded = true;
 
@@ -349,14 +349,14 @@ public class CallStateMachine
                         newState = new StateCallEnded();
 
                     }
-                    else if (cs.CallState() == CallDisplayState.CONNECTING)
+                    else if (cs.CallState() == CallDisplayState.ACCEPTING)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.CONNECTING, callId);
+                        control.InformObserverOfStatus(CallDisplayState.ACCEPTING, callId);
                         newState = new StateEstablished();
                     }
-                    else if (cs.CallState() == CallDisplayState.CALL_RINGING)
+                    else if (cs.CallState() == CallDisplayState.ALERTING)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.CALL_RINGING, callId);
+                        control.InformObserverOfStatus(CallDisplayState.ALERTING, callId);
                         newState = new StateEstablished();
                     }
                     else if (cs.CallState() == CallDisplayState.ESTABLISHED)
@@ -385,11 +385,11 @@ public class CallStateMachine
 
                         newState = new StateEstablished();
                     }
-                    else if (cs.CallState() == CallDisplayState.TERMINATING)
+                    else if (cs.CallState() == CallDisplayState.CALL_ENDING)
                     {
                         newState = new StateTerminating();
                     }
-                    else if (cs.CallState() == CallDisplayState.CALL_ENDED || cs.CallState() == CallDisplayState.FAILED)
+                    else if (cs.CallState() == CallDisplayState.CALL_ENDED || cs.CallState() == CallDisplayState.REJECTING)
                     {
                         if (cc != null)
                             cc.State = CallDisplayState.CALL_ENDED;
@@ -479,7 +479,7 @@ public class CallStateMachine
                     {
                         if (info.Connection != null || OperatingSystem.IsIOS())
                         {
-                            control.CallManager.SetDisconnected(info, DisconnectReason.Local);
+                            control.CallManager.SetDisconnected(info, DisconnectReason.Rejected);
                         }
                     }
 
@@ -495,7 +495,7 @@ public class CallStateMachine
                     {
                         if (info.Connection != null || OperatingSystem.IsIOS())
                         {
-                            control.CallManager.SetDisconnected(info, DisconnectReason.Failed);
+                            control.CallManager.SetDisconnected(info, DisconnectReason.Cancelled);
                         }
                     }
 
@@ -511,7 +511,7 @@ public class CallStateMachine
                     {
                         if (info.Connection != null || OperatingSystem.IsIOS())
                         {
-                            control.CallManager.SetDisconnected(info, DisconnectReason.Failed);
+                            control.CallManager.SetDisconnected(info, DisconnectReason.Cancelled);
                         }
                     }
                     newState = new StateCallShutdown();
@@ -526,7 +526,7 @@ public class CallStateMachine
                 if (info != null && info.Connection != null)
                 {
                     var callkit = Prism.Ioc.ContainerLocator.Container.Resolve<ICallKit>();
-                    callkit.SetDisconnected(info, DisconnectReason.Failed);
+                    callkit.SetDisconnected(info, DisconnectReason.Cancelled);
                 }
                 newState = new StateCallEnded();
 
@@ -588,7 +588,7 @@ public class CallStateMachine
                         }
                     }
                 }
-                else if (ev.Id() == EventId.CALL_STATE_CHANGE)
+                else if (ev.Id() == EventId.CALL_STATE)
                 {
                     var csc = (welvorix.core.Events.CallStateChange)ev;
 
@@ -600,21 +600,21 @@ public class CallStateMachine
                         control.InformObserverOfStatus(CallDisplayState.ESTABLISHED, callId);
                         newState = new StateEstablished();
                     }
-                    else if (csc.CallState() == CallDisplayState.CALL_RINGING)
+                    else if (csc.CallState() == CallDisplayState.ALERTING)
                     {
                         // Ringing and connecting already use the Established state, so later
                         // in-call events are handled there.
                         newState = new StateEstablished();
-                        control.InformObserverOfStatus(CallDisplayState.CALL_RINGING, callId);
+                        control.InformObserverOfStatus(CallDisplayState.ALERTING, callId);
                     }
-                    else if (csc.CallState() == CallDisplayState.CONNECTING)
+                    else if (csc.CallState() == CallDisplayState.ACCEPTING)
                     {
                         newState = new StateEstablished();
-                        control.InformObserverOfStatus(CallDisplayState.CONNECTING, callId);
+                        control.InformObserverOfStatus(CallDisplayState.ACCEPTING, callId);
                     }
-                    else if (csc.CallState() == CallDisplayState.TERMINATING)
+                    else if (csc.CallState() == CallDisplayState.CALL_ENDING)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.TERMINATING, callId, code, text);
+                        control.InformObserverOfStatus(CallDisplayState.CALL_ENDING, callId, code, text);
                         newState = new StateTerminating();
                     }
                     else if (csc.CallState() == CallDisplayState.CALL_ENDED)
@@ -778,7 +778,7 @@ public class CallStateMachine
                     return null;
                 }
 
-                if (ev.Id() == EventId.CALL_STATE_CHANGE)
+                if (ev.Id() == EventId.CALL_STATE)
                 {
                     var csc = (welvorix.core.Events.CallStateChange)ev;
 
@@ -791,7 +791,7 @@ public class CallStateMachine
                     info.videoActive = csc.VideoActive();
                     bool sven = csc.SendingVideo();
 
-                    if (csc.CallState() == CallDisplayState.TERMINATING)
+                    if (csc.CallState() == CallDisplayState.CALL_ENDING)
                     {
                         control.CallTimerStop(callId);
                         // The collection timer stops only when this is the collection's last call;
@@ -870,17 +870,17 @@ public class CallStateMachine
                         }
                     }
 
-                    else if (csc.CallState() == CallDisplayState.ON_HOLD)
+                    else if (csc.CallState() == CallDisplayState.LOCALHOLD)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.ON_HOLD, callId);
+                        control.InformObserverOfStatus(CallDisplayState.LOCALHOLD, callId);
                         if (info.videoActive == false && info.videoEnabled == true)
                         {
                             control.CloseVideo(info);
                         }
                     }
-                    else if (csc.CallState() == CallDisplayState.CALL_RINGING)
+                    else if (csc.CallState() == CallDisplayState.ALERTING)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.CALL_RINGING, callId);
+                        control.InformObserverOfStatus(CallDisplayState.ALERTING, callId);
                     }
                     else if (csc.CallState() == CallDisplayState.CALL_ENDED)
                     {
@@ -903,23 +903,23 @@ public class CallStateMachine
                         newState = new StateCallEnded();
                     }
 
-                    else if (csc.CallState() == CallDisplayState.UAS_HOLD)
+                    else if (csc.CallState() == CallDisplayState.REMOTEHOLD)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.UAS_HOLD, callId);
+                        control.InformObserverOfStatus(CallDisplayState.REMOTEHOLD, callId);
                     }
 
-                    else if (csc.CallState() == CallDisplayState.CONNECTING)
+                    else if (csc.CallState() == CallDisplayState.ACCEPTING)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.CONNECTING, callId);
+                        control.InformObserverOfStatus(CallDisplayState.ACCEPTING, callId);
                         if (info.videoActive == false && info.videoEnabled == true)
                         {
                             control.CloseVideo(info);
                         }
                     }
 
-                    else if (csc.CallState() == CallDisplayState.TRANSFER_FAILED)
+                    else if (csc.CallState() == CallDisplayState.REFER_FAILED)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.TRANSFER_FAILED, callId);
+                        control.InformObserverOfStatus(CallDisplayState.REFER_FAILED, callId);
                     }
 
                     else if (csc.CallState() == CallDisplayState.REFERRED)
@@ -933,9 +933,9 @@ public class CallStateMachine
                         control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                         newState = new StateCallEnded();
                     }
-                    else if (csc.CallState() == CallDisplayState.TRANSFERRED)
+                    else if (csc.CallState() == CallDisplayState.REFERRING)
                     {
-                        control.InformObserverOfStatus(CallDisplayState.TRANSFERRED, callId, code, text);
+                        control.InformObserverOfStatus(CallDisplayState.REFERRING, callId, code, text);
                     }
                 }
                 else if (ev.Id() == EventId.CALL_STATE_ALERT) // deprecated since 2.20
@@ -944,13 +944,13 @@ public class CallStateMachine
 
                     // UAC_HOLD is kept as a sign of a possible transfer; the name and number wait
                     // for the next ESTABLISHED.
-                    if (cca.CallState() == CallDisplayState.UAC_HOLD)
+                    if (cca.CallState() == CallDisplayState.LOCALHOLD)
                     {
                         posstransfer = true;
                         display = cca.DisplayName();
                         called = cca.CalledParty();
                     }
-                    else if (cca.CallState() == CallDisplayState.RETRIEVED)
+                    else if (cca.CallState() == CallDisplayState.ESTABLISHED)
                     {
                         // disp + callee could become something different - as per above.  but presenting not currently propagated through this path
                         var dispr = cca.DisplayName();
@@ -976,11 +976,11 @@ public class CallStateMachine
                     control.NativeLogger?.LogInfo($"[DEBUG-HANGUP] StateEstablished TERMINATE_CONNECTIONS callId={callId}");
                     control.TerminateConnections();
                 }
-                else if (ev.Id() == EventId.TARGET_REFRESH_CALL)
+                else if (ev.Id() == EventId.TARGET_REFRESH)
                 {
                     control.TargetRefreshCall(callId);
                 }
-                else if (ev.Id() == EventId.PUSH_SUCCESS_CONNECT)
+                else if (ev.Id() == EventId.PUSH_CONNECT)
                 {
                     int profid = ((welvorix.core.Events.PushSuccessConnectEvent)ev).ProfId();
                     string callid = ((welvorix.core.Events.PushSuccessConnectEvent)ev).CallIdStr();
@@ -998,12 +998,12 @@ public class CallStateMachine
 
                     control.RestartLocalVideoRender(callId, sv._info);
                 }
-                else if (ev.Id() == EventId.HOLD_CALL)
+                else if (ev.Id() == EventId.HOLD)
                 {
                     control.Hold(callId);
                     control.StopCallRecording(callId, false);
                 }
-                else if (ev.Id() == EventId.CALLERID_UPDATE)
+                else if (ev.Id() == EventId.INCOMING_CALLERID)
                 {
                     var displaynameau = ((welvorix.core.Events.CallerIdUpdateEvent)ev).DisplayName();
                     var raiau = ((welvorix.core.Events.CallerIdUpdateEvent)ev).RemoteAor();
@@ -1016,7 +1016,7 @@ public class CallStateMachine
                     info.calledPartyString = displaynameau;
                     control.InformObserverOfStatus(CallDisplayState.ESTABLISHED, callId);
                 }
-                else if (ev.Id() == EventId.UNHOLD_CALL)
+                else if (ev.Id() == EventId.UNHOLD)
                 {
                     control.UnHold(callId);
                     // Recording resumes after unhold only if the call was marked as recording;
@@ -1026,7 +1026,7 @@ public class CallStateMachine
                         control.StartCallRecording(callId);
                     }
                 }
-                else if (ev.Id() == EventId.MUTE_CALL)
+                else if (ev.Id() == EventId.MUTE)
                 {
                     control.MuteCall(true, callId);
                 }
@@ -1038,16 +1038,16 @@ public class CallStateMachine
                 {
                     control.RemoveVideo(callId);
                 }
-                else if (ev.Id() == EventId.SEND_VIDEO_CMD)
+                else if (ev.Id() == EventId.SEND_VIDEO)
                 {
                     var vidret = ((welvorix.core.Events.SendVideoEvent)ev).SendingVideo();
                     control.SendVideoForCall(vidret, callId);
                 }
-                else if (ev.Id() == EventId.REVERSE_CAMERA)
+                else if (ev.Id() == EventId.TOGGLE_CAMERA)
                 {
                     control.SetEngineBackCamera();
                 }
-                else if (ev.Id() == EventId.CALL_UNMUTE)
+                else if (ev.Id() == EventId.UNMUTE)
                 {
                     control.MuteCall(false, callId);
                 }
@@ -1057,15 +1057,15 @@ public class CallStateMachine
                     int r = ti.Digit();
                     control.SendInCallDTMF(callId, r);
                 }
-                else if (ev.Id() == EventId.STOP_DTMF_CHAR)
+                else if (ev.Id() == EventId.DTMF_STOP)
                 {
                     control.StopDtmfChar(callId);
                 }
-                else if (ev.Id() == EventId.MERGE_CALLS)
+                else if (ev.Id() == EventId.MERGE_CALL)
                 {
                     control.MergeCalls(callId);
                 }
-                else if (ev.Id() == EventId.SPLIT_CALLS)
+                else if (ev.Id() == EventId.SPLIT_CALL)
                 {
                     control.SplitCalls(callId);
                 }
@@ -1080,14 +1080,14 @@ public class CallStateMachine
                     {
                         if (info.Connection != null || OperatingSystem.IsIOS())
                         {
-                            control.CallManager.SetDisconnected(info, DisconnectReason.Failed);
+                            control.CallManager.SetDisconnected(info, DisconnectReason.Cancelled);
                         }
                     }
                     control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
 
                     newState = new StateCallEnded();
                 }
-                else if (ev.Id() == EventId.DTMF_INFO_RESPONSE)
+                else if (ev.Id() == EventId.DTMF_INFO)
                 {
                     control.ProcessDtmfInfoResponse(callId);
                 }
@@ -1143,7 +1143,7 @@ public class CallStateMachine
             try
             {
                 var info = control.CallDisplayList.FindItem(callId);
-                if (ev.Id() == EventId.CALL_STATE_CHANGE)
+                if (ev.Id() == EventId.CALL_STATE)
                 {
                     if (((welvorix.core.Events.CallStateChange)ev).CallState() == CallDisplayState.CALL_ENDED)
                     {
@@ -1166,7 +1166,7 @@ public class CallStateMachine
                     // callkit: reset
                     if (OperatingSystem.IsIOS())
                     {
-                        control.CallManager.SetDisconnected(info, DisconnectReason.Failed);
+                        control.CallManager.SetDisconnected(info, DisconnectReason.Cancelled);
                     }
                     control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                     newState = new StateCallEnded();
@@ -1227,7 +1227,7 @@ public class CallStateMachine
                 {
                     if (info.Connection != null || OperatingSystem.IsIOS())
                     {
-                        control.CallManager.SetDisconnected(info, DisconnectReason.Failed);
+                        control.CallManager.SetDisconnected(info, DisconnectReason.Cancelled);
                     }
                 }
 

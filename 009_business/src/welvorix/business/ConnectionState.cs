@@ -1,7 +1,7 @@
 using System;
 using Prism.Events;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services.interfaces;
 using System.Web;
 using Microsoft.Extensions.Logging;
@@ -56,7 +56,7 @@ namespace welvorix.business
 								control.PushUnregister();
 								control.SyncPushProfiles();
 								control.ResolvePushServer();
-								control.InformObserverOfStatus(RegistrationDisplayState.STATUS_NOT_CONNECTED,0); // Backend ready, send initial status
+								control.InformObserverOfStatus(RegistrationDisplayState.NETWORK_UNAVAILABLE,0); // Backend ready, send initial status
 							}
 						
 							state = new StateNotConnected();
@@ -74,13 +74,13 @@ namespace welvorix.business
 
 							// Re-emit immediately (don't wait for registration)
 							// Backend isn't ready yet, but this ensures frontend gets it
-							control.InformObserverOfStatus(RegistrationDisplayState.STATUS_NOT_CONNECTED,0);
+							control.InformObserverOfStatus(RegistrationDisplayState.NETWORK_UNAVAILABLE,0);
 
 							// Start registration process
 							state = new StateNotConnected(true, profId, callId, puship);
 							break;
 						
-						case EventId.SHUTDOWN_TIMER:
+						case EventId.TIMER_EVENT:
 							// The event is marked as not to be processed as a task while the timer
 							// is started from it.
 							ev.SetProcessTask(false);
@@ -94,14 +94,14 @@ namespace welvorix.business
 							control.PushRegister();
 							break;
 
-						case EventId.PUSH_PROF_REGISTER:
+						case EventId.PUSH_PROFILE_REGISTER:
 						{
 							PushProfileRegisterEvent pe = (PushProfileRegisterEvent)ev;
 							control.PushProfileRegister(pe.Profile(), false);
 							break;
 						}
 
-						case EventId.TXTMESSAGE:
+						case EventId.TEXT_MESSAGE:
 						{
 							TextMessageEvent te = (TextMessageEvent)ev;
 							break;
@@ -113,7 +113,7 @@ namespace welvorix.business
 							break;
 						// A network change in any state only sends the exit event; re-registration
 						// follows from the events it produces.
-						case EventId.NETWORK_MODIFIED:
+						case EventId.EXIT:
 							control.SendExitEvent();
 							break;
 					}
@@ -148,7 +148,7 @@ namespace welvorix.business
 			{
 				IBase state = null;
 				try {
-					control.InformObserverOfStatus(RegistrationDisplayState.STATUS_NOT_CONNECTED,0);
+					control.InformObserverOfStatus(RegistrationDisplayState.NETWORK_UNAVAILABLE,0);
 					// With no network nothing is sent and the state waits for a later
 					// NETWORK_CONNECTED event.
 					bool networkAvailable = control.NetworkConnectivity.IsNetworkAvailable();
@@ -221,7 +221,7 @@ namespace welvorix.business
 							string puship = ((PushAppStartEvent)ev).PushIp();
 						
 							// Re-emit status (picked up by frontend listeners)
-							control.InformObserverOfStatus(RegistrationDisplayState.STATUS_NOT_CONNECTED,0);
+							control.InformObserverOfStatus(RegistrationDisplayState.NETWORK_UNAVAILABLE,0);
 						
 							push_ = true; // Mark that we should use push mode
 						
@@ -234,7 +234,7 @@ namespace welvorix.business
 							control.StartPushExpiryTimer((PushExpiryEvent)ev);
 							break;
 					
-						case EventId.SHUTDOWN_TIMER:
+						case EventId.TIMER_EVENT:
 							ev.SetProcessTask(false);
 							control.StartShutdownTimer((TimerEvent)ev);
 							break;
@@ -243,14 +243,14 @@ namespace welvorix.business
 							control.PushRegister();
 							break;
 
-						case EventId.PUSH_PROF_REGISTER:
+						case EventId.PUSH_PROFILE_REGISTER:
 						{
 							PushProfileRegisterEvent pe = (PushProfileRegisterEvent)ev;
 							control.PushProfileRegister(pe.Profile(), false);
 							break;
 						}
 
-						case EventId.TXTMESSAGE:
+						case EventId.TEXT_MESSAGE:
 						{
 							TextMessageEvent te = (TextMessageEvent)ev;
 							break;
@@ -260,7 +260,7 @@ namespace welvorix.business
 							control.DestroyUserAgent();
 							state = new StateConnectionIdle();
 							break;
-						case EventId.NETWORK_MODIFIED:
+						case EventId.EXIT:
 							control.SendExitEvent();
 							break;
 					}
@@ -348,7 +348,7 @@ private int profile_;
 						break;
 					}
 
-					case EventId.NETWORK_DISCONNECT:
+					case EventId.NETWORK_UNAVAIL:
 					{
 						// Shutdown is queued before AppStart so the restart is handled after the
 						// stop; StateConnectionNetworkShutdown only acts on SHUTDOWN.
@@ -388,7 +388,7 @@ private int profile_;
 						control.SendPushConnectMessage(profId, callId, puship, null);
 						break;
 
-					case EventId.SHUTDOWN_TIMER:
+					case EventId.TIMER_EVENT:
 						ev.SetProcessTask(false);
 						control.StartShutdownTimer((TimerEvent)ev);
 						break;
@@ -415,7 +415,7 @@ private int profile_;
 						}
 						break;
 
-					case EventId.PUSH_PROF_REGISTER:
+					case EventId.PUSH_PROFILE_REGISTER:
 					{
 						if (OperatingSystem.IsAndroid() || OperatingSystem.IsIOS()) {
 							PushProfileRegisterEvent pe = (PushProfileRegisterEvent)ev;
@@ -424,7 +424,7 @@ private int profile_;
 						break;
 					}
 
-					case EventId.TXTMESSAGE:
+					case EventId.TEXT_MESSAGE:
 					{
 						TextMessageEvent te = (TextMessageEvent)ev;
 						break;
@@ -452,18 +452,18 @@ private int profile_;
 					}
 
 			// Note that ADD_TRANSPORT removes transports and REMOVE_TRANSPORT adds them.
-			case EventId.ADD_TRANSPORT:
+			case EventId.ADD_TRANSPORTS:
 				control.RemoveTransports();
 				break;
-			case EventId.REMOVE_TRANSPORT:
+			case EventId.REMOVE_TRANSPORTS:
 				control.AddTransports();
 				break;
 
-			case EventId.NETWORK_MODIFIED:
+			case EventId.EXIT:
 				control.SendExitEvent();
 				break;
 
-			case EventId.MOVE_TO_BACKGROUND:
+			case EventId.BACKGROUND_EVENT:
 				state = new StateBackground();
 				break;
 				}
@@ -515,11 +515,11 @@ private int profile_;
 						control.SendPushConnectMessage(profId,callId,puship,null);
 						break;
 
-					case EventId.SHUTDOWN_TIMER:
+					case EventId.TIMER_EVENT:
 						ev.SetProcessTask(false);
 						control.StartShutdownTimer((TimerEvent)ev);
 						break;
-					case EventId.PUSH_PROF_REGISTER:
+					case EventId.PUSH_PROFILE_REGISTER:
 					{
 						if (OperatingSystem.IsAndroid() || OperatingSystem.IsIOS()) {
 							PushProfileRegisterEvent pe = (PushProfileRegisterEvent)ev;

@@ -5,7 +5,6 @@ using WelvoRix.Core;
 
 using Prism.Events;
 using Prism.Ioc;
-using welvorix.services.interfaces;
 
 namespace WelvoRix.Business
 {
@@ -144,7 +143,7 @@ namespace WelvoRix.Business
 
                 if (info != null)
                 {
-                    if (info.state != RegistrationDisplayState.CONNECTED)
+                    if (info.state != RegistrationDisplayState.REGISTERED)
                     {
                         string message = _errorResource.GetString("AccountInactiveError");
                         _ea.GetEvent<ShowBasicErrorMessageEvent>().Publish(message);
@@ -231,7 +230,7 @@ namespace WelvoRix.Business
                 info2.accountName = profile.AccountName;
                 info2.useThisProfile = false;
                 info2.username = profile.Username;
-                info2.state = CallDisplayState.STATE_DIALLING;
+                info2.state = CallDisplayState.CALLING;
                 info2.stateString = _stringresource.GetString("Calling");
                 info2.endCallState = _stringresource.GetString("cancelled");
                 info2.startDate = DateTime.Now;

@@ -6,7 +6,7 @@ using Prism.Events;
 using Prism.Ioc;
 using Microsoft.Extensions.Logging;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services.interfaces;
 
 namespace welvorix.business
@@ -200,14 +200,14 @@ namespace welvorix.business
         cid.callId.Add(callId); 
 
         cid.contactId = contactId;
-        cid.callDirection = CallType.OUTBOUND_CALL;
+        cid.callDirection = CallType.OUTGOING;
 
-				cid.profileId = pf?.ProfileId ?? Guid.Empty;
+				cid.profileId = pf?.ProfileId ?? 0;
 				cid.accountName = pf?.AccountName;
 				cid.useThisProfile = false;
 				cid.username = pf?.Username;
 
-        cid.state = CallDisplayState.OUTGOING_CALL_PROGRESS;
+        cid.state = CallDisplayState.CALLING;
         cid.stateString = _stringresource.GetString("Calling") ?? "Calling";
       	cid.endCallState = _stringresource.GetString("cancelled") ?? "cancelled";
 

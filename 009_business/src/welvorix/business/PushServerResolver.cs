@@ -48,7 +48,8 @@ public static class PushServerResolver
         var previous = prefs.resolvedpush ?? string.Empty;
         try
         {
-            const string listUrl = "https://functions.example/api/v1/web/discovery/servers-prod";
+            // The setting WELVORIX_PUSH_DISCOVERY_URL points the discovery request elsewhere (runs and tests here).
+            string listUrl = Environment.GetEnvironmentVariable("WELVORIX_PUSH_DISCOVERY_URL") ?? "https://functions.example/api/v1/web/discovery/servers-prod";
             const string fallbackDomain = "eupush.pushservice.example";
 
             Console.WriteLine($"PushServerResolver: fetching server list from {listUrl}");

@@ -4,8 +4,7 @@ using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Threading;
 using WelvoRix.Core;
-using WelvoRix.Core.Events;
-using welvorix.core;
+using static WelvoRix.Core.Events;
 
 namespace WelvoRix.Business;
 
@@ -39,8 +38,8 @@ public class RSM
             {
                 switch (ev.Id())
                 {
-                    case EventId.RegisterStatusSignal:
-                        if (control.CurrentSipStackState() == SipStackState.VersionOk)
+                    case EventId.REG_INIT:
+                        if (control.CurrentSipStackState() == SipStackState.SIP_STACK_RUNNING)
                             s = new StateUnregistered();
                         break;
                 }
@@ -68,13 +67,13 @@ public class RSM
                 // that. The overlay icon is then never updated.
                 if (!control.DetermineRegistration(p))
                 {
-                    control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.NotRegistered;
-                    control.InformObserverOfStatus(RegistrationDisplayState.NotRegistered, p);
+                    control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.NOT_REGISTERED;
+                    control.InformObserverOfStatus(RegistrationDisplayState.NOT_REGISTERED, p);
                 }
                 else
                 {
-                    control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.StandBy;
-                    control.InformObserverOfStatus(RegistrationDisplayState.StandBy, p);
+                    control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.REGISTERING;
+                    control.InformObserverOfStatus(RegistrationDisplayState.REGISTERING, p);
                 }
                 
                 // update our taskbar icon
@@ -89,7 +88,7 @@ public class RSM
                         IntPtr platformHandle = desktop.MainWindow.TryGetPlatformHandle().Handle;
                         // The overlay is NotRegistered even when StandBy was just shown, because
                         // standby still has no live registration.
-                        control.SetOverlayIcon(platformHandle, OverlayIconType.NotRegistered, null);
+                        control.SetOverlayIcon(platformHandle, OverlayIconType.kOIT_Regamber, null);
                     }
                 }
             }
@@ -111,41 +110,41 @@ public class RSM
             
             try
             {
-                if (ev.Id() == EventId.SigAppBackground)
+                if (ev.Id() == EventId.BACKGROUND_UNREGISTER)
                     s = new StateBackgroundUnregistered();
-                else if (ev.Id() == EventId.SigRegisterStatusCancelled)
+                else if (ev.Id() == EventId.UNREGISTER)
                     s = new StateUnregistering();
-                else if (ev.Id() == EventId.RegisterStatusSignal)
+                else if (ev.Id() == EventId.REG_INIT)
                 {
                     // A repeated power-state signal refreshes the display in place and leaves the
                     // state unchanged.
                     if (!control.DetermineRegistration(p))
                     {
                         control.DisplayState.Single(x => x.profileId == p).state =
-                            RegistrationDisplayState.NotRegistered;
-                        control.InformObserverOfStatus(RegistrationDisplayState.NotRegistered, p);
+                            RegistrationDisplayState.NOT_REGISTERED;
+                        control.InformObserverOfStatus(RegistrationDisplayState.NOT_REGISTERED, p);
                     }
                     else
                     {
-                        control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.StandBy;
-                        control.InformObserverOfStatus(RegistrationDisplayState.StandBy, p);
+                        control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.REGISTERING;
+                        control.InformObserverOfStatus(RegistrationDisplayState.REGISTERING, p);
                     }
                  }
-                else if (ev.Id() == EventId.RegisterStatusEvent)
+                else if (ev.Id() == EventId.REGISTRATION)
                 {
                     // A SIP result can arrive here even though this state is unregistered.
                     // Registered is accepted as is, and Unregistered triggers an explicit
                     // unregister through StateUnregistering.
                     var regState = ((Registration)ev).RegDisplayState();
-                    if (regState == RegistrationDisplayState.Registered)
+                    if (regState == RegistrationDisplayState.REGISTERED)
                         s = new StateRegistered();
-                    else if (regState == RegistrationDisplayState.Unregistered)
+                    else if (regState == RegistrationDisplayState.NOT_REGISTERED)
                         s = new StateUnregistering(); // this is the exception! registrations can arrive even though unregistered
-                    else if (regState == RegistrationDisplayState.Failed)
+                    else if (regState == RegistrationDisplayState.REGISTER_ERROR)
                     {
                         // consider this a rogue registration from another device or restart
                         int reason = ((Registration)ev).Error();
-                        control.InformObserverOfStatus(RegistrationDisplayState.Failed, p, reason);
+                        control.InformObserverOfStatus(RegistrationDisplayState.REGISTER_ERROR, p, reason);
                         // Both branches lead to the same state, so auth failures (401, 403) and
                         // other codes are handled alike.
                         if (reason == 403 || reason == 401)
@@ -154,7 +153,7 @@ public class RSM
                             s = new StateRegisterErrored();
                     }
                 }
-                else if (ev.Id() == EventId.SubscriptionEvent)
+                else if (ev.Id() == EventId.SUBSCRIPTION)
                 {
                     var store = ((SubscriptionEvent)ev).Store();
                     // The ProfileId of the event is used, not p, so the notification view can be
@@ -186,7 +185,7 @@ public class RSM
         /// </summary>
         public IBase OnEnter(RegistrationControl control, int p)
         {
-            control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.Failed;
+            control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.REGISTER_ERROR;
             
             if (OperatingSystem.IsWindows() || OperatingSystem.IsMacOS() || OperatingSystem.IsLinux())
             {
@@ -194,7 +193,7 @@ public class RSM
                 if(desktop != null)
                 {
                     IntPtr platformHandle = desktop.MainWindow.TryGetPlatformHandle().Handle;
-                    control.SetOverlayIcon(platformHandle, OverlayIconType.NotRegistered, null);
+                    control.SetOverlayIcon(platformHandle, OverlayIconType.kOIT_Regamber, null);
                 }
             }
                 
@@ -207,26 +206,26 @@ public class RSM
             
             try
             {
-                if (ev.Id() == EventId.SigAppBackground)
+                if (ev.Id() == EventId.BACKGROUND_UNREGISTER)
                     s = new StateBackgroundUnregistered();
-                else if (ev.Id() == EventId.SigRegisterStatusCancelled)
+                else if (ev.Id() == EventId.UNREGISTER)
                     s = new StateUnregistering();
-                else if (ev.Id() == EventId.RegisterStatusSignal)
+                else if (ev.Id() == EventId.REG_INIT)
                     s = new StateUnregistering();
-                else if (ev.Id() == EventId.RegisterStatusEvent)
+                else if (ev.Id() == EventId.REGISTRATION)
                 {
                     var registrationChange = ((Registration)ev).RegDisplayState();
-                    if (registrationChange == RegistrationDisplayState.Registered)
+                    if (registrationChange == RegistrationDisplayState.REGISTERED)
                         s = new StateRegistered();
-                    else if (registrationChange == RegistrationDisplayState.Unregistered)
+                    else if (registrationChange == RegistrationDisplayState.NOT_REGISTERED)
                     {
                         s = new StateUnregistering();
                         mRetry = 0;
                     }
-                    else if (registrationChange == RegistrationDisplayState.Failed)
+                    else if (registrationChange == RegistrationDisplayState.REGISTER_ERROR)
                     {
                         int reason = ((Registration)ev).Error();
-                        control.InformObserverOfStatus(RegistrationDisplayState.Failed, p, reason);
+                        control.InformObserverOfStatus(RegistrationDisplayState.REGISTER_ERROR, p, reason);
                         // On 503 the DNS is reloaded and the state stays Errored, so the next SIP
                         // result decides the outcome. Other codes only notify the observer.
                         if(reason == 503)
@@ -251,7 +250,7 @@ public class RSM
         /// </summary>
         public IBase OnEnter(RegistrationControl control, int p)
         {
-            control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.Registered;
+            control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.REGISTERED;
             
             if (OperatingSystem.IsWindows() || OperatingSystem.IsMacOS() || OperatingSystem.IsLinux())
             {
@@ -259,11 +258,11 @@ public class RSM
                 if(desktop != null)
                 {
                     IntPtr platformHandle = desktop.MainWindow.TryGetPlatformHandle().Handle;
-                    control.SetOverlayIcon(platformHandle, OverlayIconType.Registered, null);
+                    control.SetOverlayIcon(platformHandle, OverlayIconType.kOIT_Reggreen, null);
                 }
             }
             
-            control.InformObserverOfStatus(RegistrationDisplayState.Registered, p);
+            control.InformObserverOfStatus(RegistrationDisplayState.REGISTERED, p);
             
             return null;
         }
@@ -280,24 +279,24 @@ public class RSM
                 switch (ev.Id())
                 {
                     // user control of network
-                    case EventId.RegisterStatusEvent when (((Registration)ev).RegDisplayState() == RegistrationDisplayState.NotRegistered):
+                    case EventId.REGISTRATION when (((Registration)ev).RegDisplayState() == RegistrationDisplayState.NOT_REGISTERED):
                         s = new StateUnregistering();
                         break;
-                    case EventId.SigAppBackground:
+                    case EventId.BACKGROUND_UNREGISTER:
                         s = new StateBackgroundUnregistered();
                         break;
-                    case EventId.SigRegisterStatusCancelled:
+                    case EventId.UNREGISTER:
                         s = new StateUnregistering();
                         break;
-                    case EventId.RegisterStatusEvent when (((Registration)ev).RegDisplayState() == RegistrationDisplayState.Failed):
+                    case EventId.REGISTRATION when (((Registration)ev).RegDisplayState() == RegistrationDisplayState.REGISTER_ERROR):
                         int reason = ((Registration)ev).Error();
-                        control.InformObserverOfStatus(RegistrationDisplayState.Failed, p, reason);
+                        control.InformObserverOfStatus(RegistrationDisplayState.REGISTER_ERROR, p, reason);
                         s = new StateRegisterErrored();
                         break;
-                    case EventId.RegisterStatusEvent when ((((Registration)ev).RegDisplayState() == RegistrationDisplayState.Unregistered)):
+                    case EventId.REGISTRATION when ((((Registration)ev).RegDisplayState() == RegistrationDisplayState.NOT_REGISTERED)):
                         s = new StateUnregistering();
                         break;
-                    case EventId.SubscriptionEvent:
+                    case EventId.SUBSCRIPTION:
                         var store = ((SubscriptionEvent)ev).Store();
                         int profile = ((RegMachineEvent)(SubscriptionEvent)ev).ProfileId();
                         control.UpdateNotificationView(store, profile);
@@ -325,10 +324,10 @@ public class RSM
         {
             // UnregisterWait is set before Unregister(p) is called, so a synchronous callback from
             // the engine sees the waiting state.
-            control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.UnregisterWait;
+            control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.UNREGISTERING;
 
             control.Unregister(p);
-            control.InformObserverOfStatus(RegistrationDisplayState.UnregisterWait, p);
+            control.InformObserverOfStatus(RegistrationDisplayState.UNREGISTERING, p);
                 
             if (OperatingSystem.IsWindows() || OperatingSystem.IsMacOS() || OperatingSystem.IsLinux())
             {
@@ -336,7 +335,7 @@ public class RSM
                 if(desktop != null)
                 {
                     IntPtr platformHandle = desktop.MainWindow.TryGetPlatformHandle().Handle;
-                    control.SetOverlayIcon(platformHandle, OverlayIconType.NotRegistered, null);
+                    control.SetOverlayIcon(platformHandle, OverlayIconType.kOIT_Regamber, null);
                 }
             }
             
@@ -351,18 +350,18 @@ public class RSM
             {
                 // Both NotRegistered and Failed end in StateUnregistered. A failed unregister
                 // still counts as unregistered, after the observer is told the reason.
-                if (ev.Id() == EventId.RegisterStatusEvent && ((Registration)ev).RegDisplayState() == RegistrationDisplayState.NotRegistered)
+                if (ev.Id() == EventId.REGISTRATION && ((Registration)ev).RegDisplayState() == RegistrationDisplayState.NOT_REGISTERED)
                 {
                     mUnregisterRetry = 0;
                     s = new StateUnregistered();
                 }
-                else if (ev.Id() == EventId.RegisterStatusEvent && ((Registration)ev).RegDisplayState() == RegistrationDisplayState.Failed)
+                else if (ev.Id() == EventId.REGISTRATION && ((Registration)ev).RegDisplayState() == RegistrationDisplayState.REGISTER_ERROR)
                 {
                     int reason = ((Registration)ev).Error();
-                    control.InformObserverOfStatus(RegistrationDisplayState.Failed, p, reason);
+                    control.InformObserverOfStatus(RegistrationDisplayState.REGISTER_ERROR, p, reason);
                     s = new StateUnregistered();
                 }
-                else if (ev.Id() == EventId.SigAppBackground)
+                else if (ev.Id() == EventId.BACKGROUND_UNREGISTER)
                 {
                     s = new StateBackgroundUnregistered();
                 }            
@@ -395,16 +394,16 @@ public class RSM
             // takes the NotRegistered path.
             if (mode == "Push")
             {
-                state.state = RegistrationDisplayState.PushWait;
-                control.InformObserverOfStatus(RegistrationDisplayState.PushWait, p);
+                state.state = RegistrationDisplayState.PUSH;
+                control.InformObserverOfStatus(RegistrationDisplayState.PUSH, p);
                 // Only push mode publishes UpdateDisplayStateNotification. Subscribers hear
                 // nothing when the mode is standby.
                 control.EventAggregator.GetEvent<UpdateDisplayStateNotification>().Publish();
             }
             else
             {
-                state.state = RegistrationDisplayState.NotRegistered;
-                control.InformObserverOfStatus(RegistrationDisplayState.NotRegistered, p);
+                state.state = RegistrationDisplayState.NOT_REGISTERED;
+                control.InformObserverOfStatus(RegistrationDisplayState.NOT_REGISTERED, p);
             }
             
             if (OperatingSystem.IsWindows() || OperatingSystem.IsMacOS() || OperatingSystem.IsLinux())
@@ -413,7 +412,7 @@ public class RSM
                 if(desktop != null)
                 {
                     IntPtr platformHandle = desktop.MainWindow.TryGetPlatformHandle().Handle;
-                    control.SetOverlayIcon(platformHandle, OverlayIconType.NotRegistered, null);
+                    control.SetOverlayIcon(platformHandle, OverlayIconType.kOIT_Regamber, null);
                 }
             }
 
@@ -428,7 +427,7 @@ public class RSM
             {
                 // The only way out of background is a power-state signal, which goes back to
                 // Unregistered, where registration is worked out again.
-                if (ev.Id() == EventId.RegisterStatusSignal)
+                if (ev.Id() == EventId.REG_INIT)
                     s = new StateUnregistered();
             }
             catch (Exception)

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
@@ -41,7 +41,7 @@ namespace welvorix.business
                 {
                     // A ready event that arrives while the stack is not active is ignored, so the
                     // account stays here until the next ready event.
-                    if (ev.Id() == EventId.EVENT_READY && control.CurrentSipStackState() == SipStackState.active)
+                    if (ev.Id() == EventId.REG_INIT && control.CurrentSipStackState() == SipStackState.SIP_STACK_RUNNING)
                     {
                         result = new StateUnregistered();
                     }
@@ -70,13 +70,13 @@ namespace welvorix.business
                         // Single throws unless exactly one DisplayState entry has this profileId;
                         // the catch below then swallows it, so neither the status, the listener
                         // nor the overlay gets updated.
-                        control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.unregistered;
-                        control.InformObserverOfStatus(RegistrationDisplayState.unregistered, p);
+                        control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.NOT_REGISTERED;
+                        control.InformObserverOfStatus(RegistrationDisplayState.NOT_REGISTERED, p);
                     }
                     else
                     {
-                        control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.foreground_registering;
-                        control.InformObserverOfStatus(RegistrationDisplayState.foreground_registering, p);
+                        control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.REGISTERING;
+                        control.InformObserverOfStatus(RegistrationDisplayState.REGISTERING, p);
                     }
                     if (OperatingSystem.IsWindows() || OperatingSystem.IsMacOS() || OperatingSystem.IsLinux())
                     {
@@ -89,7 +89,7 @@ namespace welvorix.business
                             // handle; if either is null the exception is caught, and the overlay
                             // icon is skipped.
                             nint windowHandle = desktop.MainWindow!.TryGetPlatformHandle()!.Handle;
-                            control.SetOverlayIcon(windowHandle, OverlayIconType.unregister, null);
+                            control.SetOverlayIcon(windowHandle, OverlayIconType.NotRegistered, null);
                         }
                     }
                 }
@@ -106,46 +106,46 @@ namespace welvorix.business
                 IBase result = null;
                 try
                 {
-                    if (ev.Id() == EventId.EVENT_APP_FOREGROUND)
+                    if (ev.Id() == EventId.BACKGROUND_UNREGISTER)
                     {
                         result = new StateBackgroundUnregistered();
                     }
-                    else if (ev.Id() == EventId.EVENT_APP_TERMINATING)
+                    else if (ev.Id() == EventId.UNREGISTER)
                     {
                         // attempt to unregister cleanly 
                         result = new StateUnregistering();
                     }
-                    else if (ev.Id() == EventId.EVENT_READY)
+                    else if (ev.Id() == EventId.REG_INIT)
                     {
                         // A repeated ready event re-checks the sign-in and republishes the status
                         // without leaving this state.
                         if (control.DetermineRegistration(p) == false)
                         {
-                            control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.unregistered;
-                            control.InformObserverOfStatus(RegistrationDisplayState.unregistered, p);
+                            control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.NOT_REGISTERED;
+                            control.InformObserverOfStatus(RegistrationDisplayState.NOT_REGISTERED, p);
                         }
                         else
                         {
-                            control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.foreground_registering;
-                            control.InformObserverOfStatus(RegistrationDisplayState.foreground_registering, p);
+                            control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.REGISTERING;
+                            control.InformObserverOfStatus(RegistrationDisplayState.REGISTERING, p);
                         }
                     }
-                    else if (ev.Id() == EventId.EVENT_REGISTRATION)
+                    else if (ev.Id() == EventId.REGISTRATION)
                     {
                         RegistrationDisplayState state = ((Registration)ev).RegDisplayState();
 
-                        if (state == RegistrationDisplayState.registered)
+                        if (state == RegistrationDisplayState.REGISTERED)
                         {
                             result = new StateRegistered();
                         }
-                        else if (state == RegistrationDisplayState.deregistering)
+                        else if (state == RegistrationDisplayState.UNREGISTERING)
                         {
                             result = new StateUnregistering();
                         }
-                        else if (state == RegistrationDisplayState.error)
+                        else if (state == RegistrationDisplayState.REGISTER_ERROR)
                         {
                             int error = ((Registration)ev).Error();
-                            control.InformObserverOfStatus(RegistrationDisplayState.error, p, error);
+                            control.InformObserverOfStatus(RegistrationDisplayState.REGISTER_ERROR, p, error);
                             // Both branches enter StateRegisterErrored, so 401 and 403 get no
                             // different handling here.
                             if (error == 403 || error == 401)
@@ -159,7 +159,7 @@ namespace welvorix.business
                         }
                     }
                     // subscription received
-                    else if (ev.Id() == EventId.EVENT_SUBSCRIPTION_RECEIVED)
+                    else if (ev.Id() == EventId.SUBSCRIPTION)
                     {
                         var store = ((SubscriptionEvent)ev).Store();
                         // The profile id comes from the event itself, so the message-waiting
@@ -186,7 +186,7 @@ namespace welvorix.business
             {
                 // This OnEnter has no try/catch, so a missing or duplicate profile entry, or a
                 // null window or handle, throws out to the caller.
-                control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.error;
+                control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.REGISTER_ERROR;
                 if (OperatingSystem.IsWindows() || OperatingSystem.IsMacOS() || OperatingSystem.IsLinux())
                 {
                     var desktop = Avalonia.Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime;
@@ -195,7 +195,7 @@ namespace welvorix.business
                     {
 
                         nint windowHandle = desktop.MainWindow!.TryGetPlatformHandle()!.Handle;
-                        control.SetOverlayIcon(windowHandle, OverlayIconType.unregister, null);
+                        control.SetOverlayIcon(windowHandle, OverlayIconType.NotRegistered, null);
                     }
                 }
 
@@ -208,37 +208,37 @@ namespace welvorix.business
                 IBase result = null;
                 try
                 {
-                    if (ev.Id() == EventId.EVENT_APP_FOREGROUND)
+                    if (ev.Id() == EventId.BACKGROUND_UNREGISTER)
                     {
                         result = new StateBackgroundUnregistered();
                     }
-                    else if (ev.Id() == EventId.EVENT_APP_TERMINATING)
+                    else if (ev.Id() == EventId.UNREGISTER)
                     {
                         // attempt to unregister cleanly 
                         result = new StateUnregistering();
                     }
-                    else if (ev.Id() == EventId.EVENT_READY)
+                    else if (ev.Id() == EventId.REG_INIT)
                     {
                         // Readiness does not retry sign-in from this state; only a later
                         // registration result or a lifecycle event moves it on.
                         result = null;
                     }
-                    else if (ev.Id() == EventId.EVENT_REGISTRATION)
+                    else if (ev.Id() == EventId.REGISTRATION)
                     {
                         RegistrationDisplayState state = ((Registration)ev).RegDisplayState();
 
-                        if (state == RegistrationDisplayState.registered)
+                        if (state == RegistrationDisplayState.REGISTERED)
                         {
                             result = new StateRegistered();
                         }
-                        else if (state == RegistrationDisplayState.deregistering)
+                        else if (state == RegistrationDisplayState.UNREGISTERING)
                         {
                             result = new StateUnregistering();
                         }
-                        else if (state == RegistrationDisplayState.error)
+                        else if (state == RegistrationDisplayState.REGISTER_ERROR)
                         {
                             int error = ((Registration)ev).Error();
-                            control.InformObserverOfStatus(RegistrationDisplayState.error, p, error);
+                            control.InformObserverOfStatus(RegistrationDisplayState.REGISTER_ERROR, p, error);
                             // 503 is taken as the server being unavailable, so name lookup is
                             // reloaded and the account stays in this state for the next attempt.
                             if (error == 503)
@@ -260,7 +260,7 @@ namespace welvorix.business
         {
             public IBase OnEnter(RegistrationControl control, int p)
             {
-                control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.registered;
+                control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.REGISTERED;
                 if (OperatingSystem.IsWindows() || OperatingSystem.IsMacOS() || OperatingSystem.IsLinux())
                 {
                     var desktop = Avalonia.Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime;
@@ -269,13 +269,13 @@ namespace welvorix.business
                     {
 
                         nint windowHandle = desktop.MainWindow!.TryGetPlatformHandle()!.Handle;
-                        control.SetOverlayIcon(windowHandle, OverlayIconType.registered, null);
+                        control.SetOverlayIcon(windowHandle, OverlayIconType.Registered, null);
                     }
                 }
 
                 // The listener is told only after the overlay step, and like the rest of this
                 // OnEnter it is not guarded by a catch.
-                control.InformObserverOfStatus(RegistrationDisplayState.registered, p);
+                control.InformObserverOfStatus(RegistrationDisplayState.REGISTERED, p);
                 return null;
             }
 
@@ -287,33 +287,33 @@ namespace welvorix.business
                     // The registration checks below are ordered by result: unregistered, then
                     // error, then deregistering; a registered result, or any other, leaves the
                     // state unchanged.
-                    if (ev.Id() == EventId.EVENT_REGISTRATION && ((Registration)ev).RegDisplayState() == RegistrationDisplayState.unregistered)
+                    if (ev.Id() == EventId.REGISTRATION && ((Registration)ev).RegDisplayState() == RegistrationDisplayState.NOT_REGISTERED)
                     {
                         result = new StateUnregistering();
                     }
-                    else if (ev.Id() == EventId.EVENT_APP_FOREGROUND)
+                    else if (ev.Id() == EventId.BACKGROUND_UNREGISTER)
                     {
                         result = new StateBackgroundUnregistered();
                     }
-                    else if (ev.Id() == EventId.EVENT_APP_TERMINATING)
+                    else if (ev.Id() == EventId.UNREGISTER)
                     {
                         // attempt to unregister cleanly 
                         result = new StateUnregistering();
                     }
-                    else if (ev.Id() == EventId.EVENT_REGISTRATION && ((Registration)ev).RegDisplayState() == RegistrationDisplayState.error)
+                    else if (ev.Id() == EventId.REGISTRATION && ((Registration)ev).RegDisplayState() == RegistrationDisplayState.REGISTER_ERROR)
                     {
                         int error = ((Registration)ev).Error();
                         // The error is reported before the move, because
                         // StateRegisterErrored.OnEnter does not report it.
-                        control.InformObserverOfStatus(RegistrationDisplayState.error, p, error);
+                        control.InformObserverOfStatus(RegistrationDisplayState.REGISTER_ERROR, p, error);
                         result = new StateRegisterErrored();
 
                     }
-                    else if (ev.Id() == EventId.EVENT_REGISTRATION && ((Registration)ev).RegDisplayState() == RegistrationDisplayState.deregistering)
+                    else if (ev.Id() == EventId.REGISTRATION && ((Registration)ev).RegDisplayState() == RegistrationDisplayState.UNREGISTERING)
                     {
                         result = new StateUnregistering();
                     }
-                    else if (ev.Id() == EventId.EVENT_SUBSCRIPTION_RECEIVED)
+                    else if (ev.Id() == EventId.SUBSCRIPTION)
                     {
                         var store = ((SubscriptionEvent)ev).Store();
                         var profileId = ((RegMachineEvent)((SubscriptionEvent)ev)).ProfileId();
@@ -334,9 +334,9 @@ namespace welvorix.business
             {
                 // Unregister is requested after the shown status is set but before listeners hear
                 // of it, so an observer reading DisplayState already sees unregistering.
-                control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.unregistering;
+                control.DisplayState.Single(x => x.profileId == p).state = RegistrationDisplayState.UNREGISTERING;
                 control.Unregister(p);
-                control.InformObserverOfStatus(RegistrationDisplayState.unregistering, p);
+                control.InformObserverOfStatus(RegistrationDisplayState.UNREGISTERING, p);
                 if (OperatingSystem.IsWindows() || OperatingSystem.IsMacOS() || OperatingSystem.IsLinux())
                 {
                     var desktop = Avalonia.Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime;
@@ -345,7 +345,7 @@ namespace welvorix.business
                     {
 
                         nint windowHandle = desktop.MainWindow!.TryGetPlatformHandle()!.Handle;
-                        control.SetOverlayIcon(windowHandle, OverlayIconType.unregister, null);
+                        control.SetOverlayIcon(windowHandle, OverlayIconType.NotRegistered, null);
                     }
                 }
 
@@ -357,19 +357,19 @@ namespace welvorix.business
                 IBase result = null;
                 try
                 {
-                    if (ev.Id() == EventId.EVENT_REGISTRATION && ((Registration)ev).RegDisplayState() == RegistrationDisplayState.unregistered)
+                    if (ev.Id() == EventId.REGISTRATION && ((Registration)ev).RegDisplayState() == RegistrationDisplayState.NOT_REGISTERED)
                     {
                         // A failed sign-out is reported but still ends in StateUnregistered rather
                         // than the error state.
                         result = new StateUnregistered();
                     }
-                    else if (ev.Id() == EventId.EVENT_REGISTRATION && ((Registration)ev).RegDisplayState() == RegistrationDisplayState.error)
+                    else if (ev.Id() == EventId.REGISTRATION && ((Registration)ev).RegDisplayState() == RegistrationDisplayState.REGISTER_ERROR)
                     {
                         int error = ((Registration)ev).Error();
-                        control.InformObserverOfStatus(RegistrationDisplayState.error, p, error);
+                        control.InformObserverOfStatus(RegistrationDisplayState.REGISTER_ERROR, p, error);
                         result = new StateUnregistered();
                     }
-                    else if (ev.Id() == EventId.EVENT_APP_FOREGROUND)
+                    else if (ev.Id() == EventId.BACKGROUND_UNREGISTER)
                     {
                         result = new StateBackgroundUnregistered();
                     }
@@ -400,16 +400,16 @@ namespace welvorix.business
                 // takes the unregistered branch.
                 if (ip == "Push")
                 {
-                    acc.state = RegistrationDisplayState.push;
-                    control.InformObserverOfStatus(RegistrationDisplayState.push, p);
+                    acc.state = RegistrationDisplayState.PUSH;
+                    control.InformObserverOfStatus(RegistrationDisplayState.PUSH, p);
                     // Only the push branch publishes UpdateDisplayStateNotification, so views
                     // relying on it are not told about the unregistered case.
                     control.EventAggregator.GetEvent<UpdateDisplayStateNotification>().Publish();
                 }
                 else
                 {
-                    acc.state = RegistrationDisplayState.unregistered;
-                    control.InformObserverOfStatus(RegistrationDisplayState.unregistered, p);
+                    acc.state = RegistrationDisplayState.NOT_REGISTERED;
+                    control.InformObserverOfStatus(RegistrationDisplayState.NOT_REGISTERED, p);
                 }
                 if (OperatingSystem.IsWindows() || OperatingSystem.IsMacOS() || OperatingSystem.IsLinux())
                 {
@@ -419,7 +419,7 @@ namespace welvorix.business
                     {
 
                         nint windowHandle = desktop.MainWindow!.TryGetPlatformHandle()!.Handle;
-                        control.SetOverlayIcon(windowHandle, OverlayIconType.unregister, null);
+                        control.SetOverlayIcon(windowHandle, OverlayIconType.NotRegistered, null);
                     }
                 }
                 return null;
@@ -430,7 +430,7 @@ namespace welvorix.business
                 IBase result = null;
                 try
                 {
-                    if (ev.Id() == EventId.EVENT_READY)
+                    if (ev.Id() == EventId.REG_INIT)
                     {
                         // Ready moves to StateUnregistered, whose OnEnter runs the sign-in
                         // decision again.

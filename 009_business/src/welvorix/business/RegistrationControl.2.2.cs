@@ -5,7 +5,8 @@ using WelvoRix.Core;
 using Prism.Events;
 using WelvoRix.Services.Interfaces;
 using Microsoft.Extensions.Logging;
-using WelvoRix.Core.Events;
+using static WelvoRix.Core.Events;
+using EventId = WelvoRix.Core.EventId;
 
 namespace WelvoRix.Business
 {
@@ -50,15 +51,15 @@ namespace WelvoRix.Business
 		/// Even the initial state shows the profile as in progress, not as unregistered.
 		/// </summary>
 		public IBase OnEnter(RegistrationControl control, int p) {
-			control.DisplayState[p].state = RegistrationDisplayState.REGISTRATION_INPROGRESS;
-			control.InformObserverOfStatus(RegistrationDisplayState.REGISTRATION_INPROGRESS, p);
+			control.DisplayState[p].state = RegistrationDisplayState.REGISTERING;
+			control.InformObserverOfStatus(RegistrationDisplayState.REGISTERING, p);
 			return null;
 		}
 		public IBase OnEvent (RegistrationControl control, int p, TunnelStateEvent ev) {
 			IBase s = null;
 			try {
 				switch (ev.Id()) {
-				case EventId.EVENT_TUNNEL_RELEASE:
+				case EventId.TUNNEL_REG_INIT:
 					// Moves on only when both tunneling and incoming calls are enabled; otherwise
 					// the profile stays in Init.
 					if (control.UsingTunneling(p))
@@ -99,8 +100,8 @@ namespace WelvoRix.Business
 		public IBase OnEnter(RegistrationControl control, int p) {
 			IBase s = null;
 			try {
-				control.DisplayState[p].state = RegistrationDisplayState.REGISTRATION_INPROGRESS;
-				control.InformObserverOfStatus(RegistrationDisplayState.REGISTRATION_INPROGRESS, p);
+				control.DisplayState[p].state = RegistrationDisplayState.REGISTERING;
+				control.InformObserverOfStatus(RegistrationDisplayState.REGISTERING, p);
 				// Attempt to connect to the SIP tunnel
 				if (control.UsingTunneling(p))
 				{
@@ -124,30 +125,30 @@ namespace WelvoRix.Business
 			IBase s = null;
 			try {
 				switch (ev.Id()) {
-				case EventId.EVENT_TUNNEL_REGISTRATION:
+				case EventId.TUNNEL_REGISTRATION:
 					{
 						// The cast relies on every EVENT_TUNNEL_REGISTRATION event being a
 						// TunnelRegistration.
 						RegistrationDisplayState ds = ((TunnelRegistration)ev).RegDisplayState ();
 
 						// Other display states leave the profile in NotRegistered.
-						if (ds == RegistrationDisplayState.REGISTRATION_REGISTERED) {
+						if (ds == RegistrationDisplayState.REGISTERED) {
 							s = new StateTunnelRegistered ();
 						}
 					}
 					break;
 
-				case EventId.EVENT_TUNNEL_REGISTRATION_FAILED:
+				case EventId.TUNNEL_REGISTER_RETRY:
 					// failure to dispatch a register, try it again
 					s = new StateTunnelRegisterRetry();
 					break;
 
-				case EventId.EVENT_TUNNEL_RELEASE:
+				case EventId.TUNNEL_REG_INIT:
 					// Re-entering this state repeats the push connect attempt.
 					s = new StateTunnelNotRegistered();
 					break;
 
-				case EventId.EVENT_TUNNEL_PROFILE_UNREGISTER:
+				case EventId.TUNNEL_REG_RESET:
 					// Unregistering returns the profile to Init, which waits for the next release.
 					s = new StateTunnelInit();
 					break;
@@ -176,8 +177,8 @@ namespace WelvoRix.Business
 		    /// observer.
 		    /// </summary>
 		    public IBase OnEnter(RegistrationControl control, int p) {
-		   		control.DisplayState[p].state = RegistrationDisplayState.REGISTRATION_REGISTERED;
-		   		control.InformObserverOfStatus(RegistrationDisplayState.REGISTRATION_REGISTERED, p);
+		   		control.DisplayState[p].state = RegistrationDisplayState.REGISTERED;
+		   		control.InformObserverOfStatus(RegistrationDisplayState.REGISTERED, p);
        			return null;
 		    }
 		    public IBase OnEvent (RegistrationControl control, int p, TunnelStateEvent ev) {
@@ -185,30 +186,30 @@ namespace WelvoRix.Business
                     try {
                         switch (ev.Id()) {
 
-				case EventId.EVENT_TUNNEL_REGISTRATION:
+				case EventId.TUNNEL_REGISTRATION:
 				{
 					RegistrationDisplayState ds = ((TunnelRegistration)ev).RegDisplayState();
-					if (ds == RegistrationDisplayState.REGISTRATION_REGISTERED) {
+					if (ds == RegistrationDisplayState.REGISTERED) {
 						s = new StateTunnelRegistered ();
 					}
 					// An in-progress report drops back to NotRegistered, which starts a new
 					// connect attempt.
-					if (ds == RegistrationDisplayState.REGISTRATION_INPROGRESS) {
+					if (ds == RegistrationDisplayState.REGISTERING) {
 						s = new StateTunnelNotRegistered();
 					}
 					break;
 				}
 
-				case EventId.EVENT_TUNNEL_REGISTRATION_FAILED:
+				case EventId.TUNNEL_REGISTER_RETRY:
 					// failure to dispatch a register, try it again
 					s = new StateTunnelRegisterRetry();
 					break;
 
-				case EventId.EVENT_TUNNEL_RELEASE:
+				case EventId.TUNNEL_REG_INIT:
 					s = new StateTunnelNotRegistered();
 					break;
 
-				case EventId.EVENT_TUNNEL_PROFILE_UNREGISTER:
+				case EventId.TUNNEL_REG_RESET:
 					s = new StateTunnelInit();
 					break;
 				
@@ -241,20 +242,20 @@ namespace WelvoRix.Business
             	IBase s = null;
             	try {
             			switch (ev.Id()) {
-					case EventId.EVENT_TUNNEL_REGISTRATION:
+					case EventId.TUNNEL_REGISTRATION:
 					{
 						RegistrationDisplayState ds = ((TunnelRegistration)ev).RegDisplayState();
 
-						if (ds == RegistrationDisplayState.REGISTRATION_REGISTERED) {
+						if (ds == RegistrationDisplayState.REGISTERED) {
 							s = new StateTunnelRegistered ();
 						}
-						if (ds == RegistrationDisplayState.REGISTRATION_INPROGRESS) {
+						if (ds == RegistrationDisplayState.REGISTERING) {
 							s = new StateTunnelNotRegistered();
 						}
 						break;
 					}
 
-					case EventId.EVENT_TUNNEL_RELEASE:
+					case EventId.TUNNEL_REG_INIT:
 					// Falls back to Init when tunneling or incoming calls are now disabled for the
 					// profile, and retries the connect otherwise.
 					if ((!control.UsingTunneling(p)) || (!control.EnabledIncomingCalls(p))) { 
@@ -265,7 +266,7 @@ namespace WelvoRix.Business
 					}
 					break;
 					
-				case EventId.EVENT_TUNNEL_PROFILE_UNREGISTER:
+				case EventId.TUNNEL_REG_RESET:
 					s = new StateTunnelInit();
 					break;
 				

@@ -8,13 +8,13 @@ using Avalonia.Controls.ApplicationLifetimes;
 
 using welvorix.services.interfaces;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Events;
 using System.Threading.Tasks;
 using System.Collections.Concurrent;
-using TunnelStateMachine;
+using static welvorix.business.TunnelStateMachine;
 
 namespace welvorix.business
 {      
@@ -198,7 +198,7 @@ namespace welvorix.business
                             info = new AccountInfo();
                             DisplayState.Add(info);
                         }
-                        info.state = RegistrationDisplayState.UNREGISTERED;
+                        info.state = RegistrationDisplayState.NOT_REGISTERED;
                         info.profileId = p.ProfileId;
                         info.accountName = p.AccountName;
                         UpdateReg regInfo = new UpdateReg(info.state, info.profileId, -1);
@@ -250,17 +250,17 @@ namespace welvorix.business
                         // active profile ends the same way.
                         AccountInfo info = DisplayState?.Single(x => x.profileId==current.ProfileId);
                         
-                        if (info.state == RegistrationDisplayState.ESTABLISHED) {
+                        if (info.state == RegistrationDisplayState.REGISTERED) {
                             // GREEN - registered
-                            SetOverlayIcon(handle, OverlayIconType.Registered);
-                        } else if (info.state == RegistrationDisplayState.UNREGISTERED) {
+                            SetOverlayIcon(handle, OverlayIconType.Registered, null);
+                        } else if (info.state == RegistrationDisplayState.NOT_REGISTERED) {
                             // YELLOW - registering
-                            SetOverlayIcon(handle, OverlayIconType.Registering);
-                        } else if(info.state == RegistrationDisplayState.RETRYING) {
+                            SetOverlayIcon(handle, OverlayIconType.NotRegistered, null);
+                        } else if(info.state == RegistrationDisplayState.REGISTERING) {
                             // YELLOW - registering
-                            SetOverlayIcon(handle, OverlayIconType.Registering);
+                            SetOverlayIcon(handle, OverlayIconType.NotRegistered, null);
                         } else if (info.state == RegistrationDisplayState.REGISTERING) {
-                            SetOverlayIcon(handle, OverlayIconType.Registering);
+                            SetOverlayIcon(handle, OverlayIconType.NotRegistered, null);
                         }
                     }
                 }
@@ -286,7 +286,7 @@ namespace welvorix.business
                         info = new AccountInfo();
                         DisplayState.Add(info);
                     }
-                    info.state = RegistrationDisplayState.UNREGISTERED;
+                    info.state = RegistrationDisplayState.NOT_REGISTERED;
                     info.profileId = p.ProfileId;
                     info.accountName = p.AccountName;
                 }
@@ -310,7 +310,7 @@ namespace welvorix.business
             _log.LogInformation("Adding new profile to state machine list p="+p.ProfileId.ToString());
             _tunnelStateMachineList.Add(p.ProfileId, null);
             AccountInfo info = new AccountInfo();
-            info.state = RegistrationDisplayState.UNREGISTERED;
+            info.state = RegistrationDisplayState.NOT_REGISTERED;
             info.profileId = p.ProfileId;
             info.accountName = p.AccountName;
             // The display entry is added only if none exists for this id. The tunnel map Add,
@@ -330,7 +330,7 @@ namespace welvorix.business
                 AccountInfo info = new AccountInfo();
                 info.profileId = p.ProfileId;
                 info.accountName = p.AccountName;
-                info.state = RegistrationDisplayState.UNREGISTERED;
+                info.state = RegistrationDisplayState.NOT_REGISTERED;
                 _ea.GetEvent<DisplayStateEvent>().Publish(info);
                 _log.LogInformation("Adding to display list="+info.profileId.ToString());
                 if(DisplayState.SingleOrDefault(x => x.profileId==p.ProfileId) == null)
@@ -433,50 +433,50 @@ namespace welvorix.business
             PresenceLog($"CSM: phase={_connectionPhase} event={ev.Id()}");
             try {
                 switch(ev.Id()) {
-                    case EventId.EVENT_APP_START:
+                    case EventId.APPSTART:
                         HandleAppStart();
                         break;
-                    case EventId.EVENT_PUSH_APP_START:
+                    case EventId.PUSH_APPSTART:
                         HandlePushAppStart((PushAppStartEvent)ev);
                         break;
-                    case EventId.EVENT_CSM_NW_CONNECTED:
+                    case EventId.NETWORK_CONNECTED:
                         HandleNetworkConnected((NetworkConnected)ev);
                         break;
-                    case EventId.EVENT_CSM_NW_UNAVAIL:
+                    case EventId.NETWORK_UNAVAIL:
                         HandleNetworkUnavail();
                         break;
                     // Foreground/background changes never tear down the engine. Only the phase
                     // changes, and the foreground watchdog is cancelled.
-                    case EventId.CSM_FOREGROUND:
+                    case EventId.BACKGROUND_EVENT:
                         // Connected → Background: do NOT destroy external SIP endpoints.
                         if (_connectionPhase != 0) {
                             _connectionPhase = ConnectionPhase.Background;
                         }
                         CancelForegroundWatchdog();
                         break;
-                    case EventId.END_STACK:
+                    case EventId.SHUTDOWN_EVENT:
                         HandleShutdown(ev);
                         break;
                     case EventId.REG_DELAY_TIMER:
                         Console.WriteLine("CSM: REG_DELAY_TIMER received, starting reg init delay");
                         StartRegInitDelayTimer((RegDelayTimerEvent)ev);
                         break;
-                    case EventId.EVENT_CSM_NW_PUSH_CONNECT:
+                    case EventId.PUSH_CONNECT:
                         HandlePushConnect((PushConnectEvent)ev);
                         break;
-                    case EventId.PUSH_SHUTDOWN:
+                    case EventId.TIMER_EVENT:
                         StartShutdownTimer((TimerEvent)ev);
                         break;
-                    case EventId.EVENT_PUSH_UNREGISTER:
+                    case EventId.PUSH_REGISTER:
                         PushRegister();
                         break;
-                    case EventId.EVENT_PUSH_PROFILE_REGISTER:
+                    case EventId.PUSH_PROFILE_REGISTER:
                         PushProfileRegister(((PushProfileRegisterEvent)ev).Profile(), false);
                         break;
-                    case EventId.EVENT_PUSH_EXPIRY:
+                    case EventId.PUSH_EXPIRY:
                         StartPushExpiryTimer((PushExpiryEvent)ev);
                         break;
-                    case EventId.EVENT_BUSY_LAMP_SUBSCRIBE:
+                    case EventId.BUSY_LAMP_SUBSCRIBE:
                         // Busy-lamp, transport and presence requests run only while Connected. In
                         // any other phase they are dropped, not queued for later.
                         if (_connectionPhase == ConnectionPhase.Connected) {
@@ -484,17 +484,17 @@ namespace welvorix.business
                             SubscribeBusyLamp(subEv.Aor(), subEv.Subscribe());
                         }
                         break;
-                    case EventId.EVENT_TUNNEL_DESTROY_SIP_ENDPOINT:
+                    case EventId.REMOVE_TRANSPORTS:
                         if (_connectionPhase == ConnectionPhase.Connected) {
                             RemoveTransports();
                         }
                         break;
-                    case EventId.EVENT_TUNNEL_RECREATE_TRANSPORTS:
+                    case EventId.ADD_TRANSPORTS:
                         if (_connectionPhase == ConnectionPhase.Connected) {
                             AddTransports();
                         }
                         break;
-                    case EventId.EVENT_PRESENCE_SUBSCRIBE:
+                    case EventId.PRESENCE_SUBSCRIBE:
                         PresenceLog($"[Presence] PRESENCE_SUBSCRIBE event, phase={_connectionPhase}");
                         if (_connectionPhase == ConnectionPhase.Connected) {
                             var psEv = (PresenceSubscribeEvent)ev;
@@ -503,7 +503,7 @@ namespace welvorix.business
                             PresenceLog($"[Presence] PRESENCE_SUBSCRIBE DROPPED - not connected");
                         }
                         break;
-                    case EventId.EVENT_PRESENCE_PUBLISH:
+                    case EventId.PRESENCE_PUBLISH:
                         PresenceLog($"[Presence] PRESENCE_PUBLISH event, phase={_connectionPhase}");
                         if (_connectionPhase == ConnectionPhase.Connected) {
                             var pubEv = (PresencePublishEvent)ev;
@@ -512,7 +512,7 @@ namespace welvorix.business
                             PresenceLog($"[Presence] PRESENCE_PUBLISH DROPPED - not connected");
                         }
                         break;
-                    case EventId.EVENT_EXIT:
+                    case EventId.EXIT:
                         SendExitEvent();
                         break;
                 }
@@ -546,7 +546,7 @@ namespace welvorix.business
                     SyncPushProfiles();
                     if (!_pushWakeMode)
                         ResolvePushServer();
-                    InformObserverOfStatus(RegistrationDisplayState.INIT, 0);
+                    InformObserverOfStatus(RegistrationDisplayState.NOT_REGISTERED, 0);
                     // The phase moves to WaitingForNetwork before NetworkConnected is raised. That
                     // event is only queued, because this drain is already running, so it is
                     // handled after HandleAppStart returns and sees the new phase.
@@ -562,7 +562,7 @@ namespace welvorix.business
 
                 case ConnectionPhase.Background:
                     // Engine shut down while in Background. Reboot the stack rather than resuming.
-                    if (mSipStackState == SipStackState.STACK_STATUS_SHUTDOWN) {
+                    if (mSipStackState == SipStackState.SIP_STACK_SHUTDOWN) {
                         _nativeLogger.LogInfo("HandleAppStart: Background but engine SHUTDOWN, reinitializing");
                         // A stopped engine cannot simply resume, so the full Idle start path runs
                         // instead.
@@ -578,7 +578,7 @@ namespace welvorix.business
                         _profileRegStates[k] = ProfileRegState.Registering;
                         _profileRegisteringSinceUtc[k] = DateTime.UtcNow;
                         var infoBg = DisplayState?.SingleOrDefault(x => x.profileId == k);
-                        if (infoBg != null) infoBg.state = RegistrationDisplayState.RETRYING;
+                        if (infoBg != null) infoBg.state = RegistrationDisplayState.REGISTERING;
                     }
 
                     _nativeLogger.LogInfo("HandleAppStart: Background→Connected, re-registering (lightweight)");
@@ -609,7 +609,7 @@ namespace welvorix.business
                     //
                     // Already connected at startup but reg layer not yet Registered - kick it off
                     //
-                    if (mSipStackState == SipStackState.STACK_STATUS_SHUTDOWN) {
+                    if (mSipStackState == SipStackState.SIP_STACK_SHUTDOWN) {
                         _nativeLogger.LogInfo("HandleAppStart: Connected but engine SHUTDOWN, reinitializing");
                         goto case ConnectionPhase.Idle;
                     }
@@ -632,7 +632,7 @@ namespace welvorix.business
                             _profileRegStates[kvp.Key] = ProfileRegState.Init;
                             var info = DisplayState?.SingleOrDefault(x => x.profileId == kvp.Key);
                             if (info != null) {
-                                info.state = RegistrationDisplayState.RETRYING;
+                                info.state = RegistrationDisplayState.REGISTERING;
                             }
                             Service.SendRegistrationEvent(new RegInitEvent(kvp.Key));
                         }

@@ -49,7 +49,7 @@ namespace welvorix.business
 
             // Check that SIP stack is actually running — if not, restart it from Idle
             if ((phase == ConnectionPhase.Connected || phase == ConnectionPhase.Background) &&
-                mSipStackState == SipStackState.SIP_ENGINE_DESTROYED)
+                mSipStackState == SipStackState.SIP_STACK_SHUTDOWN)
             {
                 _nativeLogger.LogInfo($"HandlePushAppStart: {_connectionPhase} but sipState={mSipStackState}, restarting from Idle");
                 // Only the local copy is downgraded. The switch takes the Idle path, which
@@ -66,7 +66,7 @@ namespace welvorix.business
                     InitStateMachines();
                     SyncPushProfiles();
                     // Signal UI the app is starting
-                    InformObserverOfStatus(RegistrationDisplayState.Press_reconnect, 0);
+                    InformObserverOfStatus(RegistrationDisplayState.NETWORK_UNAVAILABLE, 0);
 
                     // Stash push info for deferred PushConnect after SIP stack is ready
                     _pushWakeActive = true;
@@ -248,9 +248,9 @@ namespace welvorix.business
                         var info = DisplayState?.SingleOrDefault(x => x.profileId == pid);
                         if (info != null)
                         {
-                            info.state = RegistrationDisplayState.Press_reconnect;
+                            info.state = RegistrationDisplayState.NETWORK_UNAVAILABLE;
                         }
-                        InformObserverOfStatus(RegistrationDisplayState.Press_reconnect, pid);
+                        InformObserverOfStatus(RegistrationDisplayState.NETWORK_UNAVAILABLE, pid);
                     }
                 }
                 catch (Exception ex)
@@ -322,7 +322,7 @@ namespace welvorix.business
 
             // The state below is reset even if DestroySIPEngine threw. Afterwards the next push
             // wake always takes the Idle path.
-            mSipStackState = SipStackState.SIP_ENGINE_DESTROYED;
+            mSipStackState = SipStackState.SIP_STACK_SHUTDOWN;
             ClearStateMachines();
             _connectionPhase = ConnectionPhase.Idle;
             _pushWakeActive = false;
@@ -388,25 +388,19 @@ namespace welvorix.business
         {
             switch (msg.MessageIdentifier)
             {
-                case ConcurrentMessage.MessageId.TIMER_EVENT:
+                case ConcurrentMessage.MessageId.SipTimer:
                     ProcessSIP();
                     ProcessXmpp();
                     break;
-                // REGISTRATION and REGISTRATION_INTERNAL share one handler.
-                // REGISTRATION_TIMER_EVENT is accepted and ignored.
-                case ConcurrentMessage.MessageId.REGISTRATION:
+                // Registration events, internal ones included, share one message id.
+                case ConcurrentMessage.MessageId.Registration:
                     ProcessEventQueueControl((RegMachineEvent)msg.Event);
                     break;
-                case ConcurrentMessage.MessageId.REGISTRATION_TIMER_EVENT:
-                    break;
-                case ConcurrentMessage.MessageId.TUNNEL:
+                case ConcurrentMessage.MessageId.Tunnel:
                     ProcessTunnelEventQueueControl((TunnelStateEvent)msg.Event);
                     break;
-                case ConcurrentMessage.MessageId.CONNECTION:
+                case ConcurrentMessage.MessageId.Connection:
                     ProcessConnectionEventQueueControl((ConnectionStateEvent)msg.Event);
-                    break;
-                case ConcurrentMessage.MessageId.REGISTRATION_INTERNAL:
-                    ProcessEventQueueControl((RegMachineEvent)msg.Event);
                     break;
             }
         }
@@ -451,7 +445,7 @@ namespace welvorix.business
                         // Only register SIP if CSM has established connection
                         if (canRegister && _connectionPhase != ConnectionPhase.Background)
                         {
-                            if (CurrentSipStackState() == SipStackState.SIP_ENGINE_RUNNING)
+                            if (CurrentSipStackState() == SipStackState.SIP_STACK_RUNNING)
                             {
                                 _nativeLogger.LogInfo($"RSM: REG_INIT calling DetermineRegistration for profile={profile} (prevState={state})");
                                 bool regStarted = DetermineRegistration(profile);
@@ -484,7 +478,7 @@ namespace welvorix.business
                             // runs in Background. The whole machine is moved to Connected, which
                             // affects every profile. If registration does not start, the state
                             // stays Init.
-                            if (state == ProfileRegState.Init && _connectionPhase == ConnectionPhase.Background && CurrentSipStackState() == SipStackState.SIP_ENGINE_RUNNING)
+                            if (state == ProfileRegState.Init && _connectionPhase == ConnectionPhase.Background && CurrentSipStackState() == SipStackState.SIP_STACK_RUNNING)
                             {
                                 // Engine is live while CSM reads Background — bump CSM
                                 // to Connected and register freshly.
@@ -515,7 +509,7 @@ namespace welvorix.business
                         }
                         break;
 
-                    case EventId.REGISTER_STATUS:
+                    case EventId.REGISTRATION:
                         RegistrationDisplayState status = ((Events.Registration)ev).RegDisplayState();
 
                         if (status == RegistrationDisplayState.REGISTERED)
@@ -583,7 +577,7 @@ namespace welvorix.business
                                 }
                             }
                         }
-                        else if (status == RegistrationDisplayState.REREGISTERED)
+                        else if (status == RegistrationDisplayState.REREGISTER)
                         {
                             // A missing entry is read as Init and would be promoted to Registered.
                             ProfileRegState current = _profileRegStates.GetValueOrDefault(profile, ProfileRegState.Init);
@@ -663,7 +657,7 @@ namespace welvorix.business
                         }
                         break;
 
-                    case EventId.APP_TERMINATE:
+                    case EventId.BACKGROUND_UNREGISTER:
                         {
                             // ======================================================
                             //  APP_TERMINATE: Unregister for background
@@ -689,9 +683,9 @@ namespace welvorix.business
                             {
                                 if (accountInfo != null)
                                 {
-                                    accountInfo.state = RegistrationDisplayState.WAITING_FOR_NEW_CALL;
+                                    accountInfo.state = RegistrationDisplayState.PUSH;
                                 }
-                                InformObserverOfStatus(RegistrationDisplayState.WAITING_FOR_NEW_CALL, profile);
+                                InformObserverOfStatus(RegistrationDisplayState.PUSH, profile);
                                 EventAggregator.GetEvent<UpdateDisplayStateNotification>().Publish();
                             }
                             else
@@ -706,7 +700,7 @@ namespace welvorix.business
                         }
                         break;
 
-                    case EventId.REG_UNREGISTER:
+                    case EventId.UNREGISTER:
                         // ======================================================
                         //  REG_UNREGISTER: User-initiated full unregister
                         // ======================================================
@@ -717,14 +711,14 @@ namespace welvorix.business
                             var accountInfo = DisplayState.SingleOrDefault(x => x.profileId == profile);
                             if (accountInfo != null)
                             {
-                                accountInfo.state = RegistrationDisplayState.UNREGISTERS;
+                                accountInfo.state = RegistrationDisplayState.UNREGISTERING;
                             }
-                            InformObserverOfStatus(RegistrationDisplayState.UNREGISTERS, profile);
+                            InformObserverOfStatus(RegistrationDisplayState.UNREGISTERING, profile);
                             SetOverlayIconNotRegistered(profile);
                         }
                         break;
 
-                    case EventId.SUBSCRIPTION_NOTIFICATION:
+                    case EventId.SUBSCRIPTION:
                         // ======================================================
                         //  SUBSCRIPTION_NOTIFICATION: UI-only, no state machine
                         // ======================================================
@@ -754,7 +748,7 @@ namespace welvorix.business
                 if (lifetime != null)
                 {
                     IntPtr hwnd = lifetime.MainWindow.TryGetPlatformHandle().Handle;
-                    SetOverlayIcon(hwnd, OverlayIconType.OVL_REGISTERED, null);
+                    SetOverlayIcon(hwnd, OverlayIconType.Registered, null);
                 }
             }
         }
@@ -768,7 +762,7 @@ namespace welvorix.business
                 if (lifetime != null)
                 {
                     IntPtr hwnd = lifetime.MainWindow.TryGetPlatformHandle().Handle;
-                    SetOverlayIcon(hwnd, OverlayIconType.OVL_NOT_REGISTERED, null);
+                    SetOverlayIcon(hwnd, OverlayIconType.NotRegistered, null);
                 }
             }
         }

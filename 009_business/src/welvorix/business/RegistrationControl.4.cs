@@ -3,7 +3,7 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Services.Dialogs;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services.interfaces;
 using System;
 using System.Collections.Concurrent;
@@ -80,7 +80,7 @@ namespace welvorix.business
 			}
 			if (Register(profile) == false)
 			{
-				var ev = new core.Events.Registration(profile, RegistrationDisplayState.RegFailed);
+				var ev = new core.Events.Registration(profile, RegistrationDisplayState.REGISTER_ERROR);
 				Service.SendRegistrationEvent(ev);
 			}
 			return true;
@@ -163,7 +163,7 @@ namespace welvorix.business
 				_nativeLogger.LogInfo("CreateSIPUserAgent: ENTERED");
 				// Calling this again is harmless: once the engine is started or connected it
 				// reports success without creating a second engine.
-				if (mSipStackState == SipStackState.SipStackStarted || mSipStackState == SipStackState.SipStackConnected)
+				if (mSipStackState == SipStackState.SIP_STACK_CREATED || mSipStackState == SipStackState.SIP_STACK_RUNNING)
 				{
 					_nativeLogger.LogInfo($"CreateSIPUserAgent: SKIPPED (state already {mSipStackState})");
 					return true;
@@ -187,11 +187,11 @@ namespace welvorix.business
 				{
 					// If engine creation fails the state goes back to Stopped, so a later call
 					// tries again rather than skipping.
-					mSipStackState = SipStackState.SipStackStopped;
+					mSipStackState = SipStackState.SIP_STACK_SHUTDOWN;
 				}
 				else
 				{
-					mSipStackState = SipStackState.SipStackStarted;
+					mSipStackState = SipStackState.SIP_STACK_CREATED;
 					_ea.GetEvent<SipStackStarted>().Publish();
 				}
 				return result;
@@ -219,7 +219,7 @@ namespace welvorix.business
 			{
 				System.Console.WriteLine($"DestroyUserAgent: DestroySIPEngine error: {ex.Message}");
 			}
-			mSipStackState = SipStackState.SipStackStopped;
+			mSipStackState = SipStackState.SIP_STACK_SHUTDOWN;
 		}
 
 		public void SetDefaultProfile(int profile)
@@ -310,7 +310,7 @@ namespace welvorix.business
 			{
 				// This only acts from the Started state. Any other state falls through and returns
 				// false.
-				if ( mSipStackState == SipStackState.SipStackStarted)
+				if ( mSipStackState == SipStackState.SIP_STACK_CREATED)
 				{
 					var profiles = Settings.SIPAccounts;
 					_log.LogInformation(" profiles count " + profiles?.Count);
@@ -343,7 +343,7 @@ namespace welvorix.business
 						}
 					}
 					var result = false;
-					if ( mSipStackState == SipStackState.SipStackStarted)
+					if ( mSipStackState == SipStackState.SIP_STACK_CREATED)
 					{
 						_log.LogInformation( " starting the the connection ");
 						// Pre-resolve SRV/NAPTR now that profiles are registered.
@@ -357,7 +357,7 @@ namespace welvorix.business
 							);
 							if( result == true)
 							{
-								mSipStackState = SipStackState.SipStackConnected;
+								mSipStackState = SipStackState.SIP_STACK_RUNNING;
 							}
 						}
 					}
@@ -417,7 +417,7 @@ namespace welvorix.business
 				{
 					_log.LogInformation(" Register called " + account.ProfileId);
 					// Registration needs a Connected stack; Started alone is not enough.
-					if (mSipStackState != SipStackState.SipStackConnected)
+					if (mSipStackState != SipStackState.SIP_STACK_RUNNING)
 					{
 						System.Console.WriteLine($"Register: profile={profile} FAILED - SIP stack not running (state={mSipStackState})");
 						_nativeLogger.LogInfo($"Register: profile={profile} FAILED - SIP stack not running (state={mSipStackState})");

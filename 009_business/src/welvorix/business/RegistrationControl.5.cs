@@ -1,5 +1,5 @@
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services.interfaces;
 using System;
 using System.Runtime.InteropServices;
@@ -213,7 +213,7 @@ namespace welvorix.business
             return _pushConnectPending || (_pushWakeActive && _pushWakeCallId != null);
         }
 
-        public (int profId, string callId, string pushIp) GetPendingPushInfo()
+        public (int profileId, string callId, string puship) GetPendingPushInfo()
         {
             // Null ids come back as empty strings, so callers always get non-null strings; the
             // profile id is returned as stored, even when no wake is pending.
@@ -242,7 +242,7 @@ namespace welvorix.business
             _log.LogInformation(" Stop connection called ");
             // The stop request reaches the SIP stack only while it reports SystemRunning; in any
             // other state the call only logs.
-            if (mSipStackState == SipStackState.SystemRunning)
+            if (mSipStackState == SipStackState.SIP_STACK_RUNNING)
             {
                 _log.LogInformation(" actually stopping the connection ");
                 _sipcontrol.StopSIPConnection();
@@ -789,7 +789,7 @@ namespace welvorix.business
                     // Busy, OnThePhone and DoNotDisturb all send show 3 and differ only in the
                     // status text; any unrecognized stored value falls back to show 0,
                     // "Available".
-                    if (cfg != null && cfg.lastPresenceState != (int)PresenceState.Available)
+                    if (cfg != null && cfg.lastPresenceState != (int)PresenceState.Online)
                     {
                         (show, status) = (PresenceState)cfg.lastPresenceState switch
                         {

@@ -317,7 +317,7 @@ namespace welvorix.business
                             3 => PresenceState.DoNotDisturb,
                             4 => PresenceState.Away,
                             5 => PresenceState.Offline,
-                            _ => PresenceState.Unavailable
+                            _ => PresenceState.Unknown
                         }
                     };
                 }
@@ -331,7 +331,7 @@ namespace welvorix.business
                         3 => PresenceState.DoNotDisturb,
                         4 => PresenceState.Away,
                         5 => PresenceState.Offline,
-                        _ => PresenceState.Unavailable
+                        _ => PresenceState.Unknown
                     };
                 }
 

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using Microsoft.Extensions.Logging;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services.interfaces;
 using Avalonia.Controls;
 using System.Net.Http;
@@ -437,7 +437,7 @@ public partial class RegistrationControl : IRegistrationControl, welvorix.core.I
             BLFState blfState = state_str switch
             {
                 "early" or "trying" => BLFState.Ringing,
-                "confirmed"         => BLFState.Active,
+                "confirmed"         => BLFState.Talking,
                 "terminated" or "offcall" => BLFState.Idle,
                 "error"             => BLFState.Error,
                 _                   => BLFState.Idle,
@@ -671,7 +671,7 @@ public partial class RegistrationControl : IRegistrationControl, welvorix.core.I
                 PresenceState presenceState;
                 // The note is trimmed and lowercased first, so " DND " maps to Dnd before the
                 // activity is looked at.
-                if (noteLower == "do not disturb" || noteLower == "dnd") presenceState = PresenceState.Dnd;
+                if (noteLower == "do not disturb" || noteLower == "dnd") presenceState = PresenceState.DoNotDisturb;
                 else if (noteLower == "on the phone" || noteLower == "on-the-phone") presenceState = PresenceState.OnThePhone;
                 else if (noteLower == "offline" || noteLower == "unregistered") presenceState = PresenceState.Offline;
                 else
@@ -679,20 +679,20 @@ public partial class RegistrationControl : IRegistrationControl, welvorix.core.I
                     // rpid activity takes priority over status if it's set to a known value
                     presenceState = activityLower switch
                     {
-                        "available" => PresenceState.Available,
+                        "available" => PresenceState.Online,
                         "busy" => PresenceState.Busy,
                         "away" => PresenceState.Away,
                         "on-the-phone" => PresenceState.OnThePhone,
-                        "dnd" => PresenceState.Dnd,
+                        "dnd" => PresenceState.DoNotDisturb,
                         "idle" => PresenceState.Idle,
                         "offline" => PresenceState.Offline,
                         _ => status == "open" ? (noteLower switch
                         {
-                            "available" => PresenceState.Available,
+                            "available" => PresenceState.Online,
                             "busy" => PresenceState.Busy,
                             "away" => PresenceState.Away,
                             "idle" => PresenceState.Idle,
-                            _ => PresenceState.Available,
+                            _ => PresenceState.Online,
                         }) : PresenceState.Offline
                     };
                 }

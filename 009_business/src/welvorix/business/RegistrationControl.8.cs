@@ -3,7 +3,7 @@ using Microsoft.Extensions.Logging;
 using Prism.Events;
 using Prism.Ioc;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services.interfaces;
 using System;
 using System.Linq;
@@ -26,7 +26,7 @@ public partial class RegistrationControl : IRegistrationControl, IConcurrentMess
             string entity = Marshal.PtrToStringUTF8(user);
             PresenceLog($"[Presence] ERROR: entity={entity} statusCode={statusCode}");
 
-            var contacts = _lookupContact.MatchPhoneNumber(entity);
+            var contacts = _lookupContact.MatchPhoneNumber(entity, entity);
             var contactList = contacts?.ToList();
             var contact = contactList?.FirstOrDefault(p => p.PresenceEnabled);
 
@@ -60,7 +60,7 @@ public partial class RegistrationControl : IRegistrationControl, IConcurrentMess
                             var profile = Settings.ActiveProfile();
                             if (profile != null)
                             {
-                                var evt = new PresenceSubscribeEvent(profile.ProfileId, number, enabled: true);
+                                var evt = new PresenceSubscribeEvent(profile.ProfileId, number, subscribe: true);
                                 Service.SendConnectionEvent(evt);
                             }
                         }
@@ -109,7 +109,7 @@ public partial class RegistrationControl : IRegistrationControl, IConcurrentMess
                         // Only a classic desktop lifetime has a main window; under any other
                         // lifetime the cast yields null and no overlay is set.
                         var handle = mainWindow.MainWindow.TryGetPlatformHandle().Handle;
-                        SetOverlayIcon(handle, OverlayIconType.Notification, null);
+                        SetOverlayIcon(handle, OverlayIconType.Voicemail, null);
                     }
                 }
                 else
@@ -125,7 +125,7 @@ public partial class RegistrationControl : IRegistrationControl, IConcurrentMess
                     if (mainWindow != null)
                     {
                         var handle = mainWindow.MainWindow.TryGetPlatformHandle().Handle;
-                        SetOverlayIcon(handle, OverlayIconType.Default, null);
+                        SetOverlayIcon(handle, OverlayIconType.None, null);
                   
                     }
                 }
@@ -400,7 +400,7 @@ public partial class RegistrationControl : IRegistrationControl, IConcurrentMess
         LastRegisterSuccessUtc = DateTime.UtcNow;
         SipEngine.SipEngineLog((string?)$"SIP callback: RegisterSuccess profile={profile} code={code}");
         _nativeLogger!.LogInfo((string?)$"SIP callback: RegisterSuccess profile={profile} code={code}");
-        Service.SendRegistrationEvent(new core.Events.Registration(profile, RegistrationDisplayState.RegisterSuccess));
+        Service.SendRegistrationEvent(new core.Events.Registration(profile, RegistrationDisplayState.REGISTERED));
 
         // Single-use fallback: if PushConnect was deferred because registration wasn't ready yet, fire it now.
         if (_pushConnectPending)
@@ -505,7 +505,7 @@ public partial class RegistrationControl : IRegistrationControl, IConcurrentMess
                                     continue;
                                 }
                                 PresenceLog($"[Presence] Subscribing to: {contact.FullName} number={number}");
-                                var evt = new PresenceSubscribeEvent(profile.ProfileId, number, enabled: true);
+                                var evt = new PresenceSubscribeEvent(profile.ProfileId, number, subscribe: true);
                                 Service.SendConnectionEvent(evt);
                             }
                         }
@@ -525,7 +525,7 @@ public partial class RegistrationControl : IRegistrationControl, IConcurrentMess
     {
         Console.WriteLine((string?)$"SIP callback: ReRegister profile={profile} code={code}");
         _nativeLogger!.LogInfo((string?)$"SIP callback: ReRegister profile={profile} code={code}");
-        Service.SendRegistrationEvent(new core.Events.Registration(profile, RegistrationDisplayState.ResendInProgress));
+        Service.SendRegistrationEvent(new core.Events.Registration(profile, RegistrationDisplayState.REREGISTER));
     }
     public void RegisterRetryCallback(int profile, int code)
     {
@@ -538,14 +538,14 @@ public partial class RegistrationControl : IRegistrationControl, IConcurrentMess
         Console.WriteLine((string?)$"SIP callback: RegisterFailure profile={profile} code={statuscode}");
         _nativeLogger!.LogInfo((string?)$"SIP callback: RegisterFailure profile={profile} code={statuscode}");
 
-        Service.SendRegistrationEvent(new core.Events.Registration(profile, RegistrationDisplayState.RegisterFailure, statuscode));
+        Service.SendRegistrationEvent(new core.Events.Registration(profile, RegistrationDisplayState.REGISTER_ERROR, statuscode));
     }
 
     public void RegisterRemoveCallback(int profile, int code)
     {
         Console.WriteLine((string?)$"SIP callback: RegisterRemove profile={profile} code={code}");
         _nativeLogger!.LogInfo((string?)$"SIP callback: RegisterRemove profile={profile} code={code}");
-        Service.SendRegistrationEvent(new core.Events.Registration(profile, RegistrationDisplayState.RegisterRemove));
+        Service.SendRegistrationEvent(new core.Events.Registration(profile, RegistrationDisplayState.NOT_REGISTERED));
     }
 
     public void InformObserverOfStatus(RegistrationDisplayState state, int profile, int err)

@@ -1,25 +1,21 @@
 using System;
 using Prism.Events;
 using WelvoRix.Services.Interfaces;
-using RSM = RegistrationStateMachine;
-using TunnelStateMachine;
-using ConnectionState = WelvoRix.Core.Events.ConnectionState;
+using RegistrationStateMachine = WelvoRix.Business.RSM;
 
 using Microsoft.Extensions.Logging;
 using Prism.Ioc;
 using WelvoRix.Core;
-using WelvoRix.Core.Events;
+using static WelvoRix.Core.Events;
 
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using System.Threading.Tasks;
-using welvorix.services.interfaces;
 
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Threading;
-using welvorix.core;
 using System.IO;
 
 namespace WelvoRix.Business;
@@ -54,7 +50,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
     private  ConnectionState.IBase _currentConnectionState = null;
     private  Dictionary<int, string> mPreviousIPList;
     
-    private  SipStackState mSipStackState = SipStackState.NOT_RUNNING;
+    private  SipStackState mSipStackState = SipStackState.SIP_STACK_SHUTDOWN;
     private  Preferences		_preferences;
     private  Config				_config;
     private string mCurrentIP;
@@ -450,7 +446,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 	{
 		try
 		{
-			if (mSipStackState != SipStackState.CREATED)
+			if (mSipStackState != SipStackState.SIP_STACK_CREATED)
 				return false;
 			
 			var accounts = Settings.SIPAccounts;
@@ -476,7 +472,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 		    	}
 		    }
 		    bool success = false;
-			if (mSipStackState == SipStackState.CREATED)
+			if (mSipStackState == SipStackState.SIP_STACK_CREATED)
 			{
 				 _log.LogInformation(" starting the the connection ");
 	            CheckDns();
@@ -487,7 +483,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 				{
 					if(_sipcontrol.StartConnection(_resiptimerdelegate, _registerCallbacks, _incomingTextCallback, _messageCallbacks, _incomingNotifyCallback))
 	    			{
-						mSipStackState = SipStackState.RUNNING;
+						mSipStackState = SipStackState.SIP_STACK_RUNNING;
 						success = true;
 					}	
 				}	
@@ -572,10 +568,10 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 
 			if(!_sipcontrol.CreateSIPEngine(_interopSettings, _logSipMessageCallback))
 			{
-				mSipStackState = SipStackState.NOT_RUNNING;
+				mSipStackState = SipStackState.SIP_STACK_SHUTDOWN;
 				return false;	
 			}	
-			mSipStackState = SipStackState.CREATED;
+			mSipStackState = SipStackState.SIP_STACK_CREATED;
 			_ea.GetEvent<SipStackStarted>().Publish();
 			
 			return true;
@@ -662,7 +658,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 			{
 				_log.LogInformation(" Register called " + p.ProfileId);
 
-				if (mSipStackState != SipStackState.RUNNING)
+				if (mSipStackState != SipStackState.SIP_STACK_RUNNING)
 					return false;
 
 				// A zero CSeq is seeded at random from 0 to 999999998. Every registration then
@@ -1214,7 +1210,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 	{
 		_log.LogInformation(" Stop connection called ");
 
-        if(mSipStackState == SipStackState.RUNNING)
+        if(mSipStackState == SipStackState.SIP_STACK_RUNNING)
         {
     	    _log.LogInformation(" actually stopping the connection ");
             _sipcontrol.StopSIPConnection();
@@ -1227,7 +1223,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 		
 		_sipcontrol.DestroySIPEngine();
 		
-		mSipStackState = SipStackState.NOT_RUNNING;
+		mSipStackState = SipStackState.SIP_STACK_SHUTDOWN;
 	
 	    NotifyShutdownObservers();
 	}
@@ -1550,8 +1546,8 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 		try
 		{  
 			AccountInfo info = DisplayState.First(x => x.profileId == profile);
-			info.state = RegistrationDisplayState.kRDS_Registered;
-			Registration ev = new Registration(profile, RegistrationDisplayState.kRDS_Registered);
+			info.state = RegistrationDisplayState.REGISTERED;
+			Registration ev = new Registration(profile, RegistrationDisplayState.REGISTERED);
 			Service.SendRegistrationEvent(ev);
 		}
 		    catch (Exception)
@@ -1564,8 +1560,8 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 		try
 		{  
 			AccountInfo info = DisplayState.First(x => x.profileId == profile);
-			info.state = RegistrationDisplayState.kRDS_ReRegFail;
-			Registration ev = new Registration(profile, RegistrationDisplayState.kRDS_ReRegistering);
+			info.state = RegistrationDisplayState.REGISTER_ERROR;
+			Registration ev = new Registration(profile, RegistrationDisplayState.REREGISTER);
 			Service.SendRegistrationEvent(ev);
 		}
 		    catch (Exception)
@@ -1578,8 +1574,8 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 		try
 		{  
 			AccountInfo info = DisplayState.First(x => x.profileId == profile);
-			info.state = RegistrationDisplayState.kRDS_ReRegFail;
-			Registration ev = new Registration(profile, RegistrationDisplayState.kRDS_ReRegFail);
+			info.state = RegistrationDisplayState.REGISTER_ERROR;
+			Registration ev = new Registration(profile, RegistrationDisplayState.REGISTER_ERROR);
 			Service.SendRegistrationEvent(ev);
 		}
 		    catch (Exception)
@@ -1600,8 +1596,8 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 			if(info != null)
 			{
 				info.regerror = ((SipError)statuscode);
-				info.state = RegistrationDisplayState.kRDS_RegFail;
-				Registration ev = new Registration(profile, RegistrationDisplayState.kRDS_RegFail, statuscode);
+				info.state = RegistrationDisplayState.REGISTER_ERROR;
+				Registration ev = new Registration(profile, RegistrationDisplayState.REGISTER_ERROR, statuscode);
 				Service.SendRegistrationEvent(ev);
 			}
 		}
@@ -1629,14 +1625,14 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 					
 					if(SettingsService.UserPreferences.First().incomingCallsMode == "Push" && callcontrol.GetInBackground() == true)
 					{
-				        info.state = RegistrationDisplayState.kRDS_SignOutPush;
+				        info.state = RegistrationDisplayState.PUSH;
 					}
 				    else
 					{
-						info.state = RegistrationDisplayState.kRDS_NotRegistered;	
+						info.state = RegistrationDisplayState.NOT_REGISTERED;	
 				   	}
 				   	
-					Registration ev = new Registration(profile, RegistrationDisplayState.kRDS_NotRegistered);
+					Registration ev = new Registration(profile, RegistrationDisplayState.NOT_REGISTERED);
 					Service.SendRegistrationEvent(ev);
 				}
 			}
@@ -1801,7 +1797,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 			// A failed Register still returns true. The failure is reported by a RegFail event.
 			if(Register(profile) == false)
 			{
-				var re = new Registration(profile, RegistrationDisplayState.kRDS_RegFail);
+				var re = new Registration(profile, RegistrationDisplayState.REGISTER_ERROR);
 				Service.SendRegistrationEvent(re);
 			}
 			return true;
@@ -2386,7 +2382,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 				    	info = new AccountInfo();
 				    	DisplayState.Add(info);
 				    }
-				    info.state = RegistrationDisplayState.kRDS_NotRegistered; 
+				    info.state = RegistrationDisplayState.NOT_REGISTERED; 
 				    info.profileId = p.ProfileId;
 				    info.accountName = p.AccountName;
 				    			    
@@ -2444,22 +2440,22 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 				Profile p = Settings.ActiveProfile();
 				AccountInfo info = DisplayState?.Single(x => x.profileId == p.ProfileId);
 				
-				if(info.state == RegistrationDisplayState.kRDS_Registered)
+				if(info.state == RegistrationDisplayState.REGISTERED)
 				{
 				
 				    SetOverlayIcon(window_id, OverlayIconType.kOIT_Reggreen, null );
 				}    
-				else if(info.state == RegistrationDisplayState.kRDS_NotRegistered)
+				else if(info.state == RegistrationDisplayState.NOT_REGISTERED)
 				{
 				
 				    SetOverlayIcon(window_id, OverlayIconType.kOIT_Regamber, null );
 				}	
-				else if(info.state == RegistrationDisplayState.kRDS_ReRegFail)
+				else if(info.state == RegistrationDisplayState.REGISTER_ERROR)
 				
 			   {
 				    SetOverlayIcon(window_id, OverlayIconType.kOIT_Regamber, null );
 				}	
-			   else if(info.state == RegistrationDisplayState.kRDS_Registering)
+			   else if(info.state == RegistrationDisplayState.REGISTERING)
 			   {
 					SetOverlayIcon(window_id, OverlayIconType.kOIT_Regamber, null );
 				}					
@@ -2492,7 +2488,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 			    	info = new AccountInfo();
 			    	DisplayState.Add(info);
 			    }
-			    info.state = RegistrationDisplayState.kRDS_NotRegistered; 
+			    info.state = RegistrationDisplayState.NOT_REGISTERED; 
 	            info.profileId = p.ProfileId;
 			    info.accountName = p.AccountName;
 
@@ -2515,7 +2511,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
         _tunnelStateMachineList.Add( p.ProfileId, null );
 
         AccountInfo info = new AccountInfo();
-        info.state = RegistrationDisplayState.kRDS_NotRegistered; 
+        info.state = RegistrationDisplayState.NOT_REGISTERED; 
         info.profileId = p.ProfileId;
 	    info.accountName = p.AccountName;
 
@@ -2543,7 +2539,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 	        AccountInfo info = new AccountInfo();
 	        info.profileId = p.ProfileId;
 	        info.accountName = p.AccountName;
-			info.state = RegistrationDisplayState.kRDS_NotRegistered;
+			info.state = RegistrationDisplayState.NOT_REGISTERED;
 			
 			_ea.GetEvent<DisplayStateEvent>().Publish(info);
 	        
@@ -2697,23 +2693,23 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 
 	public void ProcessEventHandler( ConcurrentMessage msg )
 	{
-		if(msg.MessageIdentifier == ConcurrentMessage.MessageId.kSIP)
+		if(msg.MessageIdentifier == ConcurrentMessage.MessageId.SipTimer)
 		{
 			ProcessSIP();
 		}
-		else if(msg.MessageIdentifier == ConcurrentMessage.MessageId.kREGEVENT)
+		else if(msg.MessageIdentifier == ConcurrentMessage.MessageId.Registration)
 		{
 			ProcessEventQueueControl((RegMachineEvent)msg.Event);
 		}	
-		else if(msg.MessageIdentifier == ConcurrentMessage.MessageId.kCONNECTIONEVENT)
+		else if(msg.MessageIdentifier == ConcurrentMessage.MessageId.Connection)
 		{
 			ProcessConnectionEventQueueControl((ConnectionStateEvent)msg.Event);
 		}
-		else if(msg.MessageIdentifier == ConcurrentMessage.MessageId.kTUNNELEVENT)
+		else if(msg.MessageIdentifier == ConcurrentMessage.MessageId.Tunnel)
 		{
 			ProcessTunnelEventQueueControl((TunnelStateEvent)msg.Event);
 		}
-		else if(msg.MessageIdentifier == ConcurrentMessage.MessageId.kPostEvent)
+		else if(msg.MessageIdentifier == ConcurrentMessage.MessageId.Control)
 		{
 			// Posted events go into the same registration queue as kREGEVENT, so they keep the
 			// same ordering rules.

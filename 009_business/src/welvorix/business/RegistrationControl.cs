@@ -3,7 +3,7 @@ using Avalonia.Threading;
 using Microsoft.Extensions.Logging;
 using Prism.Events;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using welvorix.services.interfaces;
 using System;
 using System.Collections;
@@ -101,7 +101,7 @@ namespace welvorix.business
         /// <summary>
         /// Tracks the current connection phase.
         /// </summary>
-        private ConnectionPhase _connectionPhase = ConnectionPhase.Init;
+        private ConnectionPhase _connectionPhase = ConnectionPhase.Idle;
 
         /// <summary>
         /// Set to true after the engine has been shut down because no network is available.
@@ -128,7 +128,7 @@ namespace welvorix.business
          */
         private Dictionary<int,String> mPreviousIPList;
 
-        private SipStackState mSipStackState = SipStackState.SIPSTACK_DESTROYED;
+        private SipStackState mSipStackState = SipStackState.SIP_STACK_SHUTDOWN;
 
         /** We need to track the app shutting down so we don't send a res_unpublish on 
          *  any profiles. If we are transitioning from foreground to background we do 
@@ -217,6 +217,49 @@ namespace welvorix.business
         private bool sentConnect;
 
         private const double MinRefreshIntervalSeconds = 30d;
+
+        public RegistrationControl(IBackgroundService backgroundService, IPushService pushService, ILookupContact lookupContact,
+            ISettingsService settings, INetworkConnectivity networkService, ISipControl sipcontrol, IEventAggregator ea,
+            IPhoneNumberUtils phoneNumberUtils, IAppConfiguration appConfig, INativeLogger nativeLogger,
+            IErrorMessageResource errorResource, welvorix.services.interfaces.IContactsService contactsService, ILogger<RegistrationControl> log)
+        {
+            _backgroundservice = backgroundService;
+            _pushservice = pushService;
+            _lookupContact = lookupContact;
+            _settings = settings;
+            _networkService = networkService;
+            _sipcontrol = sipcontrol;
+            _ea = ea;
+            _phoneNumberUtils = phoneNumberUtils;
+            _appConfig = appConfig;
+            _nativeLogger = nativeLogger;
+            _errorResource = errorResource;
+            _contactsService = contactsService;
+            _log = log;
+
+            mEventQueue = new LinkedList<RegMachineEvent>();
+            mConnectionEventQueue = new LinkedList<ConnectionStateEvent>();
+            mTunnelEventQueue = new LinkedList<TunnelStateEvent>();
+            _tunnelStateMachineList = new Dictionary<int, TunnelStateMachine.IBase>();
+            mNetworkTimerList = new Dictionary<int, System.Threading.Timer>();
+            mPreviousIPList = new Dictionary<int, String>();
+            mShutdownObservers = new List<welvorix.core.Events.ShutdownEvent>();
+            PushIPList = new Dictionary<string, string>();
+
+            // Kept in fields: native code holds these function pointers for the engine's lifetime.
+            _resiptimerdelegate = (ResipTimerDelegate)CreateResipTimerDelegate();
+            _incomingTextCallback = (IncomingTextDelegate)CreateIncomingTextDelegate();
+            _incomingNotifyCallback = (IncomingNotifyDelegate)CreateIncomingNotifyDelegate();
+            _logSipMessageCallback = (LogSipMessageDelegate)CreateLogSipMessageDelegate();
+            _deviceChangedCallback = (DeviceChangedDelegate)CreateDeviceChangedDelegate();
+            _registerCallbacks = CreateRegisterCallbacks();
+            _messageCallbacks = CreateMessageCallbacks();
+            _xmppCallbacks = CreateXmppCallbacks();
+
+            ConcurrentMessage.MessageId[] msgs = { ConcurrentMessage.MessageId.SipTimer, ConcurrentMessage.MessageId.Registration,
+                ConcurrentMessage.MessageId.Tunnel, ConcurrentMessage.MessageId.Connection };
+            _backgroundservice.RegisterMessageHandler(msgs, this);
+        }
 
 
 
@@ -330,7 +373,7 @@ namespace welvorix.business
                     **/
                     nint pHwnd = desktop.MainWindow.TryGetPlatformHandle().Handle;
 
-                    SetOverlayIcon(pHwnd, OverlayIconType.MISSED_CALLS, null);
+                    SetOverlayIcon(pHwnd, OverlayIconType.MissedCall, null);
                 }
             }
         }
@@ -769,7 +812,7 @@ namespace welvorix.business
 
             // When the stack was destroyed, it has to be recreated before any profile is added.
             // Otherwise AddProfile would reach an engine that does not exist.
-            if (mSipStackState == SipStackState.SIPSTACK_DESTROYED)
+            if (mSipStackState == SipStackState.SIP_STACK_SHUTDOWN)
             {
                 /** When in background we would have moved from RUNNING to DESTROYED and the plugin will be running.
                  * We need to reinitialise - call CreateSIPUserAgent.
@@ -812,7 +855,7 @@ namespace welvorix.business
                     // The state is checked again on the UI thread because it may have changed
                     // between Post and the moment this runs. CreateSIPConnection is called only
                     // from CREATED.
-                    if (mSipStackState == SipStackState.SIPSTACK_CREATED)
+                    if (mSipStackState == SipStackState.SIP_STACK_CREATED)
                     {
                         _nativeLogger.LogInfo("InitNewSIPAccount: driving CREATED -> RUNNING via CreateSIPConnection");
                         CreateSIPConnection();
@@ -909,7 +952,7 @@ namespace welvorix.business
             // The state is set to DESTROYED only after DestroySIPEngine returns, and observers are
             // notified after that, so they never see RUNNING on a destroyed engine.
             _sipcontrol.DestroySIPEngine();
-            mSipStackState = SipStackState.SIPSTACK_DESTROYED;
+            mSipStackState = SipStackState.SIP_STACK_SHUTDOWN;
             NotifyShutdownObservers();
         }
 

@@ -2,7 +2,6 @@ using System;
 using Avalonia.Platform;
 using Avalonia.Threading;
 using WelvoRix.Core;
-using welvorix.core;
 using WelvoRix.Services.Interfaces;
 using AccountInfo = WelvoRix.Core.AccountInfo;
 using Registration = WelvoRix.Core.Events.Registration;

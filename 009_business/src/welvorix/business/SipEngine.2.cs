@@ -1,6 +1,5 @@
 using System;
 using WelvoRix.Core;
-using welvorix.core;
 
 namespace WelvoRix.Business;
 

@@ -1,5 +1,5 @@
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
 using System;
 
 namespace welvorix.business
@@ -27,8 +27,8 @@ namespace welvorix.business
 			public IBase OnEnter(RegistrationControl control, int profileId)
 			{
 				// Init only reports NotRegistered; it sends no push message.
-				control.DisplayState[profileId].state = RegistrationDisplayState.NotRegistered;
-				control.InformObserverOfStatus(RegistrationDisplayState.NotRegistered, profileId);
+				control.DisplayState[profileId].state = RegistrationDisplayState.NOT_REGISTERED;
+				control.InformObserverOfStatus(RegistrationDisplayState.NOT_REGISTERED, profileId);
 				return null;
 			}
 
@@ -40,7 +40,7 @@ namespace welvorix.business
 
 				// Leaves Init only on logout when tunnelling and incoming calls are both on, so
 				// push registration starts only for profiles that want it.
-				if ((EventId)ev.Id() == EventId.EventLoggedOut)
+				if ((EventId)ev.Id() == EventId.TUNNEL_REG_INIT)
 				{
 					if (control.UsingTunneling(profileId) && control.EnabledIncomingCalls(profileId))
 					{ 
@@ -62,8 +62,8 @@ namespace welvorix.business
 				IBase newstate = null;
 				try
 				{
-					control.DisplayState[profileId].state = RegistrationDisplayState.NotRegistered;
-					control.InformObserverOfStatus(RegistrationDisplayState.NotRegistered, profileId);
+					control.DisplayState[profileId].state = RegistrationDisplayState.NOT_REGISTERED;
+					control.InformObserverOfStatus(RegistrationDisplayState.NOT_REGISTERED, profileId);
 
 					// Enable SIP push so the server can wake us on incoming calls,
 					// only when tunnelling and incoming calls are enabled.
@@ -72,7 +72,7 @@ namespace welvorix.business
 						// The profile is prepared before the push connect is sent, and the
 						// registration check runs after the send.
 						control.PrepProfile(profileId);
-						control.SendPushConnectMessage(profileId, "tunnel");
+						control.SendPushConnectMessage(profileId, "tunnel", null);
 						control.CheckTunnelRegistered(profileId);
 					}
 				}
@@ -88,27 +88,27 @@ namespace welvorix.business
 
 					// A push-registered event that reports anything other than TunnelRegistered
 					// keeps this state.
-					if ((EventId) ev.Id() == EventId.EventPushRegistered)
+					if ((EventId) ev.Id() == EventId.TUNNEL_REGISTRATION)
 					{
-						if (((TunnelRegistration)ev).RegDisplayState() == RegistrationDisplayState.TunnelRegistered)
+						if (((TunnelRegistration)ev).RegDisplayState() == RegistrationDisplayState.REGISTERED)
 						{ 
 							newstate = new StateTunnelRegistered();
 						}
 					}
 					else
-					if ((EventId)ev.Id() == EventId.EventPushErrorRetry)
+					if ((EventId)ev.Id() == EventId.TUNNEL_REGISTER_RETRY)
 					{
 						newstate = new StateTunnelRegisterRetry();
 					}
 					else
-					if ((EventId)ev.Id() == EventId.EventLoggedOut)
+					if ((EventId)ev.Id() == EventId.TUNNEL_REG_INIT)
 					{
 						// A repeat logout re-enters this state, which sends the push connect
 						// again.
 						newstate = new StateTunnelNotRegistered();
 					}
 					else
-					if ((EventId)ev.Id() == EventId.EventLoggingOut)
+					if ((EventId)ev.Id() == EventId.TUNNEL_REG_RESET)
 					{
 						newstate = new StateTunnelInit();
 					}
@@ -122,8 +122,8 @@ namespace welvorix.business
 			{
 				public IBase OnEnter(RegistrationControl control, int profileId)
 				{
-					control.DisplayState[profileId].state = RegistrationDisplayState.TunnelRegistered;
-					control.InformObserverOfStatus(RegistrationDisplayState.TunnelRegistered, profileId);
+					control.DisplayState[profileId].state = RegistrationDisplayState.REGISTERED;
+					control.InformObserverOfStatus(RegistrationDisplayState.REGISTERED, profileId);
 					return null;
 				}
 
@@ -133,33 +133,33 @@ namespace welvorix.business
 					try
 					{
 
-						if ((EventId)ev.Id() == EventId.EventPushRegistered)
+						if ((EventId)ev.Id() == EventId.TUNNEL_REGISTRATION)
 						{
 							RegistrationDisplayState regstate = ((TunnelRegistration)ev).RegDisplayState();
-							if (regstate == RegistrationDisplayState.TunnelRegistered)
+							if (regstate == RegistrationDisplayState.REGISTERED)
 							{
 								// Re-entering Registered on every confirmation reports the status
 								// to the observer again.
 								newstate = new StateTunnelRegistered();
 							}
 							else
-							if (regstate == RegistrationDisplayState.NotRegistered)
+							if (regstate == RegistrationDisplayState.NOT_REGISTERED)
 							{
 								newstate = new StateTunnelNotRegistered();
 							}
 						}
 						else
-						if ((EventId)ev.Id() == EventId.EventPushErrorRetry)
+						if ((EventId)ev.Id() == EventId.TUNNEL_REGISTER_RETRY)
 						{
 							newstate = new StateTunnelRegisterRetry();
 						}
 						else
-						if ((EventId)ev.Id() == EventId.EventLoggedOut)
+						if ((EventId)ev.Id() == EventId.TUNNEL_REG_INIT)
 						{
 							newstate = new StateTunnelNotRegistered();
 						}
 						else
-						if ((EventId)ev.Id() == EventId.EventLoggingOut)
+						if ((EventId)ev.Id() == EventId.TUNNEL_REG_RESET)
 						{
 							newstate = new StateTunnelInit();
 						}
@@ -187,21 +187,21 @@ namespace welvorix.business
 					try
 					{
 
-						if ((EventId)ev.Id() == EventId.EventPushRegistered)
+						if ((EventId)ev.Id() == EventId.TUNNEL_REGISTRATION)
 						{
 							RegistrationDisplayState regstate = ((TunnelRegistration)ev).RegDisplayState();
-							if (regstate == RegistrationDisplayState.TunnelRegistered)
+							if (regstate == RegistrationDisplayState.REGISTERED)
 							{
 								newstate = new StateTunnelRegistered();
 							}
 							else
-							if (regstate == RegistrationDisplayState.NotRegistered)
+							if (regstate == RegistrationDisplayState.NOT_REGISTERED)
 							{
 								newstate = new StateTunnelNotRegistered();
 							}
 						}
 						else
-						if ((EventId)ev.Id() == EventId.EventLoggedOut)
+						if ((EventId)ev.Id() == EventId.TUNNEL_REG_INIT)
 						{
 							// if we're done, we might be allowed to unregister if the logoff came between a previous
 							// push registration, and a retry push registration.
@@ -215,7 +215,7 @@ namespace welvorix.business
 							}
 						}
 						else
-						if ((EventId)ev.Id() == EventId.EventLoggingOut)
+						if ((EventId)ev.Id() == EventId.TUNNEL_REG_RESET)
 						{
 							newstate = new StateTunnelInit();
 						}

@@ -105,8 +105,16 @@ public class SipControl : ISipControl
 
     public virtual bool CreateMediaDeviceModule(DeviceChangedDelegate deviceChangedfunc)
     {
-        // The base returns true without creating a module, so _deviceModule stays null. The device
-        // counts then report 0 and SetTestLocalRenderer cannot be used.
+        // The engine is built on both handles, so the media core comes first, then the device
+        // module once; later calls keep the first deviceChangedfunc.
+        if (_mediaCore == null)
+        {
+            CreateMediaCore();
+        }
+        if (_deviceModule == null)
+        {
+            _deviceModule = new MediaDeviceModule(_mediaCore, deviceChangedfunc);
+        }
         return true;
     }
     /**

@@ -6,7 +6,7 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using WelvoRix.Core;
-using WelvoRix.Core.Events;
+using static WelvoRix.Core.Events;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Navigation.Regions;
@@ -720,7 +720,7 @@ namespace WelvoRix.Services.Interfaces
             // every call in it is declined; otherwise every call is ended.
             foreach (CallDisplayInfo c in CallList)
             {
-                if (State == CallDisplayState.Incoming)
+                if (State == CallDisplayState.INCOMINGCALL)
                 {
                     var dclnevt = new DeclineCallEvent(c.callId.First());
                     _backgroundService.SendCallEvent(dclnevt);
@@ -854,10 +854,10 @@ namespace WelvoRix.Services.Interfaces
                 {
                     // newcalls is a lazy query over CallDisplayList. It is evaluated again at each
                     // foreach, so it always reflects the list as it stands at that moment.
-                    var newcalls = _callControl.CallDisplayList.Where(c => c.State != CallDisplayState.Holding);
+                    var newcalls = _callControl.CallDisplayList.Where(c => c.State != CallDisplayState.LOCALHOLD);
                     // Only the first holding group becomes the merge target. Every non-holding
                     // group is folded into it, and any other holding groups stay separate.
-                    var primecall = _callControl.CallDisplayList.First(c => c.State == CallDisplayState.Holding);
+                    var primecall = _callControl.CallDisplayList.First(c => c.State == CallDisplayState.LOCALHOLD);
                     var primecallid = primecall.CallList.First().callId.First();
                     foreach (var newcall in newcalls)
                     {

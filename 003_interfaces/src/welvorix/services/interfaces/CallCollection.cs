@@ -7,7 +7,8 @@ using Prism.Navigation.Regions;
 using Prism.Navigation;
 using Avalonia.Threading;
 using welvorix.core;
-using welvorix.core.Events;
+using static welvorix.core.Events;
+using DTMFDigit = welvorix.core.Events.DTMFDigit;
 
 
 namespace welvorix.services.interfaces
@@ -875,11 +876,11 @@ namespace welvorix.services.interfaces
             {
                 Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() => {
 
-                    // Every group not in the INCALL state is folded into the active one, including
-                    // held and ringing groups; First throws when no group is INCALL, and because
+                    // Every group not in the ESTABLISHED state is folded into the active one, including
+                    // held and ringing groups; First throws when no group is ESTABLISHED, and because
                     // this runs inside the dispatcher callback the catch below does not see it.
-                    var calls=_callControl.CallDisplayList.Where(c => c.State != CallDisplayState.INCALL).ToList();
-                    var incallstate = _callControl.CallDisplayList.First(c => c.State == CallDisplayState.INCALL);
+                    var calls=_callControl.CallDisplayList.Where(c => c.State != CallDisplayState.ESTABLISHED).ToList();
+                    var incallstate = _callControl.CallDisplayList.First(c => c.State == CallDisplayState.ESTABLISHED);
                     // The merge event is sent with the first call id of the active group only,
                     // taken before the other calls are appended, so it names the group that the
                     // rest join.
@@ -906,9 +907,9 @@ namespace welvorix.services.interfaces
 
                     // Flipping triggerEvent on each call in the merged group makes the screen
                     // restyle every row, since the merged rows need to show their new place.
-                    foreach (CallDisplayInfo calls in incallstate.CallList)
+                    foreach (CallDisplayInfo callinfo in incallstate.CallList)
                     {
-                        calls.triggerEvent = !calls.triggerEvent; // Triiger Restyling of the remaining calls.
+                        callinfo.triggerEvent = !callinfo.triggerEvent; // Triiger Restyling of the remaining calls.
                     }
                         
                     _ea.GetEvent<RefreshCallListEvent>().Publish(null);

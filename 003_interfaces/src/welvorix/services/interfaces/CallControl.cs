@@ -5,7 +5,7 @@ namespace WelvoRix.Services.Interfaces
     /// <summary>
     /// Values follow declaration order starting at zero.
     /// </summary>
-    public enum CallMode {CALL = 0, TRANSFER, ATTENDEDTRANSFER, FORWARDING};
+    public enum CallMode {CALL = 0, TRANSFER, ATTENDEDTRANSFER, FORWARDING, InActive};
 
     /// <summary>
     /// Pairs a call mode with the call collection it applies to; Info is optional and defaults to

@@ -1,5 +1,4 @@
 using WelvoRix.Core;
-using welvorix.core;
 
 namespace WelvoRix.Services.Interfaces
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using WelvoRix.Core;
-using welvorix.core;
-using welvorix.services.interfaces;
 
 namespace WelvoRix.Services.Interfaces
 {
@@ -54,6 +52,10 @@ namespace WelvoRix.Services.Interfaces
         void CheckRenderRate(int callId, ref InteropVideoStats stats);
 
         ObservableCollection<CallCollection> CallDisplayList { get; set; }
+        int GetCurrentCallId();
+        void SetCurrentCall(int callId);
+        int GetAlternateCall(int callId);
+        ObservableCollection<CallCollection> ConferenceGroupList { get; }
 
         void AddToCallList(CallCollection cc);
 

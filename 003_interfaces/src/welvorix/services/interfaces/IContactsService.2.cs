@@ -24,5 +24,6 @@ namespace WelvoRix.Services.Interfaces
         void RemovePersonDetail(PersonDetail detail);
 
         void RemoveGroup(Group gr);
+        void SaveChanges();
     }
 }

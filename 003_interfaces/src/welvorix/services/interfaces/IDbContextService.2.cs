@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 using WelvoRix.Core;
 
@@ -95,5 +96,6 @@ namespace WelvoRix.Services.Interfaces
         ObservableCollection<MessageSummary> GetMessageSummaries();
 
         ObservableCollection<Config> GetConfig();
+        Task SaveChanges();
     }
 }

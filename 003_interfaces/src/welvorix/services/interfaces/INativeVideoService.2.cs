@@ -1,5 +1,5 @@
 using System;
-using welvorix.core;
+using WelvoRix.Core;
 
 namespace WelvoRix.Services.Interfaces
 {

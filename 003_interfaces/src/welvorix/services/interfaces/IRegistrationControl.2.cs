@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Prism.Events;
 using WelvoRix.Core;
-using welvorix.core;
 
 namespace WelvoRix.Services.Interfaces
 {

@@ -101,5 +101,9 @@ namespace WelvoRix.Services.Interfaces
         void GetPlayoutDevices(ObservableCollection<MediaDeviceInfo> mdi);
 
         void GetRecordDevices(ObservableCollection<MediaDeviceInfo> mdi);
+        void SetPlayoutDevice(int index);
+        void SetCameraDevice(int quality, int index);
+        void SetRecordingDevice(int index);
+        void SaveChanges();
     }
 }

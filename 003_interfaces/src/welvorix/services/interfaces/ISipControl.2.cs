@@ -1,6 +1,4 @@
 using System;
-using welvorix.core;
-using welvorix.services.interfaces;
 using WelvoRix.Core;
 
 namespace WelvoRix.Services.Interfaces

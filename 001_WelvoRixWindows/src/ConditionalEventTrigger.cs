@@ -1,0 +1,9 @@
+namespace WelvoRix.Windows
+{
+    /// <summary>
+    /// An entry of ConditionalEventTriggerCollection.
+    /// </summary>
+    public class ConditionalEventTrigger
+    {
+    }
+}

@@ -1,0 +1,5 @@
+// Stands in for MaterialDesignThemes' XAML namespace, so markup can name its controls.
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("http://materialdesigninxaml.net/winfx/xaml/themes", "MaterialDesignThemes.Wpf")]
+[assembly: XmlnsPrefix("http://materialdesigninxaml.net/winfx/xaml/themes", "materialDesign")]

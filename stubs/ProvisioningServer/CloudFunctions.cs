@@ -1,0 +1,75 @@
+// Part of the stand-in provisioning backend: the cloud functions the client calls by name
+// (POST /parse/functions/{name}), answering from the accounts of the data file.
+using System.Security.Cryptography;
+using System.Text.Json.Nodes;
+
+namespace ProvisioningServer;
+
+public static class CloudFunctions
+{
+    /// <summary>Parse's error code for a failed cloud function.</summary>
+    const int ScriptFailed = 141;
+    const int ObjectNotFound = 101;
+
+    public static (int Status, JsonObject Body) Call(AccountStore store, string name, JsonObject p)
+    {
+        switch (name)
+        {
+            case "autoProvisioning":
+            {
+                var account = store.SignIn(Text(p, "accountName"), Text(p, "username"), Text(p, "password"));
+                return account?.Config == null ? Error(ScriptFailed, "Invalid username or password.") : Result(ConfigReply(account));
+            }
+            case "getWhitelabelWinApp":
+            {
+                // Asks by account name alone; an unknown name answers null (no such provider).
+                var account = store.FindByAccountName(Text(p, "accountName"));
+                return Result(account?.Config == null ? null : ConfigReply(account));
+            }
+            case "RemotePhoneBook":
+            {
+                var account = store.SignIn(Text(p, "accountName"), Text(p, "username"), Text(p, "password"));
+                return account == null ? Error(ScriptFailed, "Invalid username or password.") : Result(account.PhoneBook.DeepClone());
+            }
+            case "addSessionClouduser":
+            {
+                var account = store.FindByCloudId(Text(p, "cloudid"));
+                if (account == null)
+                    return Error(ObjectNotFound, "Object not found.");
+                var username = Text(p, "username");
+                if (string.IsNullOrEmpty(username))
+                    return Error(ScriptFailed, "username is required.");
+                var users = store.AddSessionUser(account, username);
+                return Result(new JsonObject
+                {
+                    ["__type"] = "Object",
+                    ["className"] = "SessionCloudUser",
+                    ["objectId"] = Convert.ToHexString(RandomNumberGenerator.GetBytes(5)).ToLowerInvariant(),
+                    ["username"] = username,
+                    ["classtype"] = Text(p, "classtype"),
+                    ["cloudid"] = account.CloudId,
+                    ["users"] = users
+                });
+            }
+            default:
+                return Error(ScriptFailed, $"Invalid function: \"{name}\"");
+        }
+    }
+
+    /// <summary>The account's config as a backend object. The licence always answers no.</summary>
+    static JsonObject ConfigReply(Account account)
+    {
+        var reply = account.Config.DeepClone().AsObject();
+        reply["__type"] = "Object";
+        reply["className"] ??= "Config";
+        reply["licensed"] = false;
+        return reply;
+    }
+
+    static string Text(JsonObject p, string key) =>
+        p[key] is JsonValue v && v.TryGetValue(out string s) ? s : p[key]?.ToJsonString();
+
+    static (int, JsonObject) Result(JsonNode result) => (200, new JsonObject { ["result"] = result });
+
+    static (int, JsonObject) Error(int code, string message) => (400, new JsonObject { ["code"] = code, ["error"] = message });
+}
