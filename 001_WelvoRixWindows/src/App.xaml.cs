@@ -10,6 +10,7 @@ using WelvoRix.Services;
 using WelvoRix.Services.Interfaces;
 using WelvoRix.Windows.ViewModels;
 using WelvoRix.Windows.Views;
+using WelvoRix.Windows.Views.Dialogs;
 using System;
 using System.IO;
 using System.Reflection;
@@ -135,6 +136,7 @@ namespace WelvoRix.Windows
             containerRegistry.RegisterForNavigation<Setup>();
             containerRegistry.RegisterForNavigation<IncomingCall>();
             containerRegistry.RegisterForNavigation<InCallScreen>();
+            containerRegistry.RegisterForNavigation<VoiceMessages>();
 
             // dialogs, by the names the view models show them under
             containerRegistry.RegisterDialog<ErrorMessage, ErrorMessageViewModel>();
@@ -160,6 +162,8 @@ namespace WelvoRix.Windows
             containerRegistry.RegisterDialog<EditShortcutKey, EditShortcutKeyViewModel>();
             containerRegistry.RegisterDialog<LogScreen, LogScreenViewModel>();
             containerRegistry.RegisterDialog<TestVideoWindow, TestVideoWindowViewModel>();
+            containerRegistry.RegisterDialog<UpdatesStatus, UpdatesStatusViewModel>();
+            containerRegistry.RegisterDialog<VideoWindow, VideoWindowViewModel>();
 
             // the windows dialogs name as their host
             containerRegistry.RegisterDialogWindow<NoLogoWindow>(nameof(NoLogoWindow));

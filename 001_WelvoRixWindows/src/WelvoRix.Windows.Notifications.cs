@@ -203,7 +203,7 @@ namespace WelvoRix.Windows
                 CallDisplayInfo info = _callcontrol.CallDisplayList.FindItem(callId);
                 _ea.GetEvent<ShowCallScreenNotification>().Publish(info);
 
-                var eventData = new AcceptCallEvent(callId);
+                var eventData = new AcceptCallEvent(callId, false);
                 _backgroundService.SendCallEvent(eventData);
             }
             catch(Exception)

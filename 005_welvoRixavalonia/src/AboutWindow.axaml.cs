@@ -6,7 +6,7 @@ using Prism.Dialogs;
 
 namespace welvorix.avalonia;
 
-public class AboutWindow : Window, IDialogWindow
+public partial class AboutWindow : Window, IDialogWindow
 {
 
     public AboutWindow()
@@ -18,8 +18,6 @@ public class AboutWindow : Window, IDialogWindow
     
     private bool _mouseDownForWindowMoving = false;
     private PointerPoint _originalPoint;
-
-    internal Border Item;
 
     void InputElement_OnPointerMoved(object sender, PointerEventArgs e)
     {
@@ -44,15 +42,4 @@ public class AboutWindow : Window, IDialogWindow
     }
 
     void InputElement_OnPointerReleased(object sender, PointerReleasedEventArgs e) => _mouseDownForWindowMoving = false;
-
-    [ExcludeFromCodeCoverage]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-        var nameScope = this.FindNameScope();
-        Item = nameScope?.Find<Border>("Item");
-    }
 }

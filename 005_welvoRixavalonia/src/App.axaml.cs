@@ -12,7 +12,6 @@ using Microsoft.Extensions.Logging;
 using Prism.DryIoc;
 using Prism.Dialogs;
 using Prism.Navigation.Regions;
-using welvorix.avalonia.Properties;
 using welvorix.avalonia.Resources.Languages;
 using welvorix.avalonia.Services;
 using welvorix.business;

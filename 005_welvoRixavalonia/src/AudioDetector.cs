@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using NAudio.CoreAudioApi;
-using NAudio.CoreAudioApi.Interfaces;
 using NAudio.Wave;
 using Prism.Events;
 using welvorix.core;
@@ -10,10 +9,11 @@ using welvorix.services.interfaces;
 namespace welvorix.avalonia
 {
     /// <summary>
-    /// Receives device notifications from NAudio and republishes them on the Prism event
-    /// aggregator, and also reads and sets playback volume.
+    /// Takes device notifications (the calls of NAudio's notification client, whose interface
+    /// NAudio 3 keeps internal) and republishes them on the Prism event aggregator, and also
+    /// reads and sets playback volume.
     /// </summary>
-    public class AudioDetector : IMMNotificationClient, IAudioDetector
+    public class AudioDetector : IAudioDetector
     {
         IEventAggregator _ea;
         MMDevice _playbackDevice;

@@ -33,16 +33,16 @@ public class BusyLampStateToColor : IValueConverter
 
             switch (info.State)
             {
-                case BLFState.unknown:
+                case BLFState.Error:
                     return new SolidColorBrush(Color.Parse("#B2BEB5"), 1);
 
-                case BLFState.alerting:
+                case BLFState.Ringing:
                     return new SolidColorBrush(Color.Parse("#FF5733"), 1);
 
-                case BLFState.idle:
+                case BLFState.Idle:
                     return new SolidColorBrush(Color.Parse("#00FF00"), 1);
 
-                case BLFState.busy:
+                case BLFState.Talking:
                     return new SolidColorBrush(Color.Parse("#FF0000"), 1);
 
                 // Any state not listed falls back to the unknown grey, so new BLFState values show

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using Avalonia;
 using Avalonia.Data;
 using Avalonia.Data.Converters;
 using Prism.Ioc;
@@ -30,8 +31,7 @@ public class CallIconVisibility : IMultiValueConverter
                 // Details of any other type never show the icon, whatever the call mode.
                 if (ind.DetailType == PersonDetailType.Indicator)
                 {
-                    var call = values[1] is CallModeDetails ? (CallModeDetails)values[1] : null;
-                    if (call == null)
+                    if (values[1] is not CallModeDetails call)
                     {
                         return false;
                     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using Avalonia;
 using Avalonia.Data;
 using Avalonia.Data.Converters;
 using Prism.Ioc;
@@ -22,8 +23,7 @@ public class CallModeVisibility : IMultiValueConverter
         {
             return BindingOperations.DoNothing;
         }
-        var call = values[0] is CallModeDetails callDetails ? callDetails : null;
-        if (call != null)
+        if (values[0] is CallModeDetails call)
         {
             // A parameter that is not a string throws InvalidCastException here; a null parameter
             // matches no case.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
+using Avalonia;
 using Avalonia.Data;
 using Avalonia.Data.Converters;
 using welvorix.services.interfaces;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Avalonia;
 using Avalonia.Data;
 using Avalonia.Data.Converters;
 using welvorix.core;

@@ -5,13 +5,13 @@ using Prism.Navigation.Regions;
 using welvorix.core;
 using System.Collections.ObjectModel;
 using System.Globalization;
-using services = welvorix.services.interfaces;
+using welvorix.services.interfaces;
 
 namespace welvorix.avalonia;
 
 public class CallStatisticsViewModel : ViewModelBase, IDialogAware
 {
-    private readonly services.ICallControl _callControl;
+    private readonly ICallControl _callControl;
     private readonly IRegionManager _regionManager;
     private readonly IStringResource _stringResource;
     private readonly DispatcherTimer _timer;
@@ -35,7 +35,7 @@ public class CallStatisticsViewModel : ViewModelBase, IDialogAware
     public DelegateCommand CloseCommand { get; }
     public DialogCloseListener RequestClose { get; } = new();
 
-    public CallStatisticsViewModel(services.ICallControl callControl, IRegionManager regionManager,
+    public CallStatisticsViewModel(ICallControl callControl, IRegionManager regionManager,
         IStringResource stringResource)
     {
         _callControl = callControl;

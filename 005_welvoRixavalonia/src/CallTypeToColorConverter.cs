@@ -21,32 +21,32 @@ public class CallTypeToColorConverter : IValueConverter
         CallType calltype = (CallType)value;
         SolidColorBrush colorBrush = new SolidColorBrush();
 
-        if (calltype == CallType.outbound)
+        if (calltype == CallType.OUTGOING)
         {
             colorBrush.Color = Color.Parse("#008000");
             return colorBrush;
         }
-        if (calltype == CallType.inbound)
+        if (calltype == CallType.INCOMING)
         {
             colorBrush.Color = Color.Parse("#1E90FF");
             return colorBrush;
         }
-        if (calltype == CallType.missed)
+        if (calltype == CallType.MISSED)
         {
             colorBrush.Color = Color.Parse("#B22222");
             return colorBrush;
         }
-        if (calltype == CallType.outbound_forward)
+        if (calltype == CallType.OUTBOUND_FORWARD)
         {
             colorBrush.Color = Color.Parse("#008000");
             return colorBrush;
         }
-        if (calltype == CallType.inbound_forward)
+        if (calltype == CallType.FORWARDED)
         {
             colorBrush.Color = Color.Parse("#0000FF");
             return colorBrush;
         }
-        if (calltype == CallType.call_forward_always)
+        if (calltype == CallType.CALL_FORWARD_ALWAYS)
         {
             colorBrush.Color = Color.Parse("#32cd32");
             return colorBrush;

@@ -6,10 +6,8 @@ using welvorix.core;
 
 namespace welvorix.avalonia;
 
-public class ContactPickerView : UserControl
+public partial class ContactPickerView : UserControl
 {
-    internal TextBox SearchContact;
-
     public ContactPickerView()
     {
         InitializeComponent();
@@ -25,18 +23,6 @@ public class ContactPickerView : UserControl
         {
             vm.OnContactTapped(contact);
         }
-    }
-
-    [ExcludeFromCodeCoverage]
-    [MemberNotNull(nameof(SearchContact))]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-        var nameScope = this.FindNameScope();
-        SearchContact = nameScope?.Find<TextBox>("SearchContact");
     }
 
 }

@@ -1,4 +1,5 @@
 using Prism.Commands;
+using Prism.Navigation;
 using Prism.Navigation.Regions;
 using welvorix.core;
 using welvorix.services.interfaces;

@@ -5,7 +5,6 @@ using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Media;
 using Prism.Navigation.Regions;
-using welvorix.avalonia.EditContact;
 using welvorix.core;
 
 namespace welvorix.avalonia;

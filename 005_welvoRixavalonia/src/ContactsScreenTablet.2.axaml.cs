@@ -20,14 +20,9 @@ using Avalonia.VisualTree;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Prism.Mvvm;
-using welvorix.avalonia.Adornments;
 using welvorix.avalonia.Resources.Languages;
-using welvorix.avalonia.ViewModels;
 using welvorix.business;
-using welvorix.business.commands;
-using welvorix.business.controller;
 using welvorix.core;
-using EmojiPickerControl = welvorix.avalonia.Controls.Emoji.EmojiPickerControl;
 
 namespace welvorix.avalonia;
 
@@ -282,5 +277,38 @@ public partial class ContactsScreenTablet : UserControl
             return value;
         }
         return Application.Current?.FindResource(key);
+    }
+
+    // The layout is built in code, so the named controls are taken from its name scope here.
+    private Grid ContactsScreenTabletGrid;
+    private ContentControl ContactDetailView;
+    private ListBox ContactsList;
+
+    private void InitializeComponent()
+    {
+        BuildLayout();
+        var nameScope = NameScope.GetNameScope(this)!;
+        ContactsScreenTabletGrid = nameScope.Find<Grid>("ContactsScreenTabletGrid")!;
+        ContactDetailView = nameScope.Find<ContentControl>("ContactDetailView")!;
+        ContactsList = nameScope.Find<ListBox>("ContactsList")!;
+    }
+
+    /// <summary>Each resource key is made by the ContactsScreenResources factory of that name.</summary>
+    private object BuildResource(string key) =>
+        typeof(ContactsScreenResources).GetMethod(key == "ClipGeometry" ? "CreateAvatarClip" : "Create" + key)!
+            .Invoke(null, new object?[] { new RootObjectServices(this) })!;
+
+    private Panel? BuildGroupsItemsPanel() => (Panel)ContactsScreenResources.CreateGroupPillsPanel(new RootObjectServices(this));
+
+    private Control BuildGroupTemplate(Group group, INameScope scope) => (Control)ContactsScreenResources.CreateGroupPillButton(new RootObjectServices(this));
+
+    private Control BuildContactTemplate(object person, INameScope scope) => BuildContactItem(person, scope);
+
+    /// <summary>Gives the resource factories this control as the root object they look keys up from.</summary>
+    private sealed class RootObjectServices(object root) : IServiceProvider, Avalonia.Markup.Xaml.IRootObjectProvider
+    {
+        public object RootObject => root;
+        public object IntermediateRootObject => root;
+        public object? GetService(Type serviceType) => serviceType == typeof(Avalonia.Markup.Xaml.IRootObjectProvider) ? this : null;
     }
 }

@@ -4,18 +4,8 @@ using Avalonia.Controls;
 
 namespace welvorix.avalonia;
 
-public class DeleteRecent : UserControl {
+public partial class DeleteRecent : UserControl {
     public DeleteRecent() {
         InitializeComponent();
-    }
-
-    /// <summary>
-    /// Passing false skips loading the markup, leaving the control empty.
-    /// </summary>
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml) {
-            global::Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load((object)this);
-        }
     }
 }

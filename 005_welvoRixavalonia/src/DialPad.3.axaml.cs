@@ -17,9 +17,6 @@ using Avalonia.Media.Immutable;
 using Avalonia.Threading;
 using DynamicData;
 using Material.Icons;
-using welvorix.avalonia.ViewModels;
-using welvorix.core.Model;
-using welvorix.services.interfaces.AudioVideo;
 
 namespace welvorix.avalonia;
 

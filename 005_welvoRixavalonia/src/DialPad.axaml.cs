@@ -18,6 +18,7 @@ namespace welvorix.avalonia;
 public partial class DialPad : UserControl
 {
     private IRegionManager _regionManager;
+    private Button ZeroButton => this.FindControl<Button>("ZeroButton")!;
 
     public DialPad(IRegionManager regionManager)
     {

@@ -190,12 +190,11 @@ namespace welvorix.avalonia
             CallModeDetails = _callControl.GetCallMode();
 
             // Sorting by first name is done after filtering. A batch larger than 25 changes
-            // reaches the bound collection as a single reset, and empty change sets are not
-            // raised.
+            // reaches the bound collection as a single reset.
             _sourceCache.Connect() 
                 .Filter(x => PersonFilter(x))
                 .Sort(SortExpressionComparer<PersonModel>.Ascending(x => x.FirstName ?? ""), SortOptimisations.None, 100)
-                .Bind(out _people, adaptor: null, resetThreshold: 25, suppressEmptyChangeSets: true)
+                .Bind(out _people, adaptor: null, resetThreshold: 25)
                 .Subscribe();
         }
 
@@ -367,7 +366,7 @@ namespace welvorix.avalonia
 
             var callModeDetails = new CallModeDetails
             {
-                Mode = CallMode.NoCalls
+                Mode = CallMode.CALL
             };
             CallModeDetails = callModeDetails;
             CallModeTrigger = !CallModeTrigger;
@@ -392,7 +391,7 @@ namespace welvorix.avalonia
 
             var callModeDetails = new CallModeDetails
             {
-                Mode = CallMode.NoCalls
+                Mode = CallMode.CALL
             };
             CallModeDetails = callModeDetails;
             CallModeTrigger = !CallModeTrigger;
@@ -433,7 +432,7 @@ namespace welvorix.avalonia
 
                     foreach (CallSummary c in calls)
                     {
-                        if (c.Type == CallType.Out)
+                        if (c.Type == CallType.OUTGOING)
                         {
                             DialNum = c.Number;
                             return;
@@ -444,7 +443,7 @@ namespace welvorix.avalonia
                             // the end for an outgoing number.
                             foreach (CallDetail d in (c.CallDetailList as ObservableCollection<CallDetail>).FastReverse())
                             {
-                                if (d.callType == CallType.Out)
+                                if (d.callType == CallType.OUTGOING)
                                 {
                                     DialNum = d.number;
                                     break;
@@ -466,7 +465,7 @@ namespace welvorix.avalonia
             try
             {
                 string dialledNumber = "";
-                dialledNumber = person.ContactDetails.SingleOrDefault(x => x.PrimaryDetail == true && x.DetailType == PersonDetailType.Phone).Detail;
+                dialledNumber = person.ContactDetails.SingleOrDefault(x => x.PrimaryDetail == true && x.DetailType == PersonDetailType.PhoneNumber).Detail;
 
                 if(dialledNumber != null  && dialledNumber.Length > 0)
                 {
@@ -651,7 +650,7 @@ namespace welvorix.avalonia
             {
                 if(!String.IsNullOrWhiteSpace(DialNum) && !String.IsNullOrWhiteSpace(person.FullName))
                 {
-                    string? primaryDetailItem = person.ContactDetails?.SingleOrDefault(x => x.PrimaryDetail == true && x.DetailType == PersonDetailType.Phone)?.Detail;
+                    string? primaryDetailItem = person.ContactDetails?.SingleOrDefault(x => x.PrimaryDetail == true && x.DetailType == PersonDetailType.PhoneNumber)?.Detail;
                     if(!string.IsNullOrEmpty(primaryDetailItem))
                     {
                         displayPerson = (person.FullName.Contains(DialNum, StringComparison.CurrentCultureIgnoreCase) || primaryDetailItem.Contains(DialNum));

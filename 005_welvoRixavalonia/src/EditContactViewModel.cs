@@ -140,7 +140,7 @@ public class EditContactViewModel : ViewModelBase, IContactImageAvailableHandler
     /// </summary>
     public bool HasMultiplePhoneDetails
     {
-        get => Contact != null && Contact.ContactDetails?.Count(x => x.DetailType==PersonDetailType.phone) > 1;
+        get => Contact != null && Contact.ContactDetails?.Count(x => x.DetailType==PersonDetailType.PhoneNumber) > 1;
     }
 
     /// <summary>
@@ -343,7 +343,7 @@ public class EditContactViewModel : ViewModelBase, IContactImageAvailableHandler
         // DeferUntilLoaded waits for the first change set. 25 is the reset threshold: a larger
         // change set rebinds the whole list instead of going item by item. The pipeline
         // subscription is never disposed and lives as long as the cache.
-        _sourceCache.Connect().DeferUntilLoaded().Filter(x=>x.DetailType!=PersonDetailType.sip).Bind(out _contactdetails,25).Subscribe();
+        _sourceCache.Connect().DeferUntilLoaded().Filter(x=>x.DetailType!=PersonDetailType.SipAddress).Bind(out _contactdetails,25).Subscribe();
     }
 
     public string Title
@@ -791,7 +791,7 @@ public class EditContactViewModel : ViewModelBase, IContactImageAvailableHandler
                     if (_callControl.CallDisplayList.Count == 0) _ea.GetEvent<HideCallBarButtonEvent>().Publish();
                 });
                 CallModeDetails cmd = new();
-                cmd.Mode = CallMode.None;
+                cmd.Mode = CallMode.CALL;
                 CallModeDetails = cmd;
                 CallModeTrigger = !CallModeTrigger;
                 _callControl.SetCallMode(cmd);
@@ -821,7 +821,7 @@ public class EditContactViewModel : ViewModelBase, IContactImageAvailableHandler
                     dialledNumber = "";
                 });
                 CallModeDetails cmd = new();
-                cmd.Mode = CallMode.None;
+                cmd.Mode = CallMode.CALL;
                 CallModeDetails = cmd;
                 CallModeTrigger = !CallModeTrigger;
                 _callControl.SetCallMode(cmd);
@@ -862,8 +862,8 @@ public class EditContactViewModel : ViewModelBase, IContactImageAvailableHandler
         if (Contact == null || Contact.ContactDetails == null)
             return string.Empty;
 
-        var detail = Contact.ContactDetails.FirstOrDefault(x => x.PrimaryDetail && x.DetailType == PersonDetailType.phone)
-            ?? Contact.ContactDetails.FirstOrDefault(x => x.DetailType == PersonDetailType.phone);
+        var detail = Contact.ContactDetails.FirstOrDefault(x => x.PrimaryDetail && x.DetailType == PersonDetailType.PhoneNumber)
+            ?? Contact.ContactDetails.FirstOrDefault(x => x.DetailType == PersonDetailType.PhoneNumber);
 
         return detail?.Detail ?? string.Empty;
     }
@@ -1011,7 +1011,7 @@ public class EditContactViewModel : ViewModelBase, IContactImageAvailableHandler
         }
         else
         {
-            SelectedPrimaryDetail = Contact.ContactDetails!.FirstOrDefault(x => x.DetailType == PersonDetailType.phone);
+            SelectedPrimaryDetail = Contact.ContactDetails!.FirstOrDefault(x => x.DetailType == PersonDetailType.PhoneNumber);
             if (SelectedPrimaryDetail is not null)
             {
                 SelectedPrimaryDetail.PrimaryDetail = true;
@@ -1025,25 +1025,25 @@ public class EditContactViewModel : ViewModelBase, IContactImageAvailableHandler
     /// </summary>
     private void AddContactDetail()
     {
-        PersonDetailType selectedtype = PersonDetailType.phone;
-        if (ContactDetailSelection == ContactDetail.email)
-            selectedtype = PersonDetailType.email;
-        else if (ContactDetailSelection == ContactDetail.work)
-            selectedtype = PersonDetailType.phone;
-        else if (ContactDetailSelection == ContactDetail.idphone)
-            selectedtype = PersonDetailType.phone;
-        else if (ContactDetailSelection == ContactDetail.blfphone)
-            selectedtype = PersonDetailType.phone;
-        else if (ContactDetailSelection == ContactDetail.mobile)
-            selectedtype = PersonDetailType.phone;
-        else if (ContactDetailSelection == ContactDetail.voip)
-            selectedtype = PersonDetailType.phone;
-        else if (ContactDetailSelection == ContactDetail.twitter)
-            selectedtype = PersonDetailType.twitter;
-        else if (ContactDetailSelection == ContactDetail.sip)
-            selectedtype = PersonDetailType.sip;
-        else if (ContactDetailSelection == ContactDetail.other)
-            selectedtype = PersonDetailType.other;
+        PersonDetailType selectedtype = PersonDetailType.PhoneNumber;
+        if (ContactDetailSelection == ContactDetail.Email)
+            selectedtype = PersonDetailType.Email;
+        else if (ContactDetailSelection == ContactDetail.Work)
+            selectedtype = PersonDetailType.PhoneNumber;
+        else if (ContactDetailSelection == ContactDetail.IdPhone)
+            selectedtype = PersonDetailType.PhoneNumber;
+        else if (ContactDetailSelection == ContactDetail.BlfPhone)
+            selectedtype = PersonDetailType.PhoneNumber;
+        else if (ContactDetailSelection == ContactDetail.Mobile)
+            selectedtype = PersonDetailType.PhoneNumber;
+        else if (ContactDetailSelection == ContactDetail.Softphone)
+            selectedtype = PersonDetailType.PhoneNumber;
+        else if (ContactDetailSelection == ContactDetail.Twitter)
+            selectedtype = PersonDetailType.Twitter;
+        else if (ContactDetailSelection == ContactDetail.Sip)
+            selectedtype = PersonDetailType.SipAddress;
+        else if (ContactDetailSelection == ContactDetail.Other)
+            selectedtype = PersonDetailType.Other;
         PersonDetail contactdetail = new PersonDetail(ContactDetailSelection, DetailEntry, selectedtype);
         Contact.ContactDetails!.Add(contactdetail);
         // A new contact is persisted only by SaveEdits; an existing one is written at once.
@@ -1055,13 +1055,13 @@ public class EditContactViewModel : ViewModelBase, IContactImageAvailableHandler
         // The first phone detail becomes primary. Example: adding a mobile to a contact with only
         // an email leaves one phone, so it is flagged; a second phone is not. For an existing
         // contact, the flag is set after the service write above.
-        if (Contact.ContactDetails.Where(x=>x.DetailType==PersonDetailType.phone).Count() == 1)
+        if (Contact.ContactDetails.Where(x=>x.DetailType==PersonDetailType.PhoneNumber).Count() == 1)
             contactdetail.PrimaryDetail = true;
         else
             contactdetail.PrimaryDetail = false;
         DetailEntry = "";
         // Resets the form to the same default kind that OnNavigatedTo selects.
-        ContactDetailSelection = ContactDetail.work;
+        ContactDetailSelection = ContactDetail.Work;
         RefreshContactDetailState();
     }
     /// <summary>
@@ -1255,7 +1255,7 @@ public class EditContactViewModel : ViewModelBase, IContactImageAvailableHandler
     /// </summary>
     public bool PhoneNumbersFilter(object item)
     {
-        return (item as PersonDetail).DetailType == PersonDetailType.phone;
+        return (item as PersonDetail).DetailType == PersonDetailType.PhoneNumber;
     }
     /// <summary>
     /// Leaving the view discards unsaved image edits and detaches from the contact. The cropper
@@ -1307,7 +1307,7 @@ public class EditContactViewModel : ViewModelBase, IContactImageAvailableHandler
             }
 
             var id = Contact.ContactIdentifier;
-            ContactDetailSelection = ContactDetail.work;
+            ContactDetailSelection = ContactDetail.Work;
             CallModeDetails = _callControl.GetCallMode();
             Groups = _contactsService.Groups;
             if (Contact != null)
@@ -1317,10 +1317,10 @@ public class EditContactViewModel : ViewModelBase, IContactImageAvailableHandler
                 Contact.FirstName = Contact.FirstName;
                 // At most one phone detail may be flagged primary here, since SingleOrDefault
                 // throws on two. Without one, the first phone detail is promoted and flagged.
-                SelectedPrimaryDetail = Contact.ContactDetails?.SingleOrDefault(x => x.PrimaryDetail && x.DetailType==PersonDetailType.phone);
+                SelectedPrimaryDetail = Contact.ContactDetails?.SingleOrDefault(x => x.PrimaryDetail && x.DetailType==PersonDetailType.PhoneNumber);
                 if (SelectedPrimaryDetail == null)
                 {
-                    SelectedPrimaryDetail = Contact.ContactDetails?.FirstOrDefault(x => x.DetailType == PersonDetailType.phone);
+                    SelectedPrimaryDetail = Contact.ContactDetails?.FirstOrDefault(x => x.DetailType == PersonDetailType.PhoneNumber);
                     if (SelectedPrimaryDetail != null)
                     {
                         SelectedPrimaryDetail.PrimaryDetail = true;

@@ -3,6 +3,7 @@ using Avalonia.Data.Converters;
 using System;
 using System.Globalization;
 using Avalonia;
+using Avalonia.Controls;
 using Avalonia.Media;
 
 namespace welvorix.avalonia

@@ -11,7 +11,6 @@ using Prism.Events;
 using welvorix.core;
 using welvorix.services;
 using welvorix.services.interfaces;
-using welvorix.avalonia.extensions;
 using Avalonia.Controls.Primitives;
 
 namespace welvorix.avalonia

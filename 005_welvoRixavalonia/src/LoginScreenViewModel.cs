@@ -17,8 +17,6 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Navigation.Regions;
 using welvorix.services;
-using welvorix.services.platform;
-using welvorix.services.platform.interfaces;
 using Serilog;
 using Microsoft.Extensions.Logging;
 using System.Threading;

@@ -328,14 +328,14 @@ public class MainPageViewModel : ViewModelBase
                 RTL = FlowDirection.LeftToRight;
             }
 
-            ShortcutKeys = UserPreferences.ShortcutKeys;
+            ShortcutKeys = new ObservableCollection<ShortcutKey>(UserPreferences.ShortcutKeys);
             SIPAccountsKey = ShortcutKeys.FirstOrDefault(k => k.Action =="LaunchAccounts");
 
             // Set up the import options combo box
             ImportContactsOptions.Add(new DisplayImportOptions(_stringResource.GetString(ImportContactsOption.Title.ToString()) ?? ImportContactsOption.Title.ToString(), ImportContactsOption.Title));
-            ImportContactsOptions.Add(new DisplayImportOptions(_stringResource.GetString(ImportContactsOption.Csv.ToString()) ?? ImportContactsOption.Csv.ToString(), ImportContactsOption.Csv));
+            ImportContactsOptions.Add(new DisplayImportOptions(_stringResource.GetString(ImportContactsOption.ImportCSV.ToString()) ?? ImportContactsOption.ImportCSV.ToString(), ImportContactsOption.ImportCSV));
 
-            ImportContactsOptions.Add(new DisplayImportOptions(_stringResource.GetString(ImportContactsOption.Json.ToString()) ?? ImportContactsOption.Json.ToString(), ImportContactsOption.Json));
+            ImportContactsOptions.Add(new DisplayImportOptions(_stringResource.GetString(ImportContactsOption.ImportWebservice.ToString()) ?? ImportContactsOption.ImportWebservice.ToString(), ImportContactsOption.ImportWebservice));
             SelectedImportType = ImportContactsOptions.First();
 
 
@@ -360,7 +360,7 @@ public class MainPageViewModel : ViewModelBase
     {
         var p = _settingsService.UserPreferences.FirstOrDefault();
 
-        ShortcutKeys = p.ShortcutKeys;
+        ShortcutKeys = new ObservableCollection<ShortcutKey>(p.ShortcutKeys);
         SIPAccountsKey = ShortcutKeys.FirstOrDefault(k => k.Action == "LaunchAccounts");
 
     }
@@ -589,13 +589,13 @@ public class MainPageViewModel : ViewModelBase
     {
         // option must be a bool; another type throws an invalid cast.
         var selected = (bool)option;
-        _appendOption = selected ? AppendContactsOption.Append : AppendContactsOption.ImportNew;
+        _appendOption = selected ? AppendContactsOption.Append : AppendContactsOption.Erase;
     }
 
     private void EraseImportNewContact(object option)
     {
         var selected = (bool)option;
-        _appendOption = selected ? AppendContactsOption.ImportNew : AppendContactsOption.Append;
+        _appendOption = selected ? AppendContactsOption.Erase : AppendContactsOption.Append;
     }
 
     /// <summary>
@@ -855,7 +855,7 @@ public class MainPageViewModel : ViewModelBase
         catch (Exception e)
         {
             _log.LogError(e, "Token provisioning fetch threw: {Message}", e.Message);
-            res = TokenProvisionResult.Failure(TokenProvisionStatus.NetworkError);
+            res = TokenProvisionResult.Failure(TokenProvisionStatus.Network);
         }
 
         // Apply the result on the UI thread.
@@ -904,8 +904,8 @@ public class MainPageViewModel : ViewModelBase
         {
             // Invalid and Revoked share one message; every other status, including NetworkError,
             // gets the connection message.
-            case TokenProvisionStatus.Invalid:
-            case TokenProvisionStatus.Revoked:
+            case TokenProvisionStatus.NotFound:
+            case TokenProvisionStatus.Expired:
                 return "This setup link has expired or was already used. Please ask your administrator to resend it.";
 
             case TokenProvisionStatus.RateLimited:
@@ -1664,7 +1664,7 @@ public class MainPageViewModel : ViewModelBase
                 ProfileId = _pendingFileOfferInfo.ProfileId,
                 Jid = _pendingFileOfferInfo.FromJid,
                 Filename = _pendingFileOfferInfo.Filename,
-                Status = MessageType.Accepted
+                Status = MessageType.FileTransferAccepted
             });
             _pendingFileOfferInfo = null;
         }
@@ -1682,7 +1682,7 @@ public class MainPageViewModel : ViewModelBase
                 ProfileId = _pendingFileOfferInfo.ProfileId,
                 Jid = _pendingFileOfferInfo.FromJid,
                 Filename = _pendingFileOfferInfo.Filename,
-                Status = MessageType.Denied
+                Status = MessageType.FileTransferDeclined
             });
             _pendingFileOfferInfo = null;
         }

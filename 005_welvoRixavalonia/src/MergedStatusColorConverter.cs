@@ -58,8 +58,8 @@ namespace welvorix.avalonia
 
                 if (blfItem != null)
                 {
-                    if (blfItem.State == BLFState.Confirmed) return Orange;
-                    if (blfItem.State == BLFState.Early) return Green;
+                    if (blfItem.State == BLFState.Talking) return Orange;
+                    if (blfItem.State == BLFState.Ringing) return Green;
                     // A BLF entry in any state other than confirmed or early is gray, and presence
                     // is never checked.
                     return Gray;
@@ -79,7 +79,7 @@ namespace welvorix.avalonia
                     // them apart.
                     return presenceItem.State switch
                     {
-                        PresenceState.Available => Green,
+                        PresenceState.Online => Green,
                         PresenceState.OnThePhone => PhoneRed,
                         PresenceState.Busy => DarkRed,
                         PresenceState.Ringing => Orange,

@@ -1016,9 +1016,9 @@ namespace welvorix.avalonia
             if (SelectedMessage == null || SelectedMessage.Jid != info.Jid) return;
             var statusText = info.Status switch
             {
-                MessageType.FileAccepted => "File transfer accepted: " + info.Filename,
-                MessageType.FileDeclined => "File transfer declined: " + info.Filename,
-                MessageType.FileFailed => "File transfer failed: " + info.Filename,
+                MessageType.FileTransferAccepted => "File transfer accepted: " + info.Filename,
+                MessageType.FileTransferDeclined => "File transfer declined: " + info.Filename,
+                MessageType.FileTransferFailed => "File transfer failed: " + info.Filename,
                 _ => string.Empty
             };
             if (string.IsNullOrEmpty(statusText)) return;
@@ -1067,7 +1067,7 @@ namespace welvorix.avalonia
             {
                 try { filename = System.IO.Path.GetFileName(new Uri(msg.ImageUrl).AbsolutePath); } catch { }
             }
-            msg.Type = MessageType.FileDeclined;
+            msg.Type = MessageType.FileTransferDeclined;
             msg.Text = "File transfer declined";
             msg.ImageUrl = null;
             msg.ThumbnailUrl = null;

@@ -196,15 +196,15 @@ namespace welvorix.avalonia
             Config = settingsService.Config.FirstOrDefault();
             MessageModes.Add(new MessageModeOption("All", MessageMode.All));
             if ((Config?.xmppEnabled ?? false) || (Config?.imPresenceEnabled ?? false))
-                MessageModes.Add(new MessageModeOption("IM", MessageMode.Im));
+                MessageModes.Add(new MessageModeOption("IM", MessageMode.IM));
             IsSmsEnabled = Config?.useSMS ?? false;
             if (IsSmsEnabled)
             {
-                MessageModes.Add(new MessageModeOption("SMS", MessageMode.Sms));
+                MessageModes.Add(new MessageModeOption("SMS", MessageMode.SMS));
             }
             if (Config?.xmppEnabled ?? false)
             {
-                MessageModes.Add(new MessageModeOption("Rooms", MessageMode.GroupChat));
+                MessageModes.Add(new MessageModeOption("Rooms", MessageMode.Rooms));
             }
             MessageModes.First().IsSelected = true;
             SelectedMessageMode = MessageModes.First();
@@ -263,9 +263,9 @@ namespace welvorix.avalonia
 
             return SelectedMessageMode?.Mode switch
             {
-                MessageMode.Im => person.IsXmpp && !person.IsGroupChat,
-                MessageMode.Sms => !person.IsXmpp,
-                MessageMode.GroupChat => person.IsGroupChat,
+                MessageMode.IM => person.IsXmpp && !person.IsGroupChat,
+                MessageMode.SMS => !person.IsXmpp,
+                MessageMode.Rooms => person.IsGroupChat,
                 _ => true
             };
 
@@ -384,7 +384,7 @@ namespace welvorix.avalonia
             {
                 var tablet = OperatingSystem.IsWindows() || OperatingSystem.IsMacOS() || OperatingSystem.IsLinux();
 
-                if (SelectedMessageMode?.Mode == MessageMode.GroupChat)
+                if (SelectedMessageMode?.Mode == MessageMode.Rooms)
                 {
                     if (tablet)
                     {
@@ -398,7 +398,7 @@ namespace welvorix.avalonia
                 else
                 {
                     var parms = new NavigationParameters();
-                    if (SelectedMessageMode?.Mode == MessageMode.Im)
+                    if (SelectedMessageMode?.Mode == MessageMode.IM)
                     {
                         parms.Add("buddiesOnly", true);
                     }

@@ -10,8 +10,6 @@ using Serilog;
 using welvorix.business;
 using welvorix.core;
 using welvorix.services.interfaces;
-using welvorix.services.Interfaces;
-using ShadUI;
 using static System.Runtime.InteropServices.JavaScript.JSType;
 
 namespace welvorix.avalonia

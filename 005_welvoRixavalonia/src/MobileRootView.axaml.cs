@@ -5,7 +5,7 @@ using Prism.Navigation.Regions;
 
 namespace welvorix.avalonia;
 
-public class MobileRootView : UserControl
+public partial class MobileRootView : UserControl
 {
     private IRegionManager _regionManager;
 

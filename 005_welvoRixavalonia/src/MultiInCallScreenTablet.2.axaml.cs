@@ -10,15 +10,16 @@ using Avalonia.Media;
 using Avalonia.Media.Immutable;
 using welvorix.avalonia.Resources.Languages;
 using welvorix.core;
-using welvorix.services.utils;
+using Avalonia.Controls.Presenters;
+using Avalonia.Controls.Primitives;
+using Avalonia.Input;
 
 namespace welvorix.avalonia;
 
 public partial class MultiInCallScreenTablet : UserControl
 {
     /// <summary>
-    /// Re-renders every realized call item. Selector-based containers are resolved to a concrete
-    /// template first, so later passes reuse that fixed template instead of selecting again.
+    /// Re-renders every realized call item.
     /// </summary>
     public void UpdateColors()
     {
@@ -27,15 +28,6 @@ public partial class MultiInCallScreenTablet : UserControl
             var container = CallList.ContainerFromItem(item);
             // Items that are not realized have no container and are skipped.
             if (container is not ContentPresenter presenter) continue;
-            if (presenter.ContentTemplateSelector is not null)
-            {
-                presenter.ContentTemplate = presenter.ContentTemplateSelector
-                    .SelectTemplate(item, presenter);
-                // Clearing the selector after copying its result means selection runs only once
-                // per container.
-                presenter.ContentTemplateSelector = null;
-            }
-
             // Build creates a fresh control from the template rather than returning the one on
             // screen; only a root named "Item" is invalidated.
             if (presenter.ContentTemplate?.Build(item) is Control control
@@ -77,7 +69,7 @@ public partial class MultiInCallScreenTablet : UserControl
         var callList = new ItemsControl
         {
             Name = "CallList",
-            ItemTemplate = new FuncDataTemplate<CallDisplayInfo>((_, scope) => BuildCallListItem(scope))
+            ItemTemplate = new FuncDataTemplate<CallDisplayInfo>((_, scope) => BuildCallItem())
         };
         // The nested list binds to the item's own CallList, and each entry uses the single-call
         // template.

@@ -15,8 +15,6 @@ using Avalonia.Markup.Xaml;
 using Material.Icons;
 using Material.Icons.Avalonia;
 
-using welvorix.avalonia.ViewModels;
-using welvorix.avalonia.Collections;
 using welvorix.avalonia.Resources.Languages;
 using System.Diagnostics.CodeAnalysis;
 using welvorix.services.interfaces;
@@ -25,8 +23,6 @@ namespace welvorix.avalonia
 {
     public partial class MultiInCallScreenTablet : UserControl
     {
-        private IOperatingSystemService OperatingSystemService { get; } = App.ServiceLocator!.GetRequiredService<IOperatingSystemService>();
-        protected ILogger ALogger { get; } = App.ServiceLocator!.GetRequiredService<ILoggerFactory>().CreateLogger("MultiInCallScreenTablet");
 
         // Builds one call row: avatar, caller name, call buttons and the keypad panel.
         private Control BuildCallItem()
@@ -82,7 +78,7 @@ namespace welvorix.avalonia
             Grid.SetColumn(avatar, 0);
             // Clip geometry and icon data are fixed resources set once, not bound, so a later
             // theme change does not update them on rows already built.
-            avatar.SetValue(AvatarView.AvatarClipGeometryProperty, this.FindResource("ClipGeometry"));
+            avatar.SetValue(AvatarView.AvatarClipGeometryProperty, this.FindResource("AvatarClipGeometry"));
             avatar.SetValue(AvatarView.AvatarPathIconDataProperty, this.FindResource("person_regular"));
             // The fallback person icon depends on both contactId and calledPartyString, so it
             // needs a multi-binding rather than a single one.

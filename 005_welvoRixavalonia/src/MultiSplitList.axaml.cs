@@ -8,7 +8,6 @@ using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
 using Avalonia.Threading;
 using welvorix.avalonia.Resources.Languages;
-using welvorix.avalonia.ViewModels;
 using welvorix.core;
 using welvorix.business;
 using System;

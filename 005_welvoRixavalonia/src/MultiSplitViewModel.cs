@@ -7,7 +7,6 @@ using Prism.Navigation;
 using Prism.Navigation.Regions;
 
 using welvorix.avalonia;
-using welvorix.avalonia.Views;
 using welvorix.core;
 using welvorix.services.interfaces;
 

@@ -6,7 +6,6 @@ using Prism.Events;
 using Prism.Mvvm;
 
 using welvorix.avalonia;
-using welvorix.avalonia.Views;
 using welvorix.core;
 using welvorix.services.interfaces;
 

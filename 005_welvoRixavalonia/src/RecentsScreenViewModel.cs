@@ -487,7 +487,7 @@ namespace welvorix.avalonia
             if (File.Exists(detail.recordFileName)) 
             {
                 string sourceFile = detail.recordFileName;
-                string destinationFolder = EnvironmentUtils.GetFolderPath(InterConnectLogging: true);
+                string destinationFolder = EnvironmentUtils.GetFolderPath(recordings: true);
                 string destinationFile = destinationFolder + "\\" + detail.recordFileName;
 
                 // File.Copy without overwrite throws if the target exists, so an existing copy is

@@ -15,10 +15,10 @@ namespace welvorix.avalonia
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var state = value is RegistrationDisplayState ? (RegistrationDisplayState)value : 
-                RegistrationDisplayState.InProgress;
+                RegistrationDisplayState.REGISTERING;
 
-            var registered = state == RegistrationDisplayState.Registered ||
-                             state == RegistrationDisplayState.MultipleInstancesRegistered;
+            var registered = state == RegistrationDisplayState.REGISTERED ||
+                             state == RegistrationDisplayState.MULTIPLE_INSTANCES_REGISTERED;
             
             // Parameter "invert" flips the result, for showing elements only while unregistered.
             if (parameter as string == "invert") return !registered;

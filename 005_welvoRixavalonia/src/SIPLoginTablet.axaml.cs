@@ -3,11 +3,10 @@ using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using Avalonia.Threading;
-using welvorix.avalonia.ViewModels;
 
 namespace welvorix.avalonia;
 
-public class SIPLoginTablet : UserControl
+public partial class SIPLoginTablet : UserControl
 {
     public SIPLoginTablet()
     {

@@ -1,7 +1,6 @@
 using Avalonia.Controls;
 using System;
 using welvorix.services.interfaces;
-using WelvoRix.Avalonia.ViewModels;
 
 namespace welvorix.avalonia;
 

@@ -7,6 +7,7 @@ using System.Runtime.InteropServices;
 using Avalonia;
 using Avalonia.Automation;
 using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
 using Avalonia.Controls.Generators;
 using Avalonia.Controls.Shapes;
 using Avalonia.Data;
@@ -15,21 +16,12 @@ using Avalonia.Media;
 using Avalonia.Media.Imaging;
 using Avalonia.Media.Immutable;
 using Avalonia.Threading;
-using welvorix.services.Helpers;
-using welvorix.services.Interfaces;
-using service = welvorix.services.Services;
 using Avalonia.Interactivity;
 using Avalonia.Data.Converters;
 using Avalonia.Layout;
 using Avalonia.Styling;
 using welvorix.core;
-using welvorix.core.model;
-using Microsoft.Extensions.DependencyInjection;
-using welvorix.avalonia.Support;
 using welvorix.avalonia.Resources.Languages;
-using welvorix.business.Behaviours;
-using welvorix.core.Core.Managers;
-using welvorix.services.Services.Telephony;
 
 namespace welvorix.avalonia;
 
@@ -55,10 +47,10 @@ public partial class SingleCall : UserControl
         Resources.Add("SingleCallStateEnabledConverter", new SingleCallStateEnabledConverter());
         Resources.Add("SingleCallStateVisibilityConverter", new SingleCallStateVisibilityConverter());
         // Wraps the static initials method so it can be bound as a one-way converter.
-        Resources.Add("AvatarInitialsTextConverter", new FuncValueConverter<string, string>(AvatarInitialsTextConverter.TextForIdentity));
+        Resources.Add("AvatarInitialsTextConverter", new FuncValueConverter<string, string>(AvatarInitials.TextForIdentity));
         Resources.Add("ContactIdToImageConverter", new ContactIdToImageConverter());
         Resources.Add("ContactIdVisibilityConverter", new ContactIdVisibilityConverter());
-        Resources.Add("IncomingCallState", new IncomingCallStateConverter());
+        Resources.Add("IncomingCallState", new IncomingCallState());
         Resources.Add("BooleanInvertConverter", new BooleanInvertConverter());
         Resources.Add("AddVideoConverter", new AddVideoConverter());
 
@@ -202,7 +194,7 @@ public partial class SingleCall : UserControl
         // keypad
         var dtmfPanel = new StackPanel();
         dtmfPanel.Bind(Visual.IsVisibleProperty, CreateBinding("Calls[0].DTMFState"));
-        var dtmfGrid = new DTMFGrid();
+        var dtmfGrid = new DTMFGridTablet();
         dtmfGrid.Bind(StyledElement.DataContextProperty, CreateBinding("Calls[0]"));
         dtmfPanel.Children.Add(dtmfGrid);
         fadingGrid.Children.Add(dtmfPanel);
@@ -503,7 +495,7 @@ public partial class SingleCall : UserControl
 /// Exposes the initials logic as a plain static method so it can be wrapped in a FuncValueConverter
 /// without a converter class.
 /// </summary>
-public static class AvatarInitialsTextConverter
+public static class AvatarInitials
 {
     /// <summary>
     /// Builds avatar initials from a display name. Registered as a FuncValueConverter, so bound

@@ -10,11 +10,12 @@ namespace welvorix.avalonia;
 public partial class SingleCall : UserControl
 {
     private InCallScreenViewModel? _vm;
+    private Control? FadingGrid => this.FindControl<Control>("FadingGrid");
 
     public SingleCall()
     {
         Console.WriteLine("SingleCall Constructor");
-        InitializeComponent();
+        PopulateLayout();
         Loaded += SingleCall_Loaded;
         DetachedFromVisualTree += SingleCall_DetachedFromVisualTree;
         DataContextChanged += SingleCall_DataContextChanged;

@@ -58,6 +58,28 @@ namespace welvorix.avalonia
             "ClipGeometry"
         };
 
+        /// <summary>
+        /// Builds one entry of LocalResourceKeys; the clip matches the 60-pixel avatar.
+        /// </summary>
+        private static object CreateResource(string key) => key switch
+        {
+            "ButtonSelectedColourConverter" => new ButtonSelectedColourConverter(),
+            "KeyEnabledConverter" => new KeyEnabledConverter(),
+            "IncallBtnColorConverter" => new IncallBtnColorConverter(),
+            "CallStateConverter" => new CallStateConverter(),
+            "ContactIdIconVisibilityConverter" => new ContactIdIconVisibilityConverter(),
+            "SingleCallConverter" => new SingleCallConverter(),
+            "SingleCallStateEnabledConverter" => new SingleCallStateEnabledConverter(),
+            "SingleCallStateVisibilityConverter" => new SingleCallStateVisibilityConverter(),
+            "AvatarInitialsTextConverter" => new AvatarInitialsTextConverter(),
+            "ContactIdToImageConverter" => new ContactIdToImageConverter(),
+            "ContactIdVisibilityConverter" => new ContactIdVisibilityConverter(),
+            "IncomingCallState" => new IncomingCallState(),
+            "BooleanInvertConverter" => new BooleanInvertConverter(),
+            "AddVideoConverter" => new AddVideoConverter(),
+            _ => new EllipseGeometry { Rect = new Rect(0, 0, 60, 60) }
+        };
+
         private void BuildLayout()
         {
             var nameScope = new NameScope();

@@ -12,7 +12,7 @@ namespace welvorix.avalonia
     {
         public SingleCallTablet()
         {
-            InitializeComponent();
+            BuildLayout();
 
             this.Loaded += SingleCallTablet_Loaded;
 

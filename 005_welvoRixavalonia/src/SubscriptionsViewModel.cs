@@ -101,8 +101,8 @@ public class SubscriptionsViewModel : ViewModelBase
             StatusText = result switch
             {
                 SubscriptionPurchaseResult.Restored => "Subscription restored.",
-                SubscriptionPurchaseResult.NothingToRestore => "No previous purchase found.",
-                SubscriptionPurchaseResult.Error => "Restore failed. Try again later.",
+                SubscriptionPurchaseResult.NoProduct => "No previous purchase found.",
+                SubscriptionPurchaseResult.Failed => "Restore failed. Try again later.",
                 _ => string.Empty
             };
         }

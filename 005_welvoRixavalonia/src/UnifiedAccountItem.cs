@@ -92,7 +92,7 @@ namespace welvorix.avalonia
         public bool IsSip => AccountType == "SIP";
         public bool IsXmpp => AccountType == "XMPP";
 
-        public RegistrationDisplayState RegState => SipAccountInfo?.state ?? RegistrationDisplayState.NotRegistered;
+        public RegistrationDisplayState RegState => SipAccountInfo?.state ?? RegistrationDisplayState.NOT_REGISTERED;
         public bool Connected => XmppProfile?.Connected ?? false;
 
         private bool _isSelected = false;

@@ -61,7 +61,7 @@ public partial class VideoControls: UserControl
             _callId = vm.CallId;
 
 
-            RenderInfo localInfo = vm.Info;
+            CallDisplayInfo localInfo = vm.Info;
             
             
             _remoteHandle = RenderVideo.Handle;

@@ -8,12 +8,8 @@ using System.IO;
 
 namespace welvorix.avalonia
 {
-    public class VideoSettings : UserControl
+    public partial class VideoSettings : UserControl
     {
-        [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.0.2.0")]
-        internal DockPanel SoundsDockLayout;
-        [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.0.2.0")]
-        internal ComboBox CameraItem;
         public VideoSettings()
         {
             InitializeComponent();
@@ -46,20 +42,6 @@ namespace welvorix.avalonia
 
                 viewModel.VideoQualityCommand.Execute(selection);
             }
-        }
-
-        [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.0.2.0")]
-        [ExcludeFromCodeCoverage]
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-            {
-                global::Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
-            }
-            
-            var nameScope = this.FindNameScope();
-            SoundsDockLayout = (global::Avalonia.Controls.DockPanel?)nameScope?.Find("SoundsDockLayout");
-            CameraItem = (global::Avalonia.Controls.ComboBox?)nameScope?.Find("CameraItem");
         }
     }
 }

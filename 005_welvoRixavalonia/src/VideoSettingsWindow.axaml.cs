@@ -16,7 +16,7 @@ using welvorix.core;
 namespace welvorix.avalonia
 {
 
-    public class VideoSettingsWindow : Window, IDialogWindow
+    public partial class VideoSettingsWindow : Window, IDialogWindow
     {
 
         public VideoSettingsWindow()

@@ -24,7 +24,7 @@ using Avalonia.Media.Imaging;
 
 namespace welvorix.avalonia
 {
-    public class VideoWindow : Window, IDialogWindow
+    public partial class VideoWindow : Window, IDialogWindow
     {
 
         public VideoWindow(IEventAggregator ea, ILogger<VideoWindow> log )
@@ -129,13 +129,6 @@ namespace welvorix.avalonia
         private INativeVideoService _nativeVideoService;
         private double _aspectRatio = 4.0 / 3.0;
         bool isProgrammaticResize = false;
-        private void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-            {
-                AvaloniaXamlLoader.Load(this);
-            }
-        }
       
     }
 }

@@ -1,5 +1,8 @@
 using System;
 using Avalonia.Controls;
+using Avalonia.Controls.Templates;
+using Avalonia.Data;
+using welvorix.services.interfaces;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using Prism.Ioc;
@@ -14,6 +17,22 @@ public partial class MultiInCallScreenTablet : UserControl
     {
         InitializeComponent();
         Loaded += MultiInCallScreenTablet_Loaded;
+    }
+
+    private ItemsControl CallList = null!;
+
+    /// <summary>
+    /// The screen is built in code: one card per call group in Calls, drawn by BuildCallGroupItem.
+    /// </summary>
+    private void InitializeComponent()
+    {
+        Resources = CreateViewResources();
+        CallList = new ItemsControl
+        {
+            ItemTemplate = new FuncDataTemplate<CallCollection>((_, scope) => BuildCallGroupItem(scope))
+        };
+        CallList.Bind(ItemsControl.ItemsSourceProperty, new ReflectionBinding("Calls"));
+        Content = new ScrollViewer { Content = CallList };
     }
 
     private void MultiInCallScreenTablet_Loaded(object? sender, EventArgs e)

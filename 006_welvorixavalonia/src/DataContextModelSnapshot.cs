@@ -42,7 +42,6 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("CodecName")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<int>("SequenceNo")
@@ -71,7 +70,6 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("CodecName")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<int>("SequenceNo")
@@ -107,7 +105,6 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("endCallState")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 // DateTime values map to TEXT in SQLite. Ordering and comparison in SQL are then
@@ -119,22 +116,18 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("forwardNumber")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("forwarded")
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("name")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("number")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("phonetype")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 // Plain integer. No foreign key to an account is declared for it.
@@ -145,19 +138,15 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("recordFileName")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("remoteUser")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("sipAccount")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("sipAddress")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<DateTime>("startdate")
@@ -216,13 +205,23 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("BLOB");
 
                 b.Property<string>("CallBtnColor")
-                    .IsRequired()
+                    .HasColumnType("TEXT");
+
+                b.Property<bool>("CustomTabEnabled")
+                    .HasColumnType("INTEGER");
+
+                b.Property<string>("CustomTabIcon")
+                    .HasColumnType("TEXT");
+
+                b.Property<string>("CustomTabTitle")
+                    .HasColumnType("TEXT");
+
+                b.Property<string>("CustomTabUrl")
                     .HasColumnType("TEXT");
 
                 // The only column with a maximum length. SQLite stores TEXT without enforcing it,
                 // so the limit is effectively metadata for other tools.
                 b.Property<string>("DeviceToken")
-                    .IsRequired()
                     .HasMaxLength(5000)
                     .HasColumnType("TEXT");
 
@@ -233,11 +232,9 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("BLOB");
 
                 b.Property<string>("ThemeColor")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("accountName")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("allowRecording")
@@ -249,12 +246,13 @@ class DataContextModelSnapshot : ModelSnapshot
                 b.Property<int>("brandedConfig")
                     .HasColumnType("INTEGER");
 
+                b.Property<bool>("busylampEnabled")
+                    .HasColumnType("INTEGER");
+
                 b.Property<string>("cloudid")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("contactemail")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("externalProvisioning")
@@ -263,8 +261,10 @@ class DataContextModelSnapshot : ModelSnapshot
                 b.Property<bool>("externalPush")
                     .HasColumnType("INTEGER");
 
+                b.Property<bool>("imPresenceEnabled")
+                    .HasColumnType("INTEGER");
+
                 b.Property<string>("incomingCallMode")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("initialised")
@@ -274,19 +274,15 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("logobackgroundcolor")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("logotextcolor")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("operatorcode")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("passwordPlaceholder")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<int>("preconfiguredType")
@@ -296,43 +292,39 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("provisionBackgroundColor")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("provisionButtonColor")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("provisionTextColor")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("provisioningURL")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("provisioning_errmsg")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("provisioningpassword")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("provisioningusername")
-                    .IsRequired()
+                    .HasColumnType("TEXT");
+
+                b.Property<string>("pushKeyId")
+                    .HasColumnType("TEXT");
+
+                b.Property<string>("pushTeamId")
                     .HasColumnType("TEXT");
 
                 b.Property<string>("pushserverIP")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("qrCodeText")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("qrCodeTextColor")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("remotePhoneBookDisplayName")
@@ -345,7 +337,6 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("softwareversion")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("tlsverify")
@@ -376,7 +367,6 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("usernamePlaceholder")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("usesubdomains")
@@ -386,14 +376,12 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("xmppDomain")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<int>("lastPresenceState")
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("lastCustomNote")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<int>("version")
@@ -414,22 +402,18 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("MatchPattern")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Name")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("NewRule")
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("PrefixAdd")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("PrefixRemove")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.HasKey("Id");
@@ -449,7 +433,6 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Name")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.HasKey("Id");
@@ -467,11 +450,9 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("Link")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Title")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.HasKey("Id");
@@ -527,11 +508,9 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("Jid")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Name")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 // Separate from XmppProfileId. Neither column is a foreign key.
@@ -539,15 +518,12 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("RoomDescription")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("RoomTopic")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Text")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 // Plain integer with no relationship to XmppProfiles declared, so no cascade or
@@ -570,7 +546,6 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("Detail")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<int>("DetailName")
@@ -619,7 +594,6 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("AndroidId")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("BusyLamp")
@@ -697,7 +671,6 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("TelecomMode")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("customdns")
@@ -710,11 +683,9 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("incomingCallsMode")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("language")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 // The only nullable DateTime in Preferences. Null means no value has been
@@ -726,26 +697,21 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("nameserver1")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("nameserver2")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("nonVoIPdeviceToken")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("playRingtone")
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("resolvedpush")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("resolvedpuship")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("siplog")
@@ -755,7 +721,6 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("videoQuality")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.HasKey("Id");
@@ -773,11 +738,9 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("AccountName")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Authuser")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("AutoSendVideo")
@@ -787,11 +750,9 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("CallerId")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("CallerIdMethod")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 // This bool has the same name as the Config entity and sits beside ConfigId. The
@@ -804,15 +765,12 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("DTMFMode")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Displayname")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Domain")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("EnableSipSMS")
@@ -828,11 +786,9 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("EncryptAudio")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("ForwardTo")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("GlobalIP")
@@ -842,14 +798,15 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("IPVersion")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("IncomingCallerId")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("IncomingCalls")
+                    .HasColumnType("INTEGER");
+
+                b.Property<int>("LocalSipPort")
                     .HasColumnType("INTEGER");
 
                 b.Property<bool>("NAT64")
@@ -862,18 +819,15 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("OutboundDomain")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("OutboundEnabled")
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("OutboundTransport")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Password")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 // A plain integer column. No relationship in this model uses it as a foreign key.
@@ -881,15 +835,12 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("ProvisionPassword")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("ProvisionUsername")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Proxy")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("ProxyRequire")
@@ -907,11 +858,13 @@ class DataContextModelSnapshot : ModelSnapshot
                 b.Property<bool>("PushSingleRegister")
                     .HasColumnType("INTEGER");
 
+                b.Property<int>("PushSipPort")
+                    .HasColumnType("INTEGER");
+
                 b.Property<bool>("PushSynchRegister")
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("RInstance")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 // Start and end of the RTP port range are stored independently. The schema does
@@ -923,11 +876,13 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("RegCallId")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<int>("RegExpiry")
                     .HasColumnType("INTEGER");
+
+                b.Property<string>("RegFromTag")
+                    .HasColumnType("TEXT");
 
                 b.Property<string>("SipInstance")
                     .HasColumnType("TEXT");
@@ -936,11 +891,9 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("SipTraversal")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("StaticIP")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("Stun3GEnabled")
@@ -950,44 +903,36 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("StunServer")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Subdomain")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("SubscribeMWI")
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("Transport")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("TunnelIP")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<int>("UdpInterval")
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("Username")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("VoicemailNo")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("active")
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("balanceCheck")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("balanceUrl")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("blockregpushcall")
@@ -1026,11 +971,9 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("Domain")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Region")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.HasKey("Id");
@@ -1047,7 +990,6 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("Action")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("ActionString")
@@ -1057,14 +999,12 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("Character")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("Ctrl")
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("KeyCombination")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("KeyEnabled")
@@ -1101,6 +1041,15 @@ class DataContextModelSnapshot : ModelSnapshot
                 b.Property<string>("EncryptionKey")
                     .HasColumnType("TEXT");
 
+                b.Property<string>("FileName")
+                    .HasColumnType("TEXT");
+
+                b.Property<long?>("FileSize")
+                    .HasColumnType("INTEGER");
+
+                b.Property<string>("FileUrl")
+                    .HasColumnType("TEXT");
+
                 b.Property<string>("ImageMimeType")
                     .HasColumnType("TEXT");
 
@@ -1120,15 +1069,12 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("RemoteUser")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("StanzaId")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Text")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("ThumbnailUrl")
@@ -1151,11 +1097,9 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("Emoji")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("FromJid")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<DateTime>("Date")
@@ -1187,15 +1131,12 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("Name")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Number")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Phonetype")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 // Plain integer with no declared relationship to SIPAccounts.
@@ -1203,7 +1144,6 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("sipAddress")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.HasKey("Id");
@@ -1223,7 +1163,6 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("CodecName")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<int>("SequenceNo")
@@ -1249,7 +1188,6 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("CodecName")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<int>("SequenceNo")
@@ -1275,26 +1213,21 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("AccountName")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("Active")
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("DisplayName")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Domain")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Jid")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Password")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<int>("Port")
@@ -1304,11 +1237,9 @@ class DataContextModelSnapshot : ModelSnapshot
                     .HasColumnType("INTEGER");
 
                 b.Property<string>("Resource")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<string>("Server")
-                    .IsRequired()
                     .HasColumnType("TEXT");
 
                 b.Property<bool>("UseTLS")
@@ -1509,14 +1440,12 @@ class DataContextModelSnapshot : ModelSnapshot
                             .HasColumnType("INTEGER");
 
                         b1.Property<string>("DeviceName")
-                            .IsRequired()
                             .HasColumnType("TEXT");
 
                         b1.Property<int>("MediaIndex")
                             .HasColumnType("INTEGER");
 
                         b1.Property<string>("UniqueId")
-                            .IsRequired()
                             .HasColumnType("TEXT");
 
                         // An owned type takes its owner's key as its own. There is exactly one
@@ -1535,14 +1464,12 @@ class DataContextModelSnapshot : ModelSnapshot
                             .HasColumnType("INTEGER");
 
                         b1.Property<string>("DeviceName")
-                            .IsRequired()
                             .HasColumnType("TEXT");
 
                         b1.Property<int>("MediaIndex")
                             .HasColumnType("INTEGER");
 
                         b1.Property<string>("UniqueId")
-                            .IsRequired()
                             .HasColumnType("TEXT");
 
                         b1.HasKey("PreferencesId");
@@ -1559,14 +1486,12 @@ class DataContextModelSnapshot : ModelSnapshot
                             .HasColumnType("INTEGER");
 
                         b1.Property<string>("DeviceName")
-                            .IsRequired()
                             .HasColumnType("TEXT");
 
                         b1.Property<int>("MediaIndex")
                             .HasColumnType("INTEGER");
 
                         b1.Property<string>("UniqueId")
-                            .IsRequired()
                             .HasColumnType("TEXT");
 
                         b1.HasKey("PreferencesId");
@@ -1583,14 +1508,12 @@ class DataContextModelSnapshot : ModelSnapshot
                             .HasColumnType("INTEGER");
 
                         b1.Property<string>("DeviceName")
-                            .IsRequired()
                             .HasColumnType("TEXT");
 
                         b1.Property<int>("MediaIndex")
                             .HasColumnType("INTEGER");
 
                         b1.Property<string>("UniqueId")
-                            .IsRequired()
                             .HasColumnType("TEXT");
 
                         b1.HasKey("PreferencesId");
@@ -1607,14 +1530,12 @@ class DataContextModelSnapshot : ModelSnapshot
                             .HasColumnType("INTEGER");
 
                         b1.Property<string>("DeviceName")
-                            .IsRequired()
                             .HasColumnType("TEXT");
 
                         b1.Property<int>("MediaIndex")
                             .HasColumnType("INTEGER");
 
                         b1.Property<string>("UniqueId")
-                            .IsRequired()
                             .HasColumnType("TEXT");
 
                         b1.HasKey("PreferencesId");
@@ -1631,14 +1552,12 @@ class DataContextModelSnapshot : ModelSnapshot
                             .HasColumnType("INTEGER");
 
                         b1.Property<string>("DeviceName")
-                            .IsRequired()
                             .HasColumnType("TEXT");
 
                         b1.Property<int>("MediaIndex")
                             .HasColumnType("INTEGER");
 
                         b1.Property<string>("UniqueId")
-                            .IsRequired()
                             .HasColumnType("TEXT");
 
                         b1.HasKey("PreferencesId");
@@ -1649,25 +1568,18 @@ class DataContextModelSnapshot : ModelSnapshot
                             .HasForeignKey("PreferencesId");
                     });
 
-                // Required owned navigations make DeviceName and UniqueId non-null columns. A
-                // Preferences row can never be saved without all six device selections.
-                b.Navigation("CameraDeviceSelection")
-                    .IsRequired();
+                // Optional owned navigations: their columns in Preferences are nullable.
+                b.Navigation("CameraDeviceSelection");
 
-                b.Navigation("HeadsetPlayoutSelection")
-                    .IsRequired();
+                b.Navigation("HeadsetPlayoutSelection");
 
-                b.Navigation("HeadsetRecordSelection")
-                    .IsRequired();
+                b.Navigation("HeadsetRecordSelection");
 
-                b.Navigation("OnRingPlayoutSelection")
-                    .IsRequired();
+                b.Navigation("OnRingPlayoutSelection");
 
-                b.Navigation("SpeakerPlayoutSelection")
-                    .IsRequired();
+                b.Navigation("SpeakerPlayoutSelection");
 
-                b.Navigation("SpeakerRecordSelection")
-                    .IsRequired();
+                b.Navigation("SpeakerRecordSelection");
             });
 
         modelBuilder.Entity("welvorix.core.Profile", b =>

@@ -294,7 +294,7 @@ namespace WelvoRix.Windows.ViewModels
             {
                 // Only a non-empty number is dialled. With an empty number, the button instead
                 // loads the last outgoing number for redial without dialling it.
-                _makecall.DialNumber(DialNum);
+                _makecall.DialNumber(DialNum, DialNum, Guid.Empty, DialNum, false, false);
 
                 // The number is cleared 500 ms later on a thread-pool thread, so the display still
                 // shows it briefly after dialling.

@@ -480,7 +480,7 @@ namespace WelvoRix.Windows.ViewModels
 
                             // Stores are appended to the existing list, so entries already present
                             // are listed again.
-                            OutlookItems.AddRange(NewOutlookItems);
+                            foreach (var item in NewOutlookItems) OutlookItems.Add(item);
                             test = SelectedStore;
                         }
                         catch (System.Exception)

@@ -328,7 +328,7 @@ namespace WelvoRix.Windows.ViewModels
             var id = _callcontrol.GetCurrentCallId();
             // The branch is chosen by the call's recordBtnActive, not by RecordingCall, so the two
             // can disagree after a swap.
-            if (!_callcontrol.CallDisplayList[id].recordBtnActive)
+            if (!_callcontrol.CallDisplayList.FindItem(id).recordBtnActive)
             {
                 RecordingCall = true;
                 RecordingText = _stringResource.GetString("StopRecording");
@@ -618,7 +618,7 @@ namespace WelvoRix.Windows.ViewModels
             if (info != null)
             {
                 var thisCall = _callcontrol.GetCurrentCallId();
-                if (info.callId == thisCall)
+                if (info.callId.Contains(thisCall))
                 {
                     // A code of -1 means there is no status text, so the generic state string is
                     // shown instead.
@@ -727,7 +727,7 @@ namespace WelvoRix.Windows.ViewModels
             {
                 var attendedTransfer = _callcontrol.GetCurrentCallId();
                 var previous = _callcontrol.GetAlternateCall(attendedTransfer);
-                var evt = new TransferCall(_callcontrol.CallDisplayList[previous].sipAddress, attendedTransfer, true, previous);
+                var evt = new TransferCall(_callcontrol.CallDisplayList.FindItem(previous).sipAddress, attendedTransfer, true, previous);
                 _backgroundService.SendCallEvent(evt);
                 _tabScreenCommands.CloseCallScreenCompositeCommand.Execute(navigatePath);
             }
@@ -765,7 +765,7 @@ namespace WelvoRix.Windows.ViewModels
             if (info != null)
             {
                 var thisCallId = _callcontrol.GetCurrentCallId();
-                if (info.callId == thisCallId)
+                if (info.callId.Contains(thisCallId))
                 {
                     if (info.code != -1)
                     {

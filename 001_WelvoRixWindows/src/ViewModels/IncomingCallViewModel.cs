@@ -168,7 +168,7 @@ namespace WelvoRix.Windows.ViewModels
 
                 _tabScreenCommands.ShowCallScreenCompositeCommand.Execute(info);
 
-                AcceptCallEvent answerCall = new AcceptCallEvent(callID);
+                AcceptCallEvent answerCall = new AcceptCallEvent(callID, false);
                 _backgroundService.SendCallEvent(answerCall);
 
                 ToastNotificationManager.History.Remove("IncomingAlert");

@@ -720,7 +720,7 @@ namespace WelvoRix.Windows.ViewModels
                 Config config = (_settingsService.Config).FirstOrDefault();
                 if (config.initialised)
                 {
-                    p = new Profile(config.brandProfile);
+                    p = new Profile(config.GetProfile());
                 }
             }
             else

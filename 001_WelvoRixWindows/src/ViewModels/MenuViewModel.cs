@@ -12,6 +12,7 @@ using Prism.Services.Dialogs;
 using WelvoRix.Core;
 using WelvoRix.Services.Interfaces;
 using WelvoRix.Windows.Views;
+using WelvoRix.Windows.Views.Dialogs;
 
 namespace WelvoRix.Windows.ViewModels
 {
@@ -471,7 +472,7 @@ namespace WelvoRix.Windows.ViewModels
 
             // The dialog is hosted in a window named after VideoWindowHolder, the same name the
             // lookup above searches for.
-            _dialogService.Show(WindowNames.VideoWindow, p, r =>
+            _dialogService.Show(nameof(VideoWindow), p, r =>
            {
 
                switch (r.Result)

@@ -274,56 +274,56 @@ namespace WelvoRix.Windows.ViewModels
         /// </summary>
         private void SliderSetPosition(CallDetail detail)
         {
-            if (detail.mediaPlayer == null)
+            if (detail.MediaPlayer == null)
             {
-                detail.mediaPlayer = new MediaPlayer();
-                if (detail.mediaPlayer.Source == null)
+                detail.MediaPlayer = new MediaPlayer();
+                if (((MediaPlayer)detail.MediaPlayer).Source == null)
                 {
-                    detail.mediaPlayer.Open(new Uri(detail.recordFileName));
+                    ((MediaPlayer)detail.MediaPlayer).Open(new Uri(detail.recordFileName));
                 }
             }
 
-            detail.mediaPlayer.Position = ConvertIntToTimeSpan(detail.Position);
+            ((MediaPlayer)detail.MediaPlayer).Position = ConvertIntToTimeSpan((int)detail.Position);
         }
         private void PlayRecordedFile(CallDetail detail)
         {
-            if (detail.mediaPlayer == null)
+            if (detail.MediaPlayer == null)
             {
-                detail.mediaPlayer = new MediaPlayer();
+                detail.MediaPlayer = new MediaPlayer();
 
             }
 
             // When playback ends, the player is dropped so the next play opens a fresh one, and
             // the slider is left at the full duration.
-            detail.mediaPlayer.MediaEnded += (sender, eventArgs) =>
+            ((MediaPlayer)detail.MediaPlayer).MediaEnded += (sender, eventArgs) =>
             {
                 detail.MediaTimerStop();
                 detail.filePlaying = false;
-                detail.mediaPlayer = null;
+                detail.MediaPlayer = null;
                 detail.Position = (int)detail.Duration.TotalSeconds;
             };
             // On a failure the player is dropped too, so a later attempt starts over.
-            detail.mediaPlayer.MediaFailed += (sender, eventArgs) =>
+            ((MediaPlayer)detail.MediaPlayer).MediaFailed += (sender, eventArgs) =>
             {
                 detail.MediaTimerStop();
                 detail.filePlaying = false;
-                detail.mediaPlayer = null;
+                detail.MediaPlayer = null;
             };
-            detail.mediaPlayer.MediaOpened += (sender, eventArgs) =>
+            ((MediaPlayer)detail.MediaPlayer).MediaOpened += (sender, eventArgs) =>
             {
 
             };
 
-            if (detail.mediaPlayer.Source == null)
+            if (((MediaPlayer)detail.MediaPlayer).Source == null)
             {
-                detail.mediaPlayer.Open(new Uri(detail.recordFileName));
+                ((MediaPlayer)detail.MediaPlayer).Open(new Uri(detail.recordFileName));
             }
 
-            var newposition = ConvertIntToTimeSpan(detail.Position);
+            var newposition = ConvertIntToTimeSpan((int)detail.Position);
             // Seeks only when the slider has moved away from the player's current position.
-            if (newposition != detail.mediaPlayer.Position)
+            if (newposition != ((MediaPlayer)detail.MediaPlayer).Position)
             {
-                detail.mediaPlayer.Position = newposition;
+                ((MediaPlayer)detail.MediaPlayer).Position = newposition;
             }
 
             // The same command toggles between play and pause, and the position timer is started
@@ -331,13 +331,13 @@ namespace WelvoRix.Windows.ViewModels
             if (detail.filePlaying == false)
             {
                 detail.MediaTimerStart();
-                detail.mediaPlayer.Play();
+                ((MediaPlayer)detail.MediaPlayer).Play();
                 detail.filePlaying = true;
             }
             else
             {
                 detail.MediaTimerStop();
-                detail.mediaPlayer.Pause();
+                ((MediaPlayer)detail.MediaPlayer).Pause();
                 detail.filePlaying = false;
             }
         }

@@ -274,7 +274,7 @@ namespace WelvoRix.Windows.ViewModels
             // profile; FirstOrDefault yields null when there is no config, and that throws here.
             if (AppSettings.Get<bool>("sessioncloud"))
             {
-                newProfile = new Profile(_settingsService.Config.FirstOrDefault().brandProfile);
+                newProfile = new Profile(_settingsService.Config.FirstOrDefault().GetProfile());
             }
             else
             {

@@ -351,7 +351,7 @@ namespace WelvoRix.Windows.ViewModels
                     // brand profile; with external provisioning it opens the login screen instead.
                     if (sessioncloud && !externalprovisioning)
                     {
-                        profile = new Profile(config.brandProfile);
+                        profile = new Profile(config.GetProfile());
                         navigationParameters.Add("profile", profile);
                         _regionManager.RequestNavigate("TabRegion", "SIPLogin", navigationParameters);
 
@@ -360,7 +360,7 @@ namespace WelvoRix.Windows.ViewModels
                     {
                         if (externalprovisioning)
                         {
-                            profile = new Profile(config.brandProfile);
+                            profile = new Profile(config.GetProfile());
                             navigationParameters.Add("profile", profile);
                             _regionManager.RequestNavigate("TabRegion", "LoginScreen");
                         }
@@ -539,7 +539,7 @@ namespace WelvoRix.Windows.ViewModels
 
                     if (sessioncloud && !externalprovisioning)
                     {
-                        profile = new Profile(config.brandProfile);
+                        profile = new Profile(config.GetProfile());
                         navigationParameters.Add("profile", profile);
                         _regionManager.RequestNavigate("TabRegion", "SIPLogin", navigationParameters);
 
@@ -548,7 +548,7 @@ namespace WelvoRix.Windows.ViewModels
                     {
                         if (externalprovisioning)
                         {
-                            profile = new Profile(config.brandProfile);
+                            profile = new Profile(config.GetProfile());
                             navigationParameters.Add("profile", profile);
                             _regionManager.RequestNavigate("TabRegion", "LoginScreen");
                         }

@@ -21,7 +21,7 @@ namespace Prism.Services.Dialogs
         Ignore = 5,
         Yes = 6,
         No = 7,
-        New = 8
+        New = 8   // the WPF app's menus also handle a New result
     }
 
     public interface IDialogParameters

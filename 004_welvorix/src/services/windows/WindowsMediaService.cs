@@ -10,6 +10,7 @@ using static welvorix.core.Events;
 using welvorix.services.interfaces;
 using System.Collections.ObjectModel;
 using Identifiers = welvorix.core.ConcurrentMessage.MessageId;
+using DTMFDigit = welvorix.core.DTMFDigit;
 namespace welvorix.services.windows
 {
     using Prism.Events;

@@ -6,9 +6,9 @@ using Prism.Commands;
 using Prism.Dialogs;
 using Prism.Events;
 using Prism.Mvvm;
-using WelvoRix.Core;
-using static WelvoRix.Core.Events;
-using WelvoRix.Services.Interfaces;
+using welvorix.core;
+using static welvorix.core.Events;
+using welvorix.services.interfaces;
 
 namespace welvorix.avalonia
 {

@@ -127,6 +127,11 @@ namespace welvorix.core
         DONTCARE,
         REPLACEDCALL,
         CALLING,
+        MULTIINCALL,
+        RESUMECALL,
+        REMOTERESUME,
+        INCOMING_VIDEO,
+        OUTGOING_VIDEO,
     }
 
     public enum CallGroupMode
@@ -150,6 +155,8 @@ namespace welvorix.core
         SECOND_INCOMING_RECORD,
         FORWARDED,
         ANSWERED_ELSEWHERE,
+        OUTBOUND_FORWARD,
+        CALL_FORWARD_ALWAYS,
     }
 
     public enum DisconnectReason
@@ -238,6 +245,10 @@ namespace welvorix.core
         AUDIO_DETECT_EVENT_ID,
         FORWARD_CALL,
         BACKGROUND_EVENT,
+        INCOMING_CALL_PENDING,
+        RINGING,
+        INCOMING_CALL_UPDATE,
+        INCOMING_VIDEO_UPGRADE_REQUEST,
     }
 
     /// <summary>
@@ -297,7 +308,13 @@ namespace welvorix.core
         [LocalizedDescription("Other")]
         Other,
         [LocalizedDescription("Website")]
-        Website
+        Website,
+        Telephone,
+        IdPhone,
+        BlfPhone,
+        Twitter,
+        Sip,
+        EnableService,
     }
     [TypeConverter(typeof(EnumDescriptionTypeConverter))]
     public enum ContextMenuItemName
@@ -333,7 +350,8 @@ namespace welvorix.core
     {
         ImportCSV,
         ImportWebservice,
-        ImportLDAP
+        ImportLDAP,
+        Title,
     }
 
     public enum AppendContactsOption

@@ -33,19 +33,13 @@ public enum ContactDetail
     Other,
     [LocalizedDescription("Website")]
     Website,
-    // detail kinds the WPF program's contact screens and imports also use
-    [LocalizedDescription("PhoneNumber")]
+    // detail kinds the WPF program's contact screens and imports also use (no display text of
+    // their own: they show by name)
     PhoneNumber,
-    [LocalizedDescription("Company")]
     Company,
-    [LocalizedDescription("CompanyFullName")]
     CompanyFullName,
-    [LocalizedDescription("Notes")]
     Notes,
-    [LocalizedDescription("HashTag")]
     HashTag,
-    [LocalizedDescription("QuickDial")]
     QuickDial,
-    [LocalizedDescription("Twitter")]
     Twitter
 }

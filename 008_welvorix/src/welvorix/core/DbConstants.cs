@@ -44,7 +44,8 @@ public static class DbConstants
         else
         {
             // iOS, Linux and other platforms use MyDocuments and ignore accountName.
-            p = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+            // Create makes the folder when missing; without it the path would be the root's /sqlite.db.
+            p = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
             dbPath = p + "/sqlite.db"; // iOS / Linux fallback
         }
         return dbPath;

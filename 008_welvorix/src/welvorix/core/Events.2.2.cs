@@ -956,7 +956,7 @@ namespace WelvoRix.Core
             /// <summary>
             /// acceptVideo is stored as given and returned by AcceptVideo().
             /// </summary>
-            public AcceptCallEvent(int callId, bool acceptVideo) : base(EventId.ACCEPT_CALL, callId)
+            public AcceptCallEvent(int callId, bool acceptVideo = false) : base(EventId.ACCEPT_CALL, callId)
             {
                 mAcceptVideo = acceptVideo;
             }

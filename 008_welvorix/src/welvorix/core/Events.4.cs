@@ -417,7 +417,7 @@ namespace WelvoRix.Core
     public class UpdateBLFStatus : PubSubEvent<PersonModel> { }
     public class LaunchRecentsNewMessage : PubSubEvent<CallSummary> { }
     public class DeletedRecentsFileEvent: PubSubEvent<CallDetail> { }
-    public class LanguageChangedEvent : PubSubEvent<string> { }
+    public class LanguageChangedEvent : PubSubEvent { }
     public class RefreshMenuStringsEvent : PubSubEvent { }
     public class SetCheckedStateKeypadEvent : PubSubEvent { }
     public class SetCheckedStateMessagingEvent : PubSubEvent { }

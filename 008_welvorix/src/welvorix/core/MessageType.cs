@@ -9,5 +9,7 @@ namespace welvorix.core;
         FileOfferPending,
         FileTransferAccepted,
         FileTransferDeclined,
-        FileTransferFailed
+        FileTransferFailed,
+        Image,
+        System,
     }

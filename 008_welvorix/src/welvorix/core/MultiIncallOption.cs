@@ -18,4 +18,6 @@ namespace welvorix.core;
 		[LocalizedDescription("Stop Recording")] StopRecording,
 		[LocalizedDescription("Copy Number")] CopyNumber,
 		[LocalizedDescription("Copy Caller Id")] CopyCallerId,
+		Single,
+		Cancel,
 	}

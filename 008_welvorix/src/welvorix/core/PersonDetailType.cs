@@ -10,5 +10,11 @@ namespace welvorix.core;
         Website,
         IM,
         Fax,
-        Address
+        Address,
+        SipAddress,
+        Twitter,
+        Other,
+        File,
+        Facebook,
+        Indicator,
     }

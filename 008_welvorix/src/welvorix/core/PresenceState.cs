@@ -12,5 +12,8 @@ namespace welvorix.core;
         OnThePhone,
         DoNotDisturb,
         Idle,
-        Unknown
+        Unknown,
+        Connecting,
+        Ringing,
+        Unsupported,
     }

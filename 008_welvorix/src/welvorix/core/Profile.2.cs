@@ -123,10 +123,10 @@ namespace WelvoRix.Core
         public string ProvisionPassword { get; set; }
         public bool NewAccount { get; set; } = true;
         public bool stripDomain { get; set; }
-        public virtual ICollection<DialRule> DialRules { get; set; } = new ObservableCollection<DialRule>();
-        public virtual ICollection<AudioCodecView> CodecsWifiArray { get; set; } = new SortableObservableCollection<AudioCodecView>(new ObservableCollection<AudioCodecView>());
+        public virtual ObservableCollection<DialRule> DialRules { get; set; } = new ObservableCollection<DialRule>();
+        public virtual SortableObservableCollection<AudioCodecView> CodecsWifiArray { get; set; } = new SortableObservableCollection<AudioCodecView>(new ObservableCollection<AudioCodecView>());
         public virtual ICollection<AudioMobileCodecView> CodecsMobileArray { get; set; } = new SortableObservableCollection<AudioMobileCodecView>(new ObservableCollection<AudioMobileCodecView>());
-        public virtual ICollection<VideoCodecView> VideoCodecsWifiArray { get; set; } = new SortableObservableCollection<VideoCodecView>(new ObservableCollection<VideoCodecView>());
+        public virtual SortableObservableCollection<VideoCodecView> VideoCodecsWifiArray { get; set; } = new SortableObservableCollection<VideoCodecView>(new ObservableCollection<VideoCodecView>());
         public virtual ICollection<VideoMobileCodecView> VideoCodecsMobileArray { get; set; } = new SortableObservableCollection<VideoMobileCodecView>(new ObservableCollection<VideoMobileCodecView>());
         public Config Parent { get; set; }
         public int? ConfigId { get; set; }
@@ -239,7 +239,7 @@ namespace WelvoRix.Core
         /// Appends to the given collection without clearing it, so calling twice duplicates
         /// entries.
         /// </summary>
-        public static void LoadVideoCodecs(ObservableCollection<VideoCodecView> codecs, Profile profile)
+        public static void LoadVideoCodecs(ObservableCollection<VideoCodecView> codecs, Profile profile = null)
         {
             codecs.Add(new VideoCodecView("H264", true, 0));
             codecs.Add(new VideoCodecView("VP8", true, 1));
@@ -247,7 +247,7 @@ namespace WelvoRix.Core
         /// <summary>
         /// Appends without clearing, in this fixed order. G729A is the only entry passed false.
         /// </summary>
-        public static void LoadAudioCodecs(ObservableCollection<AudioCodecView> codecs, Profile profile)
+        public static void LoadAudioCodecs(ObservableCollection<AudioCodecView> codecs, Profile profile = null)
         {
             codecs.Add(new AudioCodecView("G729A", false, 0));
             codecs.Add(new AudioCodecView("G711U", true, 1));

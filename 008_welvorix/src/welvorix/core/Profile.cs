@@ -388,7 +388,7 @@ public class Profile : INotifyPropertyChanged
     /// <summary>
     /// Adds the default video codecs in priority order. The profile argument is not used.
     /// </summary>
-    public static void LoadVideoCodecs(ObservableCollection<VideoCodecView> codecs, Profile profile)
+    public static void LoadVideoCodecs(ICollection<VideoCodecView> codecs, Profile profile)
     {
         codecs.Add (new VideoCodecView("H264", true, 0));
         codecs.Add (new VideoCodecView("VP8", true, 1));
@@ -398,7 +398,7 @@ public class Profile : INotifyPropertyChanged
     /// Default audio order. G729A is listed first but starts disabled, and SequenceNo matches the
     /// position in the list.
     /// </summary>
-    public static void LoadAudioCodecs(ObservableCollection<AudioCodecView> codecs, Profile profile)
+    public static void LoadAudioCodecs(ICollection<AudioCodecView> codecs, Profile profile)
     {
         codecs.Add (new AudioCodecView ("G729A", false, 0));
         codecs.Add (new AudioCodecView ("G711U", true, 1));

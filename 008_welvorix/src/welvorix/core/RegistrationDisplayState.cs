@@ -12,5 +12,6 @@ namespace welvorix.core;
         REGISTERED,
         REREGISTER,
         REGISTERING,
-        PUSH
+        PUSH,
+        MULTIPLE_INSTANCES_REGISTERED,
     }

@@ -8,7 +8,7 @@ namespace welvorix.core
     public class VideoSize
     {
 
-        public VideoSize(int width, int height, Window window)
+        public VideoSize(int width, int height, Window window = null)
         {
             Width = width;
             Height = height;

@@ -186,7 +186,8 @@ namespace WelvoRix.Business
         public void SetCurrentCall(int callId)
         {
             _callmode = new WelvoRix.Services.Interfaces.CallModeDetails(_callmode?.Mode ?? WelvoRix.Services.Interfaces.CallMode.CALL,
-                CallDisplayList.FindCollection(callId), CallDisplayList.FindItem(callId));
+                WelvoRix.Services.Interfaces.ExtensionMethods.FindCollection(CallDisplayList, callId),
+                WelvoRix.Services.Interfaces.ExtensionMethods.FindItem(CallDisplayList, callId));
         }
 
         /// <summary>
@@ -370,6 +371,12 @@ namespace WelvoRix.Business
                 var myCodecsSendObserver = typeof(WelvoRix.Services.Interfaces.ICallControl).GetMethod("CodecsSendObserver");
                 var CSendCb = Delegate.CreateDelegate(typeof(WelvoRix.Core.CodecsSendObserverCallback), this, myCodecsSendObserver, false) as WelvoRix.Core.CodecsSendObserverCallback;
 
+                var myMissedCallNotification = typeof(WelvoRix.Services.Interfaces.ICallControl).GetMethod("MissedCallNotification");
+                var MissedCb = Delegate.CreateDelegate(typeof(WelvoRix.Core.MissedCallNotificationCallback), this, myMissedCallNotification, false) as WelvoRix.Core.MissedCallNotificationCallback;
+
+                var myClearMissedCall = typeof(WelvoRix.Services.Interfaces.ICallControl).GetMethod("ClearMissedCall");
+                var ClearMissedCb = Delegate.CreateDelegate(typeof(WelvoRix.Core.ClearMissedCallCallback), this, myClearMissedCall, false) as WelvoRix.Core.ClearMissedCallCallback;
+
 
                 WelvoRix.Core.CallCallbacks callingCallbacks = new WelvoRix.Core.CallCallbacks
                 {
@@ -381,7 +388,9 @@ namespace WelvoRix.Business
                     UpdateCallerId = CiCb,
                     ReferReceived = ReferCb,
                     CodecsRecvObserver = CRecvCb,
-                    CodecsSendObserver = CSendCb
+                    CodecsSendObserver = CSendCb,
+                    MissedCallNotification = MissedCb,
+                    ClearMissedCall = ClearMissedCb
 
                 };
 
@@ -1416,7 +1425,7 @@ namespace WelvoRix.Business
         /// otherwise let one escape to the caller. A call for a profile that matches no account is
         /// ignored.
         /// </summary>
-        public async void IncomingCallReceived(IntPtr IntPtrRemoteAor, IntPtr IntPtrRemoteUser, IntPtr IntPtrDisplayName, int profile, int callId, bool useVideo, IntPtr IntPtrCallIdTag, bool push)
+        public async void IncomingCallReceived(IntPtr IntPtrRemoteAor, IntPtr IntPtrRemoteUser, IntPtr IntPtrDisplayName, int profile, int callId, bool push, IntPtr IntPtrCallIdTag, bool useVideo)
         {
 
             try

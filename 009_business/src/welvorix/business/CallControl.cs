@@ -2684,7 +2684,7 @@ namespace welvorix.business {
                     }
                     else
                     {
-                        info.endCallState = _stringResource.GetString("missed");
+                        info.endCallState = _stringResource.GetString("Missed");
                     }
 
                     break;
@@ -2699,7 +2699,7 @@ namespace welvorix.business {
                     break;             
                 
                 case DisplayState.CALL_ENDED:
-                    info.stateString = _stringResource.GetString("Endcall");
+                    info.stateString = _stringResource.GetString("EndCall");
                     break;
             }
         }

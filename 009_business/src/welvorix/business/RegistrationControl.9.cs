@@ -10,6 +10,7 @@ using static WelvoRix.Core.Events;
 
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Collections;
 using System.Linq;
 using System.Threading.Tasks;
@@ -46,7 +47,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
     LinkedList<TunnelStateEvent> mTunnelEventQueue = new LinkedList<TunnelStateEvent>();    
     private  Dictionary<int, RSM.IBase> _stateMachineList;
     private  Dictionary<int, TunnelStateMachine.IBase> _tunnelStateMachineList;      
-    private  List<AccountInfo> _displaystate;
+    private  ObservableCollection<AccountInfo> _displaystate;
     private  ConnectionState.IBase _currentConnectionState = null;
     private  Dictionary<int, string> mPreviousIPList;
     
@@ -64,6 +65,47 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
     private IErrorMessageResource _errorResource;
            
     private Dictionary<int, bool> _pushcallslist;
+
+    /// <summary>
+    /// Keeps the services, creates the engine callbacks (kept in fields: native code holds them
+    /// for the engine's lifetime) and takes the queue messages ProcessEventHandler handles.
+    /// </summary>
+    public RegistrationControl(IBackgroundService backgroundService, IPushService pushService, ILookupContact lookupContact,
+        ISettingsService settings, INetworkConnectivity networkService, ISipControl sipcontrol, IEventAggregator ea,
+        IPhoneNumberUtils phoneNumberUtils, IAppConfiguration appConfig, INativeLogger nativeLogger,
+        IErrorMessageResource errorResource, IContactsService contactsService, ILogger<RegistrationControl> log)
+    {
+        _backgroundservice = backgroundService;
+        _pushservice = pushService;
+        _lookupContact = lookupContact;
+        _settings = settings;
+        _networkService = networkService;
+        _sipcontrol = sipcontrol;
+        _ea = ea;
+        _phoneNumberUtils = phoneNumberUtils;
+        _appConfig = appConfig;
+        _nativeLogger = nativeLogger;
+        _errorResource = errorResource;
+        _contactsService = contactsService;
+        _log = log;
+
+        _stateMachineList = new Dictionary<int, RSM.IBase>();
+        _tunnelStateMachineList = new Dictionary<int, TunnelStateMachine.IBase>();
+        mNetworkTimerList = new Dictionary<int, System.Threading.Timer>();
+        mPreviousIPList = new Dictionary<int, string>();
+
+        _resiptimerdelegate = (ResipTimerDelegate)CreateResipTimerDelegate();
+        _incomingTextCallback = (IncomingTextDelegate)CreateIncomingTextDelegate();
+        _incomingNotifyCallback = (IncomingNotifyDelegate)CreateIncomingNotifyDelegate();
+        _logSipMessageCallback = (LogSipMessageDelegate)CreateLogSipMessageDelegate();
+        _deviceChangedCallback = (DeviceChangedDelegate)CreateDeviceChangedDelegate();
+        _registerCallbacks = CreateRegisterCallbacks();
+        _messageCallbacks = CreateMessageCallbacks();
+
+        ConcurrentMessage.MessageId[] msgs = { ConcurrentMessage.MessageId.SipTimer, ConcurrentMessage.MessageId.Registration,
+            ConcurrentMessage.MessageId.Connection, ConcurrentMessage.MessageId.Tunnel, ConcurrentMessage.MessageId.Control };
+        _backgroundservice.RegisterMessageHandler(msgs, this);
+    }
 
     public SipStackState CurrentSipStackState()
     {
@@ -101,12 +143,12 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
     /// <summary>
     /// Created on first access. Display entries are looked up by profileId and should stay unique.
     /// </summary>
-    public List<AccountInfo> DisplayState 
+    public ObservableCollection<AccountInfo> DisplayState 
     {
         get {
             if(_displaystate == null)
             {
-                    _displaystate = new List<AccountInfo>();
+                    _displaystate = new ObservableCollection<AccountInfo>();
             }
             return _displaystate;
         }           

@@ -737,7 +737,7 @@ namespace welvorix.services.interfaces
             foreach (CallDisplayInfo info in CallList)
             {
                 // Use DeclineCallEvent for ringing calls (REJECT) instead of EndCallEvent (BYE)
-                if (State == CallDisplayState.RINGING)
+                if (State == CallDisplayState.RINGING || State == CallDisplayState.INCOMINGCALL)
                 {
                     DeclineCallEvent declineCallEvent = new DeclineCallEvent(info.callId.First());
                     _backgroundService.SendCallEvent(declineCallEvent);
@@ -827,7 +827,6 @@ namespace welvorix.services.interfaces
         private void EndSingleCall(CallDisplayInfo info)
         {
             Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() => {
-                CallList.Remove(info);
                 info.triggerEvent = !info.triggerEvent; // Reverse the flag value so that the UI will trigger update to restyle the UI
 
                 foreach (CallDisplayInfo calls in CallList)

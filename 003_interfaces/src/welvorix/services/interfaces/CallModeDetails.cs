@@ -10,7 +10,9 @@ public enum CallMode
     CALL,
     TRANSFER,
     ATTENDEDTRANSFER,
-    FORWARDING
+    FORWARDING,
+    CONNECTED,
+    FULLSCREEN,
 }
 
 public struct CallModeDetails

@@ -5,7 +5,7 @@ namespace welvorix.services.interfaces
 /// </summary>
 public interface IAndroidService
 {
-    void StartService(string callId, string sipId, bool push, string puship);
+    void StartService(string callId = null, string sipId = null, bool push = false, string puship = null);
     void StopService();
 }
 }

@@ -8,5 +8,5 @@ namespace welvorix.services.interfaces;
 /// </summary>
 public interface IFilePickerService
 {
-    Task<string> PickFileAsync(string pickerTitle, List<string> fileTypes, object win);
+    Task<string> PickFileAsync(string pickerTitle, List<string> fileTypes, object win = null);
 }

@@ -8,6 +8,6 @@ public interface IMakeCall
 	/// contactId and unstrippedNumber keep the original dial input; transfer sends the number into
 	/// the given call collection.
 	/// </summary>
-	void DialNumber(string calledParty, string label, Guid contactId, string unstrippedNumber, bool transfer, bool video, CallCollection cc=null, string uuid=null);
+	void DialNumber(string calledParty, string label, Guid contactId, string unstrippedNumber, bool transfer = false, bool video = false, CallCollection cc=null, string uuid=null);
 }
 }

@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using System;
 using System.Collections.Generic;
 using Prism.Events;
@@ -14,7 +15,7 @@ namespace WelvoRix.Services.Interfaces
 
         ISettingsService SettingsService { get; set; }
 
-        List<AccountInfo> DisplayState { get; set; }
+        ObservableCollection<AccountInfo> DisplayState { get; set; }
 
         /// <summary>
         /// Keys are profile ids; the value is a per-profile push flag.

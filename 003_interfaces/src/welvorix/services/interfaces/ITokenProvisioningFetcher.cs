@@ -12,7 +12,7 @@ public interface ITokenProvisioningFetcher
     /// The token is single-use, so it should not be fetched twice; the host names the server to
     /// ask.
     /// </summary>
-    Task<TokenProvisionResult> FetchAsync(string token, string host, CancellationToken ct);
+    Task<TokenProvisionResult> FetchAsync(string token, string host, CancellationToken ct = default);
 }
 
 /// <summary>
@@ -28,4 +28,5 @@ public enum TokenProvisionStatus
     /// </summary>
     RateLimited,
     Network,
+    ServerError,
 }

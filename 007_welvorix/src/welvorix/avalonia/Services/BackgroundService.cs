@@ -152,7 +152,7 @@ namespace welvorix.avalonia.Services
         {
             ConcurrentMessage msg = new ConcurrentMessage();
             msg.Event = ev;
-            msg.MessageIdentifier = ConcurrentMessage.MessageId.CONNECTION_MSG_ID;
+            msg.MessageIdentifier = ConcurrentMessage.MessageId.Connection;
             if (_messagehandlerMap == null) return;
             IConcurrentMessageHandler? handler;
             if (_messagehandlerMap.TryGetValue(msg.MessageIdentifier, out handler))
@@ -165,7 +165,7 @@ namespace welvorix.avalonia.Services
         {
             ConcurrentMessage msg = new ConcurrentMessage();
             msg.Event = ev;
-            msg.MessageIdentifier = ConcurrentMessage.MessageId.REGISTER_MSG_ID;
+            msg.MessageIdentifier = ConcurrentMessage.MessageId.Registration;
             if (_messagehandlerMap!.TryGetValue(msg.MessageIdentifier, out var handler))
             {
                 msg.MessageHandler = handler;
@@ -176,7 +176,7 @@ namespace welvorix.avalonia.Services
         {
             ConcurrentMessage msg = new ConcurrentMessage();
             msg.Event = ev;
-            msg.MessageIdentifier = ConcurrentMessage.MessageId.TUNNEL_MSG_ID;
+            msg.MessageIdentifier = ConcurrentMessage.MessageId.Tunnel;
             if (_messagehandlerMap!.TryGetValue(msg.MessageIdentifier, out var handler))
             {
                 msg.MessageHandler = handler;
@@ -187,7 +187,7 @@ namespace welvorix.avalonia.Services
         {
             ConcurrentMessage msg = new ConcurrentMessage();
             msg.Event = ev;
-            msg.MessageIdentifier = ConcurrentMessage.MessageId.CONTROL_MSG_ID;
+            msg.MessageIdentifier = ConcurrentMessage.MessageId.Control;
             if (_messagehandlerMap!.TryGetValue(msg.MessageIdentifier, out var handler))
             {
                 msg.MessageHandler = handler;
@@ -198,7 +198,7 @@ namespace welvorix.avalonia.Services
         {
             ConcurrentMessage msg = new ConcurrentMessage();
             msg.Event = ev;
-            msg.MessageIdentifier = ConcurrentMessage.MessageId.CALL_MSG_ID;
+            msg.MessageIdentifier = ConcurrentMessage.MessageId.Call;
             if (_messagehandlerMap!.TryGetValue(msg.MessageIdentifier, out var handler))
             {
                 msg.MessageHandler = handler;
@@ -224,10 +224,10 @@ namespace welvorix.avalonia.Services
                     }
 
                     // SIP polling only while the SIP timer is running
-                    if (_sipTimerRunning && _messagehandlerMap!.TryGetValue(ConcurrentMessage.MessageId.SIP_TIMER, out var sipHandler))
+                    if (_sipTimerRunning && _messagehandlerMap!.TryGetValue(ConcurrentMessage.MessageId.SipTimer, out var sipHandler))
                     {
                         var sipMsg = new ConcurrentMessage();
-                        sipMsg.MessageIdentifier = ConcurrentMessage.MessageId.SIP_TIMER;
+                        sipMsg.MessageIdentifier = ConcurrentMessage.MessageId.SipTimer;
                         sipMsg.MessageHandler = sipHandler;
                         sipHandler.ProcessEventHandler(sipMsg);
                     }
@@ -239,6 +239,21 @@ namespace welvorix.avalonia.Services
                 }
             }
             _log.LogInformation("Exit ProcessMessage");
+        }
+
+        /// <summary>
+        /// Processes messages on a pool thread until stoppingToken is cancelled.
+        /// </summary>
+        public Task ProcessMessage(CancellationToken stoppingToken)
+        {
+            return Task.Run(() =>
+            {
+                while (!stoppingToken.IsCancellationRequested)
+                {
+                    ConcurrentMessage msg = _messageQueue.Take(stoppingToken);
+                    msg.MessageHandler?.ProcessEventHandler(msg);
+                }
+            }, stoppingToken);
         }
 
         /// <summary>

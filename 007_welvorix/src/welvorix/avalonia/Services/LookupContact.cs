@@ -52,8 +52,8 @@ namespace welvorix.avalonia.Services
 
                                 // Phone details match the already normalised phoneNumber argument;
                                 // SIP details match aor exactly, without normalising.
-                                return ( pd.DetailType == PersonDetailType.PersonDetailTypePhoneNumber && strippedDetail == phoneNumber ||
-                                         pd.DetailType == PersonDetailType.PersonDetailTypeSipAddress && pd.Detail == aor   );
+                                return ( pd.DetailType == PersonDetailType.PhoneNumber && strippedDetail == phoneNumber ||
+                                         pd.DetailType == PersonDetailType.SipAddress && pd.Detail == aor   );
                             }      )      );
 
         }

@@ -62,10 +62,10 @@ public class TokenProvisioningFetcher : ITokenProvisioningFetcher
                 // 404, 410 and 429 map to distinct outcomes so the caller can tell an unknown,
                 // revoked or throttled token apart from a server fault.
                 case HttpStatusCode.NotFound:
-                    return TokenProvisionResult.Failure(TokenProvisionStatus.NotRecognised);
+                    return TokenProvisionResult.Failure(TokenProvisionStatus.NotFound);
 
                 case HttpStatusCode.Gone:
-                    return TokenProvisionResult.Failure(TokenProvisionStatus.Revoked);
+                    return TokenProvisionResult.Failure(TokenProvisionStatus.Expired);
 
                 case HttpStatusCode.TooManyRequests:
                     return TokenProvisionResult.Failure(TokenProvisionStatus.RateLimited);

@@ -1,14 +1,14 @@
 using Prism.Services.Dialogs;
 using System.Windows;
 
-namespace WelvoRix.Windows.Views
+namespace WelvoRix.Windows.Views.Dialogs
 {
     /// <summary>
-    /// Host window for dialogs shown under the window name "AboutWindow"; Result carries the outcome back.
+    /// Host window for dialogs shown under the window name "VideoWindowHolder"; Result carries the outcome back.
     /// </summary>
-    public class AboutWindow : Window, IDialogWindow
+    public class VideoWindowHolder : Window, IDialogWindow
     {
-        public AboutWindow()
+        public VideoWindowHolder()
         {
             SizeToContent = SizeToContent.WidthAndHeight;
             SetBinding(TitleProperty, "Title");

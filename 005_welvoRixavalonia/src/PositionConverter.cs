@@ -1,0 +1,16 @@
+using System;
+using System.Globalization;
+using Avalonia.Data.Converters;
+
+namespace welvorix.avalonia;
+
+/// <summary>
+/// Declared as a resource by RecentsDetail, which binds nothing through it; it passes the value
+/// through.
+/// </summary>
+public class PositionConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value;
+
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => value;
+}

@@ -1,0 +1,95 @@
+using System.Reflection;
+using Avalonia;
+using Avalonia.Headless;
+using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
+using Prism.Ioc;
+using Prism.Navigation.Regions;
+using welvorix.avalonia;
+using welvorix.core;
+using welvorix.services.interfaces;
+using Xunit;
+
+// The headless tests run under the program's own App (its theme, resources and container).
+[assembly: AvaloniaTestApplication(typeof(welvorix.Tests.AppShellTestApp))]
+
+namespace welvorix.Tests;
+
+/// <summary>
+/// Starts the real App on the headless platform with a host container that holds what the desktop
+/// program gives it (audio and recording services), and a home folder of its own for the database.
+/// </summary>
+public static class AppShellTestApp
+{
+    public static AppBuilder BuildAvaloniaApp()
+    {
+        Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("welvorix-home").FullName);
+        var host = new DryIocContainerExtension();
+        host.RegisterInstance<IAudioService>(DispatchProxy.Create<IAudioService, NothingProxy>());
+        host.RegisterInstance<IRecordAudioService>(DispatchProxy.Create<IRecordAudioService, NothingProxy>());
+        App.ServiceContainerRegistry = host;
+        return AppBuilder.Configure<App>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
+    }
+
+    /// <summary>A host service that does nothing (no sound device here).</summary>
+    public class NothingProxy : DispatchProxy
+    {
+        protected override object Invoke(MethodInfo method, object[] args)
+            => method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+    }
+}
+
+/// <summary>
+/// The desktop shell as App joins it: MainWindow, its MainView region and the first screen that
+/// MainPageViewModel picks.
+/// </summary>
+public class AppShellTests
+{
+    private static IContainerProvider Container => ContainerLocator.Container;
+
+    private static object ActiveView(string region)
+        => Container.Resolve<IRegionManager>().Regions[region].ActiveViews.FirstOrDefault();
+
+    private static void ShowMainWindow()
+    {
+        var window = Container.Resolve<MainWindow>();
+        window.Show();
+        for (var i = 0; i < 5; i++)
+            Dispatcher.UIThread.RunJobs();
+    }
+
+    [AvaloniaFact]
+    public void TheAppContainerResolvesMainWindowWithItsViewModel()
+    {
+        var window = Container.Resolve<MainWindow>();
+
+        Assert.IsType<MainPageViewModel>(window.DataContext);
+    }
+
+    [AvaloniaFact]
+    public void WithNoAccountTheFirstScreenIsTheSignInScreen()
+    {
+        var settings = Container.Resolve<ISettingsService>();
+        foreach (var account in settings.SIPAccounts.ToList())
+            settings.RemoveSIPAccount(account);
+
+        ShowMainWindow();
+
+        Assert.IsType<LoginScreenTablet>(ActiveView("MainView"));
+    }
+
+    [AvaloniaFact]
+    public void WithAStoredSipAccountTheFirstScreenIsMainViewWithTheDialPad()
+    {
+        var settings = Container.Resolve<ISettingsService>();
+        var config = settings.Config.First();
+        config.initialised = true;
+        settings.UpdateConfig(config);
+        settings.UpdateSIPAccount(new Profile { AccountName = "test", Username = "100", Password = "secret", Domain = "127.0.0.1" });
+
+        ShowMainWindow();
+
+        Assert.IsType<MainView>(ActiveView("MainView"));
+        Assert.IsType<DialPadTablet>(ActiveView("MasterDetailView"));
+    }
+}

@@ -1,0 +1,275 @@
+using Avalonia.Headless.XUnit;
+using Microsoft.Extensions.Logging.Abstractions;
+using System.Collections.ObjectModel;
+using Xunit;
+using welvorix.avalonia;
+using welvorix.core;
+using welvorix.services.interfaces;
+using static welvorix.core.Events;
+
+namespace welvorix.Tests;
+
+/// <summary>
+/// The call screens' jobs through their view models as App joins them: the dial pad (DialPadViewModel)
+/// and the in-call screen (InCallScreenViewModel over the call control's CallCollections), on the
+/// real business layer and the engine stand-in (BusinessHarness).
+/// </summary>
+[Collection("engine")]
+public class CallScreenTests
+{
+    sealed class Screens : IDisposable
+    {
+        public readonly BusinessHarness H = new();
+        public readonly DialPadViewModel Pad;
+        public readonly InCallScreenViewModel InCall;
+
+        public Screens()
+        {
+            var settings = Fake.Of<ISettingsService>(new()
+            {
+                ["UserPreferences"] = _ => new ObservableCollection<Preferences> { H.Prefs },
+                ["Config"] = _ => new ObservableCollection<Config> { H.Config },
+                ["CallSummaries"] = _ => new ObservableCollection<CallSummary>(),
+            });
+            var contacts = Fake.Of<IContactsService>(new() { ["Contacts"] = _ => new ObservableCollection<PersonModel>() });
+            Pad = new DialPadViewModel(H.Bs, contacts, H.Ea, settings, H.Dial, H.Calls, Fake.Of<IPlatformNavigation>(new()));
+            InCall = new InCallScreenViewModel(H.Calls, settings, H.Ea, NullLogger<InCallScreenViewModel>.Instance);
+            H.StartRegistered();
+        }
+
+        /// <summary>The number typed on the pad and the call button pressed; the far end answers.</summary>
+        public CallCollection Call(string number)
+        {
+            int before = InCall.Calls.Count;
+            Pad.DialNum = number;
+            Pad.MakeCallCommand.Execute("Voice");
+            H.WaitFor(() => InCall.Calls.Count == before + 1, "call listed");
+            var cc = InCall.Calls.Last();
+            H.Far("answer " + Id(cc));
+            H.WaitFor(() => cc.State == CallDisplayState.ESTABLISHED, "connected");
+            return cc;
+        }
+
+        public CallCollection Incoming()
+        {
+            H.Far("incoming 1002 Bob");
+            H.WaitFor(() => InCall.Calls.Count == 1, "incoming call listed");
+            return InCall.Calls.Single();
+        }
+
+        public static int Id(CallCollection cc) => cc.CallList.First().callId.First();
+
+        public void Dispose() => H.Dispose();
+    }
+
+    [AvaloniaFact]
+    public void TypedNumberIsCalledAndTheScreenShowsStateAndTimer()
+    {
+        using var s = new Screens();
+        var cc = s.Call("1002");
+
+        Assert.Equal(CallDisplayState.ESTABLISHED, s.InCall.Calls.Single().State);
+        s.H.WaitFor(() => cc.inCallTimeString == "00:01", "timer", 5);
+    }
+
+    [AvaloniaFact]
+    public void PadDigitsAreDialledThroughTheDialRule()
+    {
+        using var s = new Screens();
+        s.H.Accounts[0].DialRules.Add(new DialRule { MatchPattern = "9xxx", PrefixRemove = "9", PrefixAdd = "0" });
+
+        foreach (var digit in new[] { "9", "1", "2", "3" })
+            s.Pad.ProcessDialCommand.Execute(digit);
+        s.Pad.MakeCallCommand.Execute("Voice");
+
+        s.H.WaitFor(() => s.InCall.Calls.Count == 1, "call listed");
+        Assert.Equal("0123", s.InCall.Calls.Single().CallList.Single().dialledNumber);
+        Assert.Contains("sip:0123@127.0.0.1", s.H.Far("list"));
+    }
+
+    [AvaloniaFact]
+    public void EmptyNumberPlacesNoCall()
+    {
+        using var s = new Screens();
+
+        s.Pad.MakeCallCommand.Execute("Voice");
+        s.H.Pump();
+
+        Assert.Empty(s.InCall.Calls);
+        Assert.DoesNotContain("call ", s.H.Far("list"));
+    }
+
+    [AvaloniaFact]
+    public void EndCallLeavesTheScreen()
+    {
+        using var s = new Screens();
+        var cc = s.Call("1002");
+
+        cc.EndCallCommand.Execute();
+
+        s.H.WaitFor(() => s.InCall.Calls.Count == 0, "call ended");
+    }
+
+    [AvaloniaFact]
+    public void HoldAndResume()
+    {
+        using var s = new Screens();
+        var cc = s.Call("1002");
+
+        cc.HoldBtnCommand.Execute();
+        s.H.WaitFor(() => cc.State == CallDisplayState.LOCALHOLD, "held");
+        cc.ResumeBtnCommand.Execute();
+        s.H.WaitFor(() => cc.State == CallDisplayState.ESTABLISHED, "resumed");
+    }
+
+    [AvaloniaFact]
+    public void MuteToggles()
+    {
+        using var s = new Screens();
+        var cc = s.Call("1002");
+
+        cc.MuteBtnCommand.Execute();
+        Assert.True(cc.MuteState);
+        cc.MuteBtnCommand.Execute();
+        Assert.False(cc.MuteState);
+    }
+
+    [AvaloniaFact]
+    public void KeyboardToneGoesToTheCall()
+    {
+        using var s = new Screens();
+        var cc = s.Call("1002");
+
+        s.InCall.DTMFKeyCommand.Execute(new object[] { cc.CallList.Single(), '5' });
+        cc.DTMFBtnCommand.Execute("#");
+
+        Assert.Equal("5#", cc.DTMFString);
+    }
+
+    [AvaloniaFact]
+    public void RecordStartsAndStops()
+    {
+        using var s = new Screens();
+        var cc = s.Call("1002");
+
+        cc.ShowMoreOptionsCommand.Execute("Record");
+        Assert.True(cc.RecordState);
+        s.H.Pump();
+        cc.CallList.Single().recordBtnActive = true;
+        cc.ShowMoreOptionsCommand.Execute("Record");
+        Assert.False(cc.RecordState);
+    }
+
+    [AvaloniaFact]
+    public void SpeakerIsSwitchedAndSaved()
+    {
+        using var s = new Screens();
+        s.Call("1002");
+
+        s.InCall.SpeakerBtnCommand.Execute();
+
+        Assert.True(s.InCall.SpeakerState);
+        Assert.True(s.H.Prefs.SpeakerMode);
+    }
+
+    [AvaloniaFact]
+    public void AddCallSwapMergeAndSplit()
+    {
+        using var s = new Screens();
+        var first = s.Call("1002");
+
+        first.AddCallCommand.Execute();
+        s.H.Pump();
+        var second = s.Call("1003");
+        Assert.Equal(2, s.InCall.Calls.Count);
+
+        s.InCall.SelectCallCommand.Execute(first);
+        s.H.WaitFor(() => second.State == CallDisplayState.LOCALHOLD && first.State == CallDisplayState.ESTABLISHED, "swapped");
+
+        first.ShowMoreOptionsCommand.Execute("Merge");
+        s.H.WaitFor(() => s.InCall.Calls.Count == 1 && first.CallList.Count == 2, "merged");
+
+        first.ShowMoreOptionsCommand.Execute("Split");
+        s.H.WaitFor(() => s.InCall.Calls.Count == 2 && first.CallList.Count == 1, "split");
+    }
+
+    [AvaloniaFact]
+    public void BlindTransferFromThePad()
+    {
+        using var s = new Screens();
+        var cc = s.Call("1002");
+        int id = Screens.Id(cc);
+
+        cc.HideShowTransferCommand.Execute();
+        s.H.Pump();
+        s.Pad.DialNum = "1003";
+        s.Pad.TransferCallCommand.Execute();
+
+        s.H.WaitFor(() => s.H.StatesOf(id).Contains(CallDisplayState.REFERRED), "transferred");
+        s.H.WaitFor(() => s.InCall.Calls.Count == 0, "call left");
+    }
+
+    [AvaloniaFact]
+    public void AttendedTransferToTheOtherCall()
+    {
+        using var s = new Screens();
+        s.Call("1002");
+        var second = s.Call("1003");
+        int id = Screens.Id(second);
+
+        second.HideShowAttnTransferCommand.Execute();
+
+        s.H.WaitFor(() => s.H.StatesOf(id).Contains(CallDisplayState.REFERRED), "transferred");
+    }
+
+    [AvaloniaFact]
+    public void IncomingCallIsForwardedFromThePad()
+    {
+        using var s = new Screens();
+        var cc = s.Incoming();
+        int id = Screens.Id(cc);
+
+        cc.HideShowForwardCommand.Execute();
+        s.H.Pump();
+        s.Pad.DialNum = "1003";
+        s.Pad.ForwardCallCommand.Execute();
+
+        s.H.WaitFor(() => s.H.StatesOf(id).Contains(CallDisplayState.FORWARDING), "forwarded");
+        s.H.WaitFor(() => s.InCall.Calls.Count == 0, "call left");
+    }
+
+    [AvaloniaFact]
+    public void IncomingCallIsAnswered()
+    {
+        using var s = new Screens();
+        var cc = s.Incoming();
+
+        cc.AnswerCallCommand.Execute();
+
+        s.H.WaitFor(() => cc.State == CallDisplayState.ESTABLISHED, "answered");
+    }
+
+    [AvaloniaFact]
+    public void IncomingCallIsDeclinedNotCancelled()
+    {
+        using var s = new Screens();
+        var cc = s.Incoming();
+        int id = Screens.Id(cc);
+
+        cc.EndCallCommand.Execute();
+
+        s.H.WaitFor(() => s.InCall.Calls.Count == 0, "declined");
+        Assert.Contains(CallDisplayState.REJECTING, s.H.StatesOf(id));
+    }
+
+    [AvaloniaFact]
+    public void AddVideoAsksTheEngineForVideo()
+    {
+        using var s = new Screens();
+        var cc = s.Call("1002");
+
+        cc.AddVideoCommand.Execute();
+
+        Assert.True(cc.VideoState);
+    }
+}

@@ -1,0 +1,203 @@
+using System.Reflection;
+using Avalonia.Headless.XUnit;
+using Microsoft.Extensions.Logging.Abstractions;
+using Prism.Dialogs;
+using Prism.Events;
+using Prism.Navigation.Regions;
+using welvorix.avalonia;
+using welvorix.avalonia.Services;
+using welvorix.core;
+using welvorix.services;
+using welvorix.services.interfaces;
+using Xunit;
+
+namespace welvorix.Tests;
+
+/// <summary>
+/// Contacts, groups, favourites and the contact import, through the view models over the app's own
+/// contact store (ContactsService on the SQLite MauiDbContextService). Services the job does not
+/// reach are empty proxies; IMakeCall records what is dialled.
+/// </summary>
+public class ContactsRecentsTests
+{
+    private readonly EventAggregator _ea = new();
+    private readonly IContactsService _contacts;
+    private readonly List<object?[]> _dialled = new();
+    private readonly string _tag = Guid.NewGuid().ToString("N")[..8];
+
+    public ContactsRecentsTests()
+    {
+        var db = new MauiDbContextService(_ea, new welvoRix.services.AppConfiguration(), new DummyLogger(), NullLogger<IDbContextService>.Instance);
+        _contacts = new ContactsService(db);
+    }
+
+    private ContactsScreenViewModel Screen() => new(_contacts, Empty<IDialogService>(), Empty<ISettingsService>(), _ea,
+        Empty<IMakeCall>((m, a) => _dialled.Add(a)), Empty<ICallControl>(), Empty<IBackgroundService>(), new StringResource(), Empty<IRegionManager>());
+
+    private PersonModel Add(string first, string number)
+    {
+        var person = PersonModel.CreatePerson();
+        person.FirstName = first + _tag;
+        person.LastName = "Test";
+        person.ContactDetails.Add(new PersonDetail(ContactDetail.Mobile, number, PersonDetailType.PhoneNumber) { PrimaryDetail = true });
+        _contacts.UpdateContact(person);
+        return person;
+    }
+
+    private IEnumerable<PersonModel> Mine(IEnumerable<PersonModel> people) => people.Where(p => p.FirstName.EndsWith(_tag));
+
+    [AvaloniaFact]
+    public void ContactsAreListedAndSearchedByName()
+    {
+        Add("Ann", "1001");
+        Add("Bob", "1002");
+        var screen = Screen();
+        Assert.Equal(2, Mine(screen.People).Count());
+
+        screen.Filter = "Bob" + _tag;
+        Assert.Equal("Bob" + _tag, Assert.Single(screen.People).FirstName);
+    }
+
+    [AvaloniaFact]
+    public void ADeletedContactLeavesTheList()
+    {
+        var ann = Add("Ann", "1001");
+        var screen = Screen();
+        var delete = new DeleteContactViewModel(_contacts, _ea, new StringResource());
+        delete.OnDialogOpened(new DialogParameters { { "contact", ann } });
+
+        delete.DeleteContactCommand.Execute();
+
+        Assert.DoesNotContain(ann, screen.People);
+        Assert.DoesNotContain(_contacts.Contacts, p => p.ContactIdentifier == ann.ContactIdentifier);
+    }
+
+    [AvaloniaFact]
+    public void AGroupIsCreatedRenamedFiltersItsContactsAndIsDeleted()
+    {
+        var ann = Add("Ann", "1001");
+        Add("Bob", "1002");
+        var screen = Screen();
+        var newGroup = new NewGroupViewModel(_contacts, _ea, new StringResource());
+        newGroup.OnDialogOpened(new DialogParameters { { "group", new Group { Name = "Team" + _tag } } });
+        newGroup.SaveGroup();
+        var group = Assert.Single(screen.Groups, g => g.Name == "Team" + _tag);
+
+        ann.Groups.Add(new PersonGroup(group.GroupIdentifier));
+        _contacts.UpdateContact(ann);
+        screen.GroupChangedCommand.Execute(group);
+        Assert.Equal(ann.ContactIdentifier, Assert.Single(Mine(screen.People)).ContactIdentifier);
+
+        var rename = new RenameGroupViewModel(_contacts, _ea, new StringResource());
+        rename.OnDialogOpened(new DialogParameters { { "group", group } });
+        rename.RenamedGroup.Name = "Crew" + _tag;
+        rename.SaveGroupCommand.Execute();
+        Assert.Contains(screen.Groups, g => g.Name == "Crew" + _tag);
+
+        var delete = new DeleteGroupViewModel(_contacts, _ea, new StringResource());
+        delete.OnDialogOpened(new DialogParameters { { "group", screen.Groups.First(g => g.Name == "Crew" + _tag) } });
+        delete.DeleteGroupCommand.Execute();
+        Assert.DoesNotContain(screen.Groups, g => g.Name == "Crew" + _tag);
+        Assert.Equal(PersonGroup.NoGroupGuid, screen.SelectedGroup.GroupIdentifier);
+    }
+
+    [AvaloniaFact]
+    public void CallingAContactDialsItsPrimaryNumber()
+    {
+        var ann = Add("Ann", "1001");
+        Screen().VoiceCallCommand.Execute(ann);
+
+        var args = Assert.Single(_dialled);
+        Assert.Equal("1001", args![0]);
+        Assert.Equal(ann.ContactIdentifier, args[2]);
+    }
+
+    [AvaloniaFact]
+    public void AFavouriteIsAddedAndRemoved()
+    {
+        var ann = Add("Ann", "1001");
+        var favourites = new FavoritesScreenViewModel(Empty<IBackgroundService>(), _contacts, Empty<ILookupContact>(), Empty<ISettingsService>(),
+            _ea, Empty<ICallControl>(), Empty<IMakeCall>(), new StringResource(), Empty<IRegionManager>());
+
+        Screen().AddFavoritesCommand.Execute(ann);
+        Assert.Contains(ann, favourites.FavouritePeople);
+
+        favourites.DeleteFavouriteCommand.Execute(ann);
+        Assert.DoesNotContain(ann, favourites.FavouritePeople);
+        Assert.False(_contacts.Contacts.First(p => p.ContactIdentifier == ann.ContactIdentifier).Favorite);
+    }
+
+    private BrowseContacts Importer(List<string> errors)
+    {
+        _ea.GetEvent<Events.ShowErrorMessageEvent>().Subscribe(errors.Add);
+        return new BrowseContacts(Empty<IFilePickerService>(), _contacts, new CSVStringResource(), new ErrorMessageResource(), _ea);
+    }
+
+    private static string File(string extension, string text)
+    {
+        var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + extension);
+        System.IO.File.WriteAllText(path, text);
+        return path;
+    }
+
+    [AvaloniaFact]
+    public void CsvImportMapsHeadersAndSkipsABadRow()
+    {
+        var errors = new List<string>();
+        var csv = File(".csv", $"First Name,Surname,E-mail,Phone\nAnn{_tag},Lee,ann@x.org,1001\nBad{_tag},Row\nBob{_tag},Day,,1002\n");
+
+        Importer(errors).ImportContacts(csv, null, AppendContactsOption.Append);
+
+        var imported = Mine(_contacts.Contacts).OrderBy(p => p.FirstName).ToList();
+        Assert.Equal(new[] { "Ann" + _tag, "Bob" + _tag }, imported.Select(p => p.FirstName));
+        Assert.Equal("Lee", imported[0].LastName);
+        Assert.Contains(imported[0].ContactDetails, d => d.DetailType == PersonDetailType.Email && d.Detail == "ann@x.org");
+        Assert.True(imported[1].ContactDetails.Single(d => d.DetailType == PersonDetailType.PhoneNumber).PrimaryDetail);
+        Assert.Contains(_contacts.Groups, g => g.Name == "CSV" && imported[0].Groups.Any(pg => pg.GroupIdentifier == g.GroupIdentifier));
+        Assert.Empty(errors);
+    }
+
+    [AvaloniaFact]
+    public void VCardImportReadsNamesAndNumbers()
+    {
+        var vcf = File(".vcf", $"BEGIN:VCARD\r\nVERSION:3.0\r\nN:Lee;Ann{_tag};;;\r\nFN:Ann{_tag} Lee\r\nTEL;TYPE=CELL:1001\r\nEND:VCARD\r\n");
+
+        Importer(new List<string>()).ImportContacts(vcf, null, AppendContactsOption.Append);
+
+        var ann = Assert.Single(Mine(_contacts.Contacts));
+        Assert.Equal("Lee", ann.LastName);
+        Assert.Equal("1001", ann.ContactDetails.Single(d => d.PrimaryDetail).Detail);
+    }
+
+    [AvaloniaFact]
+    public void AnEmptyCsvFileImportsNothingAndReportsTheError()
+    {
+        var errors = new List<string>();
+        var before = _contacts.Contacts.Count;
+
+        Importer(errors).ImportContacts(File(".csv", ""), null, AppendContactsOption.Append);
+
+        Assert.Equal(before, _contacts.Contacts.Count);
+        Assert.Single(errors);
+    }
+
+    /// <summary>An interface whose members do nothing and return defaults; onCall sees each call.</summary>
+    private static T Empty<T>(Action<MethodInfo, object?[]?>? onCall = null) where T : class
+    {
+        var proxy = DispatchProxy.Create<T, EmptyProxy>();
+        ((EmptyProxy)(object)proxy).OnCall = onCall;
+        return proxy;
+    }
+
+    public class EmptyProxy : DispatchProxy
+    {
+        public Action<MethodInfo, object?[]?>? OnCall;
+
+        protected override object? Invoke(MethodInfo? method, object?[]? args)
+        {
+            OnCall?.Invoke(method!, args);
+            var type = method!.ReturnType;
+            return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Globalization;
+using Xunit;
+using welvorix.avalonia;
+using welvorix.core;
+
+namespace welvorix.Tests;
+
+/// <summary>
+/// Shared converters whose rules the screens rest on: the back button of a detail page, and the
+/// duration column of a recent call.
+/// </summary>
+public class ConverterTests
+{
+    [Fact]
+    public void BackButtonShowsOnlyOnANarrowDetailPage()
+    {
+        var converter = new ViewModeVisibilityConverter();
+        object Show(string mode, bool wide) => converter.Convert(new object[] { mode, wide }, typeof(bool), null, CultureInfo.InvariantCulture);
+
+        Assert.Equal(true, Show("DetailMode", false));
+        Assert.Equal(false, Show("DetailMode", true));
+        Assert.Equal(false, Show("MasterMode", false));
+    }
+
+    [Fact]
+    public void CallDurationShowsItsLargestUnitFirst()
+    {
+        var start = new DateTime(2024, 1, 1, 10, 0, 0);
+        var detail = new CallDetail { startdate = start, endDate = start.AddMinutes(3).AddSeconds(2) };
+
+        var text = new TimeDurationStringConverter().Convert(detail, typeof(string), null, CultureInfo.InvariantCulture);
+
+        Assert.Equal("3m 2s", text);
+    }
+}
