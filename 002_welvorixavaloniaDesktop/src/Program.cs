@@ -17,10 +17,10 @@ class Program
     [STAThread]
     public static void Main(string[] args)
     {
-        // Protocol activation Uri (null when launched normally). It must be forwarded
-        // to an already-running instance because the protocol launches a brand-new
-        // process each time.
-        var activationUri = TryGetProtocolActivationUri();
+        // Protocol activation Uri, else the link given on the command line (null when launched
+        // normally). It must be forwarded to an already-running instance because the protocol
+        // launches a brand-new process each time.
+        var activationUri = TryGetProtocolActivationUri() ?? args.FirstOrDefault();
 
         if (!SingleInstance.TryAcquirePrimary())
         {
@@ -41,9 +41,13 @@ class Program
     /// </summary>
     private static string? TryGetProtocolActivationUri()
     {
+        // Off Windows the WinRT call fails in a way no catch here holds: the half-made WinRT
+        // module it leaves behind throws again from its finalizer and ends the process.
+        if (!OperatingSystem.IsWindows())
+            return null;
         try
         {
-            if (AppInstance.GetActivatedEventArgs() is ProtocolActivatedEventArgs eventArgs)
+            if (AppInstance.GetActivatedEventArgs() is Windows.ApplicationModel.Activation.ProtocolActivatedEventArgs eventArgs)
                 return eventArgs.Uri?.AbsoluteUri;
         }
         catch

@@ -1,6 +1,5 @@
 using Avalonia.Controls;
 using Prism.Mvvm;
-using welvorix.avalonia.ViewModels;
 
 namespace welvorix.avalonia;
 

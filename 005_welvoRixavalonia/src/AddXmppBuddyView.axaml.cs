@@ -2,7 +2,6 @@ using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Threading;
 using Prism.Mvvm;
-using welvorix.avalonia.ViewModels;
 
 namespace welvorix.avalonia;
 

@@ -4,11 +4,7 @@ using Avalonia.Data;
 using Avalonia.Data.Converters;
 using Avalonia.Interactivity;
 using Avalonia.Platform;
-using welvorix.avalonia.Windows;
-using welvorix.avalonia.Utils;
-using welvorix.avalonia.ViewModels;
 using welvorix.services.interfaces;
-using AppLocale = welvorix.avalonia.Resources.Lang.Resources;
 
 
 namespace welvorix.avalonia

@@ -10,11 +10,10 @@ namespace welvorix.avalonia
     public partial class Advanced : UserControl
     {
         private static System.Action<object?>? bug;
-        public Advanced()
+        // No Advanced.axaml exists (the page is mobile only; the desktop shows AdvancedTablet): the
+        // constructor in Advanced.2.axaml.cs has nothing to load.
+        private void InitializeComponent()
         {
-            // Loads the layout from Advanced.axaml; named controls stay unset until this call
-            // runs.
-            InitializeComponent();
         }
     }
 }

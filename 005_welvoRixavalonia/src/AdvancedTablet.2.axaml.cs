@@ -2,15 +2,11 @@ using Avalonia.Controls;
 using Avalonia.Controls.Templates;
 using Avalonia.Data;
 using Avalonia.Interactivity;
-using welvorix.business.Model;
 using welvorix.services.interfaces;
 using System;
 using Avalonia.Markup.Xaml;
 using Material.Icons;
 using Material.Icons.Avalonia;
-using welvorix.avalonia.Controls;
-using welvorix.avalonia.Controls.Layout;
-using welvorix.avalonia.Localization;
 using welvorix.avalonia.Services;
 
 namespace welvorix.avalonia;

@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using welvorix.avalonia.ViewModels;
 
 namespace welvorix.avalonia;
 

@@ -1,5 +1,6 @@
 using Prism.Commands;
 using Prism.Events;
+using Prism.Navigation;
 using Prism.Navigation.Regions;
 using welvorix.core;
 using welvorix.services.interfaces;

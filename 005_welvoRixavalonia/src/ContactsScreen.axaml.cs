@@ -12,6 +12,9 @@ namespace welvorix.avalonia;
 public partial class ContactsScreen : UserControl
 {
     private IRegionManager _regionManager;
+    // The XAML loader needs a public parameterless constructor; the app builds the view through the one below.
+    public ContactsScreen() => InitializeComponent();
+
     public ContactsScreen(IRegionManager regionManager)
     {
         _regionManager = regionManager;

@@ -253,7 +253,7 @@ public partial class ContactsScreenTablet : UserControl
         }
         // The command is taken from the enclosing DockPanel's DataContext because the menu items
         // live inside a flyout.
-        item.Bind(MenuItem.CommandProperty, new ReflectionBinding("$parent[DockPanel].DataContext.GroupOptionCommand"));
+        item.Bind(MenuItem.CommandProperty, new ReflectionBinding("$parent[DockPanel].DataContext.GroupOptionCommand") { TypeResolver = (_, _) => typeof(DockPanel) });
         return item;
     }
 

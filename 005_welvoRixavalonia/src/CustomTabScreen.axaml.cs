@@ -20,7 +20,7 @@ public partial class CustomTabScreen : UserControl
     {
         // Without the slot there is nowhere to host a browser, so the screen stays empty rather
         // than throwing.
-        if (FindControl<ContentControl>("WebViewSlot") is not { } slot)
+        if (this.FindControl<ContentControl>("WebViewSlot") is not { } slot)
         {
             return;
         }
@@ -53,7 +53,7 @@ public partial class CustomTabScreen : UserControl
 
         // The launcher comes from the TopLevel, which is null until the control is attached to a
         // window.
-        if (GetTopLevel(this)?.Launcher is not { } launcher)
+        if (TopLevel.GetTopLevel(this)?.Launcher is not { } launcher)
         {
             return;
         }

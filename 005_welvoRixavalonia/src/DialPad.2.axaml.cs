@@ -34,6 +34,7 @@ public partial class DialPad : UserControl
     /// </summary>
     private void InitializeComponent()
     {
+        AddViewResources();
         var nameScope = new NameScope();
 
         var root = new Panel();
@@ -94,6 +95,7 @@ public partial class DialPad : UserControl
             Name = "MessageContactsList",
             Background = new ImmutableSolidColorBrush(0x00FFFFFFu),
             Margin = new Thickness(0, 0, 0, 10),
+            ItemTemplate = CreateContactItemTemplate(),
         };
         nameScope.Register("MessageContactsList", contactsList);
         contactsList.Classes.Add("AlmostNone");

@@ -1,6 +1,5 @@
 using welvorix.services;
 using Avalonia.Controls;
-using welvorix.avalonia.ViewModels;
 
 namespace welvorix.avalonia;
 

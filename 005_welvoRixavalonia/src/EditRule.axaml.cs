@@ -15,13 +15,14 @@ namespace welvorix.avalonia
     }
         
     /// <summary>
-    /// Non-string values, including null, count as blank, so this returns true for them.
+    /// True when the text is filled in (the views enable a Save or Add button with it); non-string
+    /// values, including null, count as blank.
     /// </summary>
     public class IsNullOrWhiteSpaceConverter : IValueConverter
     {
         public object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
         {
-            return string.IsNullOrWhiteSpace(value as string);
+            return !string.IsNullOrWhiteSpace(value as string);
         }
 
         public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)
@@ -33,7 +34,11 @@ namespace welvorix.avalonia
     {
         public object? Convert(IList<object?> values, Type targetType, object? parameter, CultureInfo culture)
         {
-            // Fewer than two values, or a null list, always yields false.
+            // The views bind one value: whether the rule name is filled in.
+            if (values is not null && values.Count == 1)
+                return values[0] is true;
+
+            // Otherwise fewer than two values, or a null list, always yields false.
             if (values is not null && values.Count >= 2) {
                 // The name counts as filled only when it holds a non-whitespace string.
                 bool rulenamenotempty = !string.IsNullOrWhiteSpace(values[0] as string);

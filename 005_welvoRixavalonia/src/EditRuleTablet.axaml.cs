@@ -6,7 +6,6 @@ using Avalonia.Markup.Xaml;
 using Avalonia.Platform;
 using welvorix.avalonia.Resources.Languages;
 using welvorix.services;
-using welvorix.services.Interfaces;
 using Avalonia.Media;
 using SkiaSharp;
 using System.ComponentModel.Design;

@@ -18,6 +18,9 @@ public partial class FavoritesScreen : UserControl
 {
     private IRegionManager? _regionManager;
     
+    // The XAML loader needs a public parameterless constructor; the app builds the view through the one below.
+    public FavoritesScreen() => InitializeComponent();
+
     public FavoritesScreen(IRegionManager regionManager, IEventAggregator ea)
     {
         _regionManager = regionManager;

@@ -13,6 +13,9 @@ public partial class FavoritesScreenTablet : UserControl
 {
     IRegionManager? _regionManager;
 
+    // The XAML loader needs a public parameterless constructor; the app builds the view through the one below.
+    public FavoritesScreenTablet() => InitializeComponent();
+
     public FavoritesScreenTablet(IRegionManager regionManager, IEventAggregator ea)
     {
         _regionManager = regionManager;

@@ -10,7 +10,7 @@ using Avalonia.Layout;
 
 namespace welvorix.avalonia;
 
-public class IncomingMessageTemplate : UserControl
+public partial class IncomingMessageTemplate : UserControl
 {
     public IncomingMessageTemplate()
     {

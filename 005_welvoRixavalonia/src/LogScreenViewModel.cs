@@ -99,8 +99,8 @@ public class LogScreenViewModel : ViewModelBase
         var folder = appConfig.AccountName();
         var dpath = EnvironmentUtils.GetFolderPath(false);
 
-        // On Windows and macOS the log lives in a subfolder named after the account. On iOS and
-        // Android it sits directly in the base folder.
+        // On Windows and macOS the log lives in a subfolder named after the account. On iOS,
+        // Android and Linux it sits directly in the base folder, where the engine writes it.
         if (OperatingSystem.IsWindows())
         {
             _logFilepath = $"{dpath}\\{folder}\\siplog.txt";
@@ -116,7 +116,7 @@ public class LogScreenViewModel : ViewModelBase
             _logFilepath = dpath + "/siplog.txt";
             _folderpath = dpath;
         }
-        else if (OperatingSystem.IsAndroid())
+        else if (OperatingSystem.IsAndroid() || OperatingSystem.IsLinux())
         {
             _logFilepath = dpath + "/siplog.txt";
             _folderpath = dpath;

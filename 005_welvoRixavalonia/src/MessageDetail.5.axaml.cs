@@ -21,7 +21,6 @@ using welvorix.services.interfaces;
 using System.Collections.Concurrent;
 using System.Linq;
 using static welvorix.services.interfaces.ISettingsService;
-using static welvorix.services.interfaces.IServicesProvider;
 
 namespace welvorix.avalonia;
 
@@ -274,8 +273,8 @@ public partial class MessageDetail : UserControl
         {
             HorizontalAlignment = HorizontalAlignment.Right,
             Margin = new Thickness(0, -3, 0, 0),
-            ItemsPanel = new FuncTemplate<Panel?>(() => BuildReactionsItemsPanel()),
-            ItemTemplate = new FuncDataTemplate<MessageReaction>((reaction, _) => BuildReactionItem())
+            ItemsPanel = new FuncTemplate<Panel?>(() => CreateWrapItemsPanel()),
+            ItemTemplate = new FuncDataTemplate<MessageReaction>((reaction, _) => CreateTagTemplate())
         };
         reactions.Bind(ItemsControl.ItemsSourceProperty, new ReflectionBinding("Reactions"));
         // Binds to Count, so the row reacts to adds and removes only if Reactions raises change

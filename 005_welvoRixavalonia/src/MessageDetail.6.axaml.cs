@@ -17,14 +17,6 @@ namespace welvorix.avalonia
 {
     public partial class MessageDetail : UserControl
     {
-        public MessageDetail()
-        {
-            InitializeComponent();
-
-            // Set up context menu event handlers
-            SetupContextMenu();
-        }
-
         #region Helper Methods
 
         /// <summary>
@@ -66,22 +58,22 @@ namespace welvorix.avalonia
         /// <summary>
         /// Tags flow onto new lines when they run out of horizontal room.
         /// </summary>
-        private Control CreateWrapItemsPanel()
+        private static Panel CreateWrapItemsPanel()
         {
             return new WrapPanel();
         }
 
         /// <summary>
-        /// Each tag is a rounded grey pill showing the item's DisplayName.
+        /// Each tag is a rounded grey pill showing the reaction's Emoji.
         /// </summary>
-        private Control CreateTagTemplate()
+        private static Control CreateTagTemplate()
         {
             var text = new TextBlock
             {
                 FontSize = 14,
                 FontFamily = FontFamily.Default
             };
-            text.Bind(TextBlock.TextProperty, new Binding("DisplayName"));
+            text.Bind(TextBlock.TextProperty, new Binding("Emoji"));
 
             return new Border
             {
@@ -97,7 +89,7 @@ namespace welvorix.avalonia
         /// This builds the incoming file offer: the name header, a fixed subtitle, the Deny and
         /// Accept buttons, then the time, stacked in that order.
         /// </summary>
-        private Control CreateFileRequestTemplate()
+        internal static Control CreateFileRequestTemplate(Control host)
         {
             var grayBrush = new ImmutableSolidColorBrush(0xFF808080);
 
@@ -105,7 +97,7 @@ namespace welvorix.avalonia
             // icon renders empty.
             var icon = new PathIcon
             {
-                Data = this.FindResource("attach_regular") as Geometry,
+                Data = host.FindResource("attach_regular") as Geometry,
                 Foreground = grayBrush,
                 Width = 20,
                 Height = 20
@@ -145,7 +137,7 @@ namespace welvorix.avalonia
             // The item's own DataContext is the file request, so the command is taken from the
             // enclosing ListBox's DataContext. Without the ancestor lookup, the path would be
             // resolved on the request object instead.
-            denyButton.Bind(Button.CommandProperty, new Binding("DataContext.DenyFileTransferCommand")
+            denyButton.Bind(Button.CommandProperty, new Binding("DataContext.RejectImageCommand")
             {
                 RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(ListBox) }
             });
@@ -164,7 +156,7 @@ namespace welvorix.avalonia
             acceptButton.Classes.Add("ButtonStyle");
             // The accept command is looked up the same way as the deny command, from the ListBox's
             // DataContext, and it also receives the request as its parameter.
-            acceptButton.Bind(Button.CommandProperty, new Binding("DataContext.AcceptFileTransferCommand")
+            acceptButton.Bind(Button.CommandProperty, new Binding("DataContext.AcceptImageCommand")
             {
                 RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(ListBox) }
             });
@@ -189,7 +181,7 @@ namespace welvorix.avalonia
             // shows the timestamp unconverted.
             time.Bind(TextBlock.TextProperty, new Binding("Timestamp")
             {
-                Converter = this.FindResource("DateToShortTimeStringConverter") as IValueConverter
+                Converter = host.FindResource("DateToShortTimeStringConverter") as IValueConverter
             });
             time.Classes.Add("MSecondaryTextStyle");
 
@@ -219,7 +211,7 @@ namespace welvorix.avalonia
         /// <summary>
         /// Status notes are centred, italic and wrapped, so long notes stay within the list width.
         /// </summary>
-        private Control CreateStatusTemplate()
+        internal static Control CreateStatusTemplate()
         {
             var text = new TextBlock
             {

@@ -2,7 +2,7 @@ using Avalonia.Controls;
 using Avalonia.Markup.Xaml;
 namespace welvorix.avalonia;
 
-public class MessageDetailEmpty : UserControl
+public partial class MessageDetailEmpty : UserControl
 {
     public MessageDetailEmpty()
     {

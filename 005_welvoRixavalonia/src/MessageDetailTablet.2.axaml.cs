@@ -36,25 +36,25 @@ public partial class MessageDetailTablet : UserControl
     /// </summary>
     private void InitializeComponent()
     {
-        Resources.Add("DateToShortTimeStringConverter", BuildDateToShortTimeStringConverter());
-        Resources.Add("ViewModeVisibilityConverter", BuildViewModeVisibilityConverter());
-        Resources.Add("MessageSendBtnConverter", BuildMessageSendBtnConverter());
-        Resources.Add("MessageListImageVisibilityConverter", BuildMessageListImageVisibilityConverter());
-        Resources.Add("MessageIconConverter", BuildMessageIconConverter());
-        Resources.Add("MessageListToImageConverter", BuildMessageListToImageConverter());
-        Resources.Add("AvatarInitialsTextConverter", BuildAvatarInitialsTextConverter());
-        Resources.Add("NotNullToVisibilityConverter", BuildNotNullToVisibilityConverter());
-        Resources.Add("UrlToBitmapConverter", BuildUrlToBitmapConverter());
-        Resources.Add("ClipGeometry", BuildClipGeometry());
-        Resources.Add("FileIconConverter", BuildFileIconConverter());
-        Resources.Add("IsVideoUrlConverter", BuildIsVideoUrlConverter());
-        Resources.Add("IsVideoMultiConverter", BuildIsVideoMultiConverter());
-        Resources.Add("VideoThumbnailConverter", BuildVideoThumbnailConverter());
-        Resources.Add("TextMessageAccessibilityNameConverter", BuildTextMessageAccessibilityNameConverter());
-        Resources.Add("CollectionCountToVisibilityConverter", BuildCollectionCountToVisibilityConverter());
+        Resources.Add("DateToShortTimeStringConverter", ResourceFactory.CreateDateToShortTimeStringConverter(null));
+        Resources.Add("ViewModeVisibilityConverter", ResourceFactory.CreateViewModeVisibilityConverter(null));
+        Resources.Add("MessageSendBtnConverter", ResourceFactory.CreateMessageSendBtnConverter(null));
+        Resources.Add("MessageListImageVisibilityConverter", ResourceFactory.CreateMessageListImageVisibilityConverter(null));
+        Resources.Add("MessageIconConverter", ResourceFactory.CreateMessageIconConverter(null));
+        Resources.Add("MessageListToImageConverter", ResourceFactory.CreateMessageListToImageConverter(null));
+        Resources.Add("AvatarInitialsTextConverter", ResourceFactory.CreateAvatarInitialsTextConverter(null));
+        Resources.Add("NotNullToVisibilityConverter", ResourceFactory.CreateNotNullToVisibilityConverter(null));
+        Resources.Add("UrlToBitmapConverter", ResourceFactory.CreateUrlToBitmapConverter(null));
+        Resources.Add("ClipGeometry", ResourceFactory.CreateAvatarClipGeometry(null));
+        Resources.Add("FileIconConverter", ResourceFactory.CreateFileIconConverter(null));
+        Resources.Add("IsVideoUrlConverter", ResourceFactory.CreateIsVideoUrlConverter(null));
+        Resources.Add("IsVideoMultiConverter", ResourceFactory.CreateIsVideoMultiConverter(null));
+        Resources.Add("VideoThumbnailConverter", ResourceFactory.CreateVideoThumbnailConverter(null));
+        Resources.Add("TextMessageAccessibilityNameConverter", ResourceFactory.CreateTextMessageAccessibilityNameConverter(null));
+        Resources.Add("CollectionCountToVisibilityConverter", ResourceFactory.CreateCollectionCountToVisibilityConverter(null));
 
         var templateSelector = new MessageTemplateSelector();
-        templateSelector.AvailableTemplates.Add("Incoming", new FuncDataTemplate<TextMessage>((_, _) => BuildIncomingMessage()));
+        templateSelector.AvailableTemplates.Add("Incoming", new FuncDataTemplate<TextMessage>((_, _) => BuildIncomingMessageTemplate()));
         templateSelector.AvailableTemplates.Add("Outgoing", new FuncDataTemplate<TextMessage>((_, _) => BuildOutgoingMessage()));
         templateSelector.AvailableTemplates.Add("FileOffer", new FuncDataTemplate<TextMessage>((_, _) => BuildFileOfferMessage()));
         templateSelector.AvailableTemplates.Add("Status", new FuncDataTemplate<TextMessage>((_, _) => BuildStatusMessage()));
@@ -157,8 +157,8 @@ public partial class MessageDetailTablet : UserControl
             },
         };
         DockPanel.SetDock(roomSettingsButton, Dock.Right);
-        roomSettingsButton.Bind(Button.CommandProperty, PathBinding("RoomSettingsCommand"));
-        roomSettingsButton.Bind(Visual.IsVisibleProperty, PathBinding("Conversation.IsRoom"));
+        roomSettingsButton.Bind(Button.CommandProperty, PathBinding("RoomDetailCommand"));
+        roomSettingsButton.Bind(Visual.IsVisibleProperty, PathBinding("SelectedMessage.IsGroupChat"));
         ToolTip.SetTip(roomSettingsButton, "Room Settings");
         AutomationProperties.SetName(roomSettingsButton, AppResources.A11yRoomSettings);
 
@@ -186,7 +186,7 @@ public partial class MessageDetailTablet : UserControl
             Background = Brushes.White,
             Classes = { "None" },
         };
-        DetailListBox.Bind(ItemsControl.ItemsSourceProperty, PathBinding("Messages"));
+        DetailListBox.Bind(ItemsControl.ItemsSourceProperty, PathBinding("MessageList"));
         Grid.SetRow(DetailListBox, 1);
         // Auto-hide is off, so the scrollbar stays visible. Horizontal scrolling is disabled, so
         // items are measured to the list width.
@@ -500,8 +500,8 @@ public partial class MessageDetailTablet : UserControl
             Margin = new Thickness(10, 2),
         };
         Grid.SetRow(statusText, 3);
-        statusText.Bind(TextBlock.TextProperty, PathBinding("StatusText"));
-        statusText.Bind(Visual.IsVisibleProperty, PathBinding("IsStatusTextVisible"));
+        statusText.Bind(TextBlock.TextProperty, PathBinding("TypingIndicatorText"));
+        statusText.Bind(Visual.IsVisibleProperty, PathBinding("IsRemoteTyping"));
         return statusText;
     }
 
@@ -545,7 +545,7 @@ public partial class MessageDetailTablet : UserControl
             Classes = { "DGrayTextBoxStyle" },
         };
         Grid.SetColumn(MessageText, 2);
-        MessageText.Bind(TextBox.TextProperty, PathBinding("MessageText"));
+        MessageText.Bind(TextBox.TextProperty, PathBinding("PendingMessageText"));
         // The handler listens for both direct and bubbling KeyDown, so it also sees keys raised by
         // the TextBox's inner parts. MessageText_OnKeyDown is declared in the other half of this
         // partial class.
@@ -558,7 +558,7 @@ public partial class MessageDetailTablet : UserControl
             Content = new PathIcon { Data = FindIcon("send_regular"), Classes = { "Coloured" } },
         };
         Grid.SetColumn(sendButton, 3);
-        sendButton.Bind(Button.CommandProperty, PathBinding("SendMessageCommand"));
+        sendButton.Bind(Button.CommandProperty, PathBinding("SendCommand"));
         // The command parameter is read straight from the TextBox's Text rather than from the view
         // model's MessageText. It carries whatever is typed even before the binding has pushed it
         // back.

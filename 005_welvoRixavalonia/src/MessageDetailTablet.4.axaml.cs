@@ -26,14 +26,6 @@ namespace welvorix.avalonia;
 public partial class MessageDetailTablet : UserControl
 {
 	/// <summary>
-	/// Initializes a new MessageDetailTablet
-	/// </summary>
-	public MessageDetailTablet()
-	{
-		AvaloniaXamlLoader.Load(this);
-	}
-
-	/// <summary>
 	/// Builds the layout of an incoming message: avatar, sender name, bubble, reactions and time
 	/// </summary>
 	private Control BuildIncomingMessageTemplate()
@@ -63,14 +55,14 @@ public partial class MessageDetailTablet : UserControl
 			VerticalAlignment = VerticalAlignment.Bottom,
 			Margin = new Thickness(0, 0, 0, 20)
 		};
-		avatar.Bind(AvatarView.AvatarNameProperty, new ReflectionBinding("Sender.DisplayName") { Converter = GetConverter("AvatarInitialsTextConverter") });
-		avatar.Bind(AvatarView.AvatarImageProperty, new ReflectionBinding("Sender.Contact") { Converter = GetConverter("MessageListToImageConverter"), Mode = BindingMode.OneWay });
-		avatar.Bind(AvatarView.AvatarPathIconDataProperty, new ReflectionBinding("Sender.Contact") { Converter = GetConverter("MessageIconConverter") });
+		avatar.Bind(AvatarView.AvatarNameProperty, new ReflectionBinding("MsgSummary.Name") { Converter = GetConverter("AvatarInitialsTextConverter") });
+		avatar.Bind(AvatarView.AvatarImageProperty, new ReflectionBinding("MsgSummary.MessageNumbersList") { Converter = GetConverter("MessageListToImageConverter"), Mode = BindingMode.OneWay });
+		avatar.Bind(AvatarView.AvatarPathIconDataProperty, new ReflectionBinding("MsgSummary.MessageNumbersList") { Converter = GetConverter("MessageIconConverter") });
 		// The label, image and path icon visibilities come from one converter with different
 		// parameters, so exactly which of the three shows is decided in that converter.
-		avatar.Bind(AvatarView.AvatarLabelVisibilityProperty, new ReflectionBinding("Sender.Contact") { Converter = GetConverter("MessageListImageVisibilityConverter"), ConverterParameter = "Label" });
-		avatar.Bind(AvatarView.AvatarImageVisibilityProperty, new ReflectionBinding("Sender.Contact") { Converter = GetConverter("MessageListImageVisibilityConverter"), ConverterParameter = "Image" });
-		avatar.Bind(AvatarView.AvatarPathIconVisibilityProperty, new ReflectionBinding("Sender.Contact") { Converter = GetConverter("MessageListImageVisibilityConverter"), ConverterParameter = "PathIcon" });
+		avatar.Bind(AvatarView.AvatarLabelVisibilityProperty, new ReflectionBinding("MsgSummary.MessageNumbersList") { Converter = GetConverter("MessageListImageVisibilityConverter"), ConverterParameter = "Label" });
+		avatar.Bind(AvatarView.AvatarImageVisibilityProperty, new ReflectionBinding("MsgSummary.MessageNumbersList") { Converter = GetConverter("MessageListImageVisibilityConverter"), ConverterParameter = "Image" });
+		avatar.Bind(AvatarView.AvatarPathIconVisibilityProperty, new ReflectionBinding("MsgSummary.MessageNumbersList") { Converter = GetConverter("MessageListImageVisibilityConverter"), ConverterParameter = "PathIcon" });
 		avatar.SetValue(AvatarView.AvatarClipGeometryProperty, this.FindResource("ClipGeometry"));
 		Grid.SetColumn(avatar, 0);
 		root.Children.Add(avatar);
@@ -91,10 +83,10 @@ public partial class MessageDetailTablet : UserControl
 			Margin = new Thickness(5, 0, 0, 0)
 		};
 		senderName.Classes.Add("DBodyTextStyle");
-		senderName.Bind(TextBlock.TextProperty, new ReflectionBinding("SenderName"));
+		senderName.Bind(TextBlock.TextProperty, new ReflectionBinding("RemoteUser"));
 		// The sender name appears only in group chats; in a one-to-one chat the avatar alone
 		// identifies the sender.
-		senderName.Bind(Visual.IsVisibleProperty, new ReflectionBinding("Sender.IsGroup"));
+		senderName.Bind(Visual.IsVisibleProperty, new ReflectionBinding("MsgSummary.IsGroupChat"));
 		content.Children.Add(senderName);
 
 		var bubble = new Border
@@ -270,8 +262,8 @@ public partial class MessageDetailTablet : UserControl
 		{
 			HorizontalAlignment = HorizontalAlignment.Left,
 			Margin = new Thickness(0, -3, 0, 0),
-			ItemsPanel = new FuncTemplate<Panel?>(() => BuildReactionsPanel()),
-			ItemTemplate = new FuncDataTemplate<MessageReaction>((_, _) => BuildReactionTemplate())
+			ItemsPanel = new FuncTemplate<Panel?>(() => (Panel)TemplateBuilders.BuildItemsPanel(null)),
+			ItemTemplate = new FuncDataTemplate<MessageReaction>((_, _) => (Control)TemplateBuilders.BuildItemChip(null))
 		};
 		reactions.Bind(ItemsControl.ItemsSourceProperty, new ReflectionBinding("Reactions"));
 		// Visibility follows the count rather than the collection, so an empty, non-null list
@@ -286,6 +278,26 @@ public partial class MessageDetailTablet : UserControl
 
 		return root;
 	}
+
+	/// <summary>
+	/// Outgoing messages use the incoming layout mirrored: no avatar, bubble and time on the right.
+	/// </summary>
+	private Control BuildOutgoingMessage()
+	{
+		var root = (Grid)BuildIncomingMessageTemplate();
+		root.Children[0].IsVisible = false;
+		root.ColumnDefinitions[0].Width = new GridLength(1, GridUnitType.Star);
+		root.ColumnDefinitions[2].Width = new GridLength(0);
+		var content = (StackPanel)root.Children[1];
+		foreach (var child in content.Children)
+			child.HorizontalAlignment = HorizontalAlignment.Right;
+		((Border)content.Children[1]).CornerRadius = new CornerRadius(15, 15, 0, 15);
+		return root;
+	}
+
+	private Control BuildFileOfferMessage() => MessageDetail.CreateFileRequestTemplate(this);
+
+	private Control BuildStatusMessage() => MessageDetail.CreateStatusTemplate();
 
 	/// <summary>
 	/// Looks up a value converter from the resources

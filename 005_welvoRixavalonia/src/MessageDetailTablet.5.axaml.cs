@@ -31,9 +31,8 @@ public partial class MessageDetailTablet : UserControl
 
       var text = new TextBlock();
       border.Child = text;
-      // Binds to a property named "Name" on each item's data context; items without one show empty
-      // text.
-      text.Bind(TextBlock.TextProperty, new Binding("Name"));
+      // Binds to the reaction's Emoji.
+      text.Bind(TextBlock.TextProperty, new Binding("Emoji"));
       text.FontSize = 14;
       text.FontFamily = FontFamily.Default;
 

@@ -18,7 +18,6 @@ using Avalonia.Styling;
 using System;
 using System.Collections;
 using welvorix.avalonia.Resources.Languages;
-using welvorix.avalonia.ViewModels;
 using welvorix.core;
 
 namespace welvorix.avalonia;

@@ -13,6 +13,9 @@ public partial class Messaging : UserControl
 {
     private IRegionManager _regionManager;
     
+    // The XAML loader needs a public parameterless constructor; the app builds the view through the one below.
+    public Messaging() => InitializeComponent();
+
     public Messaging(IRegionManager regionManager)
     {
         _regionManager = regionManager;

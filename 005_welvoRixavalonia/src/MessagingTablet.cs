@@ -11,6 +11,9 @@ namespace welvorix.avalonia
     {
         private IRegionManager _regionManager;
 
+        // The XAML loader needs a public parameterless constructor; the app builds the view through the one below.
+        public MessagingTablet() => InitializeComponent();
+
         public MessagingTablet(IRegionManager regionManager, IEventAggregator ea)
         {
             _regionManager = regionManager;

@@ -11,7 +11,6 @@ using Serilog;
 using welvorix.business;
 using welvorix.core;
 using welvorix.services.interfaces;
-using welvorix.services.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -303,7 +302,7 @@ namespace welvorix.avalonia
                 var name = ms.MessageNumbersList.First().Name;
                 if (dialledNumber?.Length > 0)
                 {
-                    _ = _makeCall.DialNumber(dialledNumber, name, System.Guid.Empty, dialledNumber, false, false, null, null);
+                    _makeCall.DialNumber(dialledNumber, name, System.Guid.Empty, dialledNumber, false, false, null, null);
                     _ = Task.Run(async () =>
                     {
                         await Task.Delay(500);
@@ -323,7 +322,7 @@ namespace welvorix.avalonia
                 var dialledNumber = ms.MessageNumbersList.First().Number;
                 if (dialledNumber?.Length > 0)
                 {
-                    _ = _makeCall.DialNumber(dialledNumber, name, System.Guid.Empty, dialledNumber, false, true, null, null);
+                    _makeCall.DialNumber(dialledNumber, name, System.Guid.Empty, dialledNumber, false, true, null, null);
                     _ = Task.Run(async () =>
                     {
                         await Task.Delay(500);

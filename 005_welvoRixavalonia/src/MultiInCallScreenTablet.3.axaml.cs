@@ -24,6 +24,13 @@ namespace welvorix.avalonia
     public partial class MultiInCallScreenTablet : UserControl
     {
 
+        /// <summary>
+        /// A binding through a "$parent[Border]" or "$parent[ItemsControl]" path; built in code, the
+        /// path's type names are resolved here.
+        /// </summary>
+        private static ReflectionBinding Ancestor(string path) =>
+            new(path) { TypeResolver = (_, name) => name == "Border" ? typeof(Border) : typeof(ItemsControl) };
+
         // Builds one call row: avatar, caller name, call buttons and the keypad panel.
         private Control BuildCallItem()
         {
@@ -135,7 +142,7 @@ namespace welvorix.avalonia
             // row's call item, so the row must be hosted inside a Border whose DataContext is the
             // screen's view model; without that Border every such binding here resolves to
             // nothing.
-            openKeypadButton.Bind(Button.CommandProperty, new ReflectionBinding("$parent[Border].DataContext.HideShowDTMFCommand"));
+            openKeypadButton.Bind(Button.CommandProperty, Ancestor("$parent[Border].DataContext.HideShowDTMFCommand"));
             AutomationProperties.SetName(openKeypadButton, AppResources.A11yOpenKeypad);
             var keypadIcon = new PathIcon { Height = 15, Width = 15 };
             keypadIcon.SetValue(PathIcon.DataProperty, this.FindResource("number_symbol_regular"));
@@ -154,7 +161,7 @@ namespace welvorix.avalonia
             endCallButton.Classes.Add("ButtonStyle");
             endCallButton.Classes.Add("Size35");
             DockPanel.SetDock(endCallButton, Dock.Right);
-            endCallButton.Bind(Button.CommandProperty, new ReflectionBinding("$parent[Border].DataContext.EndCallSingleCommand"));
+            endCallButton.Bind(Button.CommandProperty, Ancestor("$parent[Border].DataContext.EndCallSingleCommand"));
             // An empty binding passes the row's own DataContext, the call item, as the parameter,
             // so the shared command knows which call to hang up.
             endCallButton.Bind(Button.CommandParameterProperty, new ReflectionBinding());
@@ -168,7 +175,7 @@ namespace welvorix.avalonia
                 Bindings =
                 {
                     new ReflectionBinding("triggerEvent"),
-                    new ReflectionBinding("$parent[ItemsControl].DataContext")
+                    Ancestor("$parent[ItemsControl].DataContext")
                 }
             });
             // The white brush is set directly because the EndCall style class gives a coloured
@@ -185,7 +192,7 @@ namespace welvorix.avalonia
             splitCallButton.Classes.Add("Gray");
             splitCallButton.Classes.Add("ButtonStyle");
             splitCallButton.Classes.Add("Size35");
-            splitCallButton.Bind(Button.CommandProperty, new ReflectionBinding("$parent[Border].DataContext.SplitCallCommand"));
+            splitCallButton.Bind(Button.CommandProperty, Ancestor("$parent[Border].DataContext.SplitCallCommand"));
             splitCallButton.Bind(Button.CommandParameterProperty, new ReflectionBinding());
             AutomationProperties.SetName(splitCallButton, AppResources.A11ySplitCalls);
             splitCallButton.Bind(Visual.IsVisibleProperty, new MultiBinding
@@ -194,7 +201,7 @@ namespace welvorix.avalonia
                 Bindings =
                 {
                     new ReflectionBinding("triggerEvent"),
-                    new ReflectionBinding("$parent[ItemsControl].DataContext")
+                    Ancestor("$parent[ItemsControl].DataContext")
                 }
             });
             var splitIcon = new MaterialIcon
@@ -212,7 +219,7 @@ namespace welvorix.avalonia
             root.Children.Add(dtmfGrid);
             // DTMFState lives on the shared view model, so opening the keypad from one row shows
             // the digits row in every row at once.
-            dtmfGrid.Bind(Visual.IsVisibleProperty, new ReflectionBinding("$parent[Border].DataContext.DTMFState"));
+            dtmfGrid.Bind(Visual.IsVisibleProperty, Ancestor("$parent[Border].DataContext.DTMFState"));
 
             var digitsPanel = new StackPanel { Orientation = Orientation.Horizontal };
             dtmfGrid.Children.Add(digitsPanel);
@@ -244,7 +251,7 @@ namespace welvorix.avalonia
             digitsBorder.Child = digitsText;
             // DTMFString also comes from the shared view model, so every row shows the same
             // dialled tones.
-            digitsText.Bind(TextBlock.TextProperty, new ReflectionBinding("$parent[Border].DataContext.DTMFString"));
+            digitsText.Bind(TextBlock.TextProperty, Ancestor("$parent[Border].DataContext.DTMFString"));
             digitsText.SetValue(TextBlock.FontFamilyProperty, this.FindResource("FigtreeRegular"));
             digitsText.SetValue(TextBlock.ForegroundProperty, this.FindResource("Obsidian"));
 
@@ -261,7 +268,7 @@ namespace welvorix.avalonia
             closeKeypadButton.Classes.Add("WhiteBlack");
             closeKeypadButton.Classes.Add("ButtonStyle");
             closeKeypadButton.Classes.Add("Size35");
-            closeKeypadButton.Bind(Button.CommandProperty, new ReflectionBinding("$parent[Border].DataContext.HideShowDTMFCommand"));
+            closeKeypadButton.Bind(Button.CommandProperty, Ancestor("$parent[Border].DataContext.HideShowDTMFCommand"));
             AutomationProperties.SetName(closeKeypadButton, AppResources.A11yCloseKeypad);
             var dismissIcon = new PathIcon();
             dismissIcon.SetValue(PathIcon.DataProperty, this.FindResource("dismiss_regular"));
@@ -274,8 +281,8 @@ namespace welvorix.avalonia
             // The keypad takes the screen-level DataContext rather than the call item, so its key
             // presses reach the shared view model, and it shows and hides on the same DTMFState as
             // the digits row above.
-            keypad.Bind(StyledElement.DataContextProperty, new ReflectionBinding("$parent[Border].DataContext"));
-            keypad.Bind(Visual.IsVisibleProperty, new ReflectionBinding("$parent[Border].DataContext.DTMFState"));
+            keypad.Bind(StyledElement.DataContextProperty, Ancestor("$parent[Border].DataContext"));
+            keypad.Bind(Visual.IsVisibleProperty, Ancestor("$parent[Border].DataContext.DTMFState"));
 
             return root;
         }

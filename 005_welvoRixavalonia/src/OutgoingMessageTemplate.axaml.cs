@@ -3,7 +3,7 @@ using Avalonia.Markup.Xaml;
 
 namespace welvorix.avalonia;
 
-public class OutgoingMessageTemplate : UserControl
+public partial class OutgoingMessageTemplate : UserControl
 {
     public OutgoingMessageTemplate()
     {

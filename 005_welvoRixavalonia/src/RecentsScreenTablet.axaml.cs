@@ -13,6 +13,9 @@ public partial class RecentsScreenTablet : UserControl
     private IRegionManager _regionManager;
     private CallSummary? _lastNavigatedSummary = null;
 
+    // The XAML loader needs a public parameterless constructor; the app builds the view through the one below.
+    public RecentsScreenTablet() => InitializeComponent();
+
     public RecentsScreenTablet(IRegionManager regionManager, IEventAggregator ea)
     {
         _regionManager = regionManager;

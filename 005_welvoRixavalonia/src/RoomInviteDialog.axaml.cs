@@ -5,7 +5,7 @@ using Avalonia.Markup.Xaml;
 
 namespace welvorix.avalonia;
 
-public class RoomInviteDialog : UserControl
+public partial class RoomInviteDialog : UserControl
 {
     public RoomInviteDialog()
     {

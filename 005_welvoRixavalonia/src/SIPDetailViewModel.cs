@@ -659,6 +659,9 @@ class SIPDetailViewModel : ViewModelBase
     /// </summary>
     private void SaveProfile()
     {
+        // An account without name, user, password and a domain or subdomain is not saved.
+        if (!SaveEnabled)
+            return;
         SIPProfile.EncryptAudio = SelectedEncryptionOption.Name;  
         _saveProfileCommands.SaveProfilesCommand.Execute(SIPProfile);
 
@@ -734,13 +737,13 @@ class SIPDetailViewModel : ViewModelBase
 
         // Sorting must happen before binding and before any up/down command, because those
         // commands look up neighbours by SequenceNo as an index.
-        SIPProfile.CodecsWifiArray.Sort(x => x.SequenceNo,System.ComponentModel.ListSortDirection.Ascending);
-        SIPProfile.VideoCodecsWifiArray.Sort(x => x.SequenceNo,System.ComponentModel.ListSortDirection.Ascending);
-        SIPProfile.CodecsMobileArray.Sort(x => x.SequenceNo,System.ComponentModel.ListSortDirection.Ascending);
-        SIPProfile.VideoCodecsMobileArray.Sort(x => x.SequenceNo,System.ComponentModel.ListSortDirection.Ascending);
+        ((SortableObservableCollection<AudioCodecView>)SIPProfile.CodecsWifiArray).Sort(x => x.SequenceNo,System.ComponentModel.ListSortDirection.Ascending);
+        ((SortableObservableCollection<VideoCodecView>)SIPProfile.VideoCodecsWifiArray).Sort(x => x.SequenceNo,System.ComponentModel.ListSortDirection.Ascending);
+        ((SortableObservableCollection<AudioMobileCodecView>)SIPProfile.CodecsMobileArray).Sort(x => x.SequenceNo,System.ComponentModel.ListSortDirection.Ascending);
+        ((SortableObservableCollection<VideoMobileCodecView>)SIPProfile.VideoCodecsMobileArray).Sort(x => x.SequenceNo,System.ComponentModel.ListSortDirection.Ascending);
 
-        AudioCodecs = SIPProfile.CodecsWifiArray;
-        VideoCodecs = SIPProfile.VideoCodecsWifiArray;
+        AudioCodecs = (ObservableCollection<AudioCodecView>)SIPProfile.CodecsWifiArray;
+        VideoCodecs = (ObservableCollection<VideoCodecView>)SIPProfile.VideoCodecsWifiArray;
 
         var traceBound = $"CODEC_TRACE SIPDetail.OnNavigatedTo bound profile={SIPProfile.ProfileId} wifi=[{DescribeCodecs(AudioCodecs)}] mobile=[{DescribeCodecs(SIPProfile.CodecsMobileArray.Cast<AudioMobileCodecView>())}]";
         _nativeLogger.LogInfo(traceBound);
@@ -771,12 +774,12 @@ class SIPDetailViewModel : ViewModelBase
     /// </summary>
     private void RefreshCodecs()
     {
-        SIPProfile.CodecsWifiArray.Sort(x => x.SequenceNo,System.ComponentModel.ListSortDirection.Ascending);
-        SIPProfile.VideoCodecsWifiArray.Sort(x => x.SequenceNo,System.ComponentModel.ListSortDirection.Ascending);
-        SIPProfile.CodecsMobileArray.Sort(x => x.SequenceNo,System.ComponentModel.ListSortDirection.Ascending);
-        SIPProfile.VideoCodecsMobileArray.Sort(x => x.SequenceNo,System.ComponentModel.ListSortDirection.Ascending);
-        AudioCodecs = SIPProfile.CodecsWifiArray;
-        VideoCodecs = SIPProfile.VideoCodecsWifiArray; 
+        ((SortableObservableCollection<AudioCodecView>)SIPProfile.CodecsWifiArray).Sort(x => x.SequenceNo,System.ComponentModel.ListSortDirection.Ascending);
+        ((SortableObservableCollection<VideoCodecView>)SIPProfile.VideoCodecsWifiArray).Sort(x => x.SequenceNo,System.ComponentModel.ListSortDirection.Ascending);
+        ((SortableObservableCollection<AudioMobileCodecView>)SIPProfile.CodecsMobileArray).Sort(x => x.SequenceNo,System.ComponentModel.ListSortDirection.Ascending);
+        ((SortableObservableCollection<VideoMobileCodecView>)SIPProfile.VideoCodecsMobileArray).Sort(x => x.SequenceNo,System.ComponentModel.ListSortDirection.Ascending);
+        AudioCodecs = (ObservableCollection<AudioCodecView>)SIPProfile.CodecsWifiArray;
+        VideoCodecs = (ObservableCollection<VideoCodecView>)SIPProfile.VideoCodecsWifiArray; 
     }
 
     /// <summary>

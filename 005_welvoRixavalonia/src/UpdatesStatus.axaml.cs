@@ -3,8 +3,6 @@ using Avalonia.Controls;
 using Avalonia.Markup.Xaml;
 using Avalonia.Media;
 using welvorix.avalonia.Resources.Languages;
-using welvorix.avalonia.ViewModels;
-using welvorix.core.Settings.Messages;
 
 namespace welvorix.avalonia;
 

@@ -1,6 +1,5 @@
 using Avalonia.Controls;
 using Avalonia.Markup.Xaml;
-using welvorix.avalonia.ViewModels;
 
 namespace welvorix.avalonia;
 

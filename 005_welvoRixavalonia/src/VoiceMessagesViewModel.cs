@@ -2,7 +2,6 @@ using Prism.Commands;
 using Prism.Dialogs;
 using Prism.Events;
 using Prism.Navigation.Regions;
-using welvorix.avalonia.Views.RecentsDetail;
 using welvorix.core;
 using welvorix.dbcontext;
 using welvorix.services.interfaces;
@@ -125,12 +124,12 @@ namespace welvorix.avalonia
                         // DialNumber arguments.
                         if (tocall != null && tocall.Length > 0)
                         {
-                            _makecall.DialNumber(tocall, tocall); // dial set voicemail number
+                            _makecall.DialNumber(tocall, tocall, Guid.Empty, tocall); // dial set voicemail number
                         }
                         else if (vm.voicemail_uri != null)
                         {
                             tocall = vm.voicemail_uri;
-                            _makecall.DialNumber(tocall, tocall);  // dial voicemail uri from server
+                            _makecall.DialNumber(tocall, tocall, Guid.Empty, tocall);  // dial voicemail uri from server
                         }
                     }
                 }

@@ -6,7 +6,7 @@ namespace welvorix.avalonia;
 /// <summary>
 /// Layout and bindings live in the XAML; this class only loads it.
 /// </summary>
-public class XmppDetail : UserControl
+public partial class XmppDetail : UserControl
 {
     public XmppDetail()
     {

@@ -5,8 +5,9 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace welvorix.avalonia
 {
     /// <summary>
-    /// First migration: creates the tables at the state the later migrations build on, as this
-    /// migration's target model describes them.
+    /// First migration: creates the tables at the state the later migrations build on: the tables
+    /// of this migration's target model, with the BLF table, PersonModels.BusyLamp and
+    /// SIPAccounts.ConfigId that the model holds and no later migration adds.
     /// </summary>
     [DbContext(typeof(MauiDataContext))]
     [Migration("20201001000000_init")]
@@ -60,6 +61,7 @@ namespace welvorix.avalonia
                     Id = table.Column<int>(type: "INTEGER", nullable: false)
                         .Annotation("Sqlite:Autoincrement", true),
                     ContactIdentifier = table.Column<Guid>(type: "TEXT", nullable: false),
+                    BusyLamp = table.Column<bool>(type: "INTEGER", nullable: false),
                     Favorite = table.Column<bool>(type: "INTEGER", nullable: false),
                     FirstName = table.Column<string>(type: "TEXT", nullable: true),
                     Image = table.Column<byte[]>(type: "BLOB", nullable: true),
@@ -125,6 +127,7 @@ namespace welvorix.avalonia
                     CallerId = table.Column<string>(type: "TEXT", nullable: false),
                     CallerIdMethod = table.Column<string>(type: "TEXT", nullable: false),
                     Config = table.Column<bool>(type: "INTEGER", nullable: false),
+                    ConfigId = table.Column<int>(type: "INTEGER", nullable: true),
                     DTMFMode = table.Column<string>(type: "TEXT", nullable: false),
                     Displayname = table.Column<string>(type: "TEXT", nullable: false),
                     Domain = table.Column<string>(type: "TEXT", nullable: false),
@@ -182,6 +185,11 @@ namespace welvorix.avalonia
                 constraints: table =>
                 {
                     table.PrimaryKey("PK_SIPAccounts", x => x.Id);
+                    table.ForeignKey(
+                        name: "FK_SIPAccounts_Config_ConfigId",
+                        column: x => x.ConfigId,
+                        principalTable: "Config",
+                        principalColumn: "Id");
                 });
 
             migrationBuilder.CreateTable(
@@ -228,6 +236,32 @@ namespace welvorix.avalonia
                         name: "MsgSummaryTN_FK",
                         column: x => x.MessageSummaryId,
                         principalTable: "MessageSummaries",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "BLFInfo",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    PersonModelId = table.Column<int>(type: "INTEGER", nullable: false),
+                    State = table.Column<int>(type: "INTEGER", nullable: false),
+                    Entity = table.Column<string>(type: "TEXT", nullable: true),
+                    Remote = table.Column<string>(type: "TEXT", nullable: true),
+                    Local = table.Column<string>(type: "TEXT", nullable: true),
+                    Domain = table.Column<string>(type: "TEXT", nullable: true),
+                    From = table.Column<string>(type: "TEXT", nullable: true),
+                    Error = table.Column<string>(type: "TEXT", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_BLFInfo", x => x.Id);
+                    table.ForeignKey(
+                        name: "BLFInfo_FK",
+                        column: x => x.PersonModelId,
+                        principalTable: "PersonModels",
                         principalColumn: "Id",
                         onDelete: ReferentialAction.Cascade);
                 });
@@ -566,6 +600,11 @@ namespace welvorix.avalonia
                 column: "AudioProfileId");
 
             migrationBuilder.CreateIndex(
+                name: "IX_BLFInfo_PersonModelId",
+                table: "BLFInfo",
+                column: "PersonModelId");
+
+            migrationBuilder.CreateIndex(
                 name: "IX_CallDetail_CallSummaryId",
                 table: "CallDetail",
                 column: "CallSummaryId");
@@ -616,6 +655,11 @@ namespace welvorix.avalonia
                 column: "PreferencesId");
 
             migrationBuilder.CreateIndex(
+                name: "IX_SIPAccounts_ConfigId",
+                table: "SIPAccounts",
+                column: "ConfigId");
+
+            migrationBuilder.CreateIndex(
                 name: "IX_TextMessage_MessageSummaryId",
                 table: "TextMessage",
                 column: "MessageSummaryId");
@@ -633,6 +677,9 @@ namespace welvorix.avalonia
 
         protected override void Down(MigrationBuilder migrationBuilder)
         {
+            migrationBuilder.DropTable(
+                name: "BLFInfo");
+
             migrationBuilder.DropTable(
                 name: "AudioCodecView");
 

@@ -19,18 +19,17 @@ namespace welvorix.avalonia
         /// <inheritdoc />
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // IsOutgoing is stored as a plain integer, not a bool, so any nonzero value reads back
-            // as set only if the entity maps it that way.
+            // The columns carry the names and types of MessageReaction's properties.
             migrationBuilder.CreateTable(
                 name: "MessageReactions",
                 columns: table => new
                 {
                     Id = table.Column<int>(type: "INTEGER", nullable: false)
                         .Annotation("Sqlite:Autoincrement", true),
-                    TextMessageId = table.Column<string>(type: "TEXT", nullable: false),
-                    ReactionEmoji = table.Column<string>(type: "TEXT", nullable: false),
-                    CreatedAt = table.Column<DateTime>(type: "TEXT", nullable: false),
-                    IsOutgoing = table.Column<int>(type: "INTEGER", nullable: false)
+                    TextMessageId = table.Column<int>(type: "INTEGER", nullable: false),
+                    Emoji = table.Column<string>(type: "TEXT", nullable: false),
+                    Date = table.Column<DateTime>(type: "TEXT", nullable: false),
+                    FromJid = table.Column<string>(type: "TEXT", nullable: false)
                 },
                 constraints: table =>
                 {

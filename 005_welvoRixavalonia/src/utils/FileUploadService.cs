@@ -17,7 +17,8 @@ public class FileUploadService : IFileUploadService
         Timeout = TimeSpan.FromMinutes(5)
     };
 
-    private const string UploadUrl = "https://messages.example/api/upload";
+    // The setting WELVORIX_UPLOAD_URL points uploads elsewhere (runs and tests here).
+    private static readonly string UploadUrl = Environment.GetEnvironmentVariable("WELVORIX_UPLOAD_URL") ?? "https://messages.example/api/upload";
 
     // Must match what the message server checks.
     private const string ApiKey = "YOUR_API_KEY";

@@ -17,16 +17,23 @@ namespace welvorix.Tests;
 
 /// <summary>
 /// Starts the real App on the headless platform with a host container that holds what the desktop
-/// program gives it (audio and recording services), and a home folder of its own for the database.
+/// program gives it (audio, recording and network services), and a home folder of its own for the database.
 /// </summary>
 public static class AppShellTestApp
 {
     public static AppBuilder BuildAvaloniaApp()
     {
         Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("welvorix-home").FullName);
+        // The servers the code names are never contacted: each setting points at this machine.
+        foreach (var (name, url) in new[] {
+            ("WELVORIX_PARSE_SERVER_URL", "http://127.0.0.1:9/parse/"), ("WELVORIX_PAIRING_URL", "http://127.0.0.1:9/socket.io/"),
+            ("WELVORIX_PROVISIONING_HOST", "127.0.0.1:9"), ("WELVORIX_PUSH_DISCOVERY_URL", "http://127.0.0.1:9/discovery"),
+            ("WELVORIX_UPLOAD_URL", "http://127.0.0.1:9/upload") })
+            Environment.SetEnvironmentVariable(name, Environment.GetEnvironmentVariable(name) ?? url);
         var host = new DryIocContainerExtension();
         host.RegisterInstance<IAudioService>(DispatchProxy.Create<IAudioService, NothingProxy>());
         host.RegisterInstance<IRecordAudioService>(DispatchProxy.Create<IRecordAudioService, NothingProxy>());
+        host.RegisterInstance<INetworkConnectivity>(DispatchProxy.Create<INetworkConnectivity, NothingProxy>());
         App.ServiceContainerRegistry = host;
         return AppBuilder.Configure<App>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
     }
@@ -43,8 +50,14 @@ public static class AppShellTestApp
 /// The desktop shell as App joins it: MainWindow, its MainView region and the first screen that
 /// MainPageViewModel picks.
 /// </summary>
-public class AppShellTests
+public class AppShellTests : IDisposable
 {
+    /// <summary>
+    /// Each test has an App of its own; its background service runs a foreground thread until it is
+    /// stopped, as the program does on exit.
+    /// </summary>
+    public void Dispose() => Container.Resolve<IBackgroundService>().StopThread();
+
     private static IContainerProvider Container => ContainerLocator.Container;
 
     private static object ActiveView(string region)
@@ -69,9 +82,13 @@ public class AppShellTests
     [AvaloniaFact]
     public void WithNoAccountTheFirstScreenIsTheSignInScreen()
     {
+        // A fresh install: never provisioned, no SIP account.
         var settings = Container.Resolve<ISettingsService>();
         foreach (var account in settings.SIPAccounts.ToList())
             settings.RemoveSIPAccount(account);
+        var config = settings.Config.First();
+        config.initialised = false;
+        settings.UpdateConfig(config);
 
         ShowMainWindow();
 

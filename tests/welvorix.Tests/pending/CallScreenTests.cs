@@ -1,11 +1,12 @@
+using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.VisualTree;
 using Microsoft.Extensions.Logging.Abstractions;
 using System.Collections.ObjectModel;
 using Xunit;
 using welvorix.avalonia;
 using welvorix.core;
 using welvorix.services.interfaces;
-using static welvorix.core.Events;
 
 namespace welvorix.Tests;
 
@@ -66,10 +67,17 @@ public class CallScreenTests
     public void TypedNumberIsCalledAndTheScreenShowsStateAndTimer()
     {
         using var s = new Screens();
+        var view = new MultiInCallScreenTablet { DataContext = s.InCall };
+        new Window { Content = view }.Show();
+
         var cc = s.Call("1002");
+        s.H.WaitFor(() => cc.inCallTimeString == "00:01", "timer", 5);
+        s.H.Pump();
 
         Assert.Equal(CallDisplayState.ESTABLISHED, s.InCall.Calls.Single().State);
-        s.H.WaitFor(() => cc.inCallTimeString == "00:01", "timer", 5);
+        var texts = view.GetVisualDescendants().OfType<TextBlock>().Select(t => t.Text).ToList();
+        Assert.Contains("1002", texts);
+        Assert.Contains("00:01", texts);
     }
 
     [AvaloniaFact]
@@ -154,8 +162,7 @@ public class CallScreenTests
 
         cc.ShowMoreOptionsCommand.Execute("Record");
         Assert.True(cc.RecordState);
-        s.H.Pump();
-        cc.CallList.Single().recordBtnActive = true;
+        Assert.True(cc.CallList.Single().recording);
         cc.ShowMoreOptionsCommand.Execute("Record");
         Assert.False(cc.RecordState);
     }
@@ -227,15 +234,15 @@ public class CallScreenTests
     {
         using var s = new Screens();
         var cc = s.Incoming();
-        int id = Screens.Id(cc);
+        var info = cc.CallList.Single();
 
         cc.HideShowForwardCommand.Execute();
         s.H.Pump();
         s.Pad.DialNum = "1003";
         s.Pad.ForwardCallCommand.Execute();
 
-        s.H.WaitFor(() => s.H.StatesOf(id).Contains(CallDisplayState.FORWARDING), "forwarded");
         s.H.WaitFor(() => s.InCall.Calls.Count == 0, "call left");
+        Assert.True(info.forwarded);
     }
 
     [AvaloniaFact]
@@ -250,16 +257,31 @@ public class CallScreenTests
     }
 
     [AvaloniaFact]
-    public void IncomingCallIsDeclinedNotCancelled()
+    public void IncomingCallIsDeclined()
     {
         using var s = new Screens();
         var cc = s.Incoming();
-        int id = Screens.Id(cc);
 
         cc.EndCallCommand.Execute();
 
         s.H.WaitFor(() => s.InCall.Calls.Count == 0, "declined");
-        Assert.Contains(CallDisplayState.REJECTING, s.H.StatesOf(id));
+    }
+
+    /// <summary>An incoming call's group stands in INCOMINGCALL: ending it declines it (603), not cancels it.</summary>
+    [AvaloniaFact]
+    public void EndingAnIncomingCallSendsDecline()
+    {
+        var sent = new List<object>();
+        var bs = Fake.Of<IBackgroundService>(new() { ["SendCallEvent"] = a => { sent.Add(a[0]); return null; } });
+        var info = new CallDisplayInfo();
+        info.callId.Add(7);
+        var cc = new CallCollection(bs, Fake.Of<ICallControl>(new()), Fake.Of<IMakeCall>(new()), Fake.Of<IAudioService>(new()),
+            new Prism.Events.EventAggregator(), Fake.Of<IStringResource>(new()), info);
+        cc.State = CallDisplayState.INCOMINGCALL;
+
+        cc.EndCallCommand.Execute();
+
+        Assert.Equal("DeclineCallEvent", Assert.Single(sent).GetType().Name);
     }
 
     [AvaloniaFact]

@@ -3,10 +3,12 @@ using Avalonia.Headless.XUnit;
 using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Dialogs;
 using Prism.Events;
+using Prism.Navigation;
 using Prism.Navigation.Regions;
 using welvorix.avalonia;
 using welvorix.avalonia.Services;
 using welvorix.core;
+using static welvorix.core.Events;
 using welvorix.services;
 using welvorix.services.interfaces;
 using Xunit;
@@ -21,14 +23,15 @@ namespace welvorix.Tests;
 public class ContactsRecentsTests
 {
     private readonly EventAggregator _ea = new();
+    private readonly MauiDbContextService _db;
     private readonly IContactsService _contacts;
     private readonly List<object?[]> _dialled = new();
     private readonly string _tag = Guid.NewGuid().ToString("N")[..8];
 
     public ContactsRecentsTests()
     {
-        var db = new MauiDbContextService(_ea, new welvoRix.services.AppConfiguration(), new DummyLogger(), NullLogger<IDbContextService>.Instance);
-        _contacts = new ContactsService(db);
+        _db = new MauiDbContextService(_ea, new welvoRix.services.AppConfiguration(), new DummyLogger(), NullLogger<IDbContextService>.Instance);
+        _contacts = new ContactsService(_db);
     }
 
     private ContactsScreenViewModel Screen() => new(_contacts, Empty<IDialogService>(), Empty<ISettingsService>(), _ea,
@@ -58,17 +61,26 @@ public class ContactsRecentsTests
         Assert.Equal("Bob" + _tag, Assert.Single(screen.People).FirstName);
     }
 
+    private EditContactViewModel Editor(PersonModel contact) => new(Empty<IBackgroundService>(), Empty<ICallControl>(), _contacts, Empty<IRegionManager>(), _ea,
+        Empty<IFilePickerService>(), new StringResource(), Empty<IMakeCall>(), Empty<IAudioService>(), Empty<ISettingsService>()) { Contact = contact };
+
+    private PersonModel Listed(ContactsScreenViewModel screen, PersonModel person) => screen.People.Single(p => p.ContactIdentifier == person.ContactIdentifier);
+
     [AvaloniaFact]
-    public void ADeletedContactLeavesTheList()
+    public void AContactIsEditedAndDeleted()
     {
         var ann = Add("Ann", "1001");
         var screen = Screen();
-        var delete = new DeleteContactViewModel(_contacts, _ea, new StringResource());
-        delete.OnDialogOpened(new DialogParameters { { "contact", ann } });
+        var edit = Editor(Listed(screen, ann));
+        edit.Contact.LastName = "Lee";
+        edit.SaveEditsCommand.Execute();
+        Assert.Equal("Lee", Listed(screen, ann).LastName);
 
+        var delete = new DeleteContactViewModel(_contacts, _ea, new StringResource());
+        delete.OnDialogOpened(new DialogParameters { { "contact", Listed(screen, ann) } });
         delete.DeleteContactCommand.Execute();
 
-        Assert.DoesNotContain(ann, screen.People);
+        Assert.DoesNotContain(screen.People, p => p.ContactIdentifier == ann.ContactIdentifier);
         Assert.DoesNotContain(_contacts.Contacts, p => p.ContactIdentifier == ann.ContactIdentifier);
     }
 
@@ -83,8 +95,9 @@ public class ContactsRecentsTests
         newGroup.SaveGroup();
         var group = Assert.Single(screen.Groups, g => g.Name == "Team" + _tag);
 
-        ann.Groups.Add(new PersonGroup(group.GroupIdentifier));
-        _contacts.UpdateContact(ann);
+        var edit = Editor(Listed(screen, ann));
+        edit.AddGroupCommand.Execute(group);
+        edit.SaveEditsCommand.Execute();
         screen.GroupChangedCommand.Execute(group);
         Assert.Equal(ann.ContactIdentifier, Assert.Single(Mine(screen.People)).ContactIdentifier);
 
@@ -105,7 +118,8 @@ public class ContactsRecentsTests
     public void CallingAContactDialsItsPrimaryNumber()
     {
         var ann = Add("Ann", "1001");
-        Screen().VoiceCallCommand.Execute(ann);
+        var screen = Screen();
+        screen.VoiceCallCommand.Execute(Listed(screen, ann));
 
         var args = Assert.Single(_dialled);
         Assert.Equal("1001", args![0]);
@@ -119,17 +133,55 @@ public class ContactsRecentsTests
         var favourites = new FavoritesScreenViewModel(Empty<IBackgroundService>(), _contacts, Empty<ILookupContact>(), Empty<ISettingsService>(),
             _ea, Empty<ICallControl>(), Empty<IMakeCall>(), new StringResource(), Empty<IRegionManager>());
 
-        Screen().AddFavoritesCommand.Execute(ann);
-        Assert.Contains(ann, favourites.FavouritePeople);
+        var screen = Screen();
+        screen.AddFavoritesCommand.Execute(Listed(screen, ann));
+        var favourite = Assert.Single(favourites.FavouritePeople, p => p.ContactIdentifier == ann.ContactIdentifier);
 
-        favourites.DeleteFavouriteCommand.Execute(ann);
-        Assert.DoesNotContain(ann, favourites.FavouritePeople);
+        favourites.DeleteFavouriteCommand.Execute(favourite);
+        Assert.DoesNotContain(favourites.FavouritePeople, p => p.ContactIdentifier == ann.ContactIdentifier);
         Assert.False(_contacts.Contacts.First(p => p.ContactIdentifier == ann.ContactIdentifier).Favorite);
+    }
+
+    [AvaloniaFact]
+    public void RecentsAreFilteredByTypeAndDateCalledBackAndDeleted()
+    {
+        var settings = new SettingsService(_db, null, new welvoRix.services.AppConfiguration(), Empty<IInitialCredentialsProvider>(),
+            new StringResource(), NullLogger<ISettingsService>.Instance, new DummyLogger());
+        void Summary(string name, CallType type, DateTime date)
+        {
+            var summary = new CallSummary { Name = name + _tag, Number = "10" + (int)type, Date = date, Type = type };
+            summary.CallDetailList.Add(new CallDetail { callType = type, startdate = date, endDate = date });
+            settings.UpdateCallSummary(summary);
+        }
+        Summary("Missed", CallType.MISSED, DateTime.Now);
+        Summary("In", CallType.INCOMING, DateTime.Now);
+        Summary("Out", CallType.OUTGOING, DateTime.Now.AddDays(-40));
+        var dialler = Empty<IMakeCall>((m, a) => _dialled.Add(a));
+        var recents = new RecentsScreenViewModel(settings, Empty<IRegistrationControl>(), Empty<ICallControl>(), _ea, _contacts, new StringResource(), dialler,
+            Empty<IAudioDetector>(), Empty<IFilePickerService>(), Empty<IPlatformNavigation>(), Empty<IRegionManager>(), NullLogger<RecentsScreenViewModel>.Instance);
+        IEnumerable<CallSummary> Listed() => recents.CallSummaries.Where(c => c.Name.EndsWith(_tag));
+        Assert.Equal(3, Listed().Count());
+
+        recents.CallTypeChangedCommand.Execute(recents.RecentsCallOptions.First(o => o.Option == RecentsCallOption.Missed));
+        var missed = Assert.Single(Listed());
+        recents.CallTypeChangedCommand.Execute(recents.RecentsCallOptions.First(o => o.Option == RecentsCallOption.All));
+        recents.SetDatePresetCommand.Execute("Last30Days");
+        Assert.DoesNotContain(Listed(), c => c.Name == "Out" + _tag);
+        recents.ClearDateFilterCommand.Execute();
+
+        var detail = new RecentsDetailViewModel(Empty<IBackgroundService>(), settings, Empty<ICallControl>(), _contacts, Empty<IRegionManager>(), Empty<IAudioService>(),
+            Empty<IRecordAudioService>(), new StringResource(), new ErrorMessageResource(), dialler, _ea);
+        detail.OnNavigatedTo(new NavigationContext(null, new Uri("RecentsDetailTablet", UriKind.Relative), new NavigationParameters { { "CallSummary", missed } }));
+        detail.VoiceCallCommand.Execute(detail.Summary);
+        Assert.Equal(missed.Number, Assert.Single(_dialled)![0]);
+
+        detail.DeleteCallSummaryCommand.Execute();
+        Assert.DoesNotContain(Listed(), c => c.Name == "Missed" + _tag);
     }
 
     private BrowseContacts Importer(List<string> errors)
     {
-        _ea.GetEvent<Events.ShowErrorMessageEvent>().Subscribe(errors.Add);
+        _ea.GetEvent<ShowErrorMessageEvent>().Subscribe(errors.Add);
         return new BrowseContacts(Empty<IFilePickerService>(), _contacts, new CSVStringResource(), new ErrorMessageResource(), _ea);
     }
 

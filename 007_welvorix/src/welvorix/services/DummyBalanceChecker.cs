@@ -8,10 +8,10 @@ namespace welvorix.services;
 public class DummyBalanceChecker: IBalanceChecker
 {
     /// <summary>
-    /// Returns a null task rather than a completed one.
+    /// Returns a completed task with no balance, so a caller that awaits it gets null.
     /// </summary>
     public Task<string> GetBalance(string url, Profile p)
     {
-        return null;
+        return Task.FromResult<string>(null);
     }
 }

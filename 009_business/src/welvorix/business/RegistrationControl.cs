@@ -169,8 +169,8 @@ namespace welvorix.business
 
 
         /* Pinned delegate references prevent GC while native code holds function pointers. */
-        private static Callbacks _registerCallbacks;
-        private static MessageCallbacks _messageCallbacks;
+        private Callbacks _registerCallbacks;
+        private MessageCallbacks _messageCallbacks;
         private readonly List<GCHandle> _pinnedDelegates = new();
 
         private XmppCallbacks _xmppCallbacks;

@@ -20,7 +20,7 @@ public class DesktopPairingService : IDesktopPairingService, IDisposable
     private string? _currentSessionId;
     private readonly ILogger<DesktopPairingService> _log;
 
-    private const string ServerUrl = "https://pairing.example/socket.io/";
+    private readonly string ServerUrl = Environment.GetEnvironmentVariable("WELVORIX_PAIRING_URL") ?? "https://pairing.example/socket.io/";
 
     public event Action<string, string>? OnCredentialsReceived;
     public event Action<string>? OnPairingError;

@@ -37,7 +37,7 @@ namespace welvorix.avalonia.Services
 			_client = new ParseClient(new ServerConnectionData
 			{
 				ApplicationID = @"YOUR_PARSE_APPLICATION_ID",
-				ServerURI = @"https://parse-server.example/parse/",
+				ServerURI = Environment.GetEnvironmentVariable("WELVORIX_PARSE_SERVER_URL") ?? @"https://parse-server.example/parse/",
 				Key = @"",
 				Headers = new Dictionary<string, string>() 
 			},

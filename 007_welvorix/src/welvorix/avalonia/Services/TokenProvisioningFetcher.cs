@@ -86,7 +86,7 @@ public class TokenProvisioningFetcher : ITokenProvisioningFetcher
 
     private static string ResolveHost(string host)
     {
-        const string DefaultCloudHost = "cloud.provisioning-host.example";
+        var DefaultCloudHost = Environment.GetEnvironmentVariable("WELVORIX_PROVISIONING_HOST") ?? "cloud.provisioning-host.example";
         // Null, empty or whitespace-only hosts fall back to the default cloud host.
         return string.IsNullOrWhiteSpace(host) ? DefaultCloudHost : host;
     }

@@ -1,0 +1,59 @@
+using System.Reflection;
+using System.Runtime.Loader;
+using Avalonia;
+using Avalonia.Headless;
+using Avalonia.Threading;
+using Prism.Ioc;
+using Prism.Navigation.Regions;
+using welvorix.avalonia;
+using Xunit;
+
+namespace welvorix.Tests;
+
+/// <summary>
+/// The desktop program's own start: Program.BuildAvaloniaApp (its host container with the Windows
+/// services) on the headless platform instead of the detected one. The program is built for a Windows
+/// target, so its assembly is loaded from its own output folder (see the test project).
+/// </summary>
+public static class DesktopStartApp
+{
+    public static AppBuilder BuildAvaloniaApp()
+    {
+        Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("welvorix-home").FullName);
+        var dir = typeof(DesktopStartApp).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>()
+            .Single(a => a.Key == "DesktopProgram").Value;
+        AssemblyLoadContext.Default.Resolving += (context, name) =>
+        {
+            var path = Path.Combine(dir, name.Name + ".dll");
+            return File.Exists(path) ? context.LoadFromAssemblyPath(path) : null;
+        };
+        var program = AssemblyLoadContext.Default.LoadFromAssemblyPath(Path.Combine(dir, "welvorix.avalonia.Desktop.dll"))
+            .GetType("welvorix.avalonia.Desktop.Program", throwOnError: true);
+        var builder = (AppBuilder)program.GetMethod("BuildAvaloniaApp", Type.EmptyTypes).Invoke(null, null);
+        return builder.UseHeadless(new AvaloniaHeadlessPlatformOptions());
+    }
+}
+
+// A session of its own (the other headless tests run under AppShellTestApp), so nothing runs beside it.
+[CollectionDefinition(nameof(DesktopStartTests), DisableParallelization = true)]
+public class DesktopStartCollection;
+
+[Collection(nameof(DesktopStartTests))]
+public class DesktopStartTests
+{
+    [Fact]
+    public async Task TheProgramsStartShowsTheSignInScreenFirst()
+    {
+        using var session = HeadlessUnitTestSession.StartNew(typeof(DesktopStartApp));
+        var firstScreen = await session.Dispatch(() =>
+        {
+            var window = ContainerLocator.Container.Resolve<MainWindow>();
+            window.Show();
+            for (var i = 0; i < 5; i++)
+                Dispatcher.UIThread.RunJobs();
+            return ContainerLocator.Container.Resolve<IRegionManager>().Regions["MainView"].ActiveViews.FirstOrDefault();
+        }, TestContext.Current.CancellationToken);
+
+        Assert.IsType<LoginScreenTablet>(firstScreen);
+    }
+}

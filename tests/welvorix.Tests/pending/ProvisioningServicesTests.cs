@@ -1,0 +1,132 @@
+using System.Reflection;
+using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
+using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.Logging.Abstractions;
+using Prism.Events;
+using ProvisioningServer;
+using welvorix.avalonia;
+using welvorix.avalonia.Services;
+using welvorix.core;
+using static welvorix.core.Events;
+using welvorix.services;
+using welvorix.services.interfaces;
+using Xunit;
+
+namespace welvorix.Tests;
+
+/// <summary>
+/// Sign-in, the token link and desktop pairing through the app's own services (SIPProvisioning on
+/// ParseService, TokenProvisioningFetcher, DesktopPairingService) against the local provisioning
+/// server, which the WELVORIX_* settings point them at. A home folder of its own gives a new
+/// database; the registration control and the phone book are not reached by these jobs.
+/// </summary>
+[Collection(nameof(DatabaseServicesTests))]
+public class ProvisioningServicesTests : IAsyncLifetime
+{
+    private readonly string _home = Environment.GetEnvironmentVariable("HOME");
+    private readonly EventAggregator _ea = new();
+    private readonly welvoRix.services.AppConfiguration _appConfig = new();
+    private ProvisioningHost _server;
+
+    public async ValueTask InitializeAsync()
+    {
+        // The server's certificate is trusted in the user's store of both home folders.
+        var certificate = Certificate.LoadOrCreate(Certificate.DefaultPath);
+        Certificate.Trust(certificate);
+        Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("welvorix-prov").FullName);
+        Certificate.Trust(certificate);
+        var data = Path.Combine(Path.GetDirectoryName(typeof(ProvisioningHost).Assembly.Location)!, "accounts.json");
+        _server = await ProvisioningHost.StartAsync(0, data, certificate);
+        Environment.SetEnvironmentVariable("WELVORIX_PARSE_SERVER_URL", _server.ParseServerUri);
+        Environment.SetEnvironmentVariable("WELVORIX_PROVISIONING_HOST", _server.TokenHost);
+        Environment.SetEnvironmentVariable("WELVORIX_PAIRING_URL", _server.PairingUrl);
+    }
+
+    public async ValueTask DisposeAsync()
+    {
+        await _server.DisposeAsync();
+        SqliteConnection.ClearAllPools();
+        foreach (var name in new[] { "WELVORIX_PARSE_SERVER_URL", "WELVORIX_PROVISIONING_HOST", "WELVORIX_PAIRING_URL" })
+            Environment.SetEnvironmentVariable(name, null);
+        Environment.SetEnvironmentVariable("HOME", _home);
+    }
+
+    private SettingsService Settings() => new(new MauiDbContextService(_ea, _appConfig, new DummyLogger(), NullLogger<IDbContextService>.Instance),
+        null, _appConfig, Credentials(), new StringResource(), NullLogger<ISettingsService>.Instance, new DummyLogger());
+
+    private CommandLineInitialCredentialsProvider Credentials(params string[] args) =>
+        new(Fake.Of<ICommandLineArgumentsProvider>(new() { ["Arguments"] = _ => new List<string> { "welvorix" }.Concat(args).ToList().AsReadOnly() }), _appConfig);
+
+    /// <summary>Signs in as the login screen does and runs the UI thread's jobs until the result comes.</summary>
+    private (bool? signedIn, string error) SignIn(string code, string password)
+    {
+        var settings = Settings();
+        // BackgroundService.EnsureDefaults gives a new database its Config and Preferences rows.
+        var background = new BackgroundService(settings, new StringResource(), NullLogger<BackgroundService>.Instance, new DummyLogger());
+        background.EnsureDefaults();
+        background.StopThread();
+        for (var i = 0; i < 50 && settings.UserPreferences.Count == 0; i++) { Dispatcher.UIThread.RunJobs(); Thread.Sleep(20); }
+
+        var provisioning = new SIPProvisioning(settings, settings.CredentialsProvider(), Fake.Of<IRegistrationControl>(new()), new ParseService(), _ea,
+            new ErrorMessageResource(), new DeviceId(), Fake.Of<IPhoneBookService>(new()), NullLogger<SIPProvisioning>.Instance, new DummyLogger());
+        bool? signedIn = null;
+        string error = null;
+        _ea.GetEvent<SignInResultEvent>().Subscribe(ok => signedIn = ok, ThreadOption.PublisherThread);
+        _ea.GetEvent<ShowErrorMessageEvent>().Subscribe(message => error = message, ThreadOption.PublisherThread);
+        provisioning.SetupConfig(code, password, true, false, null, null);
+        for (var i = 0; i < 500 && signedIn == null; i++) { Dispatcher.UIThread.RunJobs(); Thread.Sleep(20); }
+        return (signedIn, error);
+    }
+
+    [AvaloniaFact]
+    public void SignInStoresTheProvidersConfigAndTheLicenceStaysRefused()
+    {
+        Assert.True(SignIn("alice:acme", "alice-pass").signedIn);
+
+        var config = Assert.Single(Settings().Config);
+        Assert.Equal("acme", config.operatorcode);
+        Assert.Equal(3, config.version);
+        Assert.True(config.initialised);
+        Assert.False(Assert.Single(Settings().UserPreferences).licensed);
+    }
+
+    [AvaloniaFact]
+    public void SignInWithAWrongPasswordFailsWithTheServersMessage()
+    {
+        var (signedIn, error) = SignIn("alice:acme", "wrong");
+
+        Assert.False(signedIn);
+        Assert.Contains("Invalid username or password.", error);
+        Assert.False(Assert.Single(Settings().Config).initialised);
+    }
+
+    [Fact]
+    public async Task TheTokenOfASetupLinkFetchesTheAccountsAndAnUnknownTokenIsNotFound()
+    {
+        var link = Credentials(_server.SetupLink("acme-alice-setup"));
+        ITokenProvisioningFetcher fetcher = new TokenProvisioningFetcher(NullLogger<TokenProvisioningFetcher>.Instance);
+
+        var known = await fetcher.FetchAsync(link.ProvisioningToken, link.ProvisioningHost);
+        var unknown = await fetcher.FetchAsync("not-issued", null);
+
+        Assert.Equal(TokenProvisionStatus.Success, known.Status);
+        Assert.Equal("1001", Assert.Single(known.Wrapper.sipaccounts).SipUsername);
+        Assert.Equal(TokenProvisionStatus.NotFound, unknown.Status);
+    }
+
+    [Fact]
+    public async Task PairingHandsThePhonesCredentialsToTheDesktop()
+    {
+        using var desktop = new DesktopPairingService(NullLogger<DesktopPairingService>.Instance);
+        var received = new TaskCompletionSource<(string, string)>();
+        desktop.OnCredentialsReceived += (code, password) => received.TrySetResult((code, password));
+
+        var session = await desktop.StartPairingSessionAsync();
+        var sent = await new MobilePairingSendService(NullLogger<MobilePairingSendService>.Instance)
+            .SendCredentialsAsync(_server.TokenHost, session, "alice:acme", "alice-pass");
+
+        Assert.True(sent);
+        Assert.Equal(("alice:acme", "alice-pass"), await received.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+    }
+}

@@ -1,0 +1,347 @@
+using System.Collections.ObjectModel;
+using System.Net;
+using System.Net.Sockets;
+using NetSparkleUpdater.Configurations;
+using NetSparkleUpdater.Enums;
+using NetSparkleUpdater.Interfaces;
+using NetSparkleUpdater.SignatureVerifiers;
+using Prism.Dialogs;
+using Prism.Events;
+using Prism.Navigation;
+using Prism.Navigation.Regions;
+using welvorix.avalonia;
+using welvorix.core;
+using welvorix.services.interfaces;
+using Xunit;
+
+namespace welvorix.Tests;
+
+/// <summary>
+/// Settings and the pages it opens, through their view models as App joins them (the shared
+/// composite commands, region navigation, the settings service).
+/// </summary>
+[Collection("engine")]
+public class SettingsTests
+{
+    private readonly EventAggregator _ea = new();
+    private readonly SaveAllProfilesCommands _saveProfiles = new();
+    private readonly SaveAllRulesCommands _saveRules = new();
+    private readonly List<string> _navigated = new();
+    private readonly List<object> _saved = new();
+    private readonly Preferences _prefs = new(Fake.Of<IStringResource>(new()));
+
+    private IRegionManager Regions() => Fake.Of<IRegionManager>(new()
+    {
+        ["RequestNavigate"] = a => { _navigated.Add(a[0] + "/" + a[1]); return null; },
+    });
+
+    private ISettingsService Settings(ObservableCollection<Profile> accounts = null) => Fake.Of<ISettingsService>(new()
+    {
+        ["SIPAccounts"] = _ => accounts ?? new ObservableCollection<Profile>(),
+        ["ActiveProfile"] = _ => accounts?.FirstOrDefault(),
+        ["UserPreferences"] = _ => new ObservableCollection<Preferences> { _prefs },
+        ["Config"] = _ => new ObservableCollection<Config> { new Config() },
+        ["XmppProfiles"] = _ => new ObservableCollection<XmppProfile>(),
+        ["AppConfig"] = _ => Fake.Of<IAppConfiguration>(new()),
+        ["UpdatePreferences"] = a => { _saved.Add(a[0]); return null; },
+        ["UpdateShortcutKey"] = a => { _saved.Add(a[0]); return null; },
+        ["UpdateXmppProfile"] = a => { _saved.Add(a[0]); return null; },
+        ["GetPlayoutDevices"] = a => { ((ObservableCollection<MediaDeviceInfo>)a[0]).Add(new MediaDeviceInfo { DeviceName = "Speakers", UniqueId = "out0", MediaIndex = 0 }); return null; },
+        ["GetRecordDevices"] = a => { ((ObservableCollection<MediaDeviceInfo>)a[0]).Add(new MediaDeviceInfo { DeviceName = "Mic", UniqueId = "in0", MediaIndex = 0 }); return null; },
+    });
+
+    private SIPDetailViewModel Detail(ISettingsService settings) => new(Regions(), _saveProfiles, Fake.Of<IStringResource>(new()), _ea,
+        _saveRules, new DeleteRuleCommands(), settings, Fake.Of<INativeLogger>(new()));
+
+    private static NavigationContext To(string view, NavigationParameters p = null)
+        => new(null, new Uri(view, UriKind.Relative), p ?? new NavigationParameters());
+
+    [Fact]
+    public void AnAccountIsSavedThroughTheSharedSaveCommandOnlyWithADomainOrSubdomain()
+    {
+        var saved = new List<Profile>();
+        _saveProfiles.SaveProfilesCommand.RegisterCommand(new Prism.Commands.DelegateCommand<Profile>(saved.Add));
+        var vm = Detail(Settings());
+        var profile = new Profile { AccountName = "a", Username = "100", Password = "pw" };
+        vm.OnNavigatedTo(To("SIPDetailTablet", new NavigationParameters { { "profile", profile }, { "NewProfile", true } }));
+
+        vm.SaveProfileCommand.Execute();
+        Assert.Empty(saved);
+
+        profile.Subdomain = "office";
+        vm.SaveProfileCommand.Execute();
+        Assert.Same(profile, saved.Single());
+        Assert.Contains("SettingsDetailView/SIPAccountsTablet", _navigated);
+    }
+
+    [Fact]
+    public void MakingAnAccountActiveClearsTheOthersAndDeleteReachesTheRegistration()
+    {
+        var a = new Profile { Id = 1, ProfileId = 1, AccountName = "a", active = true };
+        var b = new Profile { Id = 2, ProfileId = 2, AccountName = "b" };
+        var deleted = new List<Profile>();
+        var reg = Fake.Of<IRegistrationControl>(new() { ["DeleteSIPAccount"] = x => { deleted.Add((Profile)x[0]); return null; } });
+        var list = new SIPAccountsViewModel(Fake.Of<IStringResource>(new()), Settings(new() { a, b }), _saveProfiles, new DeleteProfileCommands(),
+            reg, _ea, Regions(), Fake.Of<IPlatformNavigation>(new()), Fake.Of<IDialogService>(new()),
+            Microsoft.Extensions.Logging.Abstractions.NullLogger<SIPAccountsViewModel>.Instance);
+
+        list.DefaultSIPAccountCommand.Execute(b);
+        var dialog = new DeleteSIPAccountViewModel(reg, Regions(), _ea, Fake.Of<IPlatformNavigation>(new()), Fake.Of<IStringResource>(new()));
+        dialog.OnDialogOpened(new DialogParameters { { "profile", a } });
+        dialog.DeleteProfileCommand.Execute();
+
+        Assert.True(b.active);
+        Assert.False(a.active);
+        Assert.Same(a, deleted.Single());
+    }
+
+    [Fact]
+    public void ReorderingACodecSwapsItWithItsNeighbourAndSaves()
+    {
+        var saved = new List<Profile>();
+        _saveProfiles.SaveProfilesCommand.RegisterCommand(new Prism.Commands.DelegateCommand<Profile>(saved.Add));
+        var vm = Detail(Settings());
+        vm.OnNavigatedTo(To("AudioCodecs", new NavigationParameters { { "profile", new Profile { EncryptAudio = "Disabled" } }, { "viewtype", "WiFiAudioCodecs" } }));
+        var second = vm.AudioCodecs[1].CodecName;
+
+        vm.AudioCodecUpCommand.Execute(vm.AudioCodecs[1]);
+
+        Assert.Equal(second, vm.AudioCodecs[0].CodecName);
+        Assert.NotEmpty(saved);
+    }
+
+    [Fact]
+    public void ADialRuleAddedInTheEditorIsAppliedWhenDialling()
+    {
+        using var h = new BusinessHarness();
+        var profile = h.Accounts[0];
+        var detail = Detail(Settings(h.Accounts));
+        detail.OnNavigatedTo(To("DialPlanTablet", new NavigationParameters { { "profile", profile } }));
+        var editor = new EditRuleViewModel(Regions(), _saveProfiles, _ea, _saveRules, Fake.Of<IStringResource>(new()));
+        editor.OnNavigatedTo(To("EditRuleTablet", new NavigationParameters { { "profile", profile } }));
+        editor.DialPlanRule.Name = "outside line";
+        editor.DialPlanRule.MatchPattern = "9xxx";
+        editor.DialPlanRule.PrefixRemove = "9";
+        editor.DialPlanRule.PrefixAdd = "0044";
+
+        editor.SaveEditedRuleCommand.Execute();
+        h.StartRegistered();
+        h.Dial.DialNumber("9123", "", Guid.Empty, "9123", false, false);
+
+        Assert.Single(detail.DialRules);
+        Assert.Equal("0044123", h.Calls.CallDisplayList.Single().CallList.Single().dialledNumber);
+    }
+
+    [Fact]
+    public void DeletingADialRuleRemovesItFromTheProfile()
+    {
+        var profile = new Profile { EncryptAudio = "Disabled" };
+        var rule = new DialRule { Name = "r", MatchPattern = "1x", DialRuleProfile = profile };
+        profile.DialRules.Add(rule);
+        var vm = Detail(Settings());
+        vm.OnNavigatedTo(To("DialPlanTablet", new NavigationParameters { { "profile", profile } }));
+
+        vm.DeleteDialRuleCommand.Execute(rule);
+
+        Assert.Empty(profile.DialRules);
+    }
+
+    [Fact]
+    public void TheRuleSaveButtonOpensOnlyWithANameFilledIn()
+    {
+        object Enabled(string name) => new SaveDialRuleConverter().Convert(
+            new List<object> { new IsNullOrWhiteSpaceConverter().Convert(name, typeof(bool), null, null) }, typeof(bool), null, null);
+
+        Assert.Equal(true, Enabled("outside line"));
+        Assert.Equal(false, Enabled(" "));
+    }
+
+    [Fact]
+    public void AnXmppAccountIsStoredWithItsJidBuiltFromUserAndDomain()
+    {
+        var vm = new XmppDetailViewModel(Settings(), Regions(), _ea, Fake.Of<IRegistrationControl>(new()), Fake.Of<IAppConfiguration>(new()));
+        vm.OnNavigatedTo(To("XmppDetailTablet", new NavigationParameters { { "xmppprofile", new XmppProfile { Domain = "chat.local" } }, { "NewProfile", true } }));
+        vm.Username = "alice";
+
+        vm.SaveProfileCommand.Execute();
+
+        Assert.Equal("alice@chat.local", Assert.IsType<XmppProfile>(_saved.Single()).Jid);
+    }
+
+    private PreferencesScreenViewModel Preferences(IFilePickerService picker = null)
+        => new(Settings(), Regions(), _ea, Fake.Of<IStringResource>(new()), Fake.Of<IAudioService>(new()),
+            picker ?? Fake.Of<IFilePickerService>(new()));
+
+    [Fact]
+    public void PreferencesListTheEngineDevicesAndStoreTheChoice()
+    {
+        var vm = Preferences();
+        Assert.Equal("Speakers", vm.SelectedPlayoutDevice.DeviceName);
+        Assert.Equal("Mic", vm.SelectedHeadsetRecordDevice.DeviceName);
+
+        vm.PlayoutDeviceChangedCommand.Execute();
+
+        Assert.Equal("out0", _prefs.SpeakerPlayoutSelection.UniqueId);
+        Assert.Same(_prefs, _saved.Last());
+    }
+
+    [Fact]
+    public void AChosenRingtoneIsCopiedForTheMediaLayerAndCanBeReset()
+    {
+        var wav = Path.Combine(Directory.CreateTempSubdirectory().FullName, "ring.wav");
+        File.WriteAllBytes(wav, new byte[] { 1, 2, 3 });
+        var vm = Preferences(Fake.Of<IFilePickerService>(new() { ["PickFileAsync"] = _ => Task.FromResult(wav) }));
+        var copy = Path.Combine(EnvironmentUtils.GetFolderPath(false), "CustomRingtone.wav");
+
+        vm.BrowseRingtoneCommand.Execute();
+
+        Assert.True(_prefs.usecustomringtone);
+        Assert.Equal(wav, vm.Ringtone);
+        Assert.True(File.Exists(copy));
+
+        vm.ResetRingtoneCommand.Execute();
+        Assert.False(_prefs.usecustomringtone);
+        Assert.False(File.Exists(copy));
+    }
+
+    [Fact]
+    public void AnEditedShortcutKeyIsSavedAndAnnounced()
+    {
+        var announced = 0;
+        _ea.GetEvent<UpdateShortcutEvent>().Subscribe(() => announced++);
+        var key = _prefs.ShortcutKeys.First();
+        Preferences().EditShortcutKeyCommand.Execute(key);
+        var editor = new EditShortcutKeyViewModel(Settings(), _ea, Fake.Of<IStringResource>(new()), Regions());
+        editor.OnNavigatedTo(To("EditShortcutKey", new NavigationParameters { { "key", key } }));
+        editor.ShortcutKey.Character = "Q";
+
+        editor.SaveKeyCommand.Execute();
+
+        Assert.Contains("SettingsDetailView/EditShortcutKey", _navigated);
+        Assert.Contains("Q", key.KeyCombination);
+        Assert.Same(key, _saved.First());
+        Assert.Equal(1, announced);
+    }
+
+    [Avalonia.Headless.XUnit.AvaloniaFact]
+    public void TheSipLogShowsTheEngineLogFileOnceLoggingIsOn()
+    {
+        // The engine writes its log in the documents folder; the page reads it there.
+        Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify));
+        var log = Path.Combine(EnvironmentUtils.GetFolderPath(false), "siplog20990101.txt");
+        File.WriteAllText(log, "REGISTER sip:127.0.0.1 SIP/2.0\n");
+        _prefs.siplog = true;
+        var vm = new LogScreenViewModel(Settings(), Fake.Of<IStringResource>(new()), Regions(), Fake.Of<IAppConfiguration>(new()));
+        try
+        {
+            vm.OnNavigatedTo(To("SIPLog"));
+            for (var i = 0; i < 50 && vm.LogText == ""; i++)
+            {
+                Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+                Thread.Sleep(20);
+            }
+            Assert.Contains("REGISTER", vm.LogText);
+        }
+        finally
+        {
+            File.Delete(log);
+        }
+    }
+
+    [Fact]
+    public void TheUpdaterReadsTheAppcastAtTheSettingAndComparesVersions()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        _ = Task.Run(async () =>
+        {
+            for (var i = 0; i < 2; i++)
+            {
+                using var client = await listener.AcceptTcpClientAsync();
+                var stream = client.GetStream();
+                var request = new byte[4096];
+                var n = await stream.ReadAsync(request);
+                var newer = System.Text.Encoding.ASCII.GetString(request, 0, n).Contains("newer");
+                var body = "<rss xmlns:sparkle=\"http://www.andymatuschak.org/xml-namespaces/sparkle\"><channel><item><title>v</title>"
+                    + $"<enclosure url=\"http://127.0.0.1/app.msi\" sparkle:version=\"{(newer ? "99.0.0" : "0.0.1")}\" sparkle:edSignature=\"x\"/></item></channel></rss>";
+                var bytes = System.Text.Encoding.UTF8.GetBytes($"HTTP/1.1 200 OK\r\nContent-Length: {System.Text.Encoding.UTF8.GetByteCount(body)}\r\nConnection: close\r\n\r\n{body}");
+                await stream.WriteAsync(bytes);
+            }
+        });
+
+        UpdateStatus Check(string name) => new CustomSparkleUpdater($"http://127.0.0.1:{port}/{name}.xml", new Ed25519Checker(SecurityMode.Strict, ""))
+        {
+            Configuration = new JSONConfiguration(Fake.Of<IAssemblyAccessor>(new() { ["AssemblyVersion"] = _ => "1.0.0" })),
+        }.CheckForUpdatesAtUserRequest(false).Result.Status;
+
+        // An older item is no update; a newer one is offered only with a signature the app's
+        // strict check accepts, and the setting holds no key.
+        Assert.Equal(UpdateStatus.UpdateNotAvailable, Check("older"));
+        Assert.Equal(UpdateStatus.UpdateNotAvailable, Check("newer"));
+        listener.Stop();
+    }
+
+    [Avalonia.Headless.XUnit.AvaloniaFact]
+    public void ResetFromTheSettingsListAsksTheAppToReset()
+    {
+        var reset = 0;
+        _ea.GetEvent<ResetAppEvent>().Subscribe(() => reset++);
+        var vm = new SettingsScreenViewModel(Regions(), Settings(), Fake.Of<IStringResource>(new()), _ea,
+            Fake.Of<IDialogService>(new()), Fake.Of<ISubscriptionService>(new()));
+
+        vm.NavigateCommand.Execute(vm.SettingsItems.Single(i => i.Uri == "Reset").Uri);
+
+        Assert.Equal(1, reset);
+    }
+
+    [Avalonia.Headless.XUnit.AvaloniaFact]
+    public void EverySettingsPageOpensInTheSettingsDetailRegion()
+    {
+        var regions = Prism.Ioc.ContainerLocator.Container.Resolve<IRegionManager>();
+        var host = new Avalonia.Controls.ContentControl();
+        RegionManager.SetRegionManager(host, regions);
+        RegionManager.SetRegionName(host, "SettingsDetailView");
+        new Avalonia.Controls.Window { Content = host }.Show();
+        var profile = new NavigationParameters { { "profile", new Profile { AccountName = "a", Username = "100", Password = "pw", Domain = "127.0.0.1" } } };
+
+        foreach (var (view, p) in new (string, NavigationParameters)[]
+        {
+            ("SIPAccountsTablet", null), ("SIPDetailTablet", profile), ("AdvancedTablet", profile), ("AudioCodecs", profile),
+            ("VideoCodecs", profile), ("DialPlanTablet", profile), ("EditRuleTablet", profile), ("XmppDetailTablet", null),
+            ("PreferencesScreenTablet", null), ("Devices", null), ("AlertsAndSoundsTablet", null), ("ShortcutKeys", null),
+            ("SIPLog", null), ("Help", null),
+        })
+        {
+            NavigationResult result = null;
+            regions.RequestNavigate("SettingsDetailView", view, r => result = r, p ?? new NavigationParameters());
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            Assert.True(result?.Result == true, view + ": " + result?.Error);
+            Assert.Equal(view, host.Content?.GetType().Name);
+        }
+
+        // The preferences page opens its sub-pages through its behaviours (a tap on the row).
+        regions.RequestNavigate("SettingsDetailView", "PreferencesScreenTablet");
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        var devices = Avalonia.Controls.ControlExtensions.FindControl<Avalonia.Controls.Border>((Avalonia.Controls.Control)host.Content, "DevicesItem");
+        devices.RaiseEvent(new Avalonia.Input.TappedEventArgs(Avalonia.Input.InputElement.TappedEvent, null));
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        Assert.IsType<Devices>(host.Content);
+    }
+
+    [Fact]
+    public void UpdatesStatusShowsTheTextItIsGiven()
+    {
+        var vm = new UpdatesStatusViewModel(Fake.Of<IStringResource>(new()));
+        vm.OnDialogOpened(new DialogParameters { { "text", "No updates" } });
+        Assert.Equal("No updates", vm.ErrorMessageText);
+    }
+
+    [Fact]
+    public void HelpListsItsLinks()
+    {
+        var vm = new HelpViewModel(Settings(), Regions(), Fake.Of<IStringResource>(new()), Fake.Of<IAppConfiguration>(new()));
+        vm.OnNavigatedTo(To("Help"));
+        Assert.Equal(2, vm.HelpLinks.Count);
+    }
+}
