@@ -44,6 +44,8 @@ namespace welvorix.avalonia
                     }
                     catch (IOException)
                     {
+                        // The pipe name is taken (another server of it runs): try again shortly.
+                        token.WaitHandle.WaitOne(200);
                     }
                 }
             }) { IsBackground = true };

@@ -34,17 +34,16 @@ public static class DesktopStartApp
     }
 }
 
-// A session of its own (the other headless tests run under AppShellTestApp), so nothing runs beside it.
-[CollectionDefinition(nameof(DesktopStartTests), DisableParallelization = true)]
-public class DesktopStartCollection;
-
-[Collection(nameof(DesktopStartTests))]
+/// <summary>
+/// Runs in a headless session of its own (the other headless tests run under AppShellTestApp).
+/// </summary>
 public class DesktopStartTests
 {
     [Fact]
     public async Task TheProgramsStartShowsTheSignInScreenFirst()
     {
-        using var session = HeadlessUnitTestSession.StartNew(typeof(DesktopStartApp));
+        // Not disposed: stopping the session waits on the app's own threads.
+        var session = HeadlessUnitTestSession.StartNew(typeof(DesktopStartApp));
         var firstScreen = await session.Dispatch(() =>
         {
             var window = ContainerLocator.Container.Resolve<MainWindow>();

@@ -302,7 +302,8 @@ public class SettingsTests
         var host = new Avalonia.Controls.ContentControl();
         RegionManager.SetRegionManager(host, regions);
         RegionManager.SetRegionName(host, "SettingsDetailView");
-        new Avalonia.Controls.Window { Content = host }.Show();
+        var window = new Avalonia.Controls.Window { Content = host };
+        window.Show();
         var profile = new NavigationParameters { { "profile", new Profile { AccountName = "a", Username = "100", Password = "pw", Domain = "127.0.0.1" } } };
 
         foreach (var (view, p) in new (string, NavigationParameters)[]
@@ -327,6 +328,7 @@ public class SettingsTests
         devices.RaiseEvent(new Avalonia.Input.TappedEventArgs(Avalonia.Input.InputElement.TappedEvent, null));
         Avalonia.Threading.Dispatcher.UIThread.RunJobs();
         Assert.IsType<Devices>(host.Content);
+        window.Close();
     }
 
     [Fact]

@@ -308,14 +308,14 @@ public partial class RegistrationControl : IRegistrationControl, IConcurrentMess
     }
 
     /// <summary>
-    /// These delegates are handed to native code; keeping them in static fields stops the garbage
-    /// collector from freeing them while the engine can still call back.
+    /// These delegates are handed to native code; keeping them in fields of the instance whose engine
+    /// holds them stops the garbage collector from freeing them while that engine can still call back.
     /// </summary>
-    static ResipTimerDelegate? _resiptimerdelegate = null;
-    static IncomingTextDelegate? _incomingTextCallback = null; // <== Static to keep GC from collecting it
-    static IncomingNotifyDelegate? _incomingNotifyCallback = null;
-    static LogSipMessageDelegate? _logSipMessageCallback = null;
-    static DeviceChangedDelegate? _deviceChangedCallback = null;
+    ResipTimerDelegate? _resiptimerdelegate = null;
+    IncomingTextDelegate? _incomingTextCallback = null;
+    IncomingNotifyDelegate? _incomingNotifyCallback = null;
+    LogSipMessageDelegate? _logSipMessageCallback = null;
+    DeviceChangedDelegate? _deviceChangedCallback = null;
 
 
     public void IncomingTextMessage(int handle, IntPtr textinfoptr, int profile)
