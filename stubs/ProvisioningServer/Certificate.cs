@@ -1,6 +1,7 @@
 // Part of the stand-in provisioning backend: the self-signed TLS certificate for 127.0.0.1 and
 // localhost, kept on disk so it is made (and trusted) once per machine. Its subject is not
-// CN=localhost: a system certificate of that name would shadow it when the chain is checked.
+// CN=localhost and is its own: another certificate of the same name (a system one, or one made
+// under another home folder) would shadow it when the chain is checked.
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
@@ -23,7 +24,7 @@ public static class Certificate
         }
 
         using var key = RSA.Create(2048);
-        var request = new CertificateRequest("CN=Local provisioning server", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        var request = new CertificateRequest($"CN=Local provisioning server {Guid.NewGuid():N}", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
         var names = new SubjectAlternativeNameBuilder();
         names.AddIpAddress(System.Net.IPAddress.Loopback);
         names.AddDnsName("localhost");

@@ -20,18 +20,27 @@ namespace welvorix.Tests;
 /// contact store (ContactsService on the SQLite MauiDbContextService). Services the job does not
 /// reach are empty proxies; IMakeCall records what is dialled.
 /// </summary>
-public class ContactsRecentsTests
+public class ContactsRecentsTests : IDisposable
 {
+    private readonly string _home = Environment.GetEnvironmentVariable("HOME");
     private readonly EventAggregator _ea = new();
     private readonly MauiDbContextService _db;
     private readonly IContactsService _contacts;
     private readonly List<object?[]> _dialled = new();
     private readonly string _tag = Guid.NewGuid().ToString("N")[..8];
 
+    /// <summary>A home folder of its own gives the test a new database (DbConstants), as in DatabaseServicesTests.</summary>
     public ContactsRecentsTests()
     {
+        Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("welvorix-contacts").FullName);
         _db = new MauiDbContextService(_ea, new welvoRix.services.AppConfiguration(), new DummyLogger(), NullLogger<IDbContextService>.Instance);
         _contacts = new ContactsService(_db);
+    }
+
+    public void Dispose()
+    {
+        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+        Environment.SetEnvironmentVariable("HOME", _home);
     }
 
     private ContactsScreenViewModel Screen() => new(_contacts, Empty<IDialogService>(), Empty<ISettingsService>(), _ea,

@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
 using Avalonia.Headless.XUnit;
 using Avalonia.Threading;
 using Microsoft.Data.Sqlite;
@@ -28,11 +29,14 @@ public class ProvisioningServicesTests : IAsyncLifetime
     private readonly EventAggregator _ea = new();
     private readonly welvoRix.services.AppConfiguration _appConfig = new();
     private ProvisioningHost _server;
+    private X509Certificate2 _certificate;
+    private bool _trustedBefore;
 
     public async ValueTask InitializeAsync()
     {
         // The server's certificate is trusted in the user's store of both home folders.
-        var certificate = Certificate.LoadOrCreate(Certificate.DefaultPath);
+        var certificate = _certificate = Certificate.LoadOrCreate(Certificate.DefaultPath);
+        _trustedBefore = RootStore().Certificates.Find(X509FindType.FindByThumbprint, certificate.Thumbprint, false).Count > 0;
         Certificate.Trust(certificate);
         Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("welvorix-prov").FullName);
         Certificate.Trust(certificate);
@@ -46,10 +50,20 @@ public class ProvisioningServicesTests : IAsyncLifetime
     public async ValueTask DisposeAsync()
     {
         await _server.DisposeAsync();
+        // .NET keeps the store of the home folder it first opened: a certificate trusted here leaves it again.
+        if (!_trustedBefore)
+            RootStore().Remove(_certificate);
         SqliteConnection.ClearAllPools();
         foreach (var name in new[] { "WELVORIX_PARSE_SERVER_URL", "WELVORIX_PROVISIONING_HOST", "WELVORIX_PAIRING_URL" })
             Environment.SetEnvironmentVariable(name, null);
         Environment.SetEnvironmentVariable("HOME", _home);
+    }
+
+    private static X509Store RootStore()
+    {
+        var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
+        store.Open(OpenFlags.ReadWrite);
+        return store;
     }
 
     private SettingsService Settings() => new(new MauiDbContextService(_ea, _appConfig, new DummyLogger(), NullLogger<IDbContextService>.Instance),
@@ -75,7 +89,8 @@ public class ProvisioningServicesTests : IAsyncLifetime
         _ea.GetEvent<SignInResultEvent>().Subscribe(ok => signedIn = ok, ThreadOption.PublisherThread);
         _ea.GetEvent<ShowErrorMessageEvent>().Subscribe(message => error = message, ThreadOption.PublisherThread);
         provisioning.SetupConfig(code, password, true, false, null, null);
-        for (var i = 0; i < 500 && signedIn == null; i++) { Dispatcher.UIThread.RunJobs(); Thread.Sleep(20); }
+        // A failure publishes the result and then the message, from the request's thread.
+        for (var i = 0; i < 500 && (signedIn == null || signedIn == false && error == null); i++) { Dispatcher.UIThread.RunJobs(); Thread.Sleep(20); }
         return (signedIn, error);
     }
 

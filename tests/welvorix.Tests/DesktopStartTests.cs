@@ -6,6 +6,7 @@ using Avalonia.Threading;
 using Prism.Ioc;
 using Prism.Navigation.Regions;
 using welvorix.avalonia;
+using welvorix.core;
 using Xunit;
 
 namespace welvorix.Tests;
@@ -42,7 +43,6 @@ public class DesktopStartTests
     [Fact]
     public async Task TheProgramsStartShowsTheSignInScreenFirst()
     {
-        // Not disposed: stopping the session waits on the app's own threads.
         var session = HeadlessUnitTestSession.StartNew(typeof(DesktopStartApp));
         var firstScreen = await session.Dispatch(() =>
         {
@@ -50,8 +50,14 @@ public class DesktopStartTests
             window.Show();
             for (var i = 0; i < 5; i++)
                 Dispatcher.UIThread.RunJobs();
-            return ContainerLocator.Container.Resolve<IRegionManager>().Regions["MainView"].ActiveViews.FirstOrDefault();
+            var view = ContainerLocator.Container.Resolve<IRegionManager>().Regions["MainView"].ActiveViews.FirstOrDefault();
+            // The background service runs a foreground thread until it is stopped, as the program does on exit.
+            ContainerLocator.Container.Resolve<IBackgroundService>().StopThread();
+            return view;
         }, TestContext.Current.CancellationToken);
+
+        // Stopped away from the test's own context, which the session's end waits on otherwise.
+        await Task.Run(session.Dispose, TestContext.Current.CancellationToken);
 
         Assert.IsType<LoginScreenTablet>(firstScreen);
     }
