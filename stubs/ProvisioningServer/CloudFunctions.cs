@@ -18,6 +18,10 @@ public static class CloudFunctions
             case "autoProvisioning":
             {
                 var account = store.SignIn(Text(p, "accountName"), Text(p, "username"), Text(p, "password"));
+                // A setup link signs in with its provider id and no password: the link's token already
+                // carried the SIP accounts, so the reply is that provider's configuration.
+                if (account == null && string.IsNullOrEmpty(Text(p, "password")))
+                    account = store.FindByAccountName(Text(p, "username"));
                 return account?.Config == null ? Error(ScriptFailed, "Invalid username or password.") : Result(ConfigReply(account));
             }
             case "getWhitelabelWinApp":
