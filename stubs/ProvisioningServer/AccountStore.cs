@@ -58,13 +58,14 @@ public sealed class AccountStore
 
     /// <summary>
     /// The account these credentials sign in to, or null. An empty account name matches on the
-    /// username alone; the password is compared in fixed time.
+    /// username alone; a bare provider id as the username (how the client signs in with a provider
+    /// id) matches that provider's account. The password is compared in fixed time.
     /// </summary>
     public Account SignIn(string accountName, string username, string password)
     {
         var account = _accounts.FirstOrDefault(a =>
             (string.IsNullOrEmpty(accountName) || string.Equals(a.AccountName, accountName, StringComparison.OrdinalIgnoreCase))
-            && a.Username == username);
+            && (a.Username == username || string.Equals(a.AccountName, username, StringComparison.OrdinalIgnoreCase)));
         if (account == null || password == null)
             return null;
         return CryptographicOperations.FixedTimeEquals(Encoding.UTF8.GetBytes(account.Password), Encoding.UTF8.GetBytes(password))
