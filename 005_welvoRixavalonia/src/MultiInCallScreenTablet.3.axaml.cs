@@ -250,8 +250,8 @@ namespace welvorix.avalonia
             };
             digitsBorder.Child = digitsText;
             // DTMFString also comes from the shared view model, so every row shows the same
-            // dialled tones.
-            digitsText.Bind(TextBlock.TextProperty, Ancestor("$parent[Border].DataContext.DTMFString"));
+            // dialled tones; the nearest Border is the digit field itself, so the second one up.
+            digitsText.Bind(TextBlock.TextProperty, Ancestor("$parent[Border;1].DataContext.DTMFString"));
             digitsText.SetValue(TextBlock.FontFamilyProperty, this.FindResource("FigtreeRegular"));
             digitsText.SetValue(TextBlock.ForegroundProperty, this.FindResource("Obsidian"));
 

@@ -180,7 +180,7 @@ public partial class VideoControls: UserControl
     {
         // Runs before Loaded, so videowin is already the hosting window when it is passed to the
         // local preview dialog.
-        videowin = (Window)e.Root;
+        videowin = (Window)TopLevel.GetTopLevel(this)!;
     }
 
     

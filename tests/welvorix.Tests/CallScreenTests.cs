@@ -58,6 +58,16 @@ public class CallScreenTests
             return InCall.Calls.Single();
         }
 
+        /// <summary>The in-call screen in a window, and the texts it shows.</summary>
+        public List<string?> Shown(Action act)
+        {
+            var view = new MultiInCallScreenTablet { DataContext = InCall };
+            new Window { Content = view }.Show();
+            act();
+            H.Pump();
+            return view.GetVisualDescendants().OfType<TextBlock>().Select(t => t.Text).ToList();
+        }
+
         public static int Id(CallCollection cc) => cc.CallList.First().callId.First();
 
         public void Dispose() => H.Dispose();
@@ -67,15 +77,14 @@ public class CallScreenTests
     public void TypedNumberIsCalledAndTheScreenShowsStateAndTimer()
     {
         using var s = new Screens();
-        var view = new MultiInCallScreenTablet { DataContext = s.InCall };
-        new Window { Content = view }.Show();
 
-        var cc = s.Call("1002");
-        s.H.WaitFor(() => cc.inCallTimeString == "00:01", "timer", 5);
-        s.H.Pump();
+        var texts = s.Shown(() =>
+        {
+            var cc = s.Call("1002");
+            s.H.WaitFor(() => cc.inCallTimeString == "00:01", "timer", 5);
+        });
 
         Assert.Equal(CallDisplayState.ESTABLISHED, s.InCall.Calls.Single().State);
-        var texts = view.GetVisualDescendants().OfType<TextBlock>().Select(t => t.Text).ToList();
         Assert.Contains("1002", texts);
         Assert.Contains("00:01", texts);
     }
@@ -152,6 +161,22 @@ public class CallScreenTests
         cc.DTMFBtnCommand.Execute("#");
 
         Assert.Equal("5#", cc.DTMFString);
+    }
+
+    [AvaloniaFact]
+    public void PadTonesShowInTheCallCard()
+    {
+        using var s = new Screens();
+
+        var texts = s.Shown(() =>
+        {
+            var cc = s.Call("1002");
+            cc.HideShowDTMFCommand.Execute();
+            cc.DTMFBtnCommand.Execute("5");
+            cc.DTMFBtnCommand.Execute("#");
+        });
+
+        Assert.Contains("5#", texts);
     }
 
     [AvaloniaFact]
@@ -293,5 +318,21 @@ public class CallScreenTests
         cc.AddVideoCommand.Execute();
 
         Assert.True(cc.VideoState);
+    }
+
+    /// <summary>The video window as the dialog service opens it: VideoControls in VideoWindow.</summary>
+    [AvaloniaFact]
+    public void VideoControlsOpenInTheVideoWindow()
+    {
+        var ea = new Prism.Events.EventAggregator();
+        var vm = new VideoControlsViewModel(Fake.Of<IBackgroundService>(new()), Fake.Of<ISettingsService>(new()),
+            Fake.Of<Prism.Dialogs.IDialogService>(new()), Fake.Of<IStringResource>(new()), ea);
+        var controls = new VideoControls(Fake.Of<IBackgroundService>(new()), Fake.Of<Prism.Dialogs.IDialogService>(new()), ea) { DataContext = vm };
+        var window = new VideoWindow(ea, NullLogger<VideoWindow>.Instance) { Content = controls };
+
+        window.Show();
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+
+        Assert.True(controls.IsLoaded);
     }
 }
