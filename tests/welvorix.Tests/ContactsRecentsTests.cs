@@ -20,6 +20,7 @@ namespace welvorix.Tests;
 /// contact store (ContactsService on the SQLite MauiDbContextService). Services the job does not
 /// reach are empty proxies; IMakeCall records what is dialled.
 /// </summary>
+[Collection("engine")]
 public class ContactsRecentsTests : IDisposable
 {
     private readonly string _home = Environment.GetEnvironmentVariable("HOME");
@@ -186,6 +187,21 @@ public class ContactsRecentsTests : IDisposable
 
         detail.DeleteCallSummaryCommand.Execute();
         Assert.DoesNotContain(Listed(), c => c.Name == "Missed" + _tag);
+    }
+
+    /// <summary>A call that rings and is hung up by the far end before it is answered is a missed call.</summary>
+    [AvaloniaFact]
+    public void AnUnansweredIncomingCallIsMissed()
+    {
+        using var h = new BusinessHarness();
+        var missed = new List<MissedCallInfo>();
+        h.Ea.GetEvent<MissedCallNotification>().Subscribe(missed.Add, true);
+        h.StartRegistered();
+        h.Far("incoming 1002 Bob");
+        h.WaitFor(() => h.Calls.CallDisplayList.Count == 1, "incoming call listed");
+        h.Far("hangup");
+        h.WaitFor(() => missed.Count == 1, "missed call");
+        Assert.Equal("1002", missed[0].remoteuser);
     }
 
     private BrowseContacts Importer(List<string> errors)

@@ -2381,11 +2381,11 @@ namespace welvorix.business {
                 callRecord.forwarded = info.forwarded;
                 callRecord.forwardNumber = info.forwardNumber;
 
-                // Missed types are folded into plain IN or OUT here. A recorded call is then
+                // Second-call types are folded into plain IN or OUT here. A recorded call is then
                 // retagged with the REC variants.
-                if (callRecord.callType == CallType.MISSED)
+                if (callRecord.callType == CallType.SECOND_INCOMING)
                     callRecord.callType = CallType.INCOMING;
-                if (callRecord.callType == CallType.OUTGOING)
+                if (callRecord.callType == CallType.SECOND_OUTGOING)
                     callRecord.callType = CallType.OUTGOING;
 
 

@@ -111,7 +111,7 @@ public class CallStateMachine
                     info.state = CallDisplayState.RINGING;
                     info.accountName = an;
                     info.username = un;
-                    info.callDirection = CallType.INCOMING;
+                    info.callDirection = CallType.MISSED;
                     info.sipAddress = rai;
                     info.profileId = ((welvorix.core.Events.IncomingCallEvent)ev).ProfileId();
                     info.endCallState = "";
