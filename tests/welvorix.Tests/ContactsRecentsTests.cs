@@ -1,5 +1,8 @@
 using System.Reflection;
+using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
 using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Dialogs;
 using Prism.Events;
@@ -122,6 +125,28 @@ public class ContactsRecentsTests : IDisposable
         delete.DeleteGroupCommand.Execute();
         Assert.DoesNotContain(screen.Groups, g => g.Name == "Crew" + _tag);
         Assert.Equal(PersonGroup.NoGroupGuid, screen.SelectedGroup.GroupIdentifier);
+    }
+
+    /// <summary>The edit screen's group list ticks the groups the contact is in (its binding reaches up to the screen's view model).</summary>
+    [AvaloniaFact]
+    public void TheEditScreenTicksTheContactsGroups()
+    {
+        var ann = Add("Ann", "1001");
+        var screen = Screen();
+        var newGroup = new NewGroupViewModel(_contacts, _ea, new StringResource());
+        newGroup.OnDialogOpened(new DialogParameters { { "group", new Group { Name = "Team" + _tag } } });
+        newGroup.SaveGroup();
+        var edit = Editor(Listed(screen, ann));
+        edit.AddGroupCommand.Execute(screen.Groups.Single(g => g.Name == "Team" + _tag));
+        var view = new EditContactTablet { DataContext = edit };
+        new Window { Content = view }.Show();
+
+        var combo = view.FindControl<ComboBox>("GroupsCombo")!;
+        combo.IsDropDownOpen = true;
+        Dispatcher.UIThread.RunJobs();
+
+        var item = combo.GetRealizedContainers().Single(c => c.DataContext is Group g && g.Name == "Team" + _tag);
+        Assert.True(item.GetVisualDescendants().OfType<CheckBox>().Single().IsChecked);
     }
 
     [AvaloniaFact]
