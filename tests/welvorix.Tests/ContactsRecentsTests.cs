@@ -1,5 +1,8 @@
 using System.Reflection;
+using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
 using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Dialogs;
 using Prism.Events;
@@ -20,6 +23,7 @@ namespace welvorix.Tests;
 /// contact store (ContactsService on the SQLite MauiDbContextService). Services the job does not
 /// reach are empty proxies; IMakeCall records what is dialled.
 /// </summary>
+[Collection("engine")]
 public class ContactsRecentsTests : IDisposable
 {
     private readonly string _home = Environment.GetEnvironmentVariable("HOME");
@@ -123,6 +127,28 @@ public class ContactsRecentsTests : IDisposable
         Assert.Equal(PersonGroup.NoGroupGuid, screen.SelectedGroup.GroupIdentifier);
     }
 
+    /// <summary>The edit screen's group list ticks the groups the contact is in (its binding reaches up to the screen's view model).</summary>
+    [AvaloniaFact]
+    public void TheEditScreenTicksTheContactsGroups()
+    {
+        var ann = Add("Ann", "1001");
+        var screen = Screen();
+        var newGroup = new NewGroupViewModel(_contacts, _ea, new StringResource());
+        newGroup.OnDialogOpened(new DialogParameters { { "group", new Group { Name = "Team" + _tag } } });
+        newGroup.SaveGroup();
+        var edit = Editor(Listed(screen, ann));
+        edit.AddGroupCommand.Execute(screen.Groups.Single(g => g.Name == "Team" + _tag));
+        var view = new EditContactTablet { DataContext = edit };
+        new Window { Content = view }.Show();
+
+        var combo = view.FindControl<ComboBox>("GroupsCombo")!;
+        combo.IsDropDownOpen = true;
+        Dispatcher.UIThread.RunJobs();
+
+        var item = combo.GetRealizedContainers().Single(c => c.DataContext is Group g && g.Name == "Team" + _tag);
+        Assert.True(item.GetVisualDescendants().OfType<CheckBox>().Single().IsChecked);
+    }
+
     [AvaloniaFact]
     public void CallingAContactDialsItsPrimaryNumber()
     {
@@ -186,6 +212,21 @@ public class ContactsRecentsTests : IDisposable
 
         detail.DeleteCallSummaryCommand.Execute();
         Assert.DoesNotContain(Listed(), c => c.Name == "Missed" + _tag);
+    }
+
+    /// <summary>A call that rings and is hung up by the far end before it is answered is a missed call.</summary>
+    [AvaloniaFact]
+    public void AnUnansweredIncomingCallIsMissed()
+    {
+        using var h = new BusinessHarness();
+        var missed = new List<MissedCallInfo>();
+        h.Ea.GetEvent<MissedCallNotification>().Subscribe(missed.Add, true);
+        h.StartRegistered();
+        h.Far("incoming 1002 Bob");
+        h.WaitFor(() => h.Calls.CallDisplayList.Count == 1, "incoming call listed");
+        h.Far("hangup");
+        h.WaitFor(() => missed.Count == 1, "missed call");
+        Assert.Equal("1002", missed[0].remoteuser);
     }
 
     private BrowseContacts Importer(List<string> errors)
