@@ -117,7 +117,10 @@ class Program
         
         App.ServiceContainerRegistry = containerRegistry;
 
-        FileVideoView.Implementation = new WindowsFileVideoPlayer();
+        // The player makes its surface with user32's CreateWindowEx when a message view loads; off
+        // Windows that throws on the UI thread and ends the process, so the default surface stays.
+        if (OperatingSystem.IsWindows())
+            FileVideoView.Implementation = new WindowsFileVideoPlayer();
         VideoThumbnailConverter.Extractor = new WindowsVideoThumbnailExtractor();
 
         return AppBuilder.Configure<App>()

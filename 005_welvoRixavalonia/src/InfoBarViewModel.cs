@@ -745,6 +745,8 @@ namespace welvorix.avalonia
                         if ((ShowMail = ActiveAccount.voicemail_info != null))
                         {
                             ShowMail = ActiveAccount.voicemail_info.available;
+                            // The badge count arrives as the notify's new_messages text.
+                            NewVoiceMessages = int.TryParse(ActiveAccount.voicemail_info.new_messages, out var newMessages) ? newMessages : 0;
                         }
                     }
                 }

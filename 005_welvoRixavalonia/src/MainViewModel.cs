@@ -17,6 +17,7 @@ namespace welvorix.avalonia
     {
         private readonly IRegionManager _regionManager;
         private readonly ICallControl _callControl;
+        private readonly ISettingsService _settingsService;
         private string _currentScreen = string.Empty;
         private int _missedCallCount;
         private bool _messagingEnabled;
@@ -36,7 +37,7 @@ namespace welvorix.avalonia
             set => SetProperty(ref _missedCallCount, value);
         }
 
-        /// <summary>Messaging needs a SIP account; saving one enables it (EnableMessagingEvent).</summary>
+        /// <summary>Messaging needs a SIP account; saving one (EnableMessagingEvent) or provisioning one (SignInResultEvent) enables it.</summary>
         public bool MessagingEnabled
         {
             get => _messagingEnabled;
@@ -49,6 +50,7 @@ namespace welvorix.avalonia
         {
             _regionManager = regionManager;
             _callControl = callControl;
+            _settingsService = settingsService;
             NavigateCommand = new DelegateCommand<string>(Navigate);
 
             MessagingEnabled = settingsService.SIPAccounts.Count > 0;
@@ -58,6 +60,8 @@ namespace welvorix.avalonia
             CustomTab = new CustomTabInfo(config?.CustomTabEnabled == true, config?.CustomTabTitle, config?.CustomTabIcon);
 
             ea.GetEvent<EnableMessagingEvent>().Subscribe(() => MessagingEnabled = true, ThreadOption.UIThread);
+            // Provisioning saves its accounts after this view model is built; it signals the sign-in.
+            ea.GetEvent<SignInResultEvent>().Subscribe(ok => MessagingEnabled = _settingsService.SIPAccounts.Count > 0, ThreadOption.UIThread);
             ea.GetEvent<MissedCallNotification>().Subscribe(_ => MissedCallCount = _callControl.MissedCallCount(), ThreadOption.UIThread);
             ea.GetEvent<ClearMissedCallCount>().Subscribe(() => MissedCallCount = 0, ThreadOption.UIThread);
         }

@@ -213,14 +213,34 @@ public class MessagingTests
         m.Accounts[0].VoicemailNo = "1500";
         var screen = new VoiceMessagesViewModel(m.Settings, Fake.Of<IRegionManager>(new()), m.Reg, m.Dial, m.Ea,
             Fake.Of<IStringResource>(new()), Fake.Of<IPlatformNavigation>(new()));
+        var bar = new InfoBarViewModel(m.Bs, Fake.Of<ITabScreenCommands>(new()), m.Settings, m.Reg, Fake.Of<ICallControl>(new()),
+            m.Dial, Fake.Of<IAppConfiguration>(new()), m.Ea, Fake.Of<IRegionManager>(new()), Fake.Of<IErrorMessageResource>(new()),
+            Fake.Of<IPlatformNavigation>(new()), Fake.Of<IDialogService>(new()), Fake.Of<IBalanceChecker>(new()),
+            NullLogger<InfoBarViewModel>.Instance);
         // The engine's message-waiting callback, as the native engine calls it.
         m.RealReg.IncomingNotify(true, Utf8("2"), Utf8("5"), Utf8("sip:vm@127.0.0.1"), 1);
         m.Pump();
         Assert.Equal("2", screen.NewMessages);
         Assert.Equal("5", screen.OldMessages);
+        Assert.Equal(2, bar.NewVoiceMessages);
 
         screen.VoicemailCommand.Execute();
         m.WaitFor(() => m.Far("list").Contains("out sip:1500@127.0.0.1"), "voicemail dialled");
+    }
+
+    [AvaloniaFact]
+    public void MessagingTabShowsOnceProvisioningSignsIn()
+    {
+        using var m = new MessagingHarness();
+        var account = m.Accounts[0];
+        m.Accounts.Clear();
+        var main = new MainViewModel(Fake.Of<IRegionManager>(new()), m.Ea, m.Settings, Fake.Of<ICallControl>(new()));
+        Assert.False(main.MessagingEnabled);
+        // Provisioning saves the account after the shell is built, then signals the sign-in.
+        m.Accounts.Add(account);
+        m.Ea.GetEvent<SignInResultEvent>().Publish(true);
+        m.Pump();
+        Assert.True(main.MessagingEnabled);
     }
 
     static IntPtr Utf8(string s) => System.Runtime.InteropServices.Marshal.StringToCoTaskMemUTF8(s);
