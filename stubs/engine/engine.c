@@ -26,6 +26,8 @@
  *   SendPushConnect -> pushConnectSuccess
  *   XmppConnect -> connected(id)   XmppDisconnect(All) -> disconnected(id, 0)
  *   XmppRequestRoster -> rosterComplete   XmppJoinRoom/XmppLeaveRoom -> roomJoined/roomLeft
+ *   XmppJoinRoom also -> roomOccupant(nick, show 0, affiliation 3): the joiner owns the room
+ *   XmppAddContact -> rosterItem(sub 1, to)   XmppRespondSubscription accepted -> rosterItem(sub 2, from)
  *   XmppQueryMam -> mamComplete(id, 1)   XmppSendMessage2/XmppSendGroupMessage2 -> id "standin-<n>"
  * Devices: 2 playout, 2 recording devices and 1 camera with fixed names. Call recording writes
  * silent raw PCM (16 kHz, 16 bit, mono) for the recorded time to the file name with "wav" -> "out".
@@ -47,6 +49,9 @@
  *   regok <profile>            registration works again                -> success(profile, 200)
  *   chat <from-jid> <text>     an XMPP chat message comes in           -> incomingMessage
  *   groupchat <room> <nick> <text>   a room message comes in           -> groupMessage
+ *   presence <jid> <show> [status]   a buddy's presence (show 0-5)  -> presence
+ *   subscribe <jid>            a buddy asks to see our presence        -> subscriptionRequest
+ *   mwi <new> <old>            voicemail waiting (new 0: none)         -> notifyfunc
  *   list                       answer lists profiles, calls, sent SMS and chat messages
  * For example:  echo "incoming 1001 Alice" > /dev/udp/127.0.0.1/5099   (bash), or
  *               echo answer | nc -u -w1 127.0.0.1 5099
@@ -212,7 +217,8 @@ enum { ST_ALERTING = 1, ST_ESTABLISHED = 5, ST_LOCALHOLD = 6, ST_REMOTEHOLD = 7,
 
 enum { EV_TIMER, EV_REG, EV_CALLSTATE, EV_CALLALERT, EV_INCOMINGCALL, EV_MISSED, EV_TEXT,
        EV_MSGRESULT, EV_PUSHCONNECT, EV_XCONNECTED, EV_XDISCONNECTED, EV_XMESSAGE, EV_XGROUP,
-       EV_XROSTERDONE, EV_XROOMJOINED, EV_XROOMLEFT, EV_XMAMDONE };
+       EV_XROSTERDONE, EV_XROOMJOINED, EV_XROOMLEFT, EV_XMAMDONE, EV_XPRESENCE, EV_XSUBREQ,
+       EV_XOCCUPANT, EV_NOTIFY, EV_XROSTERITEM };
 enum { REG_SUCCESS, REG_FAIL, REG_REMOVE };
 
 typedef struct event {
@@ -577,6 +583,27 @@ static void command(engine *e, char *line, char *out, size_t outlen)
         }
         ev_push(&e->xmppq, ev);
         snprintf(out, outlen, "ok %s", id);
+    } else if (!strcmp(cmd, "presence") || !strcmp(cmd, "subscribe")) {
+        xprofile *x = NULL;
+        for (int k = 0; k < MAXP && !x; k++)
+            if (e->xprofiles[k].used && e->xprofiles[k].connected) x = &e->xprofiles[k];
+        char *from = next_tok(&p), *show = !strcmp(cmd, "presence") ? next_tok(&p) : NULL;
+        if (!from || (!strcmp(cmd, "presence") && !is_num(show))) { snprintf(out, outlen, "err usage"); return; }
+        if (!x) { snprintf(out, outlen, "err no connected xmpp profile"); return; }
+        while (*p == ' ') p++;
+        event *ev = ev_new(show ? EV_XPRESENCE : EV_XSUBREQ);
+        ev->i[0] = x->id; ev->s[0] = strdup(from);
+        if (show) { ev->i[1] = atoi(show); ev->s[1] = strdup(p); }
+        ev_push(&e->xmppq, ev);
+    } else if (!strcmp(cmd, "mwi")) {
+        char *nw = next_tok(&p), *old = next_tok(&p);
+        profile *pr = find_profile(e, first_profile(e));
+        if (!is_num(nw)) { snprintf(out, outlen, "err usage: mwi <new> <old>"); return; }
+        if (!pr) { snprintf(out, outlen, "err no profile"); return; }
+        event *ev = ev_new(EV_NOTIFY);
+        ev->b = atoi(nw) > 0; ev->i[0] = pr->id;
+        ev->s[0] = strdup(nw); ev->s[1] = strdup(is_num(old) ? old : "0"); ev->s[2] = sdup(pr->aor);
+        ev_push(&e->sipq, ev);
     } else if (!strcmp(cmd, "list")) {
         size_t n = snprintf(out, outlen, "ok");
         for (int k = 0; k < MAXP && n < outlen; k++)
@@ -693,6 +720,23 @@ static void fire(event *ev, const engine *cb)
     case EV_XMAMDONE:
         if (cb->xmpp.mamComplete) cb->xmpp.mamComplete(ev->i[0], 1);
         break;
+    case EV_XPRESENCE:
+        if (cb->xmpp.presence) cb->xmpp.presence(ev->i[0], s[0], ev->i[1], s[1]);
+        break;
+    case EV_XSUBREQ:
+        if (cb->xmpp.subscriptionRequest)
+            ((void (*)(int, const char *))cb->xmpp.subscriptionRequest)(ev->i[0], s[0]);
+        break;
+    case EV_XOCCUPANT:
+        if (cb->xmpp.roomOccupant)
+            ((void (*)(int, const char *, const char *, int, int))cb->xmpp.roomOccupant)(ev->i[0], s[0], s[1], 0, 3);
+        break;
+    case EV_XROSTERITEM:
+        if (cb->xmpp.rosterItem) cb->xmpp.rosterItem(ev->i[0], s[0], s[1], s[2], ev->i[1]);
+        break;
+    case EV_NOTIFY:
+        if (cb->notifyfunc) cb->notifyfunc(ev->b, s[0], s[1], s[2], ev->i[0]);
+        break;
     }
 }
 
@@ -718,7 +762,7 @@ static void pump(engine *e, bool xmpp)
         pthread_mutex_lock(&e->lock);
         bool dead = e->dead;
         engine cb;
-        cb.timefunc = e->timefunc; cb.textfunc = e->textfunc;
+        cb.timefunc = e->timefunc; cb.textfunc = e->textfunc; cb.notifyfunc = e->notifyfunc;
         cb.reg = e->reg; cb.msg = e->msg; cb.calls = e->calls; cb.xmpp = e->xmpp;
         pthread_mutex_unlock(&e->lock);
         if (!dead) fire(ev, &cb);
@@ -1265,7 +1309,17 @@ static void xqueue(engine *e, int kind, int id, const char *s)
 }
 
 EXPORT void XmppRequestRoster(engine *e, int id) { xqueue(e, EV_XROSTERDONE, id, NULL); }
-EXPORT void XmppJoinRoom(engine *e, int id, const char *room, const char *nick) { (void)nick; xqueue(e, EV_XROOMJOINED, id, room); }
+EXPORT void XmppJoinRoom(engine *e, int id, const char *room, const char *nick)
+{
+    xqueue(e, EV_XROOMJOINED, id, room);
+    pthread_mutex_lock(&e->lock);
+    if (find_xprofile(e, id)) {
+        event *ev = ev_new(EV_XOCCUPANT);
+        ev->i[0] = id; ev->s[0] = sdup(room); ev->s[1] = sdup(nick);
+        ev_push(&e->xmppq, ev);
+    }
+    pthread_mutex_unlock(&e->lock);
+}
 EXPORT void XmppLeaveRoom(engine *e, int id, const char *room) { xqueue(e, EV_XROOMLEFT, id, room); }
 EXPORT void XmppQueryMam(engine *e, int id, const char *jid, const char *since, int group) { (void)jid; (void)since; (void)group; xqueue(e, EV_XMAMDONE, id, NULL); }
 
@@ -1273,8 +1327,20 @@ EXPORT void XmppQueryMam(engine *e, int id, const char *jid, const char *since, 
 EXPORT void XmppSendChatState(engine *e, int id, const char *jid, int state) { (void)e; (void)id; (void)jid; (void)state; }
 EXPORT void XmppPublishPresence(engine *e, int id, int show, const char *status) { (void)e; (void)id; (void)show; (void)status; }
 EXPORT void XmppSubscribePresence(engine *e, int id, const char *jid, bool sub) { (void)e; (void)id; (void)jid; (void)sub; }
-EXPORT void XmppRespondSubscription(engine *e, int id, const char *jid, bool accept) { (void)e; (void)id; (void)jid; (void)accept; }
-EXPORT void XmppAddContact(engine *e, int id, const char *jid, const char *name, const char *group) { (void)e; (void)id; (void)jid; (void)name; (void)group; }
+static void xroster(engine *e, int id, const char *jid, const char *name, const char *group, int sub)
+{
+    pthread_mutex_lock(&e->lock);
+    if (find_xprofile(e, id)) {
+        event *ev = ev_new(EV_XROSTERITEM);
+        ev->i[0] = id; ev->i[1] = sub;
+        ev->s[0] = sdup(jid); ev->s[1] = strdup(name ? name : ""); ev->s[2] = strdup(group ? group : "");
+        ev_push(&e->xmppq, ev);
+    }
+    pthread_mutex_unlock(&e->lock);
+}
+
+EXPORT void XmppRespondSubscription(engine *e, int id, const char *jid, bool accept) { if (accept) xroster(e, id, jid, NULL, NULL, 2); }
+EXPORT void XmppAddContact(engine *e, int id, const char *jid, const char *name, const char *group) { xroster(e, id, jid, name, group, 1); }
 EXPORT void XmppRemoveContact(engine *e, int id, const char *jid) { (void)e; (void)id; (void)jid; }
 EXPORT void XmppDiscoverRooms(engine *e, int id, const char *server) { (void)e; (void)id; (void)server; }
 EXPORT void XmppConfigureRoom(engine *e, int id, const char *room, const char *name, const char *desc, int persistent, int isPublic, int membersOnly) { (void)e; (void)id; (void)room; (void)name; (void)desc; (void)persistent; (void)isPublic; (void)membersOnly; }
