@@ -214,6 +214,16 @@ public class ContactsScreenViewModel : ViewModelBase
     private void AddContact()
     {
         var parameters = new NavigationParameters { { "NewContact", true }, { "Contact", PersonModel.CreatePerson() } };
+        // With an XMPP account the buddy type picker asks which account the new buddy goes to.
+        var xmpp = _settingsService.XmppProfiles?.Where(p => p.AccountEnabled).ToList();
+        if (xmpp?.Count > 0 && (OperatingSystem.IsWindows() || OperatingSystem.IsMacOS() || OperatingSystem.IsLinux()))
+        {
+            var accounts = new ObservableCollection<BuddyAccountItem>(
+                _settingsService.SIPAccounts.Select(p => new BuddyAccountItem { ProfileId = p.ProfileId, DisplayName = p.AccountName, AccountType = "SIP" })
+                .Concat(xmpp.Select(p => new BuddyAccountItem { ProfileId = p.Id, DisplayName = p.DisplayLabel, AccountType = "XMPP" })));
+            _regionManager.RequestNavigate("ContactDetailView", "BuddyTypePickerView", new NavigationParameters { { "Accounts", accounts } });
+            return;
+        }
         if (OperatingSystem.IsWindows() || OperatingSystem.IsMacOS() || OperatingSystem.IsLinux())
             _regionManager.RequestNavigate("ContactDetailView", "EditContactTablet", parameters);
         else

@@ -141,6 +141,14 @@ public class MessagingTests
     public void XmppBuddyIsAddedWithTheProfileDomainAndARequestAccepted()
     {
         using var m = new MessagingHarness();
+        // With an XMPP account, adding in the contacts screen opens the buddy type picker.
+        var navigations = new List<string>();
+        var regions = Fake.Of<IRegionManager>(new() { ["RequestNavigate"] = a => { navigations.Add(a[0] + " " + a[1]); return null; } });
+        m.XmppAccounts[0].AccountEnabled = true;
+        new ContactsScreenViewModel(m.Contacts, Fake.Of<IDialogService>(new()), m.Settings, m.Ea, m.Dial, Fake.Of<ICallControl>(new()),
+            m.Bs, Fake.Of<IStringResource>(new()), regions).AddContactCommand.Execute();
+        Assert.Contains("ContactDetailView BuddyTypePickerView", navigations);
+
         var add = new AddXmppBuddyViewModel(m.Reg, m.Settings, Fake.Of<IRegionManager>(new()), m.Contacts, m.Ea);
 
         add.Username = "bob";
