@@ -1218,6 +1218,7 @@ namespace welvorix.avalonia
                 containerRegistry.RegisterDialog<BuddyTypePickerDialog, BuddyTypePickerDialogViewModel>();
                 containerRegistry.RegisterDialog<FileOfferDialog, FileOfferDialogViewModel>();
                 containerRegistry.RegisterDialog<RoomInviteDialog, RoomInviteDialogViewModel>();
+                containerRegistry.RegisterDialog<VoiceMessagesTablet, VoiceMessagesViewModel>();
                 containerRegistry.RegisterDialog<ImportContacts, ImportContactsViewModel>();
                 containerRegistry.RegisterDialog<AddXmppBuddyDialog, AddXmppBuddyDialogViewModel>();
                 containerRegistry.RegisterDialog<CallStatistics, CallStatisticsViewModel>();
