@@ -117,11 +117,14 @@ class Program
         
         App.ServiceContainerRegistry = containerRegistry;
 
-        // The player makes its surface with user32's CreateWindowEx when a message view loads; off
-        // Windows that throws on the UI thread and ends the process, so the default surface stays.
+        // The player makes its surface with user32's CreateWindowEx when a message view loads, and
+        // the extractor opens every attached file through WinRT's StorageFile; off Windows these
+        // end the process (the half-made WinRT module throws from its finalizer), so both stay unset.
         if (OperatingSystem.IsWindows())
+        {
             FileVideoView.Implementation = new WindowsFileVideoPlayer();
-        VideoThumbnailConverter.Extractor = new WindowsVideoThumbnailExtractor();
+            VideoThumbnailConverter.Extractor = new WindowsVideoThumbnailExtractor();
+        }
 
         return AppBuilder.Configure<App>()
             .UsePlatformDetect()
