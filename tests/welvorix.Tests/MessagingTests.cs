@@ -141,6 +141,14 @@ public class MessagingTests
     public void XmppBuddyIsAddedWithTheProfileDomainAndARequestAccepted()
     {
         using var m = new MessagingHarness();
+        // With an XMPP account, adding in the contacts screen opens the buddy type picker.
+        var navigations = new List<string>();
+        var regions = Fake.Of<IRegionManager>(new() { ["RequestNavigate"] = a => { navigations.Add(a[0] + " " + a[1]); return null; } });
+        m.XmppAccounts[0].AccountEnabled = true;
+        new ContactsScreenViewModel(m.Contacts, Fake.Of<IDialogService>(new()), m.Settings, m.Ea, m.Dial, Fake.Of<ICallControl>(new()),
+            m.Bs, Fake.Of<IStringResource>(new()), regions).AddContactCommand.Execute();
+        Assert.Contains("ContactDetailView BuddyTypePickerView", navigations);
+
         var add = new AddXmppBuddyViewModel(m.Reg, m.Settings, Fake.Of<IRegionManager>(new()), m.Contacts, m.Ea);
 
         add.Username = "bob";
@@ -213,14 +221,34 @@ public class MessagingTests
         m.Accounts[0].VoicemailNo = "1500";
         var screen = new VoiceMessagesViewModel(m.Settings, Fake.Of<IRegionManager>(new()), m.Reg, m.Dial, m.Ea,
             Fake.Of<IStringResource>(new()), Fake.Of<IPlatformNavigation>(new()));
+        var bar = new InfoBarViewModel(m.Bs, Fake.Of<ITabScreenCommands>(new()), m.Settings, m.Reg, Fake.Of<ICallControl>(new()),
+            m.Dial, Fake.Of<IAppConfiguration>(new()), m.Ea, Fake.Of<IRegionManager>(new()), Fake.Of<IErrorMessageResource>(new()),
+            Fake.Of<IPlatformNavigation>(new()), Fake.Of<IDialogService>(new()), Fake.Of<IBalanceChecker>(new()),
+            NullLogger<InfoBarViewModel>.Instance);
         // The engine's message-waiting callback, as the native engine calls it.
         m.RealReg.IncomingNotify(true, Utf8("2"), Utf8("5"), Utf8("sip:vm@127.0.0.1"), 1);
         m.Pump();
         Assert.Equal("2", screen.NewMessages);
         Assert.Equal("5", screen.OldMessages);
+        Assert.Equal(2, bar.NewVoiceMessages);
 
         screen.VoicemailCommand.Execute();
         m.WaitFor(() => m.Far("list").Contains("out sip:1500@127.0.0.1"), "voicemail dialled");
+    }
+
+    [AvaloniaFact]
+    public void MessagingTabShowsOnceProvisioningSignsIn()
+    {
+        using var m = new MessagingHarness();
+        var account = m.Accounts[0];
+        m.Accounts.Clear();
+        var main = new MainViewModel(Fake.Of<IRegionManager>(new()), m.Ea, m.Settings, Fake.Of<ICallControl>(new()));
+        Assert.False(main.MessagingEnabled);
+        // Provisioning saves the account after the shell is built, then signals the sign-in.
+        m.Accounts.Add(account);
+        m.Ea.GetEvent<SignInResultEvent>().Publish(true);
+        m.Pump();
+        Assert.True(main.MessagingEnabled);
     }
 
     static IntPtr Utf8(string s) => System.Runtime.InteropServices.Marshal.StringToCoTaskMemUTF8(s);
