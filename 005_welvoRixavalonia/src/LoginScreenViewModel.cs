@@ -1021,17 +1021,12 @@ private async void ScanQRCode()
         if (!result || _pairingNavigated) return;
         _pairingNavigated = true;
 
+        // The next screen (dial pad, or the SIP login when no account exists yet) is chosen by
+        // MainPageViewModel's own SignInResult; navigating here as well would replace it.
         Avalonia.Threading.Dispatcher.UIThread.Post(() =>
         {
             ProviderId = "";
             Password = "";
-
-            if (OperatingSystem.IsAndroid() || OperatingSystem.IsIOS())
-            {
-                if (_permissions.CheckAnyPermissionNotGranted()) return;
-            }
-
-            _platformNavigation.NavigateToMainView();
         });
     }
 

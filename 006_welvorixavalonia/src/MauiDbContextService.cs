@@ -802,14 +802,10 @@ public class MauiDbContextService : IDbContextService
 
     public void RefreshConfig()
     {
-        using MauiDataContext dbcontext = new MauiDataContext(_appConfig.AccountName());
-        dbcontext.Config
-            .Include(x => x.brandProfile)
-            .Include(x => x.helplinks)
-            .Include(x => x.pushservers)
-            .Load();
-        _config = new ObservableCollection<Config>(dbcontext.Config.Local);
-        _isConfigLoaded = true;
+        // Reloaded as GetConfig loads it, brand profile codecs included: copies of the brand
+        // profile (the SIP login's new account) take its codecs.
+        _isConfigLoaded = false;
+        GetConfig();
     }
 
     public ObservableCollection<Config> GetConfig()

@@ -79,16 +79,22 @@ public class AppShellTests : IDisposable
         Assert.IsType<MainPageViewModel>(window.DataContext);
     }
 
-    [AvaloniaFact]
-    public void WithNoAccountTheFirstScreenIsTheSignInScreen()
+    /// <summary>A fresh install: never provisioned, no SIP account.</summary>
+    private static (ISettingsService settings, Config config) FreshInstall()
     {
-        // A fresh install: never provisioned, no SIP account.
         var settings = Container.Resolve<ISettingsService>();
         foreach (var account in settings.SIPAccounts.ToList())
             settings.RemoveSIPAccount(account);
         var config = settings.Config.First();
         config.initialised = false;
         settings.UpdateConfig(config);
+        return (settings, config);
+    }
+
+    [AvaloniaFact]
+    public void WithNoAccountTheFirstScreenIsTheSignInScreen()
+    {
+        FreshInstall();
 
         ShowMainWindow();
 
@@ -108,5 +114,29 @@ public class AppShellTests : IDisposable
 
         Assert.IsType<MainView>(ActiveView("MainView"));
         Assert.IsType<DialPadTablet>(ActiveView("MasterDetailView"));
+    }
+
+    [AvaloniaFact]
+    public void ASignInWithNoSipAccountShowsTheSipLoginWhoseAccountGoesToRegistration()
+    {
+        var (settings, config) = FreshInstall();
+        ShowMainWindow();
+
+        // SIPProvisioning publishes a successful sign-in from the UI thread once the config is stored.
+        config.initialised = true;
+        settings.UpdateConfig(config);
+        Container.Resolve<Prism.Events.IEventAggregator>().GetEvent<SignInResultEvent>().Publish(true);
+        for (var i = 0; i < 5; i++)
+            Dispatcher.UIThread.RunJobs();
+        var login = Assert.IsType<SIPLoginTablet>(ActiveView("MainView"));
+
+        var form = (SIPLoginViewModel)login.DataContext;
+        form.SIPProfile.Username = "1001";
+        form.SIPProfile.Password = "secret";
+        form.SaveProfileCommand.Execute();
+
+        var saved = Assert.Single(settings.SIPAccounts);
+        Assert.Contains(Container.Resolve<IRegistrationControl>().DisplayState, a => a.profileId == saved.ProfileId);
+        Assert.IsType<MainView>(ActiveView("MainView"));
     }
 }

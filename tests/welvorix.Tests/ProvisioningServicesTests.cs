@@ -30,6 +30,8 @@ public class ProvisioningServicesTests : IAsyncLifetime
     private readonly welvoRix.services.AppConfiguration _appConfig = new();
     private ProvisioningHost _server;
     private X509Certificate2 _certificate;
+    private SettingsService _settings;
+    private SIPProvisioning _provisioning;
     private bool _trustedBefore;
 
     public async ValueTask InitializeAsync()
@@ -75,14 +77,15 @@ public class ProvisioningServicesTests : IAsyncLifetime
     /// <summary>Signs in as the login screen does and runs the UI thread's jobs until the result comes.</summary>
     private (bool? signedIn, string error) SignIn(string code, string password)
     {
-        var settings = Settings();
+        // A second sign-in in one test goes through the same services, as the app's reprovision does.
+        var settings = _settings ??= Settings();
         // BackgroundService.EnsureDefaults gives a new database its Config and Preferences rows.
         var background = new BackgroundService(settings, new StringResource(), NullLogger<BackgroundService>.Instance, new DummyLogger());
         background.EnsureDefaults();
         background.StopThread();
         for (var i = 0; i < 50 && settings.UserPreferences.Count == 0; i++) { Dispatcher.UIThread.RunJobs(); Thread.Sleep(20); }
 
-        var provisioning = new SIPProvisioning(settings, settings.CredentialsProvider(), Fake.Of<IRegistrationControl>(new()), new ParseService(), _ea,
+        var provisioning = _provisioning ??= new SIPProvisioning(settings, settings.CredentialsProvider(), Fake.Of<IRegistrationControl>(new()), new ParseService(), _ea,
             new ErrorMessageResource(), new DeviceId(), Fake.Of<IPhoneBookService>(new()), NullLogger<SIPProvisioning>.Instance, new DummyLogger());
         bool? signedIn = null;
         string error = null;
@@ -104,6 +107,18 @@ public class ProvisioningServicesTests : IAsyncLifetime
         Assert.Equal(3, config.version);
         Assert.True(config.initialised);
         Assert.False(Assert.Single(Settings().UserPreferences).licensed);
+    }
+
+    [AvaloniaFact]
+    public void AReprovisionLeavesTheBrandProfileWithItsCodecsInTheConfigTheAppReads()
+    {
+        SignIn("acme", "alice-pass");
+        // Signing in again with the version unchanged is the reprovision that runs at every start.
+        Assert.True(SignIn("acme", "alice-pass").signedIn);
+
+        var brand = Assert.Single(Assert.Single(_settings.Config).brandProfile);
+        Assert.Equal("acme.test", brand.Domain);
+        Assert.NotEmpty(brand.CodecsWifiArray);
     }
 
     [AvaloniaFact]

@@ -259,6 +259,8 @@ namespace welvorix.business
             ConcurrentMessage.MessageId[] msgs = { ConcurrentMessage.MessageId.SipTimer, ConcurrentMessage.MessageId.Registration,
                 ConcurrentMessage.MessageId.Tunnel, ConcurrentMessage.MessageId.Connection };
             _backgroundservice.RegisterMessageHandler(msgs, this);
+            // InitNewSIPAccount publishes AddProfile for an account added at run time.
+            _ea.GetEvent<AddProfile>().Subscribe(AddProfileToSMListOnUIThread);
         }
 
 

@@ -2526,8 +2526,10 @@ public class SIPProvisioning : ISIPProvisioning
             }
             _nativeLogger.LogInfo($"PROVISION_DEBUG: brandProfile codecs wifi={profile2.CodecsWifiArray.Count} mobile={profile2.CodecsMobileArray.Count}");
 
-            _settingsService.UpdateConfig(_config);
+            // The brand profile is saved before the config, whose save reloads the cached config
+            // with its brand profiles.
             _settingsService.UpdateSIPAccount(profile2);
+            _settingsService.UpdateConfig(_config);
 
             // Compare-and-update help links so a reprovision with identical content
             // doesn't rewrite the stored rows.
