@@ -419,7 +419,7 @@ namespace welvorix.avalonia
         {
             if (Settings == null)
                 return;
-            string picked = await _filePickerService.PickFileAsync("Ringtone", new List<string> { "*.wav" });
+            string picked = await _filePickerService.PickFileAsync("Ringtone", new List<string> { ".wav" });
             if (string.IsNullOrEmpty(picked) || !File.Exists(picked))
                 return;
 

@@ -1,4 +1,6 @@
 using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.Interactivity;
 using welvorix.core;
 
 namespace welvorix.avalonia;
@@ -8,7 +10,11 @@ public partial class SIPAccountsTablet : UserControl
     public SIPAccountsTablet()
     {
         InitializeComponent();
+        // A right click selects the item too; it opens the context menu (Delete) instead of the editor.
+        SIPAccounts.AddHandler(PointerPressedEvent, (_, e) => _rightClick = e.GetCurrentPoint(null).Properties.IsRightButtonPressed, RoutingStrategies.Tunnel);
     }
+
+    private bool _rightClick;
     
     private void SIPAccounts_OnSelectionChanged(object? sender, SelectionChangedEventArgs e)
     {
@@ -17,7 +23,7 @@ public partial class SIPAccountsTablet : UserControl
             var items = e.AddedItems;
             if (items != null && items.Count > 0)
             {
-                if (items[0] is Profile selectedItem)
+                if (items[0] is Profile selectedItem && !_rightClick)
                     ((SIPAccountsViewModel)DataContext!).EditSIPAccountCommand.Execute(selectedItem);
 
                 // Clearing the selection lets the same account be tapped again; the

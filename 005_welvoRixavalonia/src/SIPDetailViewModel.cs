@@ -122,17 +122,17 @@ class SIPDetailViewModel : ViewModelBase
 
     public ObservableCollection<AudioCodecView> AudioCodecs 
     { 
-        get; 
-        set; 
+        get => _audioCodecs; 
+        set => SetProperty(ref _audioCodecs, value); 
     }
-    = new ObservableCollection<AudioCodecView>(); 
+    private ObservableCollection<AudioCodecView> _audioCodecs = new ObservableCollection<AudioCodecView>(); 
 
     public ObservableCollection<VideoCodecView> VideoCodecs 
     { 
-        get; 
-        set; 
+        get => _videoCodecs; 
+        set => SetProperty(ref _videoCodecs, value); 
     }
-    = new ObservableCollection<VideoCodecView>(); 
+    private ObservableCollection<VideoCodecView> _videoCodecs = new ObservableCollection<VideoCodecView>(); 
 
     bool _isMobile;
     public bool IsMobile 

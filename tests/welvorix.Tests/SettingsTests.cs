@@ -319,6 +319,9 @@ public class SettingsTests
             Avalonia.Threading.Dispatcher.UIThread.RunJobs();
             Assert.True(result?.Result == true, view + ": " + result?.Error);
             Assert.Equal(view, host.Content?.GetType().Name);
+            // The codec pages list the account's codecs, which the view model sets once navigated to.
+            if (view.EndsWith("Codecs"))
+                Assert.NotEqual(0, Avalonia.LogicalTree.LogicalExtensions.GetLogicalDescendants((Avalonia.Controls.Control)host.Content).OfType<Avalonia.Controls.ListBox>().First().ItemCount);
         }
 
         // The preferences page opens its sub-pages through its behaviours (a tap on the row).

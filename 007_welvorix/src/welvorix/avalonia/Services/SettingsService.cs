@@ -106,7 +106,7 @@ namespace welvorix.avalonia.Services
                 }
 
             }
-            else if (OperatingSystem.IsWindows())
+            else if (OperatingSystem.IsWindows() || OperatingSystem.IsLinux())
             {
 
                 var shim = ContainerLocator.Container.Resolve<ISipControl>();
@@ -163,7 +163,7 @@ namespace welvorix.avalonia.Services
                     mpd.Add(mpd_result);
                 }
             }
-            else if (OperatingSystem.IsWindows())
+            else if (OperatingSystem.IsWindows() || OperatingSystem.IsLinux())
             {
 
                 var shim = ContainerLocator.Container.Resolve<ISipControl>();
@@ -211,7 +211,7 @@ namespace welvorix.avalonia.Services
                     mrd.Add(mrd_result);
                 }
             }
-            else if (OperatingSystem.IsWindows())
+            else if (OperatingSystem.IsWindows() || OperatingSystem.IsLinux())
             {
 
                 var shim = ContainerLocator.Container.Resolve<ISipControl>();
