@@ -7,6 +7,7 @@ using System.Windows.Input;
 using Avalonia;
 using Avalonia.Collections;
 using Avalonia.Controls;
+using Avalonia.LogicalTree;
 using Avalonia.Metadata;
 
 [assembly: XmlnsDefinition("https://github.com/avaloniaui", "Avalonia.Xaml.Interactivity")]
@@ -26,7 +27,13 @@ namespace Avalonia.Xaml.Interactivity
         {
             AssociatedObject = associatedObject;
             if (associatedObject is StyledElement parent)
+            {
                 ((ISetLogicalParent)this).SetParent(parent);
+                // Not among the control's logical children, so told of its logical attachment here:
+                // bindings that look up an ancestor ($parent[ListBox]) wait for it.
+                parent.AttachedToLogicalTree += (_, e) => ((ILogical)this).NotifyAttachedToLogicalTree(e);
+                parent.DetachedFromLogicalTree += (_, e) => ((ILogical)this).NotifyDetachedFromLogicalTree(e);
+            }
             OnAttached();
         }
 
@@ -122,6 +129,20 @@ namespace Avalonia.Xaml.Interactions.Core
         public AvaloniaList<StyledElement> Actions { get; }
 
         protected override void OnAttached() => Hook();
+
+        protected override void OnAttachedToLogicalTree(LogicalTreeAttachmentEventArgs e)
+        {
+            base.OnAttachedToLogicalTree(e);
+            foreach (ILogical action in Actions)
+                action.NotifyAttachedToLogicalTree(e);
+        }
+
+        protected override void OnDetachedFromLogicalTree(LogicalTreeAttachmentEventArgs e)
+        {
+            base.OnDetachedFromLogicalTree(e);
+            foreach (ILogical action in Actions)
+                action.NotifyDetachedFromLogicalTree(e);
+        }
 
         protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)
         {

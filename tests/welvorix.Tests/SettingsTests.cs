@@ -331,6 +331,15 @@ public class SettingsTests
         devices.RaiseEvent(new Avalonia.Input.TappedEventArgs(Avalonia.Input.InputElement.TappedEvent, null));
         Avalonia.Threading.Dispatcher.UIThread.RunJobs();
         Assert.IsType<Devices>(host.Content);
+
+        // A tap on a rule of the dial plan opens it in the rule editor.
+        ((Profile)profile["profile"]).DialRules.Add(new DialRule { Name = "r", MatchPattern = "9x?" });
+        regions.RequestNavigate("SettingsDetailView", "DialPlanTablet", profile);
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        Avalonia.LogicalTree.LogicalExtensions.GetLogicalDescendants((Avalonia.Controls.Control)host.Content).OfType<Avalonia.Controls.Border>().First(b => b.Name == "RuleItem")
+            .RaiseEvent(new Avalonia.Input.TappedEventArgs(Avalonia.Input.InputElement.TappedEvent, null));
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        Assert.IsType<EditRuleTablet>(host.Content);
         window.Close();
     }
 
