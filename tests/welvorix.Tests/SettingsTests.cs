@@ -319,6 +319,9 @@ public class SettingsTests
             Avalonia.Threading.Dispatcher.UIThread.RunJobs();
             Assert.True(result?.Result == true, view + ": " + result?.Error);
             Assert.Equal(view, host.Content?.GetType().Name);
+            // The codec pages list the account's codecs, which the view model sets once navigated to.
+            if (view.EndsWith("Codecs"))
+                Assert.NotEqual(0, Avalonia.LogicalTree.LogicalExtensions.GetLogicalDescendants((Avalonia.Controls.Control)host.Content).OfType<Avalonia.Controls.ListBox>().First().ItemCount);
         }
 
         // The preferences page opens its sub-pages through its behaviours (a tap on the row).
@@ -328,6 +331,15 @@ public class SettingsTests
         devices.RaiseEvent(new Avalonia.Input.TappedEventArgs(Avalonia.Input.InputElement.TappedEvent, null));
         Avalonia.Threading.Dispatcher.UIThread.RunJobs();
         Assert.IsType<Devices>(host.Content);
+
+        // A tap on a rule of the dial plan opens it in the rule editor.
+        ((Profile)profile["profile"]).DialRules.Add(new DialRule { Name = "r", MatchPattern = "9x?" });
+        regions.RequestNavigate("SettingsDetailView", "DialPlanTablet", profile);
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        Avalonia.LogicalTree.LogicalExtensions.GetLogicalDescendants((Avalonia.Controls.Control)host.Content).OfType<Avalonia.Controls.Border>().First(b => b.Name == "RuleItem")
+            .RaiseEvent(new Avalonia.Input.TappedEventArgs(Avalonia.Input.InputElement.TappedEvent, null));
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        Assert.IsType<EditRuleTablet>(host.Content);
         window.Close();
     }
 
