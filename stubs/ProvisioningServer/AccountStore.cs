@@ -72,6 +72,12 @@ public sealed class AccountStore
             ? account : null;
     }
 
+    /// <summary>The account whose setup link carries this SIP account (username, password and domain).</summary>
+    public Account FindBySipAccount(string username, string password, string domain) =>
+        username == null ? null : _accounts.FirstOrDefault(a => a.TokenPayload?["sipaccounts"] is JsonArray sips
+            && sips.Any(s => (string)s?["SipUsername"] == username && (string)s?["SipPassword"] == password
+                && string.Equals((string)s?["Domain"], domain, StringComparison.OrdinalIgnoreCase)));
+
     public Account FindByAccountName(string accountName) =>
         _accounts.FirstOrDefault(a => string.Equals(a.AccountName, accountName, StringComparison.OrdinalIgnoreCase));
 

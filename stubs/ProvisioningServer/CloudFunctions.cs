@@ -32,7 +32,9 @@ public static class CloudFunctions
             }
             case "RemotePhoneBook":
             {
-                var account = store.SignIn(Text(p, "accountName"), Text(p, "username"), Text(p, "password"));
+                // A client provisioned by a setup link holds no provisioning password: its SIP account signs it in.
+                var account = store.SignIn(Text(p, "accountName"), Text(p, "username"), Text(p, "password"))
+                    ?? store.FindBySipAccount(Text(p, "sipusername"), Text(p, "sippassword"), Text(p, "sipdomain"));
                 return account == null ? Error(ScriptFailed, "Invalid username or password.") : Result(account.PhoneBook.DeepClone());
             }
             case "addSessionClouduser":
