@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Reflection;
 using Avalonia.Headless.XUnit;
+using Avalonia.VisualTree;
 using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Dialogs;
 using Prism.Events;
@@ -225,12 +226,17 @@ public class MessagingTests
             m.Dial, Fake.Of<IAppConfiguration>(new()), m.Ea, Fake.Of<IRegionManager>(new()), Fake.Of<IErrorMessageResource>(new()),
             Fake.Of<IPlatformNavigation>(new()), Fake.Of<IDialogService>(new()), Fake.Of<IBalanceChecker>(new()),
             NullLogger<InfoBarViewModel>.Instance);
+        var view = new InfoBar { DataContext = bar };
+        new Avalonia.Controls.Window { Content = view }.Show();
         // The engine's message-waiting callback, as the native engine calls it.
         m.RealReg.IncomingNotify(true, Utf8("2"), Utf8("5"), Utf8("sip:vm@127.0.0.1"), 1);
         m.Pump();
         Assert.Equal("2", screen.NewMessages);
         Assert.Equal("5", screen.OldMessages);
         Assert.Equal(2, bar.NewVoiceMessages);
+        // The info bar's badge draws the count.
+        Assert.Contains(view.GetVisualDescendants().OfType<Badge>().Single().GetVisualDescendants(),
+            v => v is Avalonia.Controls.TextBlock { Text: "2" });
 
         screen.VoicemailCommand.Execute();
         m.WaitFor(() => m.Far("list").Contains("out sip:1500@127.0.0.1"), "voicemail dialled");
