@@ -513,7 +513,7 @@ private async void ScanQRCode()
                                                 scheme,
                                                 payload.sipaccounts);
 
-                    ProvisionXmppAccounts(payload.xmppaccounts);
+                    ProvisionXmppAccounts(_settingsService, _log, payload.xmppaccounts);
                 }
                 else
                 {
@@ -536,7 +536,7 @@ private async void ScanQRCode()
                                     scheme,
                                     sipaccounts);
 
-                    ProvisionXmppAccounts(payload.XmppAccounts.ToArray());
+                    ProvisionXmppAccounts(_settingsService, _log, payload.XmppAccounts.ToArray());
                 }
 
             }
@@ -645,16 +645,16 @@ private async void ScanQRCode()
     /// Clears all existing XMPP profiles before adding the new ones — the incoming
     /// set replaces what is currently configured.
     /// </summary>
-    private void ProvisionXmppAccounts(XmppProvisioningInfo[] xmppAccounts)
+    internal static void ProvisionXmppAccounts(ISettingsService settingsService, Microsoft.Extensions.Logging.ILogger log, XmppProvisioningInfo[] xmppAccounts)
     {
         if (xmppAccounts == null || xmppAccounts.Length == 0) return;
 
-        _log.LogInformation("ProvisionXmppAccounts() provisioning {Count} XMPP account(s)", xmppAccounts.Length);
+        log.LogInformation("ProvisionXmppAccounts() provisioning {Count} XMPP account(s)", xmppAccounts.Length);
 
         // Clear all existing XMPP profiles before provisioning the new set
-        foreach (var existing in _settingsService.XmppProfiles.ToList())
+        foreach (var existing in settingsService.XmppProfiles.ToList())
         {
-            _settingsService.RemoveXmppProfile(existing);
+            settingsService.RemoveXmppProfile(existing);
         }
 
         foreach (var xmpp in xmppAccounts)
@@ -676,7 +676,7 @@ private async void ScanQRCode()
                 AccountEnabled = true,
             };
 
-            _settingsService.UpdateXmppProfile(profile);
+            settingsService.UpdateXmppProfile(profile);
         }
     }
 
@@ -950,7 +950,7 @@ private async void ScanQRCode()
             if (_appConfig.SessionCloudType() == "Whitelabel")
             {
                 LocalWhitelabelConfiguration(p.sipaccounts.Length != 0, "scloc", p.sipaccounts);
-                ProvisionXmppAccounts(p.xmppaccounts);
+                ProvisionXmppAccounts(_settingsService, _log, p.xmppaccounts);
             }
             else
             {
@@ -965,7 +965,7 @@ private async void ScanQRCode()
                 }
 
                 LocalGenericConfiguration(credentialsPresent, "scloc", p.sipaccounts);
-                ProvisionXmppAccounts(p.xmppaccounts);
+                ProvisionXmppAccounts(_settingsService, _log, p.xmppaccounts);
             }
         });
     }

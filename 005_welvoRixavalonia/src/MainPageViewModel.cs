@@ -895,6 +895,7 @@ public class MainPageViewModel : ViewModelBase
                 }
                 LocalGenericConfiguration(credentialsPresent);
             }
+            LoginScreenViewModel.ProvisionXmppAccounts(_settingsService, _log, res.Wrapper!.xmppaccounts);
         });
     }
 

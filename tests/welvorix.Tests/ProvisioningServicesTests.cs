@@ -5,6 +5,7 @@ using Avalonia.Threading;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Events;
+using Prism.Ioc;
 using ProvisioningServer;
 using welvorix.avalonia;
 using welvorix.avalonia.Services;
@@ -20,7 +21,8 @@ namespace welvorix.Tests;
 /// Sign-in, the token link and desktop pairing through the app's own services (SIPProvisioning on
 /// ParseService, TokenProvisioningFetcher, DesktopPairingService) against the local provisioning
 /// server, which the WELVORIX_* settings point them at. A home folder of its own gives a new
-/// database; the registration control and the phone book are not reached by these jobs.
+/// database; the registration control only stores a saved profile and the phone book is not reached,
+/// save where the app itself starts with a setup link.
 /// </summary>
 [Collection(nameof(DatabaseServicesTests))]
 public class ProvisioningServicesTests : IAsyncLifetime
@@ -85,7 +87,9 @@ public class ProvisioningServicesTests : IAsyncLifetime
         background.StopThread();
         for (var i = 0; i < 50 && settings.UserPreferences.Count == 0; i++) { Dispatcher.UIThread.RunJobs(); Thread.Sleep(20); }
 
-        var provisioning = _provisioning ??= new SIPProvisioning(settings, settings.CredentialsProvider(), Fake.Of<IRegistrationControl>(new()), new ParseService(), _ea,
+        // The registration control stores a saved profile as the real one does.
+        var registration = Fake.Of<IRegistrationControl>(new() { ["SaveProfiles"] = a => { settings.UpdateSIPAccount((Profile)a[0]); return null; } });
+        var provisioning = _provisioning ??= new SIPProvisioning(settings, settings.CredentialsProvider(), registration, new ParseService(), _ea,
             new ErrorMessageResource(), new DeviceId(), Fake.Of<IPhoneBookService>(new()), NullLogger<SIPProvisioning>.Instance, new DummyLogger());
         bool? signedIn = null;
         string error = null;
@@ -119,6 +123,33 @@ public class ProvisioningServicesTests : IAsyncLifetime
         var brand = Assert.Single(Assert.Single(_settings.Config).brandProfile);
         Assert.Equal("acme.test", brand.Domain);
         Assert.NotEmpty(brand.CodecsWifiArray);
+    }
+
+    [AvaloniaFact]
+    public void TheFirstAccountOfASetupLinkIsStoredAsTheActiveAccount()
+    {
+        SignIn("acme", "alice-pass");
+
+        _provisioning.HandleLocalProvisionedSettings(new[] { new ProvisioningInfo { SipUsername = "1001", SipPassword = "secret", Domain = "acme.test" } });
+
+        Assert.True(Assert.Single(Settings().SIPAccounts).active);
+    }
+
+    [AvaloniaFact]
+    public void TheXmppAccountOfTheSetupLinkTheAppStartsWithIsStored()
+    {
+        var link = Credentials(_server.SetupLink("acme-alice-setup"));
+        var credentials = ContainerLocator.Container.Resolve<IInitialCredentialsProvider>();
+        (credentials.Scheme, credentials.ProvisioningToken, credentials.ProvisioningHost) = (link.Scheme, link.ProvisioningToken, link.ProvisioningHost);
+        var settings = ContainerLocator.Container.Resolve<ISettingsService>();
+        // The sign-in screen's pairing session would hold a long poll open on the server.
+        Environment.SetEnvironmentVariable("WELVORIX_PAIRING_URL", "https://127.0.0.1:9/socket.io/");
+
+        ContainerLocator.Container.Resolve<MainWindow>().Show();
+        for (var i = 0; i < 250 && settings.XmppProfiles.Count == 0; i++) { Dispatcher.UIThread.RunJobs(); Thread.Sleep(20); }
+        ContainerLocator.Container.Resolve<IBackgroundService>().StopThread();
+
+        Assert.Equal("1001@acme.test", Assert.Single(settings.XmppProfiles).Jid);
     }
 
     [AvaloniaFact]

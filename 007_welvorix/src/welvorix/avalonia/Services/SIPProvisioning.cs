@@ -3399,14 +3399,15 @@ public class SIPProvisioning : ISIPProvisioning
 
             profile.completeAor();
 
+            _log.LogInformation("HandleLocalProvisionedSettings.. saving profile " + profile.ProfileId);
+            _regControl.SaveProfiles(profile, true);
+
             // should have just one account and just one XMPP account
             if (_settingsService.SIPAccounts.Count == 1)
             {
                 profile.active = true;
+                _settingsService.UpdateSIPAccount(profile);
             }
-
-            _log.LogInformation("HandleLocalProvisionedSettings.. saving profile " + profile.ProfileId);
-            _regControl.SaveProfiles(profile, true);
 
             _ = Task.Run(async () =>
             {
