@@ -18,6 +18,8 @@
  *   MakeNativeOutgoingCall  -> 20 (code 100); alert 1 (180, localring) and 1 (180): it rings
  *   SendProvisionalResponse -> 9 (180) for an incoming call
  *   AnswerCall -> 5 (200)      HoldCall -> 6 (200)      UnHoldCall -> 5 (200)
+ *   MergeCall -> 5 (200) about 200 ms later (a re-INVITE's round trip) for each call held by us (6):
+ *                they join the merged call
  *   EndCall -> 11, 12 (200; 487 if not yet answered)    CancelCall -> 12 (487)
  *   DeclineCall -> 10, 12 (603)   ForwardCall -> 17, 12 (302)   ReferCall -> 13 (202), 15 (200)
  *   RegisterProfile / ReRegisterProfile -> success(profile, 200), or fail(profile, code) after regfail
@@ -239,6 +241,7 @@ typedef struct {
     char *remote, *tag, *recfile;
     struct timespec recstart;
     bool recording;
+    long merge_due;            /* now_ms() when a merge takes the call off hold; 0: none */
     long seq;
 } call;
 typedef struct { bool used, connected; int id; char *jid; } xprofile;
@@ -391,6 +394,13 @@ static void split_from(const char *from, const char *domain, char **aor, char **
         *aor = malloc(strlen(u) + strlen(domain ? domain : "127.0.0.1") + 6);
         sprintf(*aor, "sip:%s@%s", u, domain ? domain : "127.0.0.1");
     }
+}
+
+static long now_ms(void)
+{
+    struct timespec now;
+    clock_gettime(CLOCK_MONOTONIC, &now);
+    return now.tv_sec * 1000L + now.tv_nsec / 1000000;
 }
 
 /* ---- call recording: silent raw PCM, 16 kHz 16 bit mono ---- */
@@ -751,6 +761,13 @@ static void pump(engine *e, bool xmpp)
     if (e->in_pump || e->dead) { pthread_mutex_unlock(&e->lock); return; }
     e->in_pump = 1;
     ctl_poll(e);
+    for (int k = 0; k < MAXC && !xmpp; k++) {
+        call *c = &e->callt[k];
+        if (c->used && c->merge_due && now_ms() >= c->merge_due) {
+            c->merge_due = 0; c->state = ST_ESTABLISHED;
+            q_state(e, ST_ESTABLISHED, c->id, 200);
+        }
+    }
     event **q = xmpp ? &e->xmppq : &e->sipq, *list = *q;
     *q = NULL;
     pthread_mutex_unlock(&e->lock);
@@ -1092,6 +1109,17 @@ EXPORT void UnHoldCall(engine *e, int callId)
     WITH_CALL(e, callId, c->state = ST_ESTABLISHED; q_state(e, ST_ESTABLISHED, callId, 200));
 }
 
+/* the calls held by us join callId's conference: each comes off hold once its re-INVITE is
+   answered, a round trip later (pump) */
+EXPORT void MergeCall(engine *e, int callId)
+{
+    (void)callId;
+    pthread_mutex_lock(&e->lock);
+    for (int k = 0; k < MAXC; k++)
+        if (e->callt[k].used && e->callt[k].state == ST_LOCALHOLD) e->callt[k].merge_due = now_ms() + 200;
+    pthread_mutex_unlock(&e->lock);
+}
+
 EXPORT void EndCall(engine *e, int callId)
 {
     WITH_CALL(e, callId, q_state(e, ST_CALL_ENDING, callId, 0);
@@ -1184,7 +1212,6 @@ EXPORT int GetCameraSupportedResolutions(engine *e, int devId, int maxCount, int
 
 /* no media here: these calls have nothing to do */
 EXPORT void RefreshCall(engine *e, int callId) { (void)e; (void)callId; }
-EXPORT void MergeCall(engine *e, int callId) { (void)e; (void)callId; }
 EXPORT void SplitCall(engine *e, int callId) { (void)e; (void)callId; }
 EXPORT void MuteCall(engine *e, bool mute, int callId) { (void)e; (void)mute; (void)callId; }
 EXPORT void SendDtmfChar(engine *e, int callId, int ch, int mode) { (void)e; (void)callId; (void)ch; (void)mode; }

@@ -226,6 +226,25 @@ public class CallScreenTests
     }
 
     [AvaloniaFact]
+    public void EndingOneOfTwoMergedCallsLeavesASingleRow()
+    {
+        using var s = new Screens();
+        var view = new MultiInCallScreenTablet { DataContext = s.InCall };
+        new Window { Content = view }.Show();
+        s.Call("1002");
+        var second = s.Call("1003");
+
+        second.ShowMoreOptionsCommand.Execute("Merge");
+        s.H.WaitFor(() => s.InCall.Calls.Count == 1 && second.CallList.All(i => i.state == CallDisplayState.ESTABLISHED), "merged, both talking");
+        second.EndCallSingleCommand!.Execute(second.CallList.Last());
+        s.H.WaitFor(() => second.CallList.Count == 1, "one call left");
+        s.H.Pump();
+
+        Assert.DoesNotContain(view.GetVisualDescendants().OfType<Button>(),
+            b => b.IsVisible && b.Content is Material.Icons.Avalonia.MaterialIcon { Kind: Material.Icons.MaterialIconKind.CallSplit });
+    }
+
+    [AvaloniaFact]
     public void BlindTransferFromThePad()
     {
         using var s = new Screens();

@@ -1265,6 +1265,11 @@ public class CallStateMachine
                 // registration tidy-up only happens once no call collections remain.
                 Dispatcher.UIThread.Post(() =>
                 {
+                    // The calls left in a merged group restyle now that this call has left it
+                    // (ending one from the screen flips them before it is removed).
+                    if (cc != null)
+                        foreach (var rest in cc.CallList) rest.triggerEvent = !rest.triggerEvent;
+
                     // Only when the last call has gone: with other calls still listed,
                     // registration state stays as it is.
                     if (endedControl.CallDisplayList.Count == 0)
