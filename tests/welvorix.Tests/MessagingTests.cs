@@ -216,6 +216,26 @@ public class MessagingTests
     }
 
     [AvaloniaFact]
+    public void RoomJoinedByNameOpensFromTheJoinedList()
+    {
+        using var m = new MessagingHarness();
+        m.ConnectXmpp();
+        var navigations = new List<string>();
+        var regions = Fake.Of<IRegionManager>(new() { ["RequestNavigate"] = a => { navigations.Add(a[0] + " " + a[1]); return null; } });
+        var rooms = new ChatRoomsViewModel(m.Reg, m.Settings, m.Ea, regions) { SearchText = "sales" };
+        var view = new ChatRoomsTablet { DataContext = rooms };
+        new Avalonia.Controls.Window { Content = view }.Show();
+
+        rooms.JoinCustomRoomCommand.Execute();
+        m.WaitFor(() => rooms.JoinedRooms.Count == 1, "room joined");
+        m.Pump();
+        var open = view.GetVisualDescendants().OfType<Avalonia.Controls.Button>().Single(b => b.CommandParameter is XmppRoomInfo);
+        open.Command!.Execute(open.CommandParameter);
+
+        Assert.Contains("MasterDetailView RoomDetailTablet", navigations);
+    }
+
+    [AvaloniaFact]
     public void VoicemailCountIsShownAndVoicemailCalled()
     {
         using var m = new MessagingHarness();
