@@ -9,7 +9,7 @@ namespace welvorix.Tests;
 /// the lowercase libraries' names but for case, so they are loaded here in a context of their own
 /// and used through dynamic.
 /// </summary>
-public class WelvoRixLibraryTests
+public partial class WelvoRixLibraryTests
 {
     private static readonly Assembly Core = LoadLibrary("WelvoRix.Core");
 
