@@ -44,7 +44,9 @@ namespace WelvoRix.Windows.ViewModels
             _ea = ea;
             _log = log;
 
-            ea.GetEvent<IncomingMessageNotification>().Subscribe(HandleIncomingMessage, ThreadOption.PublisherThread);
+            // The engine's service thread publishes this; the summaries and their message lists are bound
+            // in the Messaging view, so they are changed on the UI thread.
+            ea.GetEvent<IncomingMessageNotification>().Subscribe(HandleIncomingMessage, ThreadOption.UIThread);
 
             UserPreferences = settingsService.UserPreferences.FirstOrDefault();
          }

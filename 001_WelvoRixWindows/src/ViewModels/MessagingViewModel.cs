@@ -117,7 +117,6 @@ namespace WelvoRix.Windows.ViewModels
             // These handlers run on the UI thread because they change bound properties and the
             // collection view.
             ea.GetEvent<SaveSettingsEvent>().Subscribe(SettingsChanged, ThreadOption.UIThread);
-            ea.GetEvent<EnterSendMessage>().Subscribe(EnterButtonPressed, ThreadOption.UIThread);
             ea.GetEvent<SetSelectedMessageEvent>().Subscribe(SetSelectedMessage, ThreadOption.UIThread);
         }
 
@@ -218,8 +217,9 @@ namespace WelvoRix.Windows.ViewModels
         }
 
         /// <summary>
-        /// Enter sends only when the user preference allows it; the command and the
-        /// EnterSendMessage event both reach this method.
+        /// Enter sends only when the user preference allows it; MessageDetail's Enter reaches this
+        /// method through EnterButtonPressedCommand. EnterSendMessage is NewMessage's own Enter, for
+        /// its new conversation, so it is not taken here too.
         /// </summary>
         public void EnterButtonPressed(string message)
         {

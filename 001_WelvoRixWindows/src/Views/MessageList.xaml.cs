@@ -15,10 +15,15 @@ namespace WelvoRix.Windows.Views {
         }
 
         /// <summary>
-        /// Handler is wired but does nothing; item clicks go elsewhere.
+        /// The click has already selected the item (SelectedItem is bound to SelectedMessage);
+        /// this shows its conversation. The DataContext must be the MessagingViewModel.
         /// </summary>
         private void ListViewItem_MouseLeftButtonUp (object sender, MouseButtonEventArgs e)
         {
+            if (sender is ListViewItem item)
+            {
+                ((ViewModels.MessagingViewModel) DataContext).SelectedItemChangedCommand.Execute ((WelvoRix.Core.MessageSummary) item.DataContext);
+            }
         }
     }
 }
