@@ -18,9 +18,25 @@ namespace WelvoRix.Windows.Views
             InitializeComponent();
         }
 
+        /// <summary>
+        /// The toggle is bound to StartupEnabled: checking it puts the program in the start-up folder,
+        /// unchecking takes it out. A closing dialog clears the DataContext, which unchecks the
+        /// toggle; that is passed over.
+        /// </summary>
         private void ToggleButton_Checked(object sender, RoutedEventArgs e)
         {
+            if (DataContext is ViewModels.PreferencesScreenViewModel vm)
+            {
+                vm.RunOnStartUpCommand.Execute();
+            }
+        }
 
+        private void ToggleButton_Unchecked(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is ViewModels.PreferencesScreenViewModel vm)
+            {
+                vm.UndoRunOnStartUpCommand.Execute();
+            }
         }
 
         private void SaveAccount_Click(object sender, EventArgs e)

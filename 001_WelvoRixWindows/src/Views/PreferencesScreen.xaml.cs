@@ -26,10 +26,16 @@ namespace WelvoRix.Windows.Views
 
         /// <summary>
         /// ValueChanged fires for every step of a drag, so VolumeCommand runs many times per drag.
+        /// It fires before the binding has written the new value back, hence SliderVolume is set here;
+        /// and once more when the closing dialog clears the DataContext, which is passed over.
         /// </summary>
         private void Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            ((ViewModels.PreferencesScreenViewModel)DataContext).VolumeCommand.Execute();
+            if (DataContext is ViewModels.PreferencesScreenViewModel vm)
+            {
+                vm.SliderVolume = (int)e.NewValue;
+                vm.VolumeCommand.Execute();
+            }
         }
     }
 }

@@ -11,7 +11,13 @@ namespace WelvoRix.Windows.Views
         }
 
         private void Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) {
-            ((PreferencesScreenViewModel)DataContext).VolumeCommand.Execute();
+            // ValueChanged fires before the binding writes the new value back to SliderVolume, and
+            // once more when the closing dialog clears the DataContext.
+            if (DataContext is PreferencesScreenViewModel vm)
+            {
+                vm.SliderVolume = (int)e.NewValue;
+                vm.VolumeCommand.Execute();
+            }
         }
     }
 }

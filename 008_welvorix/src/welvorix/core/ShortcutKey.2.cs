@@ -5,8 +5,8 @@ namespace WelvoRix.Core
 {
     /// <summary>
     /// One shortcut binding. KeyCombination is display text rebuilt only by CreateCombination, so
-    /// changing Shift, Ctrl, Alt, Win or Character does not update it. KeyCombination and
-    /// ActionString raise no PropertyChanged.
+    /// changing Shift, Ctrl, Alt, Win or Character does not update it. Setting KeyCombination raises
+    /// PropertyChanged (a saved edit shows in the preferences' list); ActionString raises none.
     /// </summary>
     public class ShortcutKey : INotifyPropertyChanged
     {
@@ -45,6 +45,7 @@ namespace WelvoRix.Core
             set
             {
                 _keycombination = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("KeyCombination"));
             }
         }
 
