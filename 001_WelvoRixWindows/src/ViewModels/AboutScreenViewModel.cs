@@ -11,8 +11,8 @@ using System.Windows.Threading;
 namespace WelvoRix.Windows.ViewModels
 {
     /// <summary>
-    /// View model for the about dialog; it only exposes a title and the first stored configuration,
-    /// and declares a cancel command that the constructor never assigns.
+    /// View model for the about dialog; it only exposes a title, the first stored configuration
+    /// and a cancel command that closes the dialog.
     /// </summary>
     public class AboutScreenViewModel : BindableBase, IDialogAware
     {
@@ -24,6 +24,7 @@ namespace WelvoRix.Windows.ViewModels
         public AboutScreenViewModel(ISettingsService settingsService, IStringResource stringResource)
         {
             Title = stringResource.GetString("About");
+            CancelCommand = new DelegateCommand(CancelDialog);
             // FirstOrDefault leaves Config null when the settings hold no configuration, so
             // bindings to it show nothing.
             Config = settingsService.Config.FirstOrDefault();

@@ -42,6 +42,7 @@ namespace WelvoRix.Windows.ViewModels
         public LogScreenViewModel(ISettingsService settingsService, IStringResource stringResource)
         {
             Title = stringResource.GetString("Log");
+            CancelCommand = new DelegateCommand(CancelDialog);
 
             // The log is read once at construction, so the dialog shows the file as it was when
             // the view model was created.
