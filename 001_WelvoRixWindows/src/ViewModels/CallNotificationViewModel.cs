@@ -37,10 +37,11 @@ namespace WelvoRix.Windows.ViewModels
                 expirationTime: TimeSpan.FromSeconds(30));
         }
 
-        public void ShowInWindow ()
+        public void ShowInWindow (CallDisplayInfo info)
         {
-            _Manager.ShowAsync(new NotificationContent()
-            { Title = "Message", Message = "Message in window"
+            // Shown through its view, NotificationControl (the area's template for it).
+            _Manager.ShowAsync(new NotificationControlViewModel(_Manager)
+            { Title = "Incoming Call", Message = info.calledPartyString
             }, areaName: "WindowArea");
         }
 

@@ -31,9 +31,18 @@ namespace WelvoRix.Windows.ViewModels
         private ILogger<MessageNotificationViewModel> _log;
         private System.ComponentModel.ICollectionView _profilesView;
 
-        public MessageNotificationViewModel(INotificationManager manager)
+        private readonly CallNotificationViewModel _callNotification;
+
+        /// <summary>
+        /// Created with the MessageNotification view of the main window: an incoming message shows
+        /// in its "WindowArea", and so does an incoming call, through the call notification kept here.
+        /// </summary>
+        public MessageNotificationViewModel(INotificationManager manager, IEventAggregator ea, CallNotificationViewModel callNotification)
         {
             nManager = manager;
+            _callNotification = callNotification;
+            ea.GetEvent<SendIncomingMessageToast>().Subscribe(ShowInWindow, ThreadOption.UIThread);
+            ea.GetEvent<IncomingCallCreated>().Subscribe(_callNotification.ShowInWindow, ThreadOption.UIThread);
         }
 
         public void Show()
@@ -49,14 +58,14 @@ namespace WelvoRix.Windows.ViewModels
             nManager.ShowAsync(content, expirationTime: TimeSpan.FromSeconds(30));
         }
 
-        public void ShowInWindow()
+        public void ShowInWindow(MessageSummary message)
         {
             // The pop-up appears inside a notification area named "WindowArea", which must exist
             // in a visible window to be shown.
             nManager.ShowAsync(new NotificationContent
             {
-                Title = "Message",
-                Message = "Message in window"
+                Title = message.Name,
+                Message = message.Text
             }, areaName: "WindowArea");
         }
 
