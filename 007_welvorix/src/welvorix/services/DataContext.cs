@@ -1,5 +1,8 @@
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Diagnostics;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
 using WelvoRix.Core;
 using System.IO;
 
@@ -22,9 +25,11 @@ namespace WelvoRix.Services
 
       public DataContext()
       {
-         // Runs before any query so the tables match the model. A migration that fails throws
-         // here, and the context is never built.
-         Database.Migrate();
+         // Runs before any query so the tables match the model. The migrations hold no first one
+         // that makes the tables, so a new database is made from the model; one made by the
+         // migrations (it keeps their history) is brought up to date. A failure throws here.
+         if (!Database.EnsureCreated() && this.GetService<IHistoryRepository>().Exists())
+            Database.Migrate();
       }
 
       protected override void OnConfiguring( DbContextOptionsBuilder optionsBuilder )
@@ -46,6 +51,8 @@ namespace WelvoRix.Services
          // Parameter values such as contact details and account data can show up in EF logs and
          // exception messages.
          optionsBuilder.EnableSensitiveDataLogging();
+         // The snapshot is older than the model; Migrate would refuse to run for that alone.
+         optionsBuilder.ConfigureWarnings( w => w.Ignore( RelationalEventId.PendingModelChangesWarning ) );
       }
 
       /// <summary>
