@@ -133,6 +133,8 @@ namespace WelvoRix.Windows.ViewModels
 
             // Adding or removing contacts refreshes the view so the filter is applied again.
             contacts.CollectionChanged += Contacts_CollectionChanged;
+            // A contact marked or unmarked as a favourite in its editor refreshes the view too.
+            foreach (var person in contacts) person.PropertyChanged += ItemOnPropertyChanged;
             DockOrNotCommand = new DelegateCommand(DockOrNot);
 
             // The list starts docked; OnDialogOpened sets false when it is shown in its own
@@ -298,6 +300,8 @@ namespace WelvoRix.Windows.ViewModels
         {
             try
             {
+                if (e.NewItems != null)
+                    foreach (PersonModel person in e.NewItems) person.PropertyChanged += ItemOnPropertyChanged;
                 Favorites.Refresh();
             }
             catch (Exception)

@@ -31,5 +31,11 @@ namespace WelvoRix.Windows.Views
                 viewModel.SelectedCommand.Execute(person);
             }
         }
+
+        private void Group_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // The chosen group is bound to SelectedGroup; the command applies it to the list.
+            (DataContext as ContactsScreenViewModel)?.GroupChangedCommand.Execute();
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using WelvoRix.Windows.ViewModels;
 
 namespace WelvoRix.Windows.Views
 {
@@ -36,7 +37,8 @@ namespace WelvoRix.Windows.Views
 
         private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-
+            // The number chosen is bound to SelectedPrimaryDetail; the command makes it the primary one.
+            (DataContext as EditContactViewModel)?.PrimaryDetailChangedCommand.Execute();
         }
     }
 }
