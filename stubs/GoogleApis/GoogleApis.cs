@@ -1,84 +1,79 @@
-// Stands in for the Google API client libraries that the Google contact import calls (OAuth sign-in,
-// the People service): Google cannot be reached from here, so sign-in fails with an
-// HttpRequestException, which the import reports as a network error.
-using Google.Apis.Auth.OAuth2;
+// Stands in for Google.Apis.PeopleService.v1, the Google People API client, which the registry does not serve:
+// only the service, the connections list request and the data types the Google contact import calls. They are
+// built on the served Google.Apis, Google.Apis.Core and Google.Apis.Auth (sign-in, HTTP, JSON), so a list
+// request is sent to the People API as the generated client sends it (GET v1/{resourceName}/connections).
+using Google.Apis.Discovery;
 using Google.Apis.PeopleService.v1.Data;
-
-namespace Google
-{
-    public class GoogleApiException : Exception
-    {
-        public GoogleApiException(string serviceName, string message) : base(message) { }
-    }
-}
-
-namespace Google.Apis.Auth.OAuth2.Responses
-{
-    public class TokenResponseException : Exception
-    {
-        public TokenResponseException(string message) : base(message) { }
-    }
-}
-
-namespace Google.Apis.Auth.OAuth2
-{
-    public class ClientSecrets
-    {
-        public string ClientId { get; set; }
-        public string ClientSecret { get; set; }
-    }
-
-    public class UserCredential
-    {
-        public Task<bool> RevokeTokenAsync(CancellationToken taskCancellationToken) => Task.FromResult(true);
-    }
-
-    public static class GoogleWebAuthorizationBroker
-    {
-        public static Task<UserCredential> AuthorizeAsync(ClientSecrets clientSecrets, IEnumerable<string> scopes, string user,
-            CancellationToken taskCancellationToken)
-        {
-            return Task.FromException<UserCredential>(new HttpRequestException("Google sign-in cannot be reached from this machine."));
-        }
-    }
-}
-
-namespace Google.Apis.Services
-{
-    public abstract class BaseClientService
-    {
-        protected BaseClientService(Initializer initializer) { }
-
-        public class Initializer
-        {
-            public string ApplicationName { get; set; }
-            public object HttpClientInitializer { get; set; }
-        }
-    }
-}
+using Google.Apis.Requests;
+using Google.Apis.Services;
+using Google.Apis.Util;
 
 namespace Google.Apis.PeopleService.v1
 {
-    public class PeopleServiceService : Google.Apis.Services.BaseClientService
+    public class PeopleServiceService : BaseClientService
     {
-        public PeopleServiceService(Initializer initializer) : base(initializer) { }
+        public PeopleServiceService(Initializer initializer) : base(initializer)
+        {
+            People = new PeopleResource(this);
+        }
 
-        public PeopleResource People { get; } = new PeopleResource();
+        public override string Name => "people";
+
+        public override string BaseUri => BaseUriOverride ?? "https://people.googleapis.com/";
+
+        public override string BasePath => "";
+
+        public override IList<string> Features => new string[0];
+
+        public virtual PeopleResource People { get; }
     }
 
     public class PeopleResource
     {
-        public ConnectionsResource Connections { get; } = new ConnectionsResource();
+        public PeopleResource(IClientService service)
+        {
+            Connections = new ConnectionsResource(service);
+        }
+
+        public virtual ConnectionsResource Connections { get; }
 
         public class ConnectionsResource
         {
-            public ListRequest List(string resourceName) => new ListRequest();
+            private readonly IClientService _service;
 
-            public class ListRequest
+            public ConnectionsResource(IClientService service)
             {
-                public string PersonFields { get; set; }
+                _service = service;
+            }
 
-                public ListConnectionsResponse Execute() => new ListConnectionsResponse { Connections = new List<Person>() };
+            public virtual ListRequest List(string resourceName) => new ListRequest(_service, resourceName);
+
+            public class ListRequest : ClientServiceRequest<ListConnectionsResponse>
+            {
+                public ListRequest(IClientService service, string resourceName) : base(service)
+                {
+                    ResourceName = resourceName;
+                    InitParameters();
+                }
+
+                [RequestParameter("resourceName", RequestParameterType.Path)]
+                public virtual string ResourceName { get; private set; }
+
+                [RequestParameter("personFields", RequestParameterType.Query)]
+                public virtual string PersonFields { get; set; }
+
+                public override string MethodName => "list";
+
+                public override string HttpMethod => "GET";
+
+                public override string RestPath => "v1/{+resourceName}/connections";
+
+                protected override void InitParameters()
+                {
+                    base.InitParameters();
+                    RequestParameters.Add("resourceName", new Parameter { Name = "resourceName", IsRequired = true, ParameterType = "path" });
+                    RequestParameters.Add("personFields", new Parameter { Name = "personFields", IsRequired = false, ParameterType = "query" });
+                }
             }
         }
     }
