@@ -423,10 +423,11 @@ namespace WelvoRix.Windows.ViewModels
         private void SettingsChanged()
         {
             // The list is rebuilt from the settings and re-sorted newest first, and the view is
-            // fetched again for the new collection.
+            // fetched again for the new collection, with the search and call-type filter on it.
             CallSummaries = new SortableObservableCollection<CallSummary>(_settings.CallSummaries);
             CallSummaries.Sort(x => x.Date, ListSortDirection.Descending);
             _summariesView = CollectionViewSource.GetDefaultView(CallSummaries);
+            _summariesView.Filter = CallsFilter;
             CollectionViewSource.GetDefaultView(_summariesView).Refresh();
         }
 

@@ -27,6 +27,12 @@ namespace WelvoRix.Windows.Views {
             } 
         }
 
+        private void callType_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e) {
+            // The call type chosen is bound to SelectedCallList; the command filters the list by it.
+            var viewModel = this.DataContext as WelvoRix.Windows.ViewModels.RecentsScreenViewModel;
+            viewModel?.AllCallsCommand.Execute(viewModel.SelectedCallList);
+        }
+
         private void Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) {
             ((WelvoRix.Windows.ViewModels.RecentsScreenViewModel)this.DataContext).PositionCommand.Execute();
         }
