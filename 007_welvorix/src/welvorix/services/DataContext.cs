@@ -9,8 +9,8 @@ using System.IO;
 namespace WelvoRix.Services
 {
    /// <summary>
-   /// EF Core context over the local SQLite file. Every instance applies pending migrations in its
-   /// constructor, so opening a context can change the schema on disk.
+   /// EF Core context over the local SQLite file. Every instance makes the database or applies
+   /// pending migrations in its constructor, so opening a context can change the schema on disk.
    /// </summary>
    public class DataContext : DbContext
    {
