@@ -11,7 +11,8 @@ public static class CloudFunctions
     const int ScriptFailed = 141;
     const int ObjectNotFound = 101;
 
-    public static (int Status, JsonObject Body) Call(AccountStore store, string name, JsonObject p)
+    /// <param name="filesUrl">Where this server serves the files the configs name (files/ beside the program).</param>
+    public static (int Status, JsonObject Body) Call(AccountStore store, string name, JsonObject p, string filesUrl)
     {
         switch (name)
         {
@@ -22,13 +23,13 @@ public static class CloudFunctions
                 // carried the SIP accounts, so the reply is that provider's configuration.
                 if (account == null && string.IsNullOrEmpty(Text(p, "password")))
                     account = store.FindByAccountName(Text(p, "username"));
-                return account?.Config == null ? Error(ScriptFailed, "Invalid username or password.") : Result(ConfigReply(account));
+                return account?.Config == null ? Error(ScriptFailed, "Invalid username or password.") : Result(ConfigReply(account, filesUrl));
             }
             case "getWhitelabelWinApp":
             {
                 // Asks by account name alone; an unknown name answers null (no such provider).
                 var account = store.FindByAccountName(Text(p, "accountName"));
-                return Result(account?.Config == null ? null : ConfigReply(account));
+                return Result(account?.Config == null ? null : ConfigReply(account, filesUrl));
             }
             case "RemotePhoneBook":
             {
@@ -62,10 +63,16 @@ public static class CloudFunctions
         }
     }
 
-    /// <summary>The account's config as a backend object. The licence always answers no.</summary>
-    static JsonObject ConfigReply(Account account)
+    /// <summary>
+    /// The account's config as a backend object, its graphics' files with their URLs on this server.
+    /// The licence always answers no.
+    /// </summary>
+    static JsonObject ConfigReply(Account account, string filesUrl)
     {
         var reply = account.Config.DeepClone().AsObject();
+        foreach (var file in reply.Select(p => p.Value).OfType<JsonObject>().SelectMany(o => o.Select(p => p.Value)).OfType<JsonObject>())
+            if ((string)file["__type"] == "File")
+                file["url"] = filesUrl + (string)file["name"];
         reply["__type"] = "Object";
         reply["className"] ??= "Config";
         reply["licensed"] = false;

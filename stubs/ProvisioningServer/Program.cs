@@ -1,5 +1,6 @@
 // The stand-in provisioning backend as a console program: serves the cloud functions, token
-// provisioning and desktop pairing on https://127.0.0.1:{port}/ from a data file of accounts.
+// provisioning, desktop pairing and the operator's graphics files on https://127.0.0.1:{port}/
+// from a data file of accounts.
 //   ProvisioningServer [--port 8443] [--data accounts.json] [--cert path.pfx] [--trust]
 // or the environment: PROVISIONING_PORT, PROVISIONING_DATA, PROVISIONING_CERT, PROVISIONING_TRUST=1.
 namespace ProvisioningServer;

@@ -64,8 +64,15 @@ public sealed class ProvisioningHost : IAsyncDisposable
             {
                 return Results.Json(new { code = 107, error = "Invalid JSON" }, statusCode: 400);
             }
-            var (status, body) = CloudFunctions.Call(accounts, name, parameters);
+            var (status, body) = CloudFunctions.Call(accounts, name, parameters, $"https://{context.Request.Host}/parse/files/{accounts.ApplicationId}/");
             return Results.Content(body.ToJsonString(), "application/json", null, status);
+        });
+
+        // The files the configs name (the operator's logo and About image), as Parse serves them.
+        app.MapGet("/parse/files/{applicationId}/{name}", (string name) =>
+        {
+            var path = Path.Combine(AppContext.BaseDirectory, "files", Path.GetFileName(name));
+            return File.Exists(path) ? Results.File(path, "image/png") : Results.NotFound();
         });
 
         app.MapGet("/provision/v2/config", (string token) =>

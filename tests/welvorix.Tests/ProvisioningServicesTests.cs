@@ -153,6 +153,19 @@ public class ProvisioningServicesTests : IAsyncLifetime
     }
 
     [AvaloniaFact]
+    public void SignInDownloadsTheOperatorsAboutImageFromTheServer()
+    {
+        string about = null;
+        _ea.GetEvent<UpdateAboutImageNotification>().Subscribe(url => about = url, ThreadOption.PublisherThread);
+
+        SignIn("acme", "alice-pass");
+        // The image is published once it has been downloaded, in the background.
+        for (var i = 0; i < 250 && about == null; i++) { Dispatcher.UIThread.RunJobs(); Thread.Sleep(20); }
+
+        Assert.StartsWith(_server.ParseServerUri + "files/", about);
+    }
+
+    [AvaloniaFact]
     public void SignInWithAWrongPasswordFailsWithTheServersMessage()
     {
         var (signedIn, error) = SignIn("alice:acme", "wrong");
