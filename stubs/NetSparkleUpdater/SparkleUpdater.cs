@@ -1,9 +1,18 @@
 // Stands in for NetSparkleUpdater's SparkleUpdater (the library is not served here): reads the
 // appcast feed at the given address, finds the newest item and offers it only when it is newer
-// than the installed version and its signature passes the verifier. No installer is run.
+// than the installed version and its Ed25519 signature (sparkle:edSignature, base64) verifies over
+// the downloaded file. A check the user asks for shows the answer in a small window: the newer
+// version offered, up to date, or the check failed. No installer is run.
 using System.Diagnostics;
 using System.Net;
 using System.Xml.Linq;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Layout;
+using Avalonia.Media;
+using Avalonia.Threading;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Crypto.Signers;
 using NetSparkleUpdater.Configurations;
 using NetSparkleUpdater.Enums;
 using NetSparkleUpdater.Interfaces;
@@ -25,7 +34,7 @@ namespace NetSparkleUpdater
             _verifier = signatureVerifier;
         }
 
-        public object UIFactory { get; set; }
+        public UI.Avalonia.UIFactory UIFactory { get; set; }
         public bool RelaunchAfterUpdate { get; set; }
         public bool ShowsUIOnMainThread { get; set; }
         public LogWriter LogWriter { get; set; } = new LogWriter(false);
@@ -56,7 +65,18 @@ namespace NetSparkleUpdater
 
         public void StopLoop() => _loop?.Cancel();
 
-        public Task<UpdateInfo> CheckForUpdatesAtUserRequest(bool ignoreSkippedVersions = false) => CheckForUpdatesQuietly();
+        /// <summary>Checks now and shows the answer as the library's UI does.</summary>
+        public async Task<UpdateInfo> CheckForUpdatesAtUserRequest(bool ignoreSkippedVersions = false)
+        {
+            var info = await CheckForUpdatesQuietly();
+            if (info.Status == UpdateStatus.UpdateAvailable)
+                UIFactory?.Show($"A new version is available: {info.Updates[0].Version} (you have {Configuration?.InstalledVersion}).");
+            else if (info.Status == UpdateStatus.UpdateNotAvailable)
+                UIFactory?.Show($"You're up to date: {Configuration?.InstalledVersion} is the newest version available.");
+            else
+                UIFactory?.Show($"The check for updates failed: {_appcastUrl} could not be read.");
+            return info;
+        }
 
         public async Task<UpdateInfo> CheckForUpdatesQuietly()
         {
@@ -78,8 +98,8 @@ namespace NetSparkleUpdater
                     };
                     if (ParseVersion(cast.Version) <= installed)
                         continue;
-                    // An item whose signature the verifier does not accept is not offered.
-                    if (_verifier != null && !_verifier.VerifySignature(cast.DownloadSignature, cast.DownloadLink ?? ""))
+                    // An item whose file's signature the verifier does not accept is not offered.
+                    if (_verifier != null && !_verifier.VerifySignature(cast.DownloadSignature, await client.GetByteArrayAsync(cast.DownloadLink)))
                     {
                         LogWriter.PrintMessage("Update {0} rejected: signature not valid", cast.Version);
                         continue;
@@ -151,7 +171,7 @@ namespace NetSparkleUpdater.Interfaces
 {
     public interface ISignatureVerifier
     {
-        bool VerifySignature(string signature, string data);
+        bool VerifySignature(string signature, byte[] data);
     }
 
     public interface IAssemblyAccessor
@@ -204,30 +224,55 @@ namespace NetSparkleUpdater.Configurations
 namespace NetSparkleUpdater.SignatureVerifiers
 {
     /// <summary>
-    /// Ed25519 signature check. No Ed25519 implementation is at hand here, so no signature can be
-    /// proven: under Strict every signature is refused; Unsafe accepts all.
+    /// Ed25519 signature check against the public key (base64) with BouncyCastle: Unsafe accepts all;
+    /// otherwise a missing key or signature is refused.
     /// </summary>
     public class Ed25519Checker : Interfaces.ISignatureVerifier
     {
         private readonly Enums.SecurityMode _mode;
+        private readonly Ed25519PublicKeyParameters _key;
 
         public Ed25519Checker(Enums.SecurityMode mode, string publicKey)
         {
             _mode = mode;
+            if (!string.IsNullOrEmpty(publicKey))
+                _key = new Ed25519PublicKeyParameters(Convert.FromBase64String(publicKey));
         }
 
-        public bool VerifySignature(string signature, string data)
-            => _mode == Enums.SecurityMode.Unsafe;
+        public bool VerifySignature(string signature, byte[] data)
+        {
+            if (_mode == Enums.SecurityMode.Unsafe)
+                return true;
+            if (_key == null || string.IsNullOrEmpty(signature))
+                return false;
+            var verifier = new Ed25519Signer();
+            verifier.Init(false, _key);
+            verifier.BlockUpdate(data, 0, data.Length);
+            return verifier.VerifySignature(Convert.FromBase64String(signature));
+        }
     }
 }
 
 namespace NetSparkleUpdater.UI.Avalonia
 {
-    /// <summary>Makes the updater's windows; the stand-in shows none.</summary>
+    /// <summary>Makes the updater's windows: here one small window with the answer and OK.</summary>
     public class UIFactory
     {
         public UIFactory(object applicationIcon)
         {
         }
+
+        public void Show(string text) => Dispatcher.UIThread.Post(() =>
+        {
+            var ok = new Button { Content = "OK", HorizontalAlignment = HorizontalAlignment.Right };
+            var window = new Window
+            {
+                Title = "Software Update", Width = 380, SizeToContent = SizeToContent.Height,
+                WindowStartupLocation = WindowStartupLocation.CenterScreen,
+                Content = new StackPanel { Margin = new Thickness(20), Spacing = 16, Children = { new TextBlock { Text = text, TextWrapping = TextWrapping.Wrap }, ok } },
+            };
+            ok.Click += (_, _) => window.Close();
+            window.Show();
+        });
     }
 }

@@ -5,6 +5,10 @@ using NetSparkleUpdater.Configurations;
 using NetSparkleUpdater.Enums;
 using NetSparkleUpdater.Interfaces;
 using NetSparkleUpdater.SignatureVerifiers;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Crypto.Signers;
+using Org.BouncyCastle.Security;
 using Prism.Dialogs;
 using Prism.Events;
 using Prism.Navigation;
@@ -249,37 +253,49 @@ public class SettingsTests
     }
 
     [Fact]
-    public void TheUpdaterReadsTheAppcastAtTheSettingAndComparesVersions()
+    public void TheUpdaterOffersANewerVersionOnlyWhenItsFilesSignatureVerifies()
     {
+        // A key pair of the test's own signs the package as the appcast's sparkle:edSignature.
+        var generator = new Ed25519KeyPairGenerator();
+        generator.Init(new Ed25519KeyGenerationParameters(new SecureRandom()));
+        var keys = generator.GenerateKeyPair();
+        var package = System.Text.Encoding.ASCII.GetBytes("installer");
+        var signer = new Ed25519Signer();
+        signer.Init(true, keys.Private);
+        signer.BlockUpdate(package, 0, package.Length);
+        var signature = Convert.ToBase64String(signer.GenerateSignature());
+        var publicKey = Convert.ToBase64String(((Ed25519PublicKeyParameters)keys.Public).GetEncoded());
+
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
         _ = Task.Run(async () =>
         {
-            for (var i = 0; i < 2; i++)
+            while (true)
             {
                 using var client = await listener.AcceptTcpClientAsync();
                 var stream = client.GetStream();
                 var request = new byte[4096];
-                var n = await stream.ReadAsync(request);
-                var newer = System.Text.Encoding.ASCII.GetString(request, 0, n).Contains("newer");
-                var body = "<rss xmlns:sparkle=\"http://www.andymatuschak.org/xml-namespaces/sparkle\"><channel><item><title>v</title>"
-                    + $"<enclosure url=\"http://127.0.0.1/app.msi\" sparkle:version=\"{(newer ? "99.0.0" : "0.0.1")}\" sparkle:edSignature=\"x\"/></item></channel></rss>";
-                var bytes = System.Text.Encoding.UTF8.GetBytes($"HTTP/1.1 200 OK\r\nContent-Length: {System.Text.Encoding.UTF8.GetByteCount(body)}\r\nConnection: close\r\n\r\n{body}");
-                await stream.WriteAsync(bytes);
+                var path = System.Text.Encoding.ASCII.GetString(request, 0, await stream.ReadAsync(request)).Split(' ')[1];
+                var body = path == "/app.msi" ? package : System.Text.Encoding.UTF8.GetBytes(
+                    "<rss xmlns:sparkle=\"http://www.andymatuschak.org/xml-namespaces/sparkle\"><channel><item><title>v</title>"
+                    + $"<enclosure url=\"http://127.0.0.1:{port}/app.msi\" sparkle:version=\"{(path == "/older.xml" ? "0.0.1" : "99.0.0")}\" "
+                    + $"sparkle:edSignature=\"{(path == "/forged.xml" ? Convert.ToBase64String(new byte[64]) : signature)}\"/></item></channel></rss>");
+                await stream.WriteAsync(System.Text.Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n"));
+                await stream.WriteAsync(body);
             }
         });
 
-        UpdateStatus Check(string name) => new CustomSparkleUpdater($"http://127.0.0.1:{port}/{name}.xml", new Ed25519Checker(SecurityMode.Strict, ""))
+        UpdateStatus Check(string name) => new CustomSparkleUpdater($"http://127.0.0.1:{port}/{name}.xml", new Ed25519Checker(SecurityMode.Strict, publicKey))
         {
             Configuration = new JSONConfiguration(Fake.Of<IAssemblyAccessor>(new() { ["AssemblyVersion"] = _ => "1.0.0" })),
         }.CheckForUpdatesAtUserRequest(false).Result.Status;
 
-        // An older item is no update; a newer one is offered only with a signature the app's
-        // strict check accepts, and the setting holds no key.
         Assert.Equal(UpdateStatus.UpdateNotAvailable, Check("older"));
-        Assert.Equal(UpdateStatus.UpdateNotAvailable, Check("newer"));
+        Assert.Equal(UpdateStatus.UpdateAvailable, Check("newer"));
+        Assert.Equal(UpdateStatus.UpdateNotAvailable, Check("forged"));
         listener.Stop();
+        Assert.Equal(UpdateStatus.CouldNotDetermine, Check("newer"));
     }
 
     [Avalonia.Headless.XUnit.AvaloniaFact]
