@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using NetSparkleUpdater.Configurations;
@@ -10,6 +11,7 @@ using Prism.Events;
 using Prism.Navigation;
 using Prism.Navigation.Regions;
 using welvorix.avalonia;
+using welvorix.avalonia.Resources.Languages;
 using welvorix.core;
 using welvorix.services.interfaces;
 using Xunit;
@@ -183,6 +185,20 @@ public class SettingsTests
 
         Assert.Equal("out0", _prefs.SpeakerPlayoutSelection.UniqueId);
         Assert.Same(_prefs, _saved.Last());
+    }
+
+    [Fact]
+    public void AppResourcesReadTheTranslationOfTheUiCultureAStoredLanguageSets()
+    {
+        var before = CultureInfo.CurrentUICulture;
+        try
+        {
+            CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo("en");
+            var english = AppResources.Contacts;
+            CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo("de");
+            Assert.Equal(("Contacts", "Kontakte"), (english, AppResources.Contacts));
+        }
+        finally { CultureInfo.CurrentUICulture = before; }
     }
 
     [Fact]
