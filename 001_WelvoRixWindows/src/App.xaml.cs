@@ -106,7 +106,13 @@ namespace WelvoRix.Windows
             containerRegistry.RegisterSingleton<IAppConfiguration, AppConfiguration>();
             containerRegistry.RegisterSingleton<ICommandLineArgumentsProvider, EnvironmentCommandLineArgumentsProvider>();
             containerRegistry.RegisterSingleton<IInitialCredentialsProvider, CommandLineInitialCredentialsProvider>();
-            containerRegistry.RegisterSingleton<ISipControl, SipControl>();
+            containerRegistry.RegisterSingleton<ISipControl, WindowsSipControl>();
+            // the platform services RegistrationControl, CallControl, MakeCall and SIPProvisioning take
+            containerRegistry.RegisterSingleton<IDeviceId, DeviceId>();
+            containerRegistry.RegisterSingleton<ICallKit, DummyCallKit>();
+            containerRegistry.RegisterSingleton<INativeLogger, DummyLogger>();
+            containerRegistry.RegisterSingleton<IPushService, DummyPushService>();
+            containerRegistry.RegisterSingleton<INetworkConnectivity, WindowsNetworkConnectivity>();
             containerRegistry.RegisterSingleton<ISettingsService, SettingsService>();
             containerRegistry.RegisterSingleton<IContactsService, ContactsService>();
             containerRegistry.RegisterSingleton<IBackgroundService, BackgroundService>();

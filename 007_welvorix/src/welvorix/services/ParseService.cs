@@ -26,7 +26,7 @@ namespace WelvoRix.Services
          {
 
             ApplicationID = "YOUR_PARSE_APPLICATION_ID",
-            ServerURI = "https://parse-server.example/parse/",
+            ServerURI = Environment.GetEnvironmentVariable("WELVORIX_PARSE_SERVER_URL") ?? "https://parse-server.example/parse/",
             Key = "",
             MasterKey = "",
             Headers = new Dictionary<string, string>()

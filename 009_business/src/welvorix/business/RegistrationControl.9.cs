@@ -105,6 +105,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
         ConcurrentMessage.MessageId[] msgs = { ConcurrentMessage.MessageId.SipTimer, ConcurrentMessage.MessageId.Registration,
             ConcurrentMessage.MessageId.Connection, ConcurrentMessage.MessageId.Tunnel, ConcurrentMessage.MessageId.Control };
         _backgroundservice.RegisterMessageHandler(msgs, this);
+        _ea.GetEvent<DefaultProfileEvent>().Subscribe(info => SetDefaultProfile(info.profileId));
     }
 
     public SipStackState CurrentSipStackState()
@@ -629,8 +630,13 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
     	_sipcontrol.DestroySIPEngine();
     }
 
+    /// <summary>
+    /// The default (active) account becomes the engine's outgoing profile, as SetActiveAccount
+    /// does; DefaultProfileEvent brings it here.
+    /// </summary>
     public void SetDefaultProfile(int profile)
     {
+    	SetOutgoingProfile(profile);
     }
         
     public void CheckTunnelRegistered(int p)
@@ -1863,8 +1869,14 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
         }
     }
 
+	/// <summary>
+	/// The engine profile is removed before the state machine and display entries; the stored
+	/// account is left to the caller.
+	/// </summary>
 	public void RemoveSIPProfile(int profile)
 	{
+	    _sipcontrol.RemoveProfile(profile);
+	    RemoveProfileFromSMList(profile);
 	}
     
 	/// <summary>
@@ -1998,15 +2010,14 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
     }
     
     /// <summary>
-    /// The engine profile is removed before the state machine and display entries, and then the
+    /// The engine profile and its state machine and display entries go first, and then the
     /// stored account.
     /// </summary>
     public void DeleteSIPAccount (Profile p)
     {
     	if(p != null)
     	{
-	        _sipcontrol.RemoveProfile(p.ProfileId);
-	        RemoveProfileFromSMList(p.ProfileId);
+	        RemoveSIPProfile(p.ProfileId);
 			Settings.RemoveSIPAccount(p);
 		}
     }
