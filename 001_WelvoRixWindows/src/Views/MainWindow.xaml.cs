@@ -165,8 +165,12 @@ namespace WelvoRix.Windows.Views
             WindowState = WindowState.Minimized;
         }
 
+        /// <summary>
+        /// The menu bar shows until the button is pressed again.
+        /// </summary>
         private void MenuClick(object sender, RoutedEventArgs e)
         {
+            MainMenu.Visibility = MainMenu.Visibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;
         }
 
         private void MinimizeClick(object sender, RoutedEventArgs e)

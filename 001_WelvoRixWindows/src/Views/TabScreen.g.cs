@@ -1,5 +1,6 @@
 using Prism.Events;
 using WelvoRix.Core;
+using WelvoRix.Windows.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -18,6 +19,18 @@ namespace WelvoRix.Windows.Views
             ea.GetEvent<FavouritesDockNotification>().Subscribe(HandleFavouritesDockEvent, ThreadOption.UIThread);
 
             _ea = ea;
+        }
+
+        /// <summary>
+        /// An account picked once the screen is shown becomes the default; the selection the
+        /// binding makes before that is the default already.
+        /// </summary>
+        private void AccountInfoComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (IsLoaded)
+            {
+                ((TabScreenViewModel)DataContext).ActiveAccountChangedCommand.Execute();
+            }
         }
 
         private void HandleContactsDockEvent(bool dock)

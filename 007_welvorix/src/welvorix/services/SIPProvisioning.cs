@@ -399,6 +399,8 @@ namespace WelvoRix.Services
                                     await System.Threading.Tasks.Task.Delay(1000);
 
                                     _ea.GetEvent<ShowMainScreenNotification>().Publish(new Object());
+                                    // the SIP configuration is done: with no account it brings, the SIP login follows
+                                    _ea.GetEvent<SIPConfigInit>().Publish();
                                 }
                             }
                             catch (Exception e)
@@ -545,6 +547,8 @@ namespace WelvoRix.Services
                                     await System.Threading.Tasks.Task.Delay(1000);
 
                                     _ea.GetEvent<ShowMainScreenNotification>().Publish(new Object());
+                                    // the SIP configuration is done: with no account it brings, the SIP login follows
+                                    _ea.GetEvent<SIPConfigInit>().Publish();
                                 });
                             }
                             else
@@ -829,6 +833,8 @@ namespace WelvoRix.Services
                                         await System.Threading.Tasks.Task.Delay(1000);
 
                                         _ea.GetEvent<ShowMainScreenNotification>().Publish(new Object());
+                                        // the SIP configuration is done: with no account it brings, the SIP login follows
+                                        _ea.GetEvent<SIPConfigInit>().Publish();
                                     });
                                 }
                             }
