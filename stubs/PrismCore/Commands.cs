@@ -45,6 +45,11 @@ namespace Prism.Commands
             lock (_commands) _commands.Add(command);
         }
 
+        public void UnregisterCommand(ICommand command)
+        {
+            lock (_commands) _commands.Remove(command);
+        }
+
         public bool CanExecute(object parameter)
         {
             lock (_commands) return _commands.All(c => c.CanExecute(parameter));

@@ -329,6 +329,8 @@ namespace WelvoRix.Windows.ViewModels
             _backgroundService.SendConnectionEvent(appStart);
 
             _ea.GetEvent<SaveSettingsEvent>().Subscribe(SaveSettings, ThreadOption.UIThread);
+            // a SIP account saved by RegistrationControl is only staged in the database until saved
+            _ea.GetEvent<SaveProfilesEvent>().Subscribe(SaveSettings, ThreadOption.UIThread);
             _ea.GetEvent<IncomingCallCreated>().Subscribe(IncomingCall, ThreadOption.UIThread);
             _ea.GetEvent<ShowCallScreenNotification>().Subscribe(ShowCallScreen, ThreadOption.UIThread);
             _ea.GetEvent<SIPConfigInit>().Subscribe(SIPConfigReady, ThreadOption.UIThread);

@@ -30,6 +30,8 @@ namespace WelvoRix.Windows.ViewModels
         private readonly IEventAggregator _ea;
         private readonly ILogger<SIPAccountsViewModel> _log;
         private ICollectionView _profilesView;
+        private ISaveAllProfilesCommands _saveProfilesCommands;
+        private IDeleteProfileCommands _deleteProfileCommands;
 
         public ObservableCollection<Profile> SIPProfiles
         {
@@ -75,6 +77,8 @@ namespace WelvoRix.Windows.ViewModels
             // Registered with the shared composite delete command, so a delete confirmed in the
             // delete dialog runs DeleteSIPAccount.
             deleteProfileCommands.DeleteProfileCommand.RegisterCommand(DeleteSIPAccountCommand);
+            _saveProfilesCommands = saveProfilesCommands;
+            _deleteProfileCommands = deleteProfileCommands;
          
             // Sort
             _profilesView = CollectionViewSource.GetDefaultView(SIPProfiles);
@@ -179,6 +183,8 @@ namespace WelvoRix.Windows.ViewModels
         private void DeleteSIPAccount(Profile p)
         {
             _regControl.DeleteSIPAccount(p);
+            // The removal is only staged in the database until the settings are saved.
+            _ea.GetEvent<SaveSettingsEvent>().Publish();
         }
 
         // enabled allows a user to disable a SIP account at anytime without impacting the settings of the account
@@ -343,8 +349,14 @@ namespace WelvoRix.Windows.ViewModels
             return true;
         }
 
+        /// <summary>
+        /// The shared commands outlive this dialog: left registered, each later save or delete
+        /// would run once more for every accounts dialog ever opened.
+        /// </summary>
         public virtual void OnDialogClosed()
         {
+            _saveProfilesCommands.SaveProfilesCommand.UnregisterCommand(SaveProfilesCommand);
+            _deleteProfileCommands.DeleteProfileCommand.UnregisterCommand(DeleteSIPAccountCommand);
         }
 
         public virtual void OnDialogOpened(IDialogParameters parameters)

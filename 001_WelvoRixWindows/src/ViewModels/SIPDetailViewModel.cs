@@ -24,6 +24,7 @@ namespace WelvoRix.Windows.ViewModels
         private IDialogService _dialogService;
         private ISaveAllProfilesCommands _saveProfileCommands;
         private ISaveAllRulesCommands _saveAllRulesCommands;
+        private IDeleteRuleCommands _deleteRuleCommands;
         private Profile _profile;
         private ICollectionView _dialRulesView;
         
@@ -116,6 +117,7 @@ namespace WelvoRix.Windows.ViewModels
             HideUserDetails = false;
             SelectedIndex = 0;
             deleteRuleCommand.DeleteRuleCommand.RegisterCommand(DeleteDialRuleCommand);
+            _deleteRuleCommands = deleteRuleCommand;
             bool sessioncloud = (bool)AppSettings.Get<bool>("sessioncloud");
             if (sessioncloud) {
 
@@ -309,8 +311,14 @@ namespace WelvoRix.Windows.ViewModels
             return true;
         }
 
+        /// <summary>
+        /// The shared rule commands outlive this dialog: left registered, a rule saved or deleted
+        /// in a later dialog would also be inserted into, or removed from, this dialog's account.
+        /// </summary>
         public virtual void OnDialogClosed()
         {
+            _saveAllRulesCommands.SaveRulesCommand.UnregisterCommand(SaveRulesCommand);
+            _deleteRuleCommands.DeleteRuleCommand.UnregisterCommand(DeleteDialRuleCommand);
         }
 
         public virtual void OnDialogOpened(IDialogParameters parameters)

@@ -16,7 +16,7 @@ namespace WelvoRix.Windows.Views
         }
 
         /// <summary>
-        /// Routes a click on a list item to the rule selection command.
+        /// Routes a click on a list item to the rule edit command (SelectRuleCommand is never created).
         /// </summary>
         private void ListViewItem_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
@@ -28,7 +28,7 @@ namespace WelvoRix.Windows.Views
                 // The DataContext is cast to SIPDetailViewModel, not a DialPlan model; a mismatch
                 // throws.
                 var viewModel = (SIPDetailViewModel)DataContext;
-                viewModel.SelectRuleCommand.Execute(dialRule);
+                viewModel.EditRuleCommand.Execute(dialRule);
             }
         }
     }

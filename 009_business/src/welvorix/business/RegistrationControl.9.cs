@@ -106,6 +106,9 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
             ConcurrentMessage.MessageId.Connection, ConcurrentMessage.MessageId.Tunnel, ConcurrentMessage.MessageId.Control };
         _backgroundservice.RegisterMessageHandler(msgs, this);
         _ea.GetEvent<DefaultProfileEvent>().Subscribe(info => SetDefaultProfile(info.profileId));
+        // InitNewSIPAccount publishes AddProfile for an account added at run time; its display
+        // entry is bound, so it is added on the UI thread.
+        _ea.GetEvent<WelvoRix.Core.AddProfile>().Subscribe(AddProfileToSMList, ThreadOption.UIThread);
     }
 
     public SipStackState CurrentSipStackState()
@@ -1911,6 +1914,8 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 				{
 					p.NewAccount = false;
 					
+					// stored first, so the registration it starts finds the account
+					Settings.UpdateSIPAccount (p);
 					InitNewSIPAccount (p);
 				}
 				else if(sendNotifications)
