@@ -1,5 +1,6 @@
 // Added for the WPF program's core (WelvoRix.Core): what kind of entry a contact detail is, as
-// the contact screens, imports and number lookup use it.
+// the contact screens, imports and number lookup use it. The imports store phone numbers as
+// Personal, which the screens and lookup read as PhoneNumber: one value.
 namespace WelvoRix.Core;
 
 public enum PersonDetailType
@@ -9,8 +10,8 @@ public enum PersonDetailType
     HashTag,
     QuickDial,
     Twitter,
-    Personal,
     Work,
     Fax,
-    Address
+    Address,
+    Personal = PhoneNumber
 }
