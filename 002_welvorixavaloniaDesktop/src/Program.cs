@@ -59,7 +59,8 @@ class Program
 
     /// <summary>
     /// A forwarded <c>welvorix://</c> Uri from a newly-launched process. Feed it to the
-    /// credentials provider and fire the macOS provisioning event on the UI thread.
+    /// credentials provider and fire the macOS provisioning event on the UI thread, then hand it to
+    /// the main window's open request, which dials a <c>tel:</c>/<c>callto:</c> link and raises the window.
     /// </summary>
     private static void HandleForwardedUri(string uri)
     {
@@ -84,7 +85,11 @@ class Program
             credentialsProvider.DialledNumber = provider.DialledNumber;
 
             Dispatcher.UIThread.Post(() =>
-                eventAggregator.GetEvent<MacOSHandleURlEventProvisioning>().Publish());
+            {
+                eventAggregator.GetEvent<MacOSHandleURlEventProvisioning>().Publish();
+                ((Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.MainWindow as MainWindow)
+                    ?.HandleNamedPipe_OpenRequest(uri);
+            });
         }
         catch
         {

@@ -1,8 +1,10 @@
 using System.Reflection;
 using System.Runtime.Loader;
 using Avalonia;
+using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless;
 using Avalonia.Threading;
+using Prism.Events;
 using Prism.Ioc;
 using Prism.Navigation.Regions;
 using welvorix.avalonia;
@@ -18,6 +20,9 @@ namespace welvorix.Tests;
 /// </summary>
 public static class DesktopStartApp
 {
+    /// <summary>The program's Program class, loaded from its output folder.</summary>
+    public static Type Program;
+
     public static AppBuilder BuildAvaloniaApp()
     {
         Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("welvorix-home").FullName);
@@ -28,7 +33,7 @@ public static class DesktopStartApp
             var path = Path.Combine(dir, name.Name + ".dll");
             return File.Exists(path) ? context.LoadFromAssemblyPath(path) : null;
         };
-        var program = AssemblyLoadContext.Default.LoadFromAssemblyPath(Path.Combine(dir, "welvorix.avalonia.Desktop.dll"))
+        var program = Program = AssemblyLoadContext.Default.LoadFromAssemblyPath(Path.Combine(dir, "welvorix.avalonia.Desktop.dll"))
             .GetType("welvorix.avalonia.Desktop.Program", throwOnError: true);
         var builder = (AppBuilder)program.GetMethod("BuildAvaloniaApp", Type.EmptyTypes).Invoke(null, null);
         return builder.UseHeadless(new AvaloniaHeadlessPlatformOptions());
@@ -60,5 +65,36 @@ public class DesktopStartTests
         await Task.Run(session.Dispose, TestContext.Current.CancellationToken);
 
         Assert.IsType<LoginScreenTablet>(firstScreen);
+    }
+
+    [Fact]
+    public async Task ATelLinkHandedOnByASecondStartIsDialledByTheRunningOne()
+    {
+        var session = HeadlessUnitTestSession.StartNew(typeof(DesktopStartApp));
+        var dialled = await session.Dispatch(() =>
+        {
+            var window = ContainerLocator.Container.Resolve<MainWindow>();
+            // The lifetime holds the main window, as StartWithClassicDesktopLifetime makes it (the headless
+            // session set up the app with none, and a set-up app takes no lifetime through its setter).
+            typeof(Application).GetField("_applicationLifetime", BindingFlags.NonPublic | BindingFlags.Instance)!
+                .SetValue(Application.Current, new ClassicDesktopStyleApplicationLifetime { MainWindow = window });
+            window.Show();
+            for (var i = 0; i < 5; i++)
+                Dispatcher.UIThread.RunJobs();
+            var numbers = new List<string>();
+            ContainerLocator.Container.Resolve<IEventAggregator>().GetEvent<TeluriNotification>().Subscribe(numbers.Add, true);
+
+            // What SingleInstance's pipe server calls with a second start's link.
+            DesktopStartApp.Program.GetMethod("HandleForwardedUri", BindingFlags.NonPublic | BindingFlags.Static)!
+                .Invoke(null, new object[] { "tel:1001" });
+            for (var i = 0; i < 5; i++)
+                Dispatcher.UIThread.RunJobs();
+            ContainerLocator.Container.Resolve<IBackgroundService>().StopThread();
+            return numbers;
+        }, TestContext.Current.CancellationToken);
+
+        await Task.Run(session.Dispose, TestContext.Current.CancellationToken);
+
+        Assert.Equal(new[] { "1001" }, dialled);
     }
 }
