@@ -2104,9 +2104,7 @@ namespace welvorix.avalonia
         private void TrayAction_NewSms(object? sender, EventArgs e)
         {
             RestoreWindow();
-            // The region names must match regions defined in the shell views. Otherwise the
-            // request finds no target region.
-            Container.Resolve<IRegionManager>().RequestNavigate("MessageDetailView", "NewMessageTablet");
+            OpenNewMessage(new Prism.Navigation.NavigationParameters());
         }
 
         private void TrayAction_NewIm(object? sender, EventArgs e)
@@ -2114,8 +2112,22 @@ namespace welvorix.avalonia
             RestoreWindow();
             // buddiesOnly true opens the same new-message view limited to buddies, which is how IM
             // differs from SMS.
-            Container.Resolve<IRegionManager>().RequestNavigate("MessageDetailView", "NewMessageTablet",
-                new Prism.Navigation.NavigationParameters { { "buddiesOnly", true } });
+            OpenNewMessage(new Prism.Navigation.NavigationParameters { { "buddiesOnly", true } });
+        }
+
+        /// <summary>
+        /// MessageDetailView is a region of MessagingTablet, so Messages opens first and the new
+        /// message follows 100 ms later, once that region exists, as the contacts screen does.
+        /// </summary>
+        private void OpenNewMessage(Prism.Navigation.NavigationParameters parameters)
+        {
+            var regionManager = Container.Resolve<IRegionManager>();
+            regionManager.RequestNavigate("MasterDetailView", "MessagingTablet");
+            Task.Run(async () =>
+            {
+                await Task.Delay(100);
+                Dispatcher.UIThread.Post(() => regionManager.RequestNavigate("MessageDetailView", "NewMessageTablet", parameters));
+            });
         }
 
         private void TrayAction_NewRoom(object? sender, EventArgs e)

@@ -101,14 +101,20 @@ public class AppShellTests : IDisposable
         Assert.IsType<LoginScreenTablet>(ActiveView("MainView"));
     }
 
-    [AvaloniaFact]
-    public void WithAStoredSipAccountTheFirstScreenIsMainViewWithTheDialPad()
+    /// <summary>Provisioned, with a stored SIP account.</summary>
+    private static void StoredSipAccount()
     {
         var settings = Container.Resolve<ISettingsService>();
         var config = settings.Config.First();
         config.initialised = true;
         settings.UpdateConfig(config);
         settings.UpdateSIPAccount(new Profile { AccountName = "test", Username = "100", Password = "secret", Domain = "127.0.0.1" });
+    }
+
+    [AvaloniaFact]
+    public void WithAStoredSipAccountTheFirstScreenIsMainViewWithTheDialPad()
+    {
+        StoredSipAccount();
 
         ShowMainWindow();
 
@@ -138,5 +144,25 @@ public class AppShellTests : IDisposable
         var saved = Assert.Single(settings.SIPAccounts);
         Assert.Contains(Container.Resolve<IRegistrationControl>().DisplayState, a => a.profileId == saved.ProfileId);
         Assert.IsType<MainView>(ActiveView("MainView"));
+    }
+
+    [AvaloniaFact]
+    public void TheTraysNewSmsOpensMessagesWithANewMessageFromTheDialPad()
+    {
+        StoredSipAccount();
+        ShowMainWindow();
+
+        // The tray menu item's Click handler (no tray host here).
+        typeof(App).GetMethod("TrayAction_NewSms", BindingFlags.NonPublic | BindingFlags.Instance)!
+            .Invoke(Avalonia.Application.Current, new object[] { null, EventArgs.Empty });
+        var regions = Container.Resolve<IRegionManager>().Regions;
+        for (var i = 0; i < 100 && !(regions.ContainsRegionWithName("MessageDetailView") && ActiveView("MessageDetailView") is NewMessageTablet); i++)
+        {
+            Dispatcher.UIThread.RunJobs();
+            Thread.Sleep(20);
+        }
+
+        Assert.IsType<MessagingTablet>(ActiveView("MasterDetailView"));
+        Assert.IsType<NewMessageTablet>(ActiveView("MessageDetailView"));
     }
 }
