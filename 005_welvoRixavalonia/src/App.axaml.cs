@@ -980,6 +980,14 @@ namespace welvorix.avalonia
                 var xmppVCardHelper = Prism.Ioc.ContainerLocator.Container.Resolve<welvorix.avalonia.Services.IXmppVcardService>();
             }
 
+            // Here no toast service resolves MessageUtility: both message listeners are made now, as
+            // on Windows, so what arrives before Messages is first opened is kept.
+            if (OperatingSystem.IsLinux())
+            {
+                var messageUtility = Prism.Ioc.ContainerLocator.Container.Resolve<IMessageUtility>();
+                var xmppMessageUtility = Prism.Ioc.ContainerLocator.Container.Resolve<IXmppMessageUtility>();
+            }
+
             if (OperatingSystem.IsMacOS())
             {
                 var videoService = ServiceContainerRegistry.Resolve<INativeVideoService>();

@@ -165,4 +165,17 @@ public class AppShellTests : IDisposable
         Assert.IsType<MessagingTablet>(ActiveView("MasterDetailView"));
         Assert.IsType<NewMessageTablet>(ActiveView("MessageDetailView"));
     }
+
+    [AvaloniaFact]
+    public void AnSmsArrivingBeforeMessagesIsFirstOpenedIsKept()
+    {
+        var text = "before Messages " + Guid.NewGuid();
+
+        // As the registration control publishes the engine's incoming text; no messaging screen exists yet.
+        Container.Resolve<Prism.Events.IEventAggregator>().GetEvent<IncomingMessageNotification>().Publish(new TextMessageNotification(
+            new TextMessageInfo { mRemoteUser = "1002", mRemoteAor = "sip:1002@127.0.0.1", mText = text }, 1));
+        Dispatcher.UIThread.RunJobs();
+
+        Assert.Contains(Container.Resolve<ISettingsService>().MessageSummaries, s => s.MessageList.Any(m => m.Text == text));
+    }
 }
