@@ -304,6 +304,20 @@ public class CreateRoomViewModel : ViewModelBase
         if (!string.IsNullOrWhiteSpace(_pendingTopic))
             _registrationControl.XmppSetRoomSubject(profileId, roomJid, _pendingTopic);
 
+        // The room's summary (made when it was joined) keeps what was applied, as the room's
+        // settings screen saves it, so the list and the room's details show them.
+        var summary = _settingsService.MessageSummaries?
+            .FirstOrDefault(s => s.IsGroupChat && string.Equals(s.Jid, roomJid, StringComparison.OrdinalIgnoreCase));
+        if (summary != null)
+        {
+            summary.Name = roomName;
+            summary.RoomDescription = _pendingDescription;
+            summary.RoomTopic = _pendingTopic;
+            summary.IsPublicRoom = _pendingIsPublic;
+            _settingsService.UpdateMessageSummary(summary);
+            _eventAggregator.GetEvent<UpdateMessageSummary>().Publish(summary);
+        }
+
         if (!_pendingIsPublic)
         {
             int invited = 0;

@@ -276,12 +276,16 @@ namespace welvorix.avalonia
         };
 
         /// <summary>
-        /// Leaving the room, by request or by the server, closes this view.
+        /// Leaving the room, by request or by the server, closes this view. It goes back to the room
+        /// list even when opened from the conversation, since opening the conversation joins again.
         /// </summary>
         void OnRoomLeft(XmppRoomInfo info)
         {
             if (info.RoomJid == _roomJid)
+            {
+                _source = string.Empty;
                 GoBack();
+            }
         }
 
         void RemoveMember(RoomMember member)

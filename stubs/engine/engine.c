@@ -27,8 +27,11 @@
  *   SendSMSMessage returns a handle (1, 2, ...) -> msgSuccess(handle, 200), or msgFail after smsfail
  *   SendPushConnect -> pushConnectSuccess
  *   XmppConnect -> connected(id)   XmppDisconnect(All) -> disconnected(id, 0)
- *   XmppRequestRoster -> rosterComplete   XmppJoinRoom/XmppLeaveRoom -> roomJoined/roomLeft
- *   XmppJoinRoom also -> roomOccupant(nick, show 0, affiliation 3): the joiner owns the room
+ *   XmppRequestRoster -> rosterComplete
+ *   XmppJoinRoom -> roomJoined, roomCreated (a room not joined before: the server made it),
+ *                   roomOccupant(nick, show 0, affiliation 3): the joiner owns the room
+ *   XmppLeaveRoom -> roomOccupant(nick, show 5: unavailable, affiliation 3), roomLeft
+ *   XmppQueryJoinedRooms -> roomJoined for each room the profile is in (disconnecting leaves them)
  *   XmppAddContact -> rosterItem(sub 1, to)   XmppRespondSubscription accepted -> rosterItem(sub 2, from)
  *   XmppQueryMam -> mamComplete(id, 1)   XmppSendMessage2/XmppSendGroupMessage2 -> id "standin-<n>"
  * Devices: 2 playout, 2 recording devices and 1 camera with fixed names. Call recording writes
@@ -64,6 +67,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <strings.h>
 #include <pthread.h>
 #include <time.h>
 #include <errno.h>
@@ -220,7 +224,7 @@ enum { ST_ALERTING = 1, ST_ESTABLISHED = 5, ST_LOCALHOLD = 6, ST_REMOTEHOLD = 7,
 enum { EV_TIMER, EV_REG, EV_CALLSTATE, EV_CALLALERT, EV_INCOMINGCALL, EV_MISSED, EV_TEXT,
        EV_MSGRESULT, EV_PUSHCONNECT, EV_XCONNECTED, EV_XDISCONNECTED, EV_XMESSAGE, EV_XGROUP,
        EV_XROSTERDONE, EV_XROOMJOINED, EV_XROOMLEFT, EV_XMAMDONE, EV_XPRESENCE, EV_XSUBREQ,
-       EV_XOCCUPANT, EV_NOTIFY, EV_XROSTERITEM };
+       EV_XOCCUPANT, EV_NOTIFY, EV_XROSTERITEM, EV_XROOMCREATED };
 enum { REG_SUCCESS, REG_FAIL, REG_REMOVE };
 
 typedef struct event {
@@ -233,6 +237,7 @@ typedef struct event {
 #define MAXP 32
 #define MAXC 64
 #define MAXM 16
+#define MAXR 32
 
 typedef struct { bool used, registered; int id, regfail; char *user, *domain, *display, *aor; } profile;
 typedef struct {
@@ -245,6 +250,7 @@ typedef struct {
     long seq;
 } call;
 typedef struct { bool used, connected; int id; char *jid; } xprofile;
+typedef struct { bool used, joined; int profile; char *jid, *nick; } room;
 
 typedef struct engine {
     pthread_mutex_t lock;
@@ -259,6 +265,7 @@ typedef struct engine {
     profile profiles[MAXP];
     call callt[MAXC];
     xprofile xprofiles[MAXP];
+    room rooms[MAXR];          /* rooms made on the "server", and whether a profile is in them */
     char *sent[MAXM];          /* last SIP messages and chat messages sent, "dest: text" */
     int nsent;
     int outgoing_profile, next_incoming, next_sms, next_text, next_stanza, smsfail;
@@ -739,7 +746,10 @@ static void fire(event *ev, const engine *cb)
         break;
     case EV_XOCCUPANT:
         if (cb->xmpp.roomOccupant)
-            ((void (*)(int, const char *, const char *, int, int))cb->xmpp.roomOccupant)(ev->i[0], s[0], s[1], 0, 3);
+            ((void (*)(int, const char *, const char *, int, int))cb->xmpp.roomOccupant)(ev->i[0], s[0], s[1], ev->i[1], 3);
+        break;
+    case EV_XROOMCREATED:
+        if (cb->xmpp.roomCreated) ((void (*)(int, const char *))cb->xmpp.roomCreated)(ev->i[0], s[0]);
         break;
     case EV_XROSTERITEM:
         if (cb->xmpp.rosterItem) cb->xmpp.rosterItem(ev->i[0], s[0], s[1], s[2], ev->i[1]);
@@ -863,6 +873,7 @@ static void free_engine(engine *e)
         free(p->user); free(p->domain); free(p->display); free(p->aor);
         free(e->xprofiles[k].jid);
     }
+    for (int k = 0; k < MAXR; k++) { free(e->rooms[k].jid); free(e->rooms[k].nick); }
     for (int k = 0; k < MAXC; k++) if (e->callt[k].used) drop_call(&e->callt[k]);
     for (int k = 0; k < e->nsent; k++) free(e->sent[k]);
     ev_free(e->sipq);
@@ -1259,6 +1270,7 @@ static void xdisconnect(engine *e, xprofile *x)
 {
     if (x->connected) q_x(e, EV_XDISCONNECTED, x->id, 0, NULL);
     x->connected = false;
+    for (int k = 0; k < MAXR; k++) if (e->rooms[k].profile == x->id) e->rooms[k].joined = false;
 }
 
 EXPORT void XmppRemoveProfile(engine *e, int id)
@@ -1297,6 +1309,7 @@ EXPORT void XmppDestroyEngine(engine *e)
 {
     pthread_mutex_lock(&e->lock);
     for (int k = 0; k < MAXP; k++) { free(e->xprofiles[k].jid); memset(&e->xprofiles[k], 0, sizeof(xprofile)); }
+    for (int k = 0; k < MAXR; k++) e->rooms[k].joined = false;
     ev_free(e->xmppq);
     e->xmppq = NULL;
     pthread_mutex_unlock(&e->lock);
@@ -1336,18 +1349,55 @@ static void xqueue(engine *e, int kind, int id, const char *s)
 }
 
 EXPORT void XmppRequestRoster(engine *e, int id) { xqueue(e, EV_XROSTERDONE, id, NULL); }
-EXPORT void XmppJoinRoom(engine *e, int id, const char *room, const char *nick)
+static room *find_room(engine *e, const char *jid)
 {
-    xqueue(e, EV_XROOMJOINED, id, room);
+    for (int k = 0; k < MAXR; k++)
+        if (e->rooms[k].used && jid && !strcasecmp(e->rooms[k].jid, jid)) return &e->rooms[k];
+    return NULL;
+}
+
+static void q_occupant(engine *e, int id, const char *room, const char *nick, int show)
+{
+    event *ev = ev_new(EV_XOCCUPANT);
+    ev->i[0] = id; ev->i[1] = show; ev->s[0] = sdup(room); ev->s[1] = sdup(nick);
+    ev_push(&e->xmppq, ev);
+}
+
+EXPORT void XmppJoinRoom(engine *e, int id, const char *jid, const char *nick)
+{
     pthread_mutex_lock(&e->lock);
     if (find_xprofile(e, id)) {
-        event *ev = ev_new(EV_XOCCUPANT);
-        ev->i[0] = id; ev->s[0] = sdup(room); ev->s[1] = sdup(nick);
-        ev_push(&e->xmppq, ev);
+        room *r = find_room(e, jid);
+        q_x(e, EV_XROOMJOINED, id, 0, jid);
+        for (int k = 0; k < MAXR && !r; k++)
+            if (!e->rooms[k].used) {
+                r = &e->rooms[k];
+                r->used = true; r->jid = sdup(jid);
+                q_x(e, EV_XROOMCREATED, id, 0, jid);
+            }
+        if (r) { r->joined = true; r->profile = id; set(&r->nick, nick); }
+        q_occupant(e, id, jid, nick, 0);
     }
     pthread_mutex_unlock(&e->lock);
 }
-EXPORT void XmppLeaveRoom(engine *e, int id, const char *room) { xqueue(e, EV_XROOMLEFT, id, room); }
+
+EXPORT void XmppLeaveRoom(engine *e, int id, const char *jid)
+{
+    pthread_mutex_lock(&e->lock);
+    room *r = find_room(e, jid);
+    if (r && r->joined && find_xprofile(e, id)) { r->joined = false; q_occupant(e, id, jid, r->nick, 5); }
+    pthread_mutex_unlock(&e->lock);
+    xqueue(e, EV_XROOMLEFT, id, jid);
+}
+
+EXPORT void XmppQueryJoinedRooms(engine *e, int id)
+{
+    pthread_mutex_lock(&e->lock);
+    for (int k = 0; k < MAXR; k++)
+        if (e->rooms[k].joined && e->rooms[k].profile == id && find_xprofile(e, id))
+            q_x(e, EV_XROOMJOINED, id, 0, e->rooms[k].jid);
+    pthread_mutex_unlock(&e->lock);
+}
 EXPORT void XmppQueryMam(engine *e, int id, const char *jid, const char *since, int group) { (void)jid; (void)since; (void)group; xqueue(e, EV_XMAMDONE, id, NULL); }
 
 /* requests a server would answer with nothing the managed side waits for */
@@ -1375,7 +1425,6 @@ EXPORT void XmppInviteToRoom(engine *e, int id, const char *room, const char *in
 EXPORT void XmppKickFromRoom(engine *e, int id, const char *room, const char *nick, const char *reason) { (void)e; (void)id; (void)room; (void)nick; (void)reason; }
 EXPORT void XmppSetRoomSubject(engine *e, int id, const char *room, const char *subject) { (void)e; (void)id; (void)room; (void)subject; }
 EXPORT void XmppDestroyRoom(engine *e, int id, const char *room, const char *reason) { (void)e; (void)id; (void)room; (void)reason; }
-EXPORT void XmppQueryJoinedRooms(engine *e, int id) { (void)e; (void)id; }
 EXPORT void XmppSendChatMarker(engine *e, int id, const char *jid, const char *msgId, int type) { (void)e; (void)id; (void)jid; (void)msgId; (void)type; }
 EXPORT void XmppEnableCarbons(engine *e, int id) { (void)e; (void)id; }
 EXPORT void XmppEnablePush(engine *e, int id, const char *jid, const char *node, const char *secret) { (void)e; (void)id; (void)jid; (void)node; (void)secret; }

@@ -216,6 +216,39 @@ public class MessagingTests
     }
 
     [AvaloniaFact]
+    public void ARoomsSettingsAreAppliedWhenCreatedAndALeftRoomIsRejoinedWhenOpened()
+    {
+        using var m = new MessagingHarness();
+        m.ConnectXmpp();
+        var create = new CreateRoomViewModel(m.Reg, m.Settings, Fake.Of<IRegionManager>(new()), m.Ea, m.Contacts)
+            { RoomName = "Design", Description = "Mockups", Topic = "Icons" };
+
+        create.CreateCommand.Execute();
+        m.WaitFor(() => m.Summaries.Any(s => s.IsGroupChat && s.RoomTopic == "Icons"), "room created");
+        var room = m.Summaries.Single(s => s.IsGroupChat);
+        Assert.Equal(("Design", "Mockups"), (room.Name, room.RoomDescription));
+        Assert.Contains("XmppSetRoomSubject 1 design@conference.127.0.0.1 Icons", m.Calls);
+
+        // Left from the conversation's room settings: back to the room list, not into the conversation.
+        var navigations = new List<string>();
+        var detail = new RoomDetailViewModel(m.Reg, m.Settings, m.Contacts, m.Ea,
+            Fake.Of<IRegionManager>(new() { ["RequestNavigate"] = a => { navigations.Add(a[0] + " " + a[1]); return null; } }));
+        detail.OnNavigatedTo(new NavigationContext(null, new Uri("RoomDetailTablet", UriKind.Relative),
+            new NavigationParameters { { "roomJid", room.Jid }, { "profileId", 1 }, { "source", "chat" } }));
+        detail.LeaveCommand.Execute();
+        m.WaitFor(() => navigations.Count > 0, "room left");
+        Assert.Equal(new[] { "MasterDetailView ChatRoomsTablet" }, navigations);
+
+        // Opening the conversation again joins the room, and the room list finds it joined.
+        m.Detail().OnNavigatedTo(new NavigationContext(null, new Uri("MessageDetailTablet", UriKind.Relative),
+            new NavigationParameters { { "summary", room } }));
+        m.WaitFor(() => m.RealReg.GetRoomOccupants(room.Jid).ContainsKey("me"), "room rejoined");
+        var rooms = new ChatRoomsViewModel(m.Reg, m.Settings, m.Ea, Fake.Of<IRegionManager>(new()));
+        rooms.OnNavigatedTo(new NavigationContext(null, new Uri("ChatRoomsTablet", UriKind.Relative)));
+        m.WaitFor(() => rooms.JoinedRooms.Any(r => r.RoomJid == room.Jid), "joined room listed");
+    }
+
+    [AvaloniaFact]
     public void RoomJoinedByNameOpensFromTheJoinedList()
     {
         using var m = new MessagingHarness();
