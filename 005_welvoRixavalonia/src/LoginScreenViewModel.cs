@@ -842,6 +842,11 @@ private async void ScanQRCode()
                     external_provisioning = _config.externalProvisioning;
                 }
 
+                // Listens for this sign-in's result as SignIn does: an earlier result unsubscribed it.
+                _ea.GetEvent<SignInResultEvent>().Unsubscribe(SignInResult);
+                _ea.GetEvent<SignInResultEvent>().Subscribe(SignInResult);
+                _pairingNavigated = false;
+
                 ProgressValue = true;
                 if (sessioncloudtype == "Whitelabel")
                 {
@@ -1016,6 +1021,8 @@ private async void ScanQRCode()
         Avalonia.Threading.Dispatcher.UIThread.Post(() =>
         {
             ProgressValue = false;
+            // A refused sign-in (a paired one too) leaves no "Setting up..." behind.
+            if (!result) PairingStatus = "";
         });
 
         if (!result || _pairingNavigated) return;

@@ -162,6 +162,32 @@ public class ProvisioningServicesTests : IAsyncLifetime
         Assert.False(Assert.Single(Settings().Config).initialised);
     }
 
+    [AvaloniaFact]
+    public void APairingWhoseSignInIsRefusedEndsTheSpinner()
+    {
+        var container = ContainerLocator.Container;
+        var pairing = container.Resolve<IDesktopPairingService>();
+        var login = container.Resolve<LoginScreenViewModel>();
+        for (var i = 0; i < 250 && !pairing.IsSessionActive; i++) { Dispatcher.UIThread.RunJobs(); Thread.Sleep(20); }
+        var ea = container.Resolve<IEventAggregator>();
+        string error = null;
+        ea.GetEvent<ShowErrorMessageEvent>().Subscribe(message => error = message, ThreadOption.PublisherThread, true);
+        // An earlier refused sign-in has had its result.
+        ea.GetEvent<SignInResultEvent>().Publish(false);
+
+        // The phone sends a wrong password for the desktop's session.
+        var session = Task.Run(pairing.StartPairingSessionAsync).Result;
+        Assert.True(Task.Run(() => new MobilePairingSendService(NullLogger<MobilePairingSendService>.Instance)
+            .SendCredentialsAsync(_server.TokenHost, session, "alice:acme", "wrong")).Result);
+        for (var i = 0; i < 500 && error == null; i++) { Dispatcher.UIThread.RunJobs(); Thread.Sleep(20); }
+        Dispatcher.UIThread.RunJobs();
+        container.Resolve<IBackgroundService>().StopThread();
+
+        Assert.Contains("Invalid username or password.", error);
+        Assert.False(login.ProgressValue);
+        Assert.Equal("", login.PairingStatus);
+    }
+
     [Fact]
     public async Task TheTokenOfASetupLinkFetchesTheAccountsAndAnUnknownTokenIsNotFound()
     {
