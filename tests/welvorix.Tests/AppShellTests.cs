@@ -101,14 +101,20 @@ public class AppShellTests : IDisposable
         Assert.IsType<LoginScreenTablet>(ActiveView("MainView"));
     }
 
-    [AvaloniaFact]
-    public void WithAStoredSipAccountTheFirstScreenIsMainViewWithTheDialPad()
+    /// <summary>Provisioned, with a stored SIP account.</summary>
+    private static void StoredSipAccount()
     {
         var settings = Container.Resolve<ISettingsService>();
         var config = settings.Config.First();
         config.initialised = true;
         settings.UpdateConfig(config);
         settings.UpdateSIPAccount(new Profile { AccountName = "test", Username = "100", Password = "secret", Domain = "127.0.0.1" });
+    }
+
+    [AvaloniaFact]
+    public void WithAStoredSipAccountTheFirstScreenIsMainViewWithTheDialPad()
+    {
+        StoredSipAccount();
 
         ShowMainWindow();
 
@@ -138,5 +144,38 @@ public class AppShellTests : IDisposable
         var saved = Assert.Single(settings.SIPAccounts);
         Assert.Contains(Container.Resolve<IRegistrationControl>().DisplayState, a => a.profileId == saved.ProfileId);
         Assert.IsType<MainView>(ActiveView("MainView"));
+    }
+
+    [AvaloniaFact]
+    public void TheTraysNewSmsOpensMessagesWithANewMessageFromTheDialPad()
+    {
+        StoredSipAccount();
+        ShowMainWindow();
+
+        // The tray menu item's Click handler (no tray host here).
+        typeof(App).GetMethod("TrayAction_NewSms", BindingFlags.NonPublic | BindingFlags.Instance)!
+            .Invoke(Avalonia.Application.Current, new object[] { null, EventArgs.Empty });
+        var regions = Container.Resolve<IRegionManager>().Regions;
+        for (var i = 0; i < 100 && !(regions.ContainsRegionWithName("MessageDetailView") && ActiveView("MessageDetailView") is NewMessageTablet); i++)
+        {
+            Dispatcher.UIThread.RunJobs();
+            Thread.Sleep(20);
+        }
+
+        Assert.IsType<MessagingTablet>(ActiveView("MasterDetailView"));
+        Assert.IsType<NewMessageTablet>(ActiveView("MessageDetailView"));
+    }
+
+    [AvaloniaFact]
+    public void AnSmsArrivingBeforeMessagesIsFirstOpenedIsKept()
+    {
+        var text = "before Messages " + Guid.NewGuid();
+
+        // As the registration control publishes the engine's incoming text; no messaging screen exists yet.
+        Container.Resolve<Prism.Events.IEventAggregator>().GetEvent<IncomingMessageNotification>().Publish(new TextMessageNotification(
+            new TextMessageInfo { mRemoteUser = "1002", mRemoteAor = "sip:1002@127.0.0.1", mText = text }, 1));
+        Dispatcher.UIThread.RunJobs();
+
+        Assert.Contains(Container.Resolve<ISettingsService>().MessageSummaries, s => s.MessageList.Any(m => m.Text == text));
     }
 }
