@@ -378,10 +378,12 @@ class Fake : DispatchProxy
 {
     Dictionary<string, Func<object[], object>> _members;
 
-    public static T Of<T>(Dictionary<string, Func<object[], object>> members) where T : class
+    public static T Of<T>(Dictionary<string, Func<object[], object>> members) where T : class => (T)Of(typeof(T), members);
+
+    public static object Of(Type type, Dictionary<string, Func<object[], object>> members)
     {
-        var proxy = Create<T, Fake>();
-        ((Fake)(object)proxy)._members = members;
+        var proxy = Create(type, typeof(Fake));
+        ((Fake)proxy)._members = members;
         return proxy;
     }
 

@@ -293,8 +293,9 @@ namespace WelvoRix.Windows.ViewModels
             if (DialNum?.Length > 0)    // new existing call
             {
                 // Only a non-empty number is dialled. With an empty number, the button instead
-                // loads the last outgoing number for redial without dialling it.
-                _makecall.DialNumber(DialNum, DialNum, Guid.Empty, DialNum, false, false);
+                // loads the last outgoing number for redial without dialling it. In transfer mode
+                // the number is the blind transfer's target.
+                _makecall.DialNumber(DialNum, DialNum, Guid.Empty, DialNum, CallModeType == CallMode.TRANSFER, false);
 
                 // The number is cleared 500 ms later on a thread-pool thread, so the display still
                 // shows it briefly after dialling.

@@ -50,6 +50,7 @@ namespace WelvoRix.Business
         }
 
 
+        readonly System.Threading.SynchronizationContext _uiContext = System.Threading.SynchronizationContext.Current;
         long conversationManager_;
         /// <summary>
         /// Stays true until SetInBackground is called, so the class starts out assuming the app is
@@ -122,15 +123,20 @@ namespace WelvoRix.Business
         {
 
 
-            // The list is bound to the UI, so removal runs on the Avalonia UI thread. When the
-            // last call goes, the call bar is hidden and the mobile tabs are shown again.
+            // The list is read by the UI, so removal runs on the UI thread this call control was
+            // made on (the WPF program runs no Avalonia loop). When the last call goes, the call bar
+            // is hidden and the mobile tabs are shown again.
             try
             {
-                // Must use avalonia threading here
-                Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(
-                    () =>
+                (_uiContext ?? new System.Threading.SynchronizationContext()).Post(
+                    _ =>
                     {
                         CallDisplayList.Remove(cc);
+                        // The current call, if it was this one, passes to a call still listed.
+                        if (WelvoRix.Services.Interfaces.ExtensionMethods.FindItem(CallDisplayList, GetCurrentCallId()) == null && CallDisplayList.Count > 0)
+                        {
+                            SetCurrentCall(GetAlternateCall(GetCurrentCallId()));
+                        }
                         if (CallDisplayList.Count == 0)
                         {
                             _ea.GetEvent<WelvoRix.Core.HideCallBarButtonEvent>().Publish();
@@ -143,7 +149,7 @@ namespace WelvoRix.Business
 
 
                         return;
-                    }
+                    }, null
                 );
             }
             catch (Exception e)
@@ -445,9 +451,12 @@ namespace WelvoRix.Business
             _audioService.StopRingtone();
         }
 
+        /// <summary>
+        /// The WPF screens announce a mode alone (no call named): the current call stays.
+        /// </summary>
         void UpdateCallMode(WelvoRix.Services.Interfaces.CallModeDetails details)
         {
-            _callmode = details;
+            _callmode = details.Info == null ? new WelvoRix.Services.Interfaces.CallModeDetails(details.Mode, _callmode?.Call, _callmode?.Info) : details;
         }
 
         public void SetCallMode(WelvoRix.Services.Interfaces.CallModeDetails details)
@@ -520,12 +529,9 @@ namespace WelvoRix.Business
                 cc.AccountName = info.accountName;
                 CallDisplayList.Add(cc);
 
-                // The first call in an empty list resets the call mode to Normal and makes this
-                // call its current call.
-                if (CallDisplayList.Count == 1)
-                {
-                    _callmode = new WelvoRix.Services.Interfaces.CallModeDetails(WelvoRix.Services.Interfaces.CallMode.CALL, cc, info);
-                }
+                // The first call in an empty list resets the call mode to Normal. Each new call
+                // becomes the current call: the call screens show and act on the newest call.
+                _callmode = new WelvoRix.Services.Interfaces.CallModeDetails(CallDisplayList.Count == 1 ? WelvoRix.Services.Interfaces.CallMode.CALL : _callmode?.Mode ?? WelvoRix.Services.Interfaces.CallMode.CALL, cc, info);
                 _ea.GetEvent<WelvoRix.Services.Interfaces.RefreshCallListEvent>().Publish(cc);
             }
             catch (System.Exception e)
@@ -1831,35 +1837,35 @@ namespace WelvoRix.Business
         }
 
         /// <summary>
-        /// Maps the engine's state numbers 0 to 20 in order. Any other number is treated as
+        /// Maps the engine's state numbers 0 to 20: 0 to 17 are CallDisplayState's own order, 18 to
+        /// 20 the state one above (the engine has no DISMISS). Any other number is treated as
         /// Disconnected.
         /// </summary>
         public WelvoRix.Core.CallDisplayState ConvertNativeToDisplayState(int s)
         {
-            //assume from native - pjsiphelpers.h
             switch (s)
             {
                 case 0: return WelvoRix.Core.CallDisplayState.IDLE;
-                case 1: return WelvoRix.Core.CallDisplayState.INCOMINGCALL;
-                case 2: return WelvoRix.Core.CallDisplayState.CALLING;
-                case 3: return WelvoRix.Core.CallDisplayState.INCOMINGCALL;
-                case 4: return WelvoRix.Core.CallDisplayState.ACCEPTING;
+                case 1: return WelvoRix.Core.CallDisplayState.ALERTING;
+                case 2: return WelvoRix.Core.CallDisplayState.RINGING;
+                case 3: return WelvoRix.Core.CallDisplayState.ACCEPTING;
+                case 4: return WelvoRix.Core.CallDisplayState.OTHERPROGRESS;
                 case 5: return WelvoRix.Core.CallDisplayState.ESTABLISHED;
                 case 6: return WelvoRix.Core.CallDisplayState.LOCALHOLD;
                 case 7: return WelvoRix.Core.CallDisplayState.REMOTEHOLD;
                 case 8: return WelvoRix.Core.CallDisplayState.INACTIVE;
-                case 9: return WelvoRix.Core.CallDisplayState.RINGING;
-                case 10: return WelvoRix.Core.CallDisplayState.ALERTING;
+                case 9: return WelvoRix.Core.CallDisplayState.INCOMINGCALL;
+                case 10: return WelvoRix.Core.CallDisplayState.REJECTING;
                 case 11: return WelvoRix.Core.CallDisplayState.CALL_ENDING;
-                case 12: return WelvoRix.Core.CallDisplayState.CALL_ENDING;
-                case 13: return WelvoRix.Core.CallDisplayState.CALL_ENDED;
-                case 14: return WelvoRix.Core.CallDisplayState.CALL_ENDED;
-                case 15: return WelvoRix.Core.CallDisplayState.REJECTING;
-                case 16: return WelvoRix.Core.CallDisplayState.REPLACEDCALL;
-                case 17: return WelvoRix.Core.CallDisplayState.DONTCARE;
+                case 12: return WelvoRix.Core.CallDisplayState.CALL_ENDED;
+                case 13: return WelvoRix.Core.CallDisplayState.REFERRING;
+                case 14: return WelvoRix.Core.CallDisplayState.REFER_PROGRESSING;
+                case 15: return WelvoRix.Core.CallDisplayState.REFERRED;
+                case 16: return WelvoRix.Core.CallDisplayState.REFER_FAILED;
+                case 17: return WelvoRix.Core.CallDisplayState.FORWARDING;
                 case 18: return WelvoRix.Core.CallDisplayState.DONTCARE;
-                case 19: return WelvoRix.Core.CallDisplayState.CALL_ENDED;
-                case 20: return WelvoRix.Core.CallDisplayState.CALL_ENDED;
+                case 19: return WelvoRix.Core.CallDisplayState.REPLACEDCALL;
+                case 20: return WelvoRix.Core.CallDisplayState.CALLING;
                 default: return WelvoRix.Core.CallDisplayState.CALL_ENDING;
             }
         }

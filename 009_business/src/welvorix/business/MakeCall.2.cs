@@ -213,6 +213,14 @@ namespace WelvoRix.Business
                     }
                 }
 
+                // A blind transfer hands the current call to the number instead of placing a new
+                // call.
+                if (transfer)
+                {
+                    _backgroundservice.SendCallEvent(new WelvoRix.Core.Events.TransferCall(newText, _callcontrol.GetCurrentCallId(), false, 0));
+                    return;
+                }
+
                 //generate a 9 digit random callid
                 Random random = new();
                 // The call id is a random value from 0 to 999,999,998. It is not checked for

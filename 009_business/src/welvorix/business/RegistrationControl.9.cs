@@ -68,7 +68,8 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 
     /// <summary>
     /// Keeps the services, creates the engine callbacks (kept in fields: native code holds them
-    /// for the engine's lifetime) and takes the queue messages ProcessEventHandler handles.
+    /// for the engine's lifetime), the stored accounts' registration state machines and display
+    /// entries, and takes the queue messages ProcessEventHandler handles.
     /// </summary>
     public RegistrationControl(IBackgroundService backgroundService, IPushService pushService, ILookupContact lookupContact,
         ISettingsService settings, INetworkConnectivity networkService, ISipControl sipcontrol, IEventAggregator ea,
@@ -101,6 +102,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
         _deviceChangedCallback = (DeviceChangedDelegate)CreateDeviceChangedDelegate();
         _registerCallbacks = CreateRegisterCallbacks();
         _messageCallbacks = CreateMessageCallbacks();
+        InitStateMachines();
 
         ConcurrentMessage.MessageId[] msgs = { ConcurrentMessage.MessageId.SipTimer, ConcurrentMessage.MessageId.Registration,
             ConcurrentMessage.MessageId.Connection, ConcurrentMessage.MessageId.Tunnel, ConcurrentMessage.MessageId.Control };
@@ -607,6 +609,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 			string _ = config.accountName;
 
 			_interopSettings = InitialiseSettings();
+			CreateMediaDeviceModule();
 
 			if(!_sipcontrol.CreateSIPEngine(_interopSettings, _logSipMessageCallback))
 			{

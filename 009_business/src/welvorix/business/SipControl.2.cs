@@ -72,11 +72,19 @@ public class SipControl : ISipControl
     }
     
     /// <summary>
-    /// The base class never creates _deviceModule and always returns true. Until a subclass sets
-    /// it, the device counts return 0 and the members that use it without a check throw.
+    /// The engine is built on both handles, so the media core comes first, then the device module
+    /// once; later calls keep the first deviceChangedfunc.
     /// </summary>
     public virtual bool CreateMediaDeviceModule(DeviceChangedDelegate deviceChangedfunc)
     {
+        if (_mediaCore == null)
+        {
+            CreateMediaCore();
+        }
+        if (_deviceModule == null)
+        {
+            _deviceModule = new MediaDeviceModule(_mediaCore, deviceChangedfunc);
+        }
         return true;
     }
 
