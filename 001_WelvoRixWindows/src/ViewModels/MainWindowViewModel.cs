@@ -130,6 +130,7 @@ namespace WelvoRix.Windows.ViewModels
                 _ea.GetEvent<RegStateNotification>().Subscribe(UpdateRegStatus, ThreadOption.UIThread);
                 _ea.GetEvent<SendIncomingMessageToast>().Subscribe(IncomingMessage, ThreadOption.UIThread);
                 _ea.GetEvent<ShowErrorMessageEvent>().Subscribe(ShowErrorMessage, ThreadOption.UIThread);
+                _ea.GetEvent<ShowBasicErrorMessageEvent>().Subscribe(ShowErrorMessage, ThreadOption.UIThread);
                 _ea.GetEvent<ShowLicenseError>().Subscribe(LicenseError, ThreadOption.UIThread);
                 _ea.GetEvent<ProductNameUpdateNotification>().Subscribe(UpdateProductName, ThreadOption.UIThread);
 

@@ -79,8 +79,9 @@ namespace WelvoRix.Windows.ViewModels
 
 
             // These handlers run on the publisher's thread, so any publisher off the UI thread
-            // reaches window code off that thread.
-            ea.GetEvent<LaunchVideoViewNotification>().Subscribe(LaunchVideo, ThreadOption.PublisherThread);
+            // reaches window code off that thread; the video window's comes from the call engine's
+            // thread, so it runs on the UI thread.
+            ea.GetEvent<LaunchVideoViewNotification>().Subscribe(LaunchVideo, ThreadOption.UIThread);
             ea.GetEvent<LaunchAccounts>().Subscribe(ShowAccounts, ThreadOption.PublisherThread);
             ea.GetEvent<LaunchMessaging>().Subscribe(MessageContacts, ThreadOption.PublisherThread);
             ea.GetEvent<LaunchNewMessage>().Subscribe(NewMessage, ThreadOption.PublisherThread);
@@ -308,7 +309,7 @@ namespace WelvoRix.Windows.ViewModels
         {
             // Routes to ShowVideo so the event path and the command path share one reuse-or-open
             // check.
-            ShowVideo(info.callId);
+            ShowVideo(info.callId.First());
         }
 
         private void ExitAndShutdown()
