@@ -667,7 +667,7 @@ namespace WelvoRix.Windows.ViewModels
                 }
                 else
                 {
-                    var info2 = _callcontrol.CallDisplayList[alterCall];
+                    var info2 = _callcontrol.CallDisplayList.FindItem(alterCall);
                     // For example the label reads "<TransferTo> alice", with a space before the
                     // name.
                     TransferText = _stringResource.GetString("TransferTo") + " " + info2.calledPartyString;
@@ -797,10 +797,10 @@ namespace WelvoRix.Windows.ViewModels
                 }
 
                 // With more than one call, an alternate call is expected here. Unlike
-                // UpdateDisplay, -1 is not checked before the index is used. The label gets no
+                // UpdateDisplay, -1 is not checked before the lookup. The label gets no
                 // space before the name.
                 var alterCall = _callcontrol.GetAlternateCall(_callcontrol.GetCurrentCallId());
-                var info2 = _callcontrol.CallDisplayList[alterCall];
+                var info2 = _callcontrol.CallDisplayList.FindItem(alterCall);
                 TransferText = _stringResource.GetString("TransferTo") + info2.calledPartyString;
             }
 
