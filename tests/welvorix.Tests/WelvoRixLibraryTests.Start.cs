@@ -15,8 +15,9 @@ public partial class WelvoRixLibraryTests
     [Fact]
     public void DefaultAccountBecomesTheOutgoingProfileAndADeletedOneLeavesTheEngine()
     {
-        var business = LoadLibrary("WelvoRix.Business");
-        var context = AssemblyLoadContext.GetLoadContext(business);
+        // in the context of Core, as the other tests: proxies of one interface name are made for one context
+        var context = AssemblyLoadContext.GetLoadContext(Core);
+        var business = context.LoadFromAssemblyName(new AssemblyName("WelvoRix.Business"));
         var prism = context.LoadFromAssemblyName(new AssemblyName("Prism.Core"));
         var core = context.LoadFromAssemblyName(new AssemblyName("WelvoRix.Core"));
         var calls = new List<string>();
@@ -42,7 +43,7 @@ public partial class WelvoRixLibraryTests
         Assert.Empty((IEnumerable<object>)reg.DisplayState);
     }
 
-    /// <summary>An interface of the WPF libraries whose calls are written down; each returns its default.</summary>
+    /// <summary>An interface of the WPF libraries whose calls are written down; each returns its default (an empty list for a list).</summary>
     public class Recorder : DispatchProxy
     {
         private List<string> _calls;
@@ -58,7 +59,8 @@ public partial class WelvoRixLibraryTests
         {
             _calls.Add(string.Join(" ", new[] { method.Name }.Concat(args.Where(a => a is int).Select(a => a.ToString()))));
             var type = method.ReturnType;
-            return type == typeof(Task) ? Task.CompletedTask : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+            return type == typeof(Task) ? Task.CompletedTask
+                : type.IsValueType && type != typeof(void) || type.IsGenericType && type.Name.StartsWith("ObservableCollection") ? Activator.CreateInstance(type) : null;
         }
     }
 }
