@@ -394,6 +394,11 @@ public class MauiDbContextService : IDbContextService
                     SyncAudioMobileCodecs(existing, p);
                     SyncVideoCodecs(existing, p);
                     SyncVideoMobileCodecs(existing, p);
+                    dbcontext.SaveChanges();
+                    // The caller's rules take the Ids of the rows just written, so a rule on screen
+                    // can still be removed (RemoveDialRule) after the save.
+                    foreach (var (shown, stored) in p.DialRules.Zip(existing.DialRules))
+                        shown.Id = stored.Id;
 
                     _logger.LogInfo($"PROVISION_DEBUG: UpdateSIPAccount post-SetValues existing.domain='{existing.Domain}' existing.proxy='{existing.Proxy}'");
                 }

@@ -77,6 +77,29 @@ public class DatabaseServicesTests : IDisposable
     }
 
     [AvaloniaFact]
+    public void ADialRuleAddedAndDeletedInOneSessionStaysDeleted()
+    {
+        var settings = Settings();
+        settings.UpdateSIPAccount(new Profile { Username = "alice", Domain = "acme.test", Password = "secret", EncryptAudio = "Disabled" });
+        var profile = settings.SIPAccounts.Single();
+        var saveProfiles = new SaveAllProfilesCommands();
+        saveProfiles.SaveProfilesCommand.RegisterCommand(new Prism.Commands.DelegateCommand<Profile>(settings.UpdateSIPAccount));
+        var saveRules = new SaveAllRulesCommands();
+        var regions = Fake.Of<Prism.Navigation.Regions.IRegionManager>(new());
+        var detail = new SIPDetailViewModel(regions, saveProfiles, new StringResource(), _ea, saveRules, new DeleteRuleCommands(), settings, new DummyLogger());
+        var editor = new EditRuleViewModel(regions, saveProfiles, _ea, saveRules, new StringResource());
+        var to = new Prism.Navigation.NavigationParameters { { "profile", profile } };
+        detail.OnNavigatedTo(new(null, new Uri("DialPlanTablet", UriKind.Relative), to));
+        editor.OnNavigatedTo(new(null, new Uri("EditRuleTablet", UriKind.Relative), to));
+        editor.DialPlanRule.Name = "intl";
+        editor.SaveEditedRuleCommand.Execute();
+
+        detail.DeleteDialRuleCommand.Execute(detail.DialRules.Single());
+
+        Assert.Empty(Settings().SIPAccounts.Single().DialRules);
+    }
+
+    [AvaloniaFact]
     public void AContactWithAGroupIsFoundByNumberOrSipAddressAndRemoved()
     {
         var contacts = new ContactsService(Db());
