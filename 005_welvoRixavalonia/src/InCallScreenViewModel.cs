@@ -51,6 +51,16 @@ namespace welvorix.avalonia
             get { return _calledParty; }
             set { SetProperty(ref _calledParty, value); }
         }
+        /// <summary>
+        /// The shortcut keys of the preferences, which the call buttons take their hot keys from by
+        /// action; a new list each time the keys are edited, so the buttons take the change.
+        /// </summary>
+        public ObservableCollection<ShortcutKey> ShortcutKeys
+        {
+            get { return _shortcutKeys; }
+            set { SetProperty(ref _shortcutKeys, value); }
+        }
+        private ObservableCollection<ShortcutKey> _shortcutKeys = new ObservableCollection<ShortcutKey>();
 
         public InCallScreenViewModel(ICallControl callcontrol, ISettingsService settingsService, IEventAggregator ea, ILogger<InCallScreenViewModel> log)
         {
@@ -65,6 +75,13 @@ namespace welvorix.avalonia
 
             _callcontrol.CallDisplayList.CollectionChanged += (s, e) => BaseTrigger = !BaseTrigger;
             ea.GetEvent<CallConnectionTimerNotification>().Subscribe(UpdateIncallTime, ThreadOption.UIThread);
+            ea.GetEvent<UpdateShortcutEvent>().Subscribe(LoadShortcutKeys, ThreadOption.UIThread);
+            LoadShortcutKeys();
+        }
+
+        private void LoadShortcutKeys()
+        {
+            ShortcutKeys = new ObservableCollection<ShortcutKey>(_settingsService.UserPreferences.FirstOrDefault()?.ShortcutKeys ?? new List<ShortcutKey>());
         }
 
         /// <summary>

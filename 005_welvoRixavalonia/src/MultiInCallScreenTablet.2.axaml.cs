@@ -135,9 +135,8 @@ public partial class MultiInCallScreenTablet : UserControl
 
         var mute = RoundButton("WhiteBlack", "MuteBtnCommand", AppResources.A11yMuteCall,
             Icon("mic_off_regular", "IconSize17"));
-        // MuteUnmute goes through KeyEnabledConverter, which sets the shortcut key for this
-        // button.
-        mute.Bind(Button.HotKeyProperty, Converted("MuteUnmute", "KeyEnabledConverter"));
+        // The Mute/Unmute shortcut key (KeyEnabledConverter) is this button's hot key.
+        mute.Bind(Button.HotKeyProperty, Shortcut("MuteUnmute"));
         mute.Bind(Button.ForegroundProperty, Converted("MuteState", "IncallBtnColorConverter"));
         mute.Bind(Visual.IsVisibleProperty, VisibilityBinding("MuteButton"));
         buttons.Children.Add(mute);
@@ -163,7 +162,7 @@ public partial class MultiInCallScreenTablet : UserControl
 
         var answer = RoundButton("AnswerCall", "AnswerCallCommand", AppResources.AnswerCall,
             Icon("phone_regular", null, Brushes.White));
-        answer.Bind(Button.HotKeyProperty, Converted("AnswerKey", "KeyEnabledConverter"));
+        answer.Bind(Button.HotKeyProperty, Shortcut("AnswerCall"));
         DockPanel.SetDock(answer, Dock.Left);
         answer.Bind(Visual.IsVisibleProperty, VisibilityBinding("AnswerCallButton"));
         buttons.Children.Add(answer);
@@ -194,10 +193,18 @@ public partial class MultiInCallScreenTablet : UserControl
         // edge.
         var endCall = RoundButton("EndCall", "EndCallCommand", AppResources.A11yHangUp,
             Icon("call_end_regular", null, Brushes.White));
-        endCall.Bind(Button.HotKeyProperty, Converted("DeclineKey", "KeyEnabledConverter"));
+        endCall.Bind(Button.HotKeyProperty, Shortcut("DeclineCall"));
         DockPanel.SetDock(endCall, Dock.Right);
         endCall.HorizontalAlignment = HorizontalAlignment.Right;
 
+        // The End call shortcut hangs up as that button does (whose hot key is Decline's), from a
+        // button of no size, as MainWindow carries the Accounts shortcut.
+        var endCallKey = new Button { Width = 0, Height = 0 };
+        endCallKey.Bind(Button.CommandProperty, new ReflectionBinding("EndCallCommand"));
+        endCallKey.Bind(Button.HotKeyProperty, Shortcut("EndCallOp"));
+        DockPanel.SetDock(endCallKey, Dock.Left);
+
+        row.Children.Add(endCallKey);
         row.Children.Add(buttons);
         row.Children.Add(endCall);
         return row;
@@ -277,6 +284,17 @@ public partial class MultiInCallScreenTablet : UserControl
 
     private ReflectionBinding Converted(string path, string converterKey) =>
         new(path) { Converter = this.FindResource(converterKey) as IValueConverter };
+
+    /// <summary>
+    /// The hot key of the shortcut with this action, from the screen view model's ShortcutKeys.
+    /// </summary>
+    private ReflectionBinding Shortcut(string action) =>
+        new("$parent[UserControl].DataContext.ShortcutKeys")
+        {
+            TypeResolver = (_, _) => typeof(UserControl),
+            Converter = this.FindResource("KeyEnabledConverter") as IValueConverter,
+            ConverterParameter = action
+        };
 
     /// <summary>
     /// Every visibility switch receives State, ReferId and CallList. The parameter names the

@@ -1,5 +1,7 @@
 using Avalonia.Controls;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
 using Avalonia.VisualTree;
 using Microsoft.Extensions.Logging.Abstractions;
 using System.Collections.ObjectModel;
@@ -296,6 +298,23 @@ public class CallScreenTests
         var cc = s.Incoming();
 
         cc.AnswerCallCommand.Execute();
+
+        s.H.WaitFor(() => cc.State == CallDisplayState.ESTABLISHED, "answered");
+    }
+
+    /// <summary>The Answer shortcut, enabled in the settings, answers from the keyboard.</summary>
+    [AvaloniaFact]
+    public void TheAnswerShortcutAnswersAnIncomingCall()
+    {
+        using var s = new Screens();
+        var window = new Window { Content = new MultiInCallScreenTablet { DataContext = s.InCall } };
+        window.Show();
+        s.H.Prefs.ShortcutKeys.Add(new ShortcutKey(true, KeyActions.AnswerCall, "Answer", true, false, true, false, "A"));
+        s.H.Ea.GetEvent<UpdateShortcutEvent>().Publish();
+        var cc = s.Incoming();
+        s.H.Pump();
+
+        window.KeyPressQwerty(PhysicalKey.A, RawInputModifiers.Shift | RawInputModifiers.Alt);
 
         s.H.WaitFor(() => cc.State == CallDisplayState.ESTABLISHED, "answered");
     }

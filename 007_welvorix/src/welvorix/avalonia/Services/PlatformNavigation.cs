@@ -351,6 +351,9 @@ namespace welvorix.avalonia.Services
 
             if (!OperatingSystem.IsAndroid() && !OperatingSystem.IsIOS())
             {
+                // The accounts list sits in the settings screen's detail region, so the settings
+                // screen is opened first (from the dial pad, say).
+                _regionManager.RequestNavigate("MasterDetailView", "SettingsScreenTablet");
                 _regionManager.RequestNavigate("SettingsDetailView", "SIPAccountsTablet");
             }
             else
