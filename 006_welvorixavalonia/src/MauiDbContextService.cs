@@ -71,6 +71,10 @@ public class MauiDbContextService : IDbContextService
         {
             using MauiDataContext db = new MauiDataContext(_appConfig.AccountName());
             db.PersonModels.Update(pm);
+            // Update stores the groups the contact holds; the rows of groups it was taken out of
+            // are removed here.
+            var kept = pm.Groups.Select(x => x.Id).ToList();
+            db.RemoveRange(db.Set<PersonGroup>().Where(x => x.GroupPersonModelId == pm.Id && !kept.Contains(x.Id)));
             db.SaveChanges();
             UpdateCachedContact(pm);
         }
@@ -706,7 +710,13 @@ public class MauiDbContextService : IDbContextService
     {
         using MauiDataContext dbcontext = new MauiDataContext(_appConfig.AccountName());
         dbcontext.Groups.Remove(gr);
+        // The group's memberships go with it: the stored rows and those of the loaded contacts,
+        // whose next save would otherwise update a row that is gone.
+        dbcontext.RemoveRange(dbcontext.Set<PersonGroup>().Where(x => x.GroupIdentifier == gr.GroupIdentifier));
         dbcontext.SaveChanges();
+        foreach (var pm in _cachedContacts ?? new ObservableCollection<PersonModel>())
+            foreach (var pg in pm.Groups.Where(x => x.GroupIdentifier == gr.GroupIdentifier).ToList())
+                pm.Groups.Remove(pg);
     }
 
     public void RemoveGroups()

@@ -127,6 +127,31 @@ public class ContactsRecentsTests : IDisposable
         Assert.Equal(PersonGroup.NoGroupGuid, screen.SelectedGroup.GroupIdentifier);
     }
 
+    /// <summary>A contact taken out of a group, and a deleted group, leave no membership row behind.</summary>
+    [AvaloniaFact]
+    public void GroupMembershipsEndWhenTheContactIsTakenOutOrTheGroupDeleted()
+    {
+        var ann = Add("Ann", "1001");
+        var screen = Screen();
+        var team = new Group { Name = "Team" + _tag };
+        var crew = new Group { Name = "Crew" + _tag };
+        _contacts.UpdateGroup(team);
+        _contacts.UpdateGroup(crew);
+        var edit = Editor(Listed(screen, ann));
+        edit.AddGroupCommand.Execute(team);
+        edit.AddGroupCommand.Execute(crew);
+        edit.SaveEditsCommand.Execute();
+
+        edit.RemoveGroupCommand.Execute(team);
+        edit.SaveEditsCommand.Execute();
+        var delete = new DeleteGroupViewModel(_contacts, _ea, new StringResource());
+        delete.OnDialogOpened(new DialogParameters { { "group", crew } });
+        delete.DeleteGroupCommand.Execute();
+
+        using var db = new MauiDataContext(new welvoRix.services.AppConfiguration().AccountName());
+        Assert.Empty(db.Set<PersonGroup>().Where(g => g.GroupPersonModelId == ann.Id));
+    }
+
     /// <summary>The edit screen's group list ticks the groups the contact is in (its binding reaches up to the screen's view model).</summary>
     [AvaloniaFact]
     public void TheEditScreenTicksTheContactsGroups()
