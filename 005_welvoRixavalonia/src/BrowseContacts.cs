@@ -58,7 +58,7 @@ public class BrowseContacts
         }
         catch (Exception)
         {
-            _ea.GetEvent<ShowErrorMessageEvent>().Publish(_errorResource.GetString("ImportContactsError"));
+            _ea.GetEvent<ShowBasicErrorMessageEvent>().Publish(_errorResource.GetString("ImportContactsError"));
         }
     }
 
@@ -96,7 +96,8 @@ public class BrowseContacts
 
     /// <summary>
     /// Each field maps to localised header aliases; a header belongs to a field when it contains one
-    /// of its aliases, ignoring case and punctuation, so one header can match several fields.
+    /// of its aliases, ignoring case, punctuation and spaces ("Last Name" holds "lastname"), so one
+    /// header can match several fields.
     /// </summary>
     private Dictionary<string, List<string>> SearchHeaders() => new Dictionary<string, List<string>>
     {
@@ -121,7 +122,7 @@ public class BrowseContacts
         var foundHeaders = new Dictionary<string, List<string>>();
         foreach (var header in csv.HeaderRecord!)
         {
-            var lowerCaseHeader = header.StripPunctuation();
+            var lowerCaseHeader = header.StripPunctuation().Replace(" ", "");
             foreach (var h in SearchHeaders())
             {
                 if (h.Value.Any(value => lowerCaseHeader.Contains(value, StringComparison.OrdinalIgnoreCase)))
@@ -134,7 +135,7 @@ public class BrowseContacts
         }
         if (foundHeaders.Count == 0)
         {
-            _ea.GetEvent<ShowErrorMessageEvent>().Publish(_errorResource.GetString("ImportContactsError"));
+            _ea.GetEvent<ShowBasicErrorMessageEvent>().Publish(_errorResource.GetString("ImportContactsError"));
             return;
         }
         while (csv.Read())

@@ -10,7 +10,8 @@ namespace welvorix.avalonia
     {
         public MediumWindow()
         {
-            Width = 400;
+            // Wide enough for the import dialog's 400-px fields with its Browse button beside them.
+            Width = 560;
             Height = 500;
             CanResize = false;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;

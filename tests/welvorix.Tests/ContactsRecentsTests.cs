@@ -256,7 +256,7 @@ public class ContactsRecentsTests : IDisposable
 
     private BrowseContacts Importer(List<string> errors)
     {
-        _ea.GetEvent<ShowErrorMessageEvent>().Subscribe(errors.Add);
+        _ea.GetEvent<ShowBasicErrorMessageEvent>().Subscribe(errors.Add);
         return new BrowseContacts(Empty<IFilePickerService>(), _contacts, new CSVStringResource(), new ErrorMessageResource(), _ea);
     }
 
@@ -271,7 +271,7 @@ public class ContactsRecentsTests : IDisposable
     public void CsvImportMapsHeadersAndSkipsABadRow()
     {
         var errors = new List<string>();
-        var csv = File(".csv", $"First Name,Surname,E-mail,Phone\nAnn{_tag},Lee,ann@x.org,1001\nBad{_tag},Row\nBob{_tag},Day,,1002\n");
+        var csv = File(".csv", $"First Name,Last Name,E-mail,Phone\nAnn{_tag},Lee,ann@x.org,1001\nBad{_tag},Row\nBob{_tag},Day,,1002\n");
 
         Importer(errors).ImportContacts(csv, null, AppendContactsOption.Append);
 
