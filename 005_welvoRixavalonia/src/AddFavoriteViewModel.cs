@@ -61,7 +61,9 @@ public class AddFavoriteViewModel : ViewModelBase
     public DelegateCommand PickImageCommand { get; }
     public DelegateCommand RemoveImageCommand { get; }
 
-    private void GoBack() => _regionManager.RequestNavigate("MasterDetailView", "FavoritesScreen");
+    /// <summary>Back to the favourites list: the desktop's is FavoritesScreenTablet.</summary>
+    private void GoBack() => _regionManager.RequestNavigate("MasterDetailView",
+        OperatingSystem.IsAndroid() || OperatingSystem.IsIOS() ? "FavoritesScreen" : "FavoritesScreenTablet");
 
     /// <summary>
     /// Nothing is saved without a number. The first word of the name becomes the first name, the
@@ -112,7 +114,7 @@ public class AddFavoriteViewModel : ViewModelBase
 
     /// <summary>
     /// "Contact" opens an existing favourite for editing; "PickedName" and "PickedNumber" come back
-    /// from the contact picker for a new one.
+    /// from the contact picker for a new one; neither opens an empty form.
     /// </summary>
     public override void OnNavigatedTo(NavigationContext navigationContext)
     {
@@ -129,6 +131,15 @@ public class AddFavoriteViewModel : ViewModelBase
         {
             DisplayName = p.GetValue<string>("PickedName");
             SipAddress = p.GetValue<string>("PickedNumber");
+        }
+        else
+        {
+            // The view is kept between visits: a "+" starts an empty form for a new favourite
+            // rather than the last one shown (whose save would overwrite a favourite edited before).
+            _contact = null;
+            DisplayName = SipAddress = "";
+            IsBlfEnabled = false;
+            Avatar = null;
         }
         IsEditMode = _contact != null;
         Title = IsEditMode ? _stringResource.GetString("EditContact") ?? "Edit" : _stringResource.GetString("AddToFavorites") ?? "Add to favourites";

@@ -108,7 +108,9 @@ namespace welvorix.avalonia
 
         private void NavigateBack()
         {
-            _regionManager.RequestNavigate("MasterDetailView", "FavoritesScreen");
+            // The desktop's favourites list is FavoritesScreenTablet.
+            _regionManager.RequestNavigate("MasterDetailView",
+                OperatingSystem.IsAndroid() || OperatingSystem.IsIOS() ? "FavoritesScreen" : "FavoritesScreenTablet");
         }
 
         private void ApplyFilter()

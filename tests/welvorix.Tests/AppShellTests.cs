@@ -3,6 +3,7 @@ using Avalonia;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Threading;
+using Avalonia.VisualTree;
 using Prism.Ioc;
 using Prism.Navigation.Regions;
 using welvorix.avalonia;
@@ -63,12 +64,13 @@ public class AppShellTests : IDisposable
     private static object ActiveView(string region)
         => Container.Resolve<IRegionManager>().Regions[region].ActiveViews.FirstOrDefault();
 
-    private static void ShowMainWindow()
+    private static MainWindow ShowMainWindow()
     {
         var window = Container.Resolve<MainWindow>();
         window.Show();
         for (var i = 0; i < 5; i++)
             Dispatcher.UIThread.RunJobs();
+        return window;
     }
 
     [AvaloniaFact]
@@ -101,19 +103,40 @@ public class AppShellTests : IDisposable
         Assert.IsType<LoginScreenTablet>(ActiveView("MainView"));
     }
 
-    [AvaloniaFact]
-    public void WithAStoredSipAccountTheFirstScreenIsMainViewWithTheDialPad()
+    private static void StoredSipAccount()
     {
         var settings = Container.Resolve<ISettingsService>();
         var config = settings.Config.First();
         config.initialised = true;
         settings.UpdateConfig(config);
         settings.UpdateSIPAccount(new Profile { AccountName = "test", Username = "100", Password = "secret", Domain = "127.0.0.1" });
+    }
+
+    [AvaloniaFact]
+    public void WithAStoredSipAccountTheFirstScreenIsMainViewWithTheDialPad()
+    {
+        StoredSipAccount();
 
         ShowMainWindow();
 
         Assert.IsType<MainView>(ActiveView("MainView"));
         Assert.IsType<DialPadTablet>(ActiveView("MasterDetailView"));
+    }
+
+    /// <summary>The tab bar's Favourites tab opens FavoritesScreenTablet; its "+" opens AddFavoriteView, which goes back to it.</summary>
+    [AvaloniaFact]
+    public void TheFavouritesTabOpensTheFavouritesScreenAndItsAddView()
+    {
+        StoredSipAccount();
+        var tab = ShowMainWindow().GetVisualDescendants().OfType<Avalonia.Controls.Button>().Single(b => b.Name == "FavoritesScreenTabletTab");
+
+        tab.Command!.Execute(tab.CommandParameter);
+        var favourites = Assert.IsType<FavoritesScreenTablet>(ActiveView("MasterDetailView"));
+        ((FavoritesScreenViewModel)favourites.DataContext!).AddFavoriteCommand.Execute();
+        var add = Assert.IsType<AddFavoriteView>(ActiveView("MasterDetailView"));
+        ((AddFavoriteViewModel)add.DataContext!).GoBackCommand.Execute();
+
+        Assert.IsType<FavoritesScreenTablet>(ActiveView("MasterDetailView"));
     }
 
     [AvaloniaFact]

@@ -202,6 +202,23 @@ public class ContactsRecentsTests : IDisposable
         Assert.False(_contacts.Contacts.First(p => p.ContactIdentifier == ann.ContactIdentifier).Favorite);
     }
 
+    /// <summary>The add view is kept between visits: a "+" after editing a favourite adds a new one, the edited one stays.</summary>
+    [AvaloniaFact]
+    public void AFavouriteAddedAfterEditingAnotherIsANewOne()
+    {
+        var ann = Add("Ann", "1001");
+        var add = new AddFavoriteViewModel(_contacts, Empty<IRegionManager>(), _ea, Empty<IFilePickerService>(), new StringResource());
+        add.OnNavigatedTo(new NavigationContext(null, new Uri("AddFavoriteView", UriKind.Relative), new NavigationParameters { { "Contact", ann } }));
+        add.OnNavigatedTo(new NavigationContext(null, new Uri("AddFavoriteView", UriKind.Relative), new NavigationParameters()));
+
+        add.SipAddress = "1002";
+        add.DisplayName = "Bob" + _tag;
+        add.SaveCommand.Execute();
+
+        Assert.Equal("1001", ann.ContactDetails.Single().Detail);
+        Assert.True(Mine(_contacts.Contacts).Single(p => p.FirstName == "Bob" + _tag).Favorite);
+    }
+
     [AvaloniaFact]
     public void RecentsAreFilteredByTypeAndDateCalledBackAndDeleted()
     {
