@@ -127,6 +127,31 @@ public class ContactsRecentsTests : IDisposable
         Assert.Equal(PersonGroup.NoGroupGuid, screen.SelectedGroup.GroupIdentifier);
     }
 
+    /// <summary>A contact taken out of a group, and a deleted group, leave no membership row behind.</summary>
+    [AvaloniaFact]
+    public void GroupMembershipsEndWhenTheContactIsTakenOutOrTheGroupDeleted()
+    {
+        var ann = Add("Ann", "1001");
+        var screen = Screen();
+        var team = new Group { Name = "Team" + _tag };
+        var crew = new Group { Name = "Crew" + _tag };
+        _contacts.UpdateGroup(team);
+        _contacts.UpdateGroup(crew);
+        var edit = Editor(Listed(screen, ann));
+        edit.AddGroupCommand.Execute(team);
+        edit.AddGroupCommand.Execute(crew);
+        edit.SaveEditsCommand.Execute();
+
+        edit.RemoveGroupCommand.Execute(team);
+        edit.SaveEditsCommand.Execute();
+        var delete = new DeleteGroupViewModel(_contacts, _ea, new StringResource());
+        delete.OnDialogOpened(new DialogParameters { { "group", crew } });
+        delete.DeleteGroupCommand.Execute();
+
+        using var db = new MauiDataContext(new welvoRix.services.AppConfiguration().AccountName());
+        Assert.Empty(db.Set<PersonGroup>().Where(g => g.GroupPersonModelId == ann.Id));
+    }
+
     /// <summary>The edit screen's group list ticks the groups the contact is in (its binding reaches up to the screen's view model).</summary>
     [AvaloniaFact]
     public void TheEditScreenTicksTheContactsGroups()
@@ -175,6 +200,23 @@ public class ContactsRecentsTests : IDisposable
         favourites.DeleteFavouriteCommand.Execute(favourite);
         Assert.DoesNotContain(favourites.FavouritePeople, p => p.ContactIdentifier == ann.ContactIdentifier);
         Assert.False(_contacts.Contacts.First(p => p.ContactIdentifier == ann.ContactIdentifier).Favorite);
+    }
+
+    /// <summary>The add view is kept between visits: a "+" after editing a favourite adds a new one, the edited one stays.</summary>
+    [AvaloniaFact]
+    public void AFavouriteAddedAfterEditingAnotherIsANewOne()
+    {
+        var ann = Add("Ann", "1001");
+        var add = new AddFavoriteViewModel(_contacts, Empty<IRegionManager>(), _ea, Empty<IFilePickerService>(), new StringResource());
+        add.OnNavigatedTo(new NavigationContext(null, new Uri("AddFavoriteView", UriKind.Relative), new NavigationParameters { { "Contact", ann } }));
+        add.OnNavigatedTo(new NavigationContext(null, new Uri("AddFavoriteView", UriKind.Relative), new NavigationParameters()));
+
+        add.SipAddress = "1002";
+        add.DisplayName = "Bob" + _tag;
+        add.SaveCommand.Execute();
+
+        Assert.Equal("1001", ann.ContactDetails.Single().Detail);
+        Assert.True(Mine(_contacts.Contacts).Single(p => p.FirstName == "Bob" + _tag).Favorite);
     }
 
     [AvaloniaFact]
@@ -231,7 +273,7 @@ public class ContactsRecentsTests : IDisposable
 
     private BrowseContacts Importer(List<string> errors)
     {
-        _ea.GetEvent<ShowErrorMessageEvent>().Subscribe(errors.Add);
+        _ea.GetEvent<ShowBasicErrorMessageEvent>().Subscribe(errors.Add);
         return new BrowseContacts(Empty<IFilePickerService>(), _contacts, new CSVStringResource(), new ErrorMessageResource(), _ea);
     }
 
@@ -246,7 +288,7 @@ public class ContactsRecentsTests : IDisposable
     public void CsvImportMapsHeadersAndSkipsABadRow()
     {
         var errors = new List<string>();
-        var csv = File(".csv", $"First Name,Surname,E-mail,Phone\nAnn{_tag},Lee,ann@x.org,1001\nBad{_tag},Row\nBob{_tag},Day,,1002\n");
+        var csv = File(".csv", $"First Name,Last Name,E-mail,Phone\nAnn{_tag},Lee,ann@x.org,1001\nBad{_tag},Row\nBob{_tag},Day,,1002\n");
 
         Importer(errors).ImportContacts(csv, null, AppendContactsOption.Append);
 
