@@ -264,32 +264,9 @@ sealed class BusinessHarness : IDisposable
         lock (CallUpdates) return CallUpdates.Where(u => u._callId == callId).Select(u => u._state).ToList();
     }
 
-    /// <summary>Runs the background queue, the engine (through the SIP timer) and the UI thread until cond holds.</summary>
-    public void WaitFor(Func<bool> cond, string what, int seconds = 10)
-    {
-        var end = DateTime.UtcNow.AddSeconds(seconds);
-        while (!cond())
-        {
-            if (DateTime.UtcNow > end) throw new TimeoutException("waiting for " + what);
-            Pump();
-            Thread.Sleep(5);
-        }
-    }
-
-    public void Pump()
-    {
-        Bs.ProcessMessage();
-        if (Dispatcher.UIThread.CheckAccess()) Dispatcher.UIThread.RunJobs();
-    }
-
-    /// <summary>A command to the engine's far end; the engine reads it while the SIP timer runs.</summary>
-    public string Far(string command)
-    {
-        string answer = null;
-        var t = Task.Run(() => answer = EngineControl.Send(command));
-        WaitFor(() => t.IsCompleted, "engine answer to " + command);
-        return answer;
-    }
+    public void WaitFor(Func<bool> cond, string what, int seconds = 10) => Bs.WaitFor(cond, what, seconds);
+    public void Pump() => Bs.Pump();
+    public string Far(string command) => Bs.Far(command);
 
     public void Dispose()
     {
@@ -331,6 +308,33 @@ sealed class QueueBackgroundService : IBackgroundService
             m.MessageHandler?.ProcessEventHandler(m);
         if (_timer && _handlers.TryGetValue(ConcurrentMessage.MessageId.SipTimer, out var sip))
             sip.ProcessEventHandler(new ConcurrentMessage { MessageIdentifier = ConcurrentMessage.MessageId.SipTimer, MessageHandler = sip });
+    }
+
+    /// <summary>Runs the queue, the engine (through the SIP timer) and the UI thread until cond holds.</summary>
+    public void WaitFor(Func<bool> cond, string what, int seconds = 10)
+    {
+        var end = DateTime.UtcNow.AddSeconds(seconds);
+        while (!cond())
+        {
+            if (DateTime.UtcNow > end) throw new TimeoutException("waiting for " + what);
+            Pump();
+            Thread.Sleep(5);
+        }
+    }
+
+    public void Pump()
+    {
+        ProcessMessage();
+        if (Dispatcher.UIThread.CheckAccess()) Dispatcher.UIThread.RunJobs();
+    }
+
+    /// <summary>A command to the engine's far end; the engine reads it while the SIP timer runs.</summary>
+    public string Far(string command)
+    {
+        string answer = null;
+        var t = Task.Run(() => answer = EngineControl.Send(command));
+        WaitFor(() => t.IsCompleted, "engine answer to " + command);
+        return answer;
     }
 
     public Task ProcessMessage(CancellationToken stoppingToken) => Task.CompletedTask;

@@ -421,30 +421,9 @@ sealed class MessagingHarness : IDisposable
         Fake.Of<IStringResource>(new()), Fake.Of<IRegionManager>(new()), upload ?? Fake.Of<IFileUploadService>(new()),
         Fake.Of<IFilePickerService>(new()), Reg);
 
-    public void WaitFor(Func<bool> cond, string what, int seconds = 10)
-    {
-        var end = DateTime.UtcNow.AddSeconds(seconds);
-        while (!cond())
-        {
-            if (DateTime.UtcNow > end) throw new TimeoutException("waiting for " + what);
-            Pump();
-            Thread.Sleep(5);
-        }
-    }
-
-    public void Pump()
-    {
-        Bs.ProcessMessage();
-        if (Avalonia.Threading.Dispatcher.UIThread.CheckAccess()) Avalonia.Threading.Dispatcher.UIThread.RunJobs();
-    }
-
-    public string Far(string command)
-    {
-        string answer = null;
-        var t = Task.Run(() => answer = EngineControl.Send(command));
-        WaitFor(() => t.IsCompleted, "engine answer to " + command);
-        return answer;
-    }
+    public void WaitFor(Func<bool> cond, string what, int seconds = 10) => Bs.WaitFor(cond, what, seconds);
+    public void Pump() => Bs.Pump();
+    public string Far(string command) => Bs.Far(command);
 
     public void Dispose()
     {

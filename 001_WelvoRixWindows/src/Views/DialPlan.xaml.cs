@@ -16,7 +16,7 @@ namespace WelvoRix.Windows.Views
         }
 
         /// <summary>
-        /// Routes a click on a list item to the rule edit command (SelectRuleCommand is never created).
+        /// Routes a click on a list item to the rule edit command.
         /// </summary>
         private void ListViewItem_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
