@@ -192,8 +192,11 @@ public class AppShellTests : IDisposable
         // As the registration control publishes the engine's incoming text; no messaging screen exists yet.
         Container.Resolve<Prism.Events.IEventAggregator>().GetEvent<IncomingMessageNotification>().Publish(new TextMessageNotification(
             new TextMessageInfo { mRemoteUser = "1002", mRemoteAor = "sip:1002@127.0.0.1", mText = text }, 1));
-        Dispatcher.UIThread.RunJobs();
+        // The database keeps a new conversation asynchronously, then lists it on the UI thread.
+        var summaries = Container.Resolve<ISettingsService>().MessageSummaries;
+        for (var end = DateTime.UtcNow.AddSeconds(10); DateTime.UtcNow < end && !summaries.Any(s => s.MessageList.Any(m => m.Text == text)); Thread.Sleep(20))
+            Dispatcher.UIThread.RunJobs();
 
-        Assert.Contains(Container.Resolve<ISettingsService>().MessageSummaries, s => s.MessageList.Any(m => m.Text == text));
+        Assert.Contains(summaries, s => s.MessageList.Any(m => m.Text == text));
     }
 }
