@@ -188,6 +188,9 @@ public class AppShellTests : IDisposable
     public void AnSmsArrivingBeforeMessagesIsFirstOpenedIsKept()
     {
         var text = "before Messages " + Guid.NewGuid();
+        // Message sounds off, as to message here: once the Windows media service is loaded (DesktopStartTests),
+        // its message tone throws off Windows.
+        ((MessageUtility)Container.Resolve<IMessageUtility>()).UserPreferences?.MessageSounds = false;
 
         // As the registration control publishes the engine's incoming text; no messaging screen exists yet.
         Container.Resolve<Prism.Events.IEventAggregator>().GetEvent<IncomingMessageNotification>().Publish(new TextMessageNotification(

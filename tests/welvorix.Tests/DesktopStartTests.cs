@@ -45,33 +45,15 @@ public static class DesktopStartApp
 /// </summary>
 public class DesktopStartTests
 {
+    /// <summary>
+    /// One start of the program for both (a second app of the program in this process disturbs the
+    /// other headless session's renderer).
+    /// </summary>
     [Fact]
-    public async Task TheProgramsStartShowsTheSignInScreenFirst()
+    public async Task TheProgramsStartShowsTheSignInScreenAndDialsATelLinkHandedOnByASecondStart()
     {
         var session = HeadlessUnitTestSession.StartNew(typeof(DesktopStartApp));
-        var firstScreen = await session.Dispatch(() =>
-        {
-            var window = ContainerLocator.Container.Resolve<MainWindow>();
-            window.Show();
-            for (var i = 0; i < 5; i++)
-                Dispatcher.UIThread.RunJobs();
-            var view = ContainerLocator.Container.Resolve<IRegionManager>().Regions["MainView"].ActiveViews.FirstOrDefault();
-            // The background service runs a foreground thread until it is stopped, as the program does on exit.
-            ContainerLocator.Container.Resolve<IBackgroundService>().StopThread();
-            return view;
-        }, TestContext.Current.CancellationToken);
-
-        // Stopped away from the test's own context, which the session's end waits on otherwise.
-        await Task.Run(session.Dispose, TestContext.Current.CancellationToken);
-
-        Assert.IsType<LoginScreenTablet>(firstScreen);
-    }
-
-    [Fact]
-    public async Task ATelLinkHandedOnByASecondStartIsDialledByTheRunningOne()
-    {
-        var session = HeadlessUnitTestSession.StartNew(typeof(DesktopStartApp));
-        var dialled = await session.Dispatch(() =>
+        var (firstScreen, dialled) = await session.Dispatch(() =>
         {
             var window = ContainerLocator.Container.Resolve<MainWindow>();
             // The lifetime holds the main window, as StartWithClassicDesktopLifetime makes it (the headless
@@ -81,6 +63,7 @@ public class DesktopStartTests
             window.Show();
             for (var i = 0; i < 5; i++)
                 Dispatcher.UIThread.RunJobs();
+            var view = ContainerLocator.Container.Resolve<IRegionManager>().Regions["MainView"].ActiveViews.FirstOrDefault();
             var numbers = new List<string>();
             ContainerLocator.Container.Resolve<IEventAggregator>().GetEvent<TeluriNotification>().Subscribe(numbers.Add, true);
 
@@ -89,12 +72,15 @@ public class DesktopStartTests
                 .Invoke(null, new object[] { "tel:1001" });
             for (var i = 0; i < 5; i++)
                 Dispatcher.UIThread.RunJobs();
+            // The background service runs a foreground thread until it is stopped, as the program does on exit.
             ContainerLocator.Container.Resolve<IBackgroundService>().StopThread();
-            return numbers;
+            return (view, numbers);
         }, TestContext.Current.CancellationToken);
 
+        // Stopped away from the test's own context, which the session's end waits on otherwise.
         await Task.Run(session.Dispose, TestContext.Current.CancellationToken);
 
+        Assert.IsType<LoginScreenTablet>(firstScreen);
         Assert.Equal(new[] { "1001" }, dialled);
     }
 }
