@@ -140,6 +140,21 @@ public class AppShellTests : IDisposable
         Assert.IsType<FavoritesScreenTablet>(ActiveView("MasterDetailView"));
     }
 
+    /// <summary>The Accounts shortcut on the dial pad, in the default (narrow) window, shows the accounts list at once.</summary>
+    [AvaloniaFact]
+    public void TheAccountsShortcutShowsTheAccountsListInTheNarrowWindow()
+    {
+        StoredSipAccount();
+        var window = ShowMainWindow();
+
+        ((MainPageViewModel)window.DataContext!).LaunchAccountsShortcutKeyCommand.Execute();
+        for (var i = 0; i < 5; i++)
+            Dispatcher.UIThread.RunJobs();
+
+        Assert.True(window.Bounds.Width < 1000);
+        Assert.True(Assert.IsType<SIPAccountsTablet>(ActiveView("SettingsDetailView")).Bounds.Width > 0);
+    }
+
     [AvaloniaFact]
     public void ASignInWithNoSipAccountShowsTheSipLoginWhoseAccountGoesToRegistration()
     {

@@ -354,7 +354,13 @@ namespace welvorix.avalonia.Services
                 // The accounts list sits in the settings screen's detail region, so the settings
                 // screen is opened first (from the dial pad, say).
                 _regionManager.RequestNavigate("MasterDetailView", "SettingsScreenTablet");
-                _regionManager.RequestNavigate("SettingsDetailView", "SIPAccountsTablet");
+                // SettingsDetailView is named when the settings screen has loaded (it then shows
+                // its menu), so the accounts list is requested after that, in detail mode.
+                Avalonia.Threading.Dispatcher.UIThread.Post(() =>
+                {
+                    _ea.GetEvent<ViewModeNotification>().Publish("DetailMode");
+                    _regionManager.RequestNavigate("SettingsDetailView", "SIPAccountsTablet");
+                }, DispatcherPriority.Loaded);
             }
             else
             {
