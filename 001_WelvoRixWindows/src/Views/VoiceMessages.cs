@@ -5,11 +5,11 @@ namespace WelvoRix.Windows.Views
     /// <summary>
     /// View of the voice mail screen the "TabRegion" navigates to (VoiceMessagesViewModel); its content comes from the view model.
     /// </summary>
-    public class VoiceMessages : UserControl
+    public partial class VoiceMessages : UserControl
     {
         public VoiceMessages()
         {
-            SetBinding(ContentProperty, "Title");
+            InitializeComponent();
         }
     }
 }
