@@ -451,8 +451,8 @@ namespace WelvoRix.Windows.ViewModels
         /// <summary>
         /// This sets the UI culture of the calling thread and overrides the default Language
         /// metadata for FrameworkElement. WPF allows OverrideMetadata only once per type, so a
-        /// second language change throws here. The catch hides that, and the menu refresh is then
-        /// skipped.
+        /// second language change throws there. The catch hides that; the menu has been refreshed
+        /// before it.
         /// </summary>
         private void RefreshLanguage(string culturelabel)
         {
@@ -460,10 +460,10 @@ namespace WelvoRix.Windows.ViewModels
             {
                 var loc = new System.Globalization.CultureInfo(culturelabel);
                 System.Threading.Thread.CurrentThread.CurrentUICulture = loc;
+                _ea.GetEvent<RefreshMenuStringsEvent>().Publish();
                 FrameworkElement.LanguageProperty.OverrideMetadata(
                 typeof(FrameworkElement),
                     new FrameworkPropertyMetadata(System.Windows.Markup.XmlLanguage.GetLanguage(loc.Name)));
-                _ea.GetEvent<RefreshMenuStringsEvent>().Publish();
             }
             catch (Exception)
             {

@@ -39,6 +39,19 @@ namespace WelvoRix.Windows.Views
             }
         }
 
+        /// <summary>
+        /// The chosen name is bound to UserPreferences.language, which the main window reads to set
+        /// the culture. The selection the binding makes before the page is shown, and the one
+        /// cleared when the dialog closes, run nothing.
+        /// </summary>
+        private void Language_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (IsLoaded && DataContext is ViewModels.PreferencesScreenViewModel vm)
+            {
+                vm.LanguageChangedCommand.Execute();
+            }
+        }
+
         private void SaveAccount_Click(object sender, EventArgs e)
         {
 

@@ -19,5 +19,23 @@ namespace WelvoRix.Windows.Views
                 vm.VolumeCommand.Execute();
             }
         }
+
+        /// <summary>
+        /// The test uses the device picked from the open list; until then it uses the system's
+        /// default, so the selections the binding makes (or clears on close) run nothing.
+        /// </summary>
+        private void PlayoutDevice_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+            if (((ComboBox)sender).IsDropDownOpen && DataContext is PreferencesScreenViewModel vm)
+            {
+                vm.TestingPlayoutDeviceChangedCommand.Execute();
+            }
+        }
+
+        private void RecordDevice_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+            if (((ComboBox)sender).IsDropDownOpen && DataContext is PreferencesScreenViewModel vm)
+            {
+                vm.TestingRecordDeviceChangedCommand.Execute();
+            }
+        }
     }
 }
