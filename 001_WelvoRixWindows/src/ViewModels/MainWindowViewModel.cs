@@ -340,6 +340,7 @@ namespace WelvoRix.Windows.ViewModels
             // LanguageChangedEvent, because both dereference it without a null check.
             UserPreferences = _settingsService.UserPreferences.FirstOrDefault();
             GetShortcutKey();
+            SetLanguage();
             // Saving preferences re-reads the shortcut keys, so gesture changes take effect
             // without a restart.
             _ea.GetEvent<SavePreferences>().Subscribe(GetShortcutKey, ThreadOption.UIThread);
