@@ -15,24 +15,15 @@ public partial class WelvoRixLibraryTests
     private static dynamic NewIn(string assembly, string type, params object[] args) =>
         Activator.CreateInstance(Services.LoadFromAssemblyName(new AssemblyName(assembly)).GetType(type, throwOnError: true), args);
 
-    [Fact]
-    public void ContactSavedOnANewDatabaseIsReadByTheNextStart()
+    /// <summary>Runs a test on a new database: its file lives under the application data folder (XDG_CONFIG_HOME here).</summary>
+    private static void OnANewDatabase(Action test)
     {
-        // The database file lives under the application data folder (XDG_CONFIG_HOME here).
         var dir = Directory.CreateTempSubdirectory().FullName;
         var config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(dir, "config")).FullName);
         try
         {
-            dynamic contacts = NewIn("WelvoRix.Services", "WelvoRix.Services.ContactsService", NewIn("WelvoRix.Services", "WelvoRix.Services.DbContextService"));
-            dynamic person = NewIn("WelvoRix.Core", "WelvoRix.Core.PersonModel");
-            person.FirstName = "Ann";
-            person.LastName = "Lee";
-            contacts.UpdateContact(person);
-            contacts.SaveChanges();
-
-            dynamic next = NewIn("WelvoRix.Services", "WelvoRix.Services.ContactsService", NewIn("WelvoRix.Services", "WelvoRix.Services.DbContextService"));
-            Assert.Equal("Ann Lee", (string)next.Contacts[0].FullName);
+            test();
         }
         finally
         {
@@ -40,4 +31,18 @@ public partial class WelvoRixLibraryTests
             Directory.Delete(dir, true);
         }
     }
+
+    [Fact]
+    public void ContactSavedOnANewDatabaseIsReadByTheNextStart() => OnANewDatabase(() =>
+    {
+        dynamic contacts = NewIn("WelvoRix.Services", "WelvoRix.Services.ContactsService", NewIn("WelvoRix.Services", "WelvoRix.Services.DbContextService"));
+        dynamic person = NewIn("WelvoRix.Core", "WelvoRix.Core.PersonModel");
+        person.FirstName = "Ann";
+        person.LastName = "Lee";
+        contacts.UpdateContact(person);
+        contacts.SaveChanges();
+
+        dynamic next = NewIn("WelvoRix.Services", "WelvoRix.Services.ContactsService", NewIn("WelvoRix.Services", "WelvoRix.Services.DbContextService"));
+        Assert.Equal("Ann Lee", (string)next.Contacts[0].FullName);
+    });
 }

@@ -10,35 +10,24 @@ namespace welvorix.Tests;
 public partial class WelvoRixLibraryTests
 {
     [Fact]
-    public void LanguagePickedInPreferencesIsTheOneTheMainWindowReadsAndTheNextStartFinds()
+    public void LanguagePickedInPreferencesIsTheOneTheMainWindowReadsAndTheNextStartFinds() => OnANewDatabase(() =>
     {
-        var dir = Directory.CreateTempSubdirectory().FullName;
-        var config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(dir, "config")).FullName);
-        try
-        {
-            // The start seeds the record (BackgroundService); the main window keeps the one it reads then.
-            dynamic settings = NewIn("WelvoRix.Services", "WelvoRix.Services.SettingsService",
-                NewIn("WelvoRix.Services", "WelvoRix.Services.DbContextService"), null, null, null);
-            settings.UpdatePreferences(NewIn("WelvoRix.Core", "WelvoRix.Core.Preferences"));
-            settings.SaveChanges();
-            dynamic main = ((IEnumerable)settings.UserPreferences).Cast<object>().First();
+        // The start seeds the record (BackgroundService); the main window keeps the one it reads then.
+        dynamic settings = NewIn("WelvoRix.Services", "WelvoRix.Services.SettingsService",
+            NewIn("WelvoRix.Services", "WelvoRix.Services.DbContextService"), null, null, null);
+        settings.UpdatePreferences(NewIn("WelvoRix.Core", "WelvoRix.Core.Preferences"));
+        settings.SaveChanges();
+        dynamic main = ((IEnumerable)settings.UserPreferences).Cast<object>().First();
 
-            // The preferences dialog reads it again; its language picker sets the name, Save stores it.
-            dynamic prefs = ((IEnumerable)settings.UserPreferences).Cast<object>().First();
-            prefs.language = "German";
-            settings.UpdatePreferences(prefs);
-            settings.SaveChanges();
-            Assert.Equal("German", (string)main.language);
+        // The preferences dialog reads it again; its language picker sets the name, Save stores it.
+        dynamic prefs = ((IEnumerable)settings.UserPreferences).Cast<object>().First();
+        prefs.language = "German";
+        settings.UpdatePreferences(prefs);
+        settings.SaveChanges();
+        Assert.Equal("German", (string)main.language);
 
-            dynamic next = NewIn("WelvoRix.Services", "WelvoRix.Services.SettingsService",
-                NewIn("WelvoRix.Services", "WelvoRix.Services.DbContextService"), null, null, null);
-            Assert.Equal("German", (string)((IEnumerable)next.UserPreferences).Cast<dynamic>().First().language);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-            Directory.Delete(dir, true);
-        }
-    }
+        dynamic next = NewIn("WelvoRix.Services", "WelvoRix.Services.SettingsService",
+            NewIn("WelvoRix.Services", "WelvoRix.Services.DbContextService"), null, null, null);
+        Assert.Equal("German", (string)((IEnumerable)next.UserPreferences).Cast<dynamic>().First().language);
+    });
 }
