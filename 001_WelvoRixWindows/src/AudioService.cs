@@ -690,7 +690,7 @@ namespace WelvoRix.Windows
         public void OpenFile()
             {
             Preferences pref = _settings.UserPreferences.FirstOrDefault();
-            string _defaultringfile = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\WelvoRix" + "\\CustomRingtone.wav";
+            string _defaultringfile = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\CustomRingtone.wav";
             string _defaultslientringfile = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\WelvoRix" + "\\incomingLong.wav";
             // The concatenated path is never null, so only usecustomringtone decides. Its
             // existence is not checked here.
