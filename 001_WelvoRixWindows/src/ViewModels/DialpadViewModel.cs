@@ -331,6 +331,9 @@ namespace WelvoRix.Windows.ViewModels
                             break;
                         }
                     }
+
+                    if (DialNum?.Length > 0)
+                        break;
                 }
             }
 
