@@ -362,7 +362,8 @@ namespace WelvoRix.Windows.ViewModels
             {
                 // If no phone number remains, SelectedPrimaryDetail becomes null and no detail is
                 // primary.
-                SelectedPrimaryDetail = Contact.ContactDetails.FirstOrDefault(x => x.DetailType == PersonDetailType.PhoneNumber); // first remaining phone number becomes primary
+                SelectedPrimaryDetail = Contact.ContactDetails.FirstOrDefault(x => x.PrimaryDetail && x.DetailType == PersonDetailType.PhoneNumber)
+                    ?? Contact.ContactDetails.FirstOrDefault(x => x.DetailType == PersonDetailType.PhoneNumber); // existing primary kept, else first remaining phone number becomes primary
                 if (SelectedPrimaryDetail != null)
                     SelectedPrimaryDetail.PrimaryDetail = true;
             }
