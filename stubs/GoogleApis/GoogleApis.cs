@@ -62,6 +62,9 @@ namespace Google.Apis.PeopleService.v1
                 [RequestParameter("personFields", RequestParameterType.Query)]
                 public virtual string PersonFields { get; set; }
 
+                [RequestParameter("pageToken", RequestParameterType.Query)]
+                public virtual string PageToken { get; set; }
+
                 public override string MethodName => "list";
 
                 public override string HttpMethod => "GET";
@@ -73,6 +76,7 @@ namespace Google.Apis.PeopleService.v1
                     base.InitParameters();
                     RequestParameters.Add("resourceName", new Parameter { Name = "resourceName", IsRequired = true, ParameterType = "path" });
                     RequestParameters.Add("personFields", new Parameter { Name = "personFields", IsRequired = false, ParameterType = "query" });
+                    RequestParameters.Add("pageToken", new Parameter { Name = "pageToken", IsRequired = false, ParameterType = "query" });
                 }
             }
         }
@@ -84,6 +88,7 @@ namespace Google.Apis.PeopleService.v1.Data
     public class ListConnectionsResponse
     {
         public IList<Person> Connections { get; set; }
+        public string NextPageToken { get; set; }
     }
 
     public class Person

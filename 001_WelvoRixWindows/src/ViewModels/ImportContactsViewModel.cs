@@ -249,8 +249,8 @@ namespace WelvoRix.Windows.ViewModels
                     PersonModel person = PersonModel.CreatePerson();
                     
                     //Core
-                    person.FirstName = entry.Properties["givenName"].Value.ToString();
-                    person.LastName = entry.Properties["sn"].Value.ToString();
+                    person.FirstName = entry.Properties["givenName"].Value?.ToString();
+                    person.LastName = entry.Properties["sn"].Value?.ToString();
 
                     //Connect Details.
                     if (entry.Properties["mobile"].Value != null)
@@ -535,6 +535,18 @@ namespace WelvoRix.Windows.ViewModels
                 // objects stay null.
                 peopleRequest.PersonFields = "names,emailAddresses,addresses,phoneNumbers";
                 var connectionsResponse = peopleRequest.Execute();
+                // Further pages are appended to the connections of the first response.
+                while (connectionsResponse != null && !string.IsNullOrEmpty(connectionsResponse.NextPageToken))
+                {
+                    peopleRequest.PageToken = connectionsResponse.NextPageToken;
+                    var nextPage = peopleRequest.Execute();
+                    if (connectionsResponse.Connections == null)
+                        connectionsResponse.Connections = new List<Google.Apis.PeopleService.v1.Data.Person>();
+                    if (nextPage.Connections != null)
+                        foreach (var p in nextPage.Connections)
+                            connectionsResponse.Connections.Add(p);
+                    connectionsResponse.NextPageToken = nextPage.NextPageToken;
+                }
 
                 if (connectionsResponse != null && connectionsResponse.Connections != null && connectionsResponse.Connections.Count > 0)
                 {
@@ -619,8 +631,7 @@ namespace WelvoRix.Windows.ViewModels
                             }
                         }
                     }
-                    // One save covers the whole response. Only the first page of connections
-                    // returned by Execute is imported.
+                    // One save covers every page of connections.
                     _contactsService.SaveChanges();
                 }
 
@@ -1001,8 +1012,16 @@ namespace WelvoRix.Windows.ViewModels
                     }
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                foreach (var header in _foundHeaders)
+                {
+                    header.Value.Clear();
+                }
+                _log.LogInformation(e.Message);
+                CloseDialog("true");
+                string Error = _errorResource.GetString("ImportContactsError");
+                _ea.GetEvent<ShowErrorMessageEvent>().Publish(Error);
             }
         }
 
@@ -1052,8 +1071,11 @@ namespace WelvoRix.Windows.ViewModels
                 Microsoft.Office.Interop.Outlook.Application Application = new Microsoft.Office.Interop.Outlook.Application();
                 // SelectedStore must be set. A null store throws, and the bare catch below
                 // swallows that error.
-                foreach (ContactItem items in SelectedStore.Folder.Items)
+                foreach (object item in SelectedStore.Folder.Items)
                 {
+                    // Distribution lists and other non-contact items are skipped.
+                    if (!(item is ContactItem items))
+                        continue;
                     PersonModel contact = PersonModel.CreatePerson();
                     bool AddPerson = false;
                     // Items are imported only when they have a first or last name. Blank-named
