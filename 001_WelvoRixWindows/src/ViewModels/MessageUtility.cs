@@ -58,8 +58,7 @@ namespace WelvoRix.Windows.ViewModels
 
         /// <summary>
         /// Sends one copy of the text to each number in the summary and keeps each returned message
-        /// id as a MessageError entry. All exceptions are swallowed, so a failure leaves no trace
-        /// for the caller.
+        /// id as a MessageError entry. A failure is logged.
         /// </summary>
         public void SendMessage(string message, ref MessageSummary summary)
         {
@@ -103,11 +102,9 @@ namespace WelvoRix.Windows.ViewModels
                 // message.
                 _ea.GetEvent<SaveSettingsEvent>().Publish();
             }
-            catch (Exception )
+            catch (Exception ex)
             {
-
-
-
+                _log.LogError(ex, "Failed to send message");
             }
         }
 
@@ -298,10 +295,9 @@ namespace WelvoRix.Windows.ViewModels
                 }
 
             }
-            catch (Exception )
+            catch (Exception ex)
             {
-                
-                
+                _log.LogError(ex, "Failed to handle incoming message");
             }
 
          }
