@@ -56,6 +56,16 @@ namespace Prism.Events
             return token;
         }
 
+        protected void InternalUnsubscribe(Delegate action)
+        {
+            lock (_subscriptions)
+            {
+                int index = _subscriptions.FindIndex(s => s.Action.Equals(action));
+                if (index >= 0)
+                    _subscriptions.RemoveAt(index);
+            }
+        }
+
         protected void InternalPublish(Action<Delegate> invoke)
         {
             List<(SubscriptionToken Token, Delegate Action, ThreadOption Option)> current;
@@ -92,6 +102,8 @@ namespace Prism.Events
     {
         public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption = ThreadOption.PublisherThread)
             => InternalSubscribe(action, threadOption);
+
+        public void Unsubscribe(Action<TPayload> subscriber) => InternalUnsubscribe(subscriber);
 
         public void Publish(TPayload payload) => InternalPublish(action => ((Action<TPayload>)action)(payload));
     }

@@ -203,9 +203,9 @@ namespace WelvoRix.Windows.ViewModels
             {
                 var num = new TextMessageNumberDetail();
                 num.Name = MessagePerson.FullName;
-                // Single throws unless exactly one primary detail exists; unlike SelectedContact
-                // there is no check or catch here.
-                num.Number = MessagePerson.ContactDetails.Single(x => x.PrimaryDetail).Detail;
+                // Takes the first primary detail, or leaves no number when there is none; unlike
+                // SelectedContact no error is shown here.
+                num.Number = MessagePerson.ContactDetails.FirstOrDefault(x => x.PrimaryDetail)?.Detail;
 
                 if(MessagePerson.ContactIdentifier != Guid.Empty)
                 {
@@ -409,7 +409,7 @@ namespace WelvoRix.Windows.ViewModels
 
         public virtual void OnDialogClosed()
         {
-
+            _ea.GetEvent<EnterSendMessage>().Unsubscribe(EnterButtonPressed);
         }
         #endregion
 
