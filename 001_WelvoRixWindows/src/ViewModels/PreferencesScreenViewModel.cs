@@ -696,7 +696,8 @@ namespace WelvoRix.Windows.ViewModels
                 // (0) is selected, so an unplugged device falls back rather than pointing past the
                 // list.
                 if (UserPreferences.HeadsetPlayoutSelection.MediaIndex != -1 &&
-                    HeadsetPlayoutDevices.Any(i => i.MediaIndex == UserPreferences.HeadsetPlayoutSelection.MediaIndex))
+                    HeadsetPlayoutDevices.Any(i => i.MediaIndex == UserPreferences.HeadsetPlayoutSelection.MediaIndex &&
+                        i.UniqueId == UserPreferences.HeadsetPlayoutSelection.UniqueId))
                 {
                     HeadsetPlayoutSelectedItem = UserPreferences.HeadsetPlayoutSelection.MediaIndex;
                 }
@@ -787,6 +788,12 @@ namespace WelvoRix.Windows.ViewModels
                         // The chosen file is copied to a fixed name in the roaming application
                         // data folder, replacing any previous copy, so the ringtone survives the
                         // source file being moved.
+                    try
+                    {
+                        if (string.Equals(Path.GetFullPath(RingtoneLocation), Path.GetFullPath(fileLoc), StringComparison.OrdinalIgnoreCase))
+                        {
+                            return;
+                        }
                         if (File.Exists(fileLoc))
                         {
                             File.Delete(fileLoc);
@@ -796,6 +803,10 @@ namespace WelvoRix.Windows.ViewModels
                         {
                             File.Copy(RingtoneLocation, fileLoc);
                         }
+                    }
+                    catch (Exception)
+                    {
+                    }
                     
                 }
             }
@@ -975,6 +986,7 @@ namespace WelvoRix.Windows.ViewModels
 
         public virtual void OnDialogClosed()
         {
+            StopRingtone();
         }
 
         public virtual void OnDialogOpened(IDialogParameters parameters)
