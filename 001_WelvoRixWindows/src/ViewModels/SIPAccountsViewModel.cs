@@ -239,18 +239,21 @@ namespace WelvoRix.Windows.ViewModels
             DialogParameters parameters = new DialogParameters { { "profile", p } };
             _dialogService.ShowDialog("DeleteSIPAccount", parameters, r =>
             {
-                // Unlike the edit path, this reload runs on a thread-pool thread, not through the
+                // As in the edit path, this reload runs on the UI thread through the
                 // dispatcher.
                 var sipTask = Task.Run(async () =>
                 {
                     // executes 1 second after deletion
                     await Task.Delay(1000);
+                    Application.Current.Dispatcher.Invoke(() =>
+                    {
                     
 
                     SIPProfiles = _settingsService.SIPAccounts;
                     _profilesView = CollectionViewSource.GetDefaultView(SIPProfiles);
                     _profilesView.SortDescriptions.Add(new SortDescription("AccountName", ListSortDirection.Ascending));
                     CollectionViewSource.GetDefaultView(SIPProfiles).Refresh();
+                    });
                 });
                 switch (r.Result)
                 {
@@ -289,17 +292,20 @@ namespace WelvoRix.Windows.ViewModels
             DialogParameters parameters = new DialogParameters { { "profile", newProfile } };
                 _dialogService.ShowDialog("SIPDetail", parameters, r =>
                  {
-                     // Waits one second and then reloads and re-sorts the list off the UI thread,
+                     // Waits one second and then reloads and re-sorts the list on the UI thread,
                      // as in the delete path.
                      var sipTask = Task.Run(async () =>
                      {
                          // execute 1 second after edit completion
                          await Task.Delay(1000);
+                         Application.Current.Dispatcher.Invoke(() =>
+                         {
                     
                          SIPProfiles = _settingsService.SIPAccounts;
                          _profilesView = CollectionViewSource.GetDefaultView(SIPProfiles);
                          _profilesView.SortDescriptions.Add(new SortDescription("AccountName", ListSortDirection.Ascending));
                          CollectionViewSource.GetDefaultView(SIPProfiles).Refresh();
+                         });
                      });
                      switch (r.Result)
                      {
