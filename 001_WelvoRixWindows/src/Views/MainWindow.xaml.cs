@@ -128,11 +128,11 @@ namespace WelvoRix.Windows.Views
         }
 
         /// <summary>
-        /// Throws if the pipe server was never created in the constructor.
+        /// Skips stopping the pipe server if it was never created in the constructor.
         /// </summary>
         private void ExitApp ()
         {
-            _pipeManager.StopServer ();
+            _pipeManager?.StopServer ();
             Close ();
         }
 #pragma warning disable IDE0060 // Remove unused parameter
