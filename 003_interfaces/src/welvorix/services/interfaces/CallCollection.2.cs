@@ -943,9 +943,10 @@ namespace WelvoRix.Services.Interfaces
         }
         private void MuteAudio()
         {
+            bool muting = !MuteState;
             foreach (CallDisplayInfo c in CallList)
             {
-                if (!MuteState)
+                if (muting)
                 {
                     var evt = new MuteEvent(c.callId.First());
                     _backgroundService.SendCallEvent(evt);
