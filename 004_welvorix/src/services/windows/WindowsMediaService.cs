@@ -343,16 +343,17 @@ namespace welvorix.services.windows
                     // keeps playing and the custom ringtone does not start.
                     if (_sp == null)
                     {
-                        _sp = new System.Media.SoundPlayer(fname);
-                        _sp.PlayLooping();
+                        var sp = new System.Media.SoundPlayer(fname);
+                        sp.PlayLooping();
+                        _sp = sp;
                     }
+                    return;
                 }
                 catch (Exception ex)
                 {
+                    mylog.LogError(ex, "custom ringtone could not be played, using built-in sound");
                 }
-                // With a custom ringtone selected, the built-in sound is never used, even if the
-                // custom file fails to load.
-                return;
+                // If the custom file fails to load, the built-in sound is used instead.
             }
             if (_sp == null)
                 try
