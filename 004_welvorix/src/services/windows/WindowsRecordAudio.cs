@@ -95,6 +95,7 @@ namespace welvorix.services.windows
                 // A fresh player and reader replace both when either is missing, so a recording
                 // released at its end starts again from the beginning.
                 if ((_audioPlayer == null) || (detail.AudioFile == null)) {
+			        _audioPlayer?.Dispose();
 			        _audioPlayer = new WaveOutEvent();
                     var track = new AudioFileReader(detail.recordFileName);
                     detail.AudioFile = track;
