@@ -84,13 +84,15 @@ namespace welvorix.avalonia
             if (profile == null)
                 return;
 
-            // Build full JID: if user typed just a username, append @domain from the profile
+            // Build full JID: if user typed just a username, append @domain from the edited contact's JID, else from the profile
             var jid = Username.Trim();
             // Input that already contains '@' is taken as a full JID and kept as typed after
             // trimming.
             if (!jid.Contains('@'))
             {
-                var domain = profile.Domain;
+                var domain = IsEditMode && _editingContact?.XmppJid?.Contains('@') == true
+                    ? _editingContact.XmppJid.Split('@', 2)[1]
+                    : profile.Domain;
                 // Fall back to extracting domain from the profile's own JID
                 if (string.IsNullOrEmpty(domain) && !string.IsNullOrEmpty(profile.Jid) && profile.Jid.Contains('@'))
                     domain = profile.Jid.Split('@', 2)[1];
@@ -196,7 +198,7 @@ namespace welvorix.avalonia
                     // Strip @domain for display
                     var jid = contact.XmppJid ?? string.Empty;
                     // Only the part before the first '@' is shown; on save the domain comes from
-                    // the profile, not from this contact's old JID.
+                    // this contact's old JID.
                     Username = jid.Contains('@') ? jid.Split('@')[0] : jid;
 
                     // Map presence state
