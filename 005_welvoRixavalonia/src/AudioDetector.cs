@@ -24,6 +24,7 @@ namespace welvorix.avalonia
             try
             {
                 _ea = ea;
+                _playbackDevice = new MMDeviceEnumerator().GetDefaultAudioEndpoint(DataFlow.Render, Role.Multimedia);
             }
             catch (Exception e)
             {
