@@ -58,7 +58,7 @@ namespace welvorix.avalonia
 
                 case DragDropEffects.Move:
                     // Move the item next to the target row
-                    int executionTargetIndex = (targetIndex + 1 == collection.Count) ? targetIndex : targetIndex + 1;
+                    int executionTargetIndex = (sourceIndex <= targetIndex || targetIndex + 1 == collection.Count) ? targetIndex : targetIndex + 1;
                     if (bExecute)
                     {
                         MoveItem(collection, sourceIndex, executionTargetIndex);
@@ -141,7 +141,7 @@ namespace welvorix.avalonia
 
                 case DragDropEffects.Move:
                     // Move the item next to the target row
-                    int executionTargetIndex = (targetIndex + 1 == collection.Count) ? targetIndex : targetIndex + 1;
+                    int executionTargetIndex = (sourceIndex <= targetIndex || targetIndex + 1 == collection.Count) ? targetIndex : targetIndex + 1;
                     if (bExecute)
                     {
                         MoveItem(collection, sourceIndex, executionTargetIndex);
