@@ -18,6 +18,7 @@ namespace welvorix.avalonia;
 public partial class DialPad : UserControl
 {
     private IRegionManager _regionManager;
+    private bool _zeroPointerDown;
     private Button ZeroButton => this.FindControl<Button>("ZeroButton")!;
 
     public DialPad(IRegionManager regionManager)
@@ -131,13 +132,13 @@ public partial class DialPad : UserControl
         if (string.IsNullOrEmpty(digit)) return;
 
         // A pointer click on zero is served by the press and release handlers, so the click itself
-        // does nothing here unless it comes from automation; otherwise zero would be acted on
-        // twice.
+        // does nothing here unless it comes without a pointer press (automation or keyboard);
+        // otherwise zero would be acted on twice.
         if (digit == "0")
         {
             // 0 is special - emits tone on press, stops on release
-            // Automation invocations have no press and release, so just emit the tone briefly
-            if (button?.IsInvokingFromAutomation == true)
+            // Automation and keyboard invocations have no press and release, so just emit the tone briefly
+            if (button?.IsInvokingFromAutomation == true || !_zeroPointerDown)
             {
                 viewModel.ZeroBtnPressedCommand?.Execute("0");
                 viewModel.ZeroBtnReleasedCommand?.Execute();
@@ -152,12 +153,14 @@ public partial class DialPad : UserControl
 
     private void Zero_PointerPressed(object? sender, PointerPressedEventArgs e)
     {
+        _zeroPointerDown = true;
         var viewModel = DataContext as DialPadViewModel;
         viewModel?.ZeroBtnPressedCommand?.Execute("0");
     }
 
     private void Zero_PointerReleased(object? sender, PointerReleasedEventArgs e)
     {
+        _zeroPointerDown = false;
         var viewModel = DataContext as DialPadViewModel;
         viewModel?.ZeroBtnReleasedCommand?.Execute();
     }
