@@ -415,10 +415,14 @@ namespace welvorix.avalonia
                     _makecall.DialNumber(DialNum, null, Guid.Empty, DialNum, false, b_video);
                 }
 
-                // The pad is cleared half a second later from a pool thread, not right away.
+                // The pad is cleared half a second later on the UI thread, not right away.
                 Task.Run(async () => {
                     await Task.Delay(500);
-                    DialNum = "";
+                    await Dispatcher.UIThread.InvokeAsync(() =>
+                    {
+                        DialNum = "";
+                        FilterChanged();
+                    });
                 });
             }
             else
@@ -446,7 +450,7 @@ namespace welvorix.avalonia
                                 if (d.callType == CallType.OUTGOING)
                                 {
                                     DialNum = d.number;
-                                    break;
+                                    return;
                                 }
                             }
                         }
@@ -551,7 +555,7 @@ namespace welvorix.avalonia
             // When there is no logo yet, a single reload is tried 5 seconds later. The flag stops
             // further navigations from queuing more retries, and finally clears it even if the
             // reload fails.
-            if (!_logoRetryPending && (Config.LogoImage == null || Config.LogoImage.Length == 0))
+            if (!_logoRetryPending && (Config?.LogoImage == null || Config.LogoImage.Length == 0))
             {
                 _logoRetryPending = true;
                 _ = Task.Run(async () =>
