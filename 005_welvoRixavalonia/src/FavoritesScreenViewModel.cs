@@ -311,7 +311,7 @@ namespace welvorix.avalonia
             PersonModel p = item as PersonModel;
             // A case-insensitive substring match in the current culture on first, last or full
             // name. For example, "ann" matches "Joanne". An empty Filter matches everyone.
-            return ((p.FirstName.Contains(Filter, StringComparison.CurrentCultureIgnoreCase)) ||
+            return (((p.FirstName ?? "").Contains(Filter, StringComparison.CurrentCultureIgnoreCase)) ||
                     (p.LastName.Contains(Filter, StringComparison.CurrentCultureIgnoreCase)) ||
                     (p.FullName.Contains(Filter, StringComparison.CurrentCultureIgnoreCase)));
         }
