@@ -39,6 +39,8 @@ namespace welvorix.avalonia {
             // A SizeChanged handler is added on every mode change, so a grid whose mode is set
             // several times runs the resize logic several times per resize.
             grid.SizeChanged += (s, e) => HandleSizeChanged(e, grid);
+            if (grid.Bounds.Width > 0)
+                HandleSizeChanged(new SizeChangedEventArgs(Control.SizeChangedEvent, grid, grid.Bounds.Size, grid.Bounds.Size), grid);
         }
 
         private static void HandleSizeChanged(SizeChangedEventArgs e, Grid grid) {
