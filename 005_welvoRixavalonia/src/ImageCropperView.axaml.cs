@@ -126,10 +126,15 @@ public partial class ImageCropperView : UserControl
         if (_zoomSlider != null)
         {
             _zoomSlider.Value = 1.0;
+            if (_scaleTransform != null)
+            {
+                _scaleTransform.ScaleX = _zoomSlider.Value;
+                _scaleTransform.ScaleY = _zoomSlider.Value;
+            }
         }
         if (_viewModel != null)
         {
-            _viewModel.Scale = 1.0;
+            _viewModel.Scale = _zoomSlider?.Value ?? 1.0;
             _viewModel.TranslateX = 0;
             _viewModel.TranslateY = 0;
         }
