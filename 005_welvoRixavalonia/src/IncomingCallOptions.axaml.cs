@@ -18,7 +18,7 @@ public partial class IncomingCallOptions : UserControl
     {
         if (sender is ComboBox box)
         {
-            PushMode selectedMode = (PushMode)box.SelectedValue!;           
+            if (box.SelectedValue is not PushMode selectedMode) return;
             (DataContext as SIPAccountsViewModel)!.PushModeChangedCommand.Execute(selectedMode.Name);
         }
     }   
