@@ -11,6 +11,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
+using Avalonia.Threading;
 
 
 namespace welvorix.avalonia
@@ -309,9 +310,9 @@ namespace welvorix.avalonia
                         {
                             if (profile.balanceUrl != null && profile.balanceUrl != "")
                             {
-                                BalanceVisible = profile.balanceUrl != null && profile.balanceUrl != "";
+                                Dispatcher.UIThread.Post(() => BalanceVisible = profile.balanceUrl != null && profile.balanceUrl != "");
                                 string bal = await _balanceChecker.GetBalance(profile.balanceUrl, profile);
-                                Balance = bal;
+                                Dispatcher.UIThread.Post(() => Balance = bal);
                             }
                         }
                         catch (Exception ex)
@@ -677,7 +678,7 @@ namespace welvorix.avalonia
                             if (profile.balanceUrl != null && profile.balanceUrl != "")
                             {
                                 string bal = await _balanceChecker.GetBalance(profile.balanceUrl, profile);
-                                Balance = bal;
+                                Dispatcher.UIThread.Post(() => Balance = bal);
                             }
                         }
                         catch (Exception ex)
