@@ -43,8 +43,8 @@ namespace welvorix.avalonia
 
                     // Right-edge alignment: a main window 800 wide with a 100-wide panel gives x =
                     // 700.
-                    double x = p.Width - w.Width;
-                    double y = 0;
+                    double x = p.Position.X + (p.Width - w.Width) * p.RenderScaling;
+                    double y = p.Position.Y;
 
                     w.Position = new PixelPoint((int)x, (int)y);
 
@@ -66,8 +66,8 @@ namespace welvorix.avalonia
             Window p = (Window)sender;
             Window w = (Window)Parent;
 
-            double x = p.Width - w.Width;
-            double y = 0;
+            double x = p.Position.X + (p.Width - w.Width) * p.RenderScaling;
+            double y = p.Position.Y;
 
             w.Position = new PixelPoint((int)x, (int)y);            
         }
