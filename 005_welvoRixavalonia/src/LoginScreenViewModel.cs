@@ -173,7 +173,7 @@ public class LoginScreenViewModel : ViewModelBase
                     RefreshQRCodeCommand = new DelegateCommand(async () => await StartPairingAsync());
                     _pairingService.OnCredentialsReceived += OnPairingCredentialsReceived;
                     _pairingService.OnPairingError += OnPairingErrorReceived;
-                    _ = StartPairingAsync();
+                    _pairingTask = StartPairingAsync();
                 }
                 catch (Exception)
                 {
@@ -614,6 +614,7 @@ private async void ScanQRCode()
     {
 
         if ((scheme == "scloc") &&
+            credentialsPresent &&
             (sipaccounts.Length != 0))
         {
             // delete all existing accounts first
@@ -739,6 +740,8 @@ private async void ScanQRCode()
     private Bitmap? _qrCodeImage;
 
     private static bool _pairingNavigated;
+
+    private Task? _pairingTask;
 
     public Bitmap? QRCodeImage
     {
@@ -970,6 +973,7 @@ private async void ScanQRCode()
                 }
 
                 LocalGenericConfiguration(credentialsPresent, "scloc", p.sipaccounts);
+                if (!credentialsPresent) ProgressValue = false;
                 ProvisionXmppAccounts(_settingsService, _log, p.xmppaccounts);
             }
         });
@@ -1067,7 +1071,8 @@ private async void ScanQRCode()
             _ea.GetEvent<SignInResultEvent>().Subscribe(SignInResult);
 
             IsDesktopPairingMode = true;
-            _ = StartPairingAsync();
+            if (_pairingTask == null || _pairingTask.IsCompleted)
+                _pairingTask = StartPairingAsync();
         }
     }
 }
