@@ -4,6 +4,7 @@ using Avalonia.Input;
 using Avalonia.Threading;
 using System;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using Avalonia.Interactivity;
 using Avalonia.VisualTree;
 using welvorix.core;
@@ -14,6 +15,8 @@ public partial class MessageDetail : UserControl
 {
     private bool _scrollScheduled;
     private ScrollViewer? _scrollViewer;
+    private MessageDetailViewModel? _vm;
+    private PropertyChangedEventHandler? _vmPropertyChanged;
 
     public MessageDetail()
     {
@@ -28,6 +31,11 @@ public partial class MessageDetail : UserControl
     }
     private void OnDataContextChanged(object? sender, EventArgs e)
     {
+        if (_vm != null && _vmPropertyChanged != null)
+            _vm.PropertyChanged -= _vmPropertyChanged;
+        _vm = null;
+        _vmPropertyChanged = null;
+
         if (DataContext is MessageDetailViewModel vm)
         {
             if (vm.MessageList is INotifyCollectionChanged collection)
@@ -39,8 +47,8 @@ public partial class MessageDetail : UserControl
             }
             ScrollToEnd();
 
-            // A new handler is added on every DataContext change and is never removed.
-            vm.PropertyChanged += (s, args) =>
+            // The handler is kept so it can be removed when the DataContext changes.
+            _vmPropertyChanged = (s, args) =>
             {
                 if (args.PropertyName == nameof(MessageDetailViewModel.VideoLocalPath))
                 {
@@ -59,6 +67,8 @@ public partial class MessageDetail : UserControl
                     }
                 }
             };
+            vm.PropertyChanged += _vmPropertyChanged;
+            _vm = vm;
         }
     }
 
