@@ -186,18 +186,13 @@ public partial class MessageDetailTablet : UserControl
                 HorizontalAlignment = HorizontalAlignment.Right,
                 Margin = new Thickness(0, -3, 0, 0)
             };
-            // These compiled bindings cast the data context to MessageDetailViewModel, while the
-            // footer bindings cast it to MessageReaction; a context of another type makes the
-            // getter throw an invalid cast.
-            reactions.Bind(ItemsControl.ItemsSourceProperty, CompiledBind(services,
-                Property(new CompiledBindingPathBuilder(), "ReactionGroups", x => ((MessageDetailViewModel)x).ReactionGroups, typeof(ICollection))));
+            // These bindings resolve ReactionGroups on the message by reflection, while the
+            // footer bindings cast the data context to MessageReaction; a context of another type
+            // makes those getters throw an invalid cast.
+            reactions.Bind(ItemsControl.ItemsSourceProperty, ReflectionBind(services, "ReactionGroups"));
             // Hides the reaction list through CollectionCountToVisibilityConverter on Count, so an
             // empty list takes no space under the bubble.
-            reactions.Bind(Visual.IsVisibleProperty, CompiledBind(services,
-                Property(
-                    Property(new CompiledBindingPathBuilder(), "ReactionGroups", x => ((MessageDetailViewModel)x).ReactionGroups, typeof(ICollection)),
-                    "Count", x => ((ICollection)x).Count, typeof(int)),
-                "CollectionCountToVisibilityConverter"));
+            reactions.Bind(Visual.IsVisibleProperty, ReflectionBind(services, "ReactionGroups.Count", "CollectionCountToVisibilityConverter"));
             // The panel and item templates are built lazily per use by Build_21 and Build_22
             // through the deferred factory, not once here.
             reactions.ItemsPanel = new ItemsPanelTemplate
