@@ -476,7 +476,7 @@ namespace welvorix.avalonia
                         IsFileUploading = true;
                     });
                     // 3-minute timeout for the whole upload
-                    _uploadCts = new CancellationTokenSource(TimeSpan.FromMinutes(3));
+                    var cts = _uploadCts = new CancellationTokenSource(TimeSpan.FromMinutes(3));
 
                     FileUploadResult? uploadResult = null;
                     try
@@ -485,11 +485,11 @@ namespace welvorix.avalonia
                         uploadResult = await _fileUploadService.UploadEncryptedImageAsync(imagePath, senderUsername,
                             new Progress<double>(p =>
                                 Dispatcher.UIThread.Post(() =>
-                                    UploadProgress = 0.3 + p * 0.6)), _uploadCts.Token);
+                                    UploadProgress = 0.3 + p * 0.6)), cts.Token);
                     }
                     catch (OperationCanceledException) { failReason = $"Upload timed out (3 min)"; }
                     catch (Exception ex) { failReason = $"Upload error: {ex.Message}"; Console.WriteLine($"[SendImage] Upload exception: {ex}"); }
-                    finally { _uploadCts.Dispose(); _uploadCts = null; }
+                    finally { cts.Dispose(); if (_uploadCts == cts) _uploadCts = null; }
                     if (uploadResult == null)
                     {
                         if (string.IsNullOrEmpty(failReason))
@@ -867,6 +867,11 @@ namespace welvorix.avalonia
                         using var response = await _fileHttpClient.GetAsync(imageUrl);
                         response.EnsureSuccessStatusCode();
                         var bytes = await response.Content.ReadAsByteArrayAsync();
+                        if (EncryptionKeyStore.TryGet(imageUrl, out var encInfo) && encInfo != null)
+                        {
+                            var dec = FileEncryptionService.Decrypt(bytes, encInfo.HexKey);
+                            if (dec != null) bytes = dec;
+                        }
                         await File.WriteAllBytesAsync(localPath, bytes);
                         LogDebug($"SaveImage: downloaded to {localPath} ({bytes.Length} bytes)");
                     }
