@@ -120,6 +120,7 @@ namespace welvorix.avalonia
 
             // On iOS, seed the safe-area root with status-bar and home-bar margins
             // while the platform has not yet reported any safe-area padding.
+            bool seededSafeArea = false;
             if (OperatingSystem.IsIOS() && _safeAreaRoot is not null)
             {
                 var sap = _insetsManager.SafeAreaPadding;
@@ -127,10 +128,14 @@ namespace welvorix.avalonia
                 if (sap == default)
                 {
                     _safeAreaRoot.Margin = new Avalonia.Thickness(0, 44, 0, 34);
+                    seededSafeArea = true;
                 }
             }
 
-            ApplySafeAreaPadding(_insetsManager.SafeAreaPadding);
+            if (!seededSafeArea)
+            {
+                ApplySafeAreaPadding(_insetsManager.SafeAreaPadding);
+            }
             // Re-reads the padding later, since the platform may report the final insets after
             // attach; each refresh uses the padding current at that time.
             ScheduleSafeAreaPaddingRefresh(250);
