@@ -28,9 +28,9 @@ public partial class MultiInCallScreenTablet : UserControl
             var container = CallList.ContainerFromItem(item);
             // Items that are not realized have no container and are skipped.
             if (container is not ContentPresenter presenter) continue;
-            // Build creates a fresh control from the template rather than returning the one on
-            // screen; only a root named "Item" is invalidated.
-            if (presenter.ContentTemplate?.Build(item) is Control control
+            // The presenter's child is the control on screen; only a root named "Item" is
+            // invalidated.
+            if (presenter.Child is Control control
                 && control.Name == "Item")
             {
                 control.InvalidateVisual();
