@@ -287,9 +287,9 @@ namespace welvorix.avalonia
 			if (MessagePerson != null) {
 				TextMessageNumberDetail tm = new TextMessageNumberDetail();
 				tm.Name = MessagePerson.FullName;
-				// Single requires exactly one primary detail. Any other count throws here, and
-				// this runs from OnNavigatedTo without a catch.
-				tm.Number = MessagePerson.ContactDetails.Single(x => x.PrimaryDetail).Detail;
+				// Takes the first primary detail, or else the first SIP address detail (a SIP buddy has
+				// no primary detail). Number stays null when there is neither.
+				tm.Number = (MessagePerson.ContactDetails.FirstOrDefault(x => x.PrimaryDetail) ?? MessagePerson.ContactDetails.FirstOrDefault(x => x.DetailType == PersonDetailType.SipAddress))?.Detail;
 				if (MessagePerson.ContactIdentifier != System.Guid.Empty) {
 					tm.ContactId = MessagePerson.ContactIdentifier;
 				}
@@ -400,9 +400,8 @@ namespace welvorix.avalonia
 					tm.Number    = pm.XmppJid;
 					tm.sipAddress = pm.XmppJid;
 				} else if (pm.ContactDetails.Any(x => x.PrimaryDetail || x.DetailType == PersonDetailType.SipAddress)) {
-					// Single needs exactly one primary detail. Any other count throws, and the
-					// catch below drops the selection without a message.
-					tm.Number = pm.ContactDetails.Single(x => x.PrimaryDetail).Detail;
+					// The first primary detail is used, or else the first SIP address detail.
+					tm.Number = (pm.ContactDetails.FirstOrDefault(x => x.PrimaryDetail) ?? pm.ContactDetails.First(x => x.DetailType == PersonDetailType.SipAddress)).Detail;
 				} else {
 					string msg = _errorResource.GetString("NoNumberError");
 					_ea.GetEvent<ShowBasicErrorMessageEvent>().Publish(msg);
@@ -486,8 +485,8 @@ namespace welvorix.avalonia
                 if (!string.IsNullOrEmpty(filename))
                 {
                     // PickFileAsync with AllowMultiple may return a space-joined list.
-                    // Take the first path only.
-                    var firstPath = filename.Split(' ')[0].Trim();
+                    // Take the first path only, unless the whole string is one existing path.
+                    var firstPath = System.IO.File.Exists(filename.Trim()) ? filename.Trim() : filename.Split(' ')[0].Trim();
                     if (!string.IsNullOrEmpty(firstPath) && System.IO.File.Exists(firstPath))
                     {
                         // Preview only — do not write to disk.
