@@ -13,10 +13,10 @@ public partial class PreferencesScreenTablet : UserControl
 
 	private void Languages_OnSelectionChanged(object? sender, SelectionChangedEventArgs e)
 	{
-		if (sender is ComboBox comboBox)
+		if (sender is ComboBox comboBox && comboBox.SelectedValue is LanguageString language)
 		{
 			// The command receives the language's Name string, not the LanguageString item.
-			var selectedItem = ((LanguageString)comboBox.SelectedValue!).Name;
+			var selectedItem = language.Name;
 			var viewModel = (PreferencesScreenViewModel)DataContext!;
 
 			viewModel.LanguageChangedCommand.Execute(selectedItem);
