@@ -187,7 +187,7 @@ public partial class RecentsDetail : UserControl
 		if (_overlayRoot == null)
 			return;
 
-		var overlay = OverlayLayer.GetOverlayLayer(this);
+		var overlay = _overlayRoot.Parent as Panel ?? OverlayLayer.GetOverlayLayer(this);
 		overlay?.Children.Remove(_overlayRoot);
 		_overlayRoot = null;
 	}
