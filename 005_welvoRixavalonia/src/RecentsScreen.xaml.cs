@@ -25,8 +25,9 @@ public partial class RecentsScreen : UserControl
 
     private void RecentsScreen_Loaded(object? sender, EventArgs e)
     {
-        // Runs on every Loaded event, so RecentsDetail is registered with the MasterDetailView
+        // Runs on the first Loaded event, so RecentsDetail is registered with the MasterDetailView
         // region only after this screen is in the visual tree.
+        Loaded -= RecentsScreen_Loaded;
         _regionManager.RegisterViewWithRegion("MasterDetailView", "RecentsDetail");
     }
     
