@@ -34,6 +34,7 @@ public partial class RecentsScreenTablet : UserControl
 
     private void RecentsScreenTablet_Loaded(object? sender, EventArgs e)
     {
+        this.Loaded -= RecentsScreenTablet_Loaded;
         RegionManager.SetRegionManager(RecentsDetailView, _regionManager);
         // This name must match the region name used in both registrations below.
         RegionManager.SetRegionName(RecentsDetailView, "RecentsDetailView");
