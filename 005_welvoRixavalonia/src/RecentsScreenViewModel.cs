@@ -435,6 +435,7 @@ namespace welvorix.avalonia
             if (summary.Contact != null)
             {
                 MessageContact(summary.Contact);
+                return;
             }
 
             ObservableCollection<MessageSummary> messages = new ObservableCollection<MessageSummary>();
@@ -488,7 +489,7 @@ namespace welvorix.avalonia
             {
                 string sourceFile = detail.recordFileName;
                 string destinationFolder = EnvironmentUtils.GetFolderPath(recordings: true);
-                string destinationFile = destinationFolder + "\\" + detail.recordFileName;
+                string destinationFile = Path.Combine(destinationFolder, Path.GetFileName(detail.recordFileName));
 
                 // File.Copy without overwrite throws if the target exists, so an existing copy is
                 // left as is.
