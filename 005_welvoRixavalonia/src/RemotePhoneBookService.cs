@@ -46,6 +46,11 @@ namespace welvorix.avalonia
         /// two seconds after the sweep returns.
         /// </summary>
         private int _syncInFlight;
+        /// <summary>
+        /// Latest set of remote Ids imported per account, guarded by _importLock.
+        /// </summary>
+        private readonly Dictionary<string, HashSet<string>> _remoteIdsByAccount = new Dictionary<string, HashSet<string>>();
+        private string _importAccount;
 
         public RemotePhoneBookService(
             ISettingsService settingsService,
@@ -349,7 +354,7 @@ namespace welvorix.avalonia
                 }
 
                 // Track which contacts the server still knows about. Anything we
-                // have stored but didn't see in the upload is stale — prune it
+                // have stored but didn't see in any account's latest upload is stale — prune it
                 // so the user sees a clean mirror of the shared directory.
                 var incomingIds = new HashSet<string>();
 
@@ -417,6 +422,11 @@ namespace welvorix.avalonia
                     }
                 }
 
+                _remoteIdsByAccount[_importAccount ?? string.Empty] = incomingIds;
+                _importAccount = null;
+                var keepIds = new HashSet<string>(_remoteIdsByAccount.Values.SelectMany(s => s));
+                var pruneReady = _remoteIdsByAccount.Count >= _settingsService.SIPAccounts.Count;
+
                 // Expire stale rows on the UI thread, after the updates queued
                 // by UpdateContactDetails.
                 Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() =>
@@ -427,9 +437,9 @@ namespace welvorix.avalonia
                         // contacts are never pruned. The match is across all remote rows, not just
                         // this group.
                         var stale = _contactsService.Contacts?
-                            .Where(x => !string.IsNullOrEmpty(x.RemoteContactId) && !incomingIds.Contains(x.RemoteContactId))
+                            .Where(x => !string.IsNullOrEmpty(x.RemoteContactId) && !keepIds.Contains(x.RemoteContactId))
                             .ToList();
-                        if (stale == null || stale.Count == 0) return;
+                        if (!pruneReady || stale == null || stale.Count == 0) return;
 
                         _log.LogInformation("ImportRemoteContacts: pruning {Count} stale remote contacts", stale.Count);
                         foreach (var pm in stale)
@@ -459,6 +469,19 @@ namespace welvorix.avalonia
                         _log.LogWarning("ImportRemoteContacts prune outer error: {Msg}", ex.Message);
                     }
                 });
+            }
+        }
+
+        /// <summary>
+        /// An account whose fetch gave no list still counts as heard from, with no Ids of its own,
+        /// so it does not hold back pruning; Ids it imported before are kept.
+        /// </summary>
+        private void NoteAccountWithoutList(string account)
+        {
+            lock (_importLock)
+            {
+                if (!_remoteIdsByAccount.ContainsKey(account))
+                    _remoteIdsByAccount[account] = new HashSet<string>();
             }
         }
 
@@ -613,6 +636,7 @@ namespace welvorix.avalonia
                         // retries. Same behaviour as the non-whitelabel branch.
                         _log.LogWarning(task.Exception?.Flatten().InnerException,
                             "RequestRemotePhoneBook (whitelabel): task faulted/cancelled — keeping timer");
+                        NoteAccountWithoutList(sipusername + "@" + sipdomain);
                         return;
                     }
                     try
@@ -623,11 +647,12 @@ namespace welvorix.avalonia
                         _native?.LogInfo($"[PhoneBook] coerced contacts: {importWL != null} count={importWL?.Count ?? -1}");
                         if (importWL != null)
                         {
-                            ImportRemoteContacts(importWL);
+                            lock (_importLock) { _importAccount = sipusername + "@" + sipdomain; ImportRemoteContacts(importWL); }
                         }
                         else
                         {
                             _log.LogWarning("RequestRemotePhoneBook (whitelabel): null/non-list result — keeping timer for next tick");
+                            NoteAccountWithoutList(sipusername + "@" + sipdomain);
                         }
                     }
                     catch (Exception ex)
@@ -690,6 +715,7 @@ namespace welvorix.avalonia
                     {
                         _log.LogWarning(task.Exception?.Flatten().InnerException,
                             "RequestRemotePhoneBook: task faulted — keeping timer");
+                        NoteAccountWithoutList(sipusername + "@" + sipdomain);
                         return;
                     }
                     // Cancellation is dropped without logging.
@@ -704,7 +730,7 @@ namespace welvorix.avalonia
                     if (import != null)
                     {
                         _log.LogInformation("RequestRemotePhoneBook: importing {Count} contacts", import.Count);
-                        ImportRemoteContacts(import);
+                        lock (_importLock) { _importAccount = sipusername + "@" + sipdomain; ImportRemoteContacts(import); }
                     }
                     else
                     {
@@ -712,6 +738,7 @@ namespace welvorix.avalonia
                         // A future 10-min tick may have different luck.
                         _log.LogWarning("RequestRemotePhoneBook: result not IList<object> (type={Type}) — keeping timer for next tick",
                             raw?.GetType().FullName ?? "null");
+                        NoteAccountWithoutList(sipusername + "@" + sipdomain);
                     }
                 });
             }
