@@ -67,10 +67,10 @@ namespace welvorix.avalonia
                 // none, nothing is saved and the dialog stays open.
                 if (_contactsService.Groups.Count != 0)
                 {
-                    dup = (from x in _contactsService.Groups where x.Name == RenamedGroup.Name select x);
+                    dup = (from x in _contactsService.Groups where x.Name == RenamedGroup.Name && !ReferenceEquals(x, RenamedGroup) select x);
                 }
 
-                if (dup != null)
+                if (dup != null && !dup.Any())
                 {
                     _contactsService.UpdateGroup(RenamedGroup);
                     _ea.GetEvent<RefreshGroupsEvent>().Publish();
