@@ -647,7 +647,7 @@ namespace welvorix.avalonia
             if( sessionCloud && 
                 ( sct == "SessionCloud" || sct == "Whitelabel"))
             {
-                if (config.brandProfile.Count() > 0)
+                if (config != null && config.brandProfile.Count() > 0)
                 {
                     p = new Profile(config.brandProfile.First());
                 }
