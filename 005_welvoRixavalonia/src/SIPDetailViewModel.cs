@@ -545,7 +545,7 @@ class SIPDetailViewModel : ViewModelBase
 
         if(SIPProfile.DTMFMode == Inband)
         {
-            DTMFMode = "Audio";
+            DTMFMode = Inband;
         }
 
         if(SIPProfile.DTMFMode == "SIP INFO")
