@@ -23,7 +23,12 @@ public partial class ShortcutKeys : UserControl
     private void SelectingItemsControl_OnSelectionChanged(object? sender, SelectionChangedEventArgs e)
     {
         // Only the first newly selected item is edited.
-        var key = (ShortcutKey)e.AddedItems?[0];
+        if (e.AddedItems == null || e.AddedItems.Count == 0)
+        {
+            return;
+        }
+
+        var key = (ShortcutKey)e.AddedItems[0];
         ((PreferencesScreenViewModel)this.DataContext).EditShortcutKeyCommand.Execute(key);
     }
 
