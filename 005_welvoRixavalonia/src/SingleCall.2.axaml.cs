@@ -508,13 +508,12 @@ public static class AvatarInitials
         if (string.IsNullOrEmpty(identity))
             return "";
         
-        // Splits on single spaces only, so a double space yields an empty word and split[n][0]
-        // throws IndexOutOfRangeException; "Ann  Lee" gives ["Ann", "", "Lee"]. A name that is
+        // Splits on spaces and drops empty words, so "Ann  Lee" gives ["Ann", "Lee"]. A name that is
         // only spaces also reaches here, since IsNullOrEmpty does not catch whitespace.
-        string[] split = identity.Split(" ");
+        string[] split = identity.Split(" ", StringSplitOptions.RemoveEmptyEntries);
         // Takes the first letter of at most the first three words: "Mary Ann Lee Smith" gives
-        // "MAL", "Ann Lee" gives "AL", "Ann" gives "A". Split always returns at least one element,
-        // so the default arm is never reached.
+        // "MAL", "Ann Lee" gives "AL", "Ann" gives "A". A name of only spaces gives no words,
+        // so the default arm returns an empty string.
         return split.Length switch
         {
             >= 3 => string.Concat(split[0][0], split[1][0], split[2][0]),
