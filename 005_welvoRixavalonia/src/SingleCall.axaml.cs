@@ -10,6 +10,7 @@ namespace welvorix.avalonia;
 public partial class SingleCall : UserControl
 {
     private InCallScreenViewModel? _vm;
+    private INotifyCollectionChanged? _calls;
     private Control? FadingGrid => this.FindControl<Control>("FadingGrid");
 
     public SingleCall()
@@ -52,8 +53,7 @@ public partial class SingleCall : UserControl
         if (_vm != null)
         {
             _vm.PropertyChanged -= ViewModel_PropertyChanged;
-            if (_vm.Calls is INotifyCollectionChanged oldCol)
-                oldCol.CollectionChanged -= Calls_CollectionChanged;
+            SetCalls(null);
         }
 
         _vm = vm;
@@ -61,15 +61,25 @@ public partial class SingleCall : UserControl
         if (_vm != null)
         {
             _vm.PropertyChanged += ViewModel_PropertyChanged;
-            if (_vm.Calls is INotifyCollectionChanged newCol)
-                newCol.CollectionChanged += Calls_CollectionChanged;
+            SetCalls(_vm.Calls as INotifyCollectionChanged);
         }
+    }
+
+    private void SetCalls(INotifyCollectionChanged? calls)
+    {
+        if (_calls != null)
+            _calls.CollectionChanged -= Calls_CollectionChanged;
+        _calls = calls;
+        if (_calls != null)
+            _calls.CollectionChanged += Calls_CollectionChanged;
     }
 
     private void ViewModel_PropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
-        // Reacts to Calls being replaced as well as BaseTrigger, because a new Calls instance is
-        // not yet subscribed for collection changes here.
+        // Reacts to Calls being replaced as well as BaseTrigger; a new Calls instance is
+        // subscribed for collection changes here in place of the old one.
+        if (e.PropertyName == nameof(InCallScreenViewModel.Calls))
+            SetCalls(_vm?.Calls as INotifyCollectionChanged);
         if (e.PropertyName == nameof(InCallScreenViewModel.Calls) || e.PropertyName == nameof(InCallScreenViewModel.BaseTrigger))
             Dispatcher.UIThread.Post(UpdateSingleCallVisibility, DispatcherPriority.Loaded);
     }
