@@ -66,10 +66,10 @@ namespace welvorix.avalonia
             ea.GetEvent<VideoEndCallNotification>()
                 .Subscribe(CloseVideoWindow, ThreadOption.UIThread);
 
-            // No thread option is given, so VideoPaused is set on the publisher's thread. The
+            // This is subscribed on the UI thread because VideoPaused is bound to the view. The
             // settings dialog publishes this event from a background task.
             _ea.GetEvent<VideoPauseEvent>()
-                .Subscribe(VideoPausedHandler);
+                .Subscribe(VideoPausedHandler, ThreadOption.UIThread);
 
             MuteState = false;
         }
@@ -131,9 +131,9 @@ namespace welvorix.avalonia
 
         private void CloseVideoWindow(CallDisplayInfo info)
         {
-            // Only the first id in the notification is compared, so this dialog closes only when
-            // its own call is listed first. An empty callId list makes First() throw.
-            if (info.callId.First() == CallId)
+            // Every id in the notification is checked, so this dialog closes when its own call is
+            // listed anywhere. An empty callId list closes nothing.
+            if (info.callId.Contains(CallId))
             {
                 CloseDialog("true");
             }
