@@ -48,7 +48,13 @@ namespace welvorix.avalonia
                 }
                 catch (Exception ex)
                 {
-                    File.WriteAllText(@"C:\avalonia\vswindow_error.txt", ex.ToString());
+                    try
+                    {
+                        File.WriteAllText(@"C:\avalonia\vswindow_error.txt", ex.ToString());
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             };
         }
