@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.Globalization;
 using System.IO;
 using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading.Tasks;
 using Avalonia.Data.Converters;
 using Avalonia.Media.Imaging;
@@ -89,9 +91,11 @@ namespace welvorix.avalonia
                         fileName = Path.GetFileNameWithoutExtension(fileName) + ".mp4";
                     }
 
-                    localPath = Path.Combine(CacheDir, fileName);
-                    // An existing file with the same name is reused without downloading, so
-                    // different URLs with the same file name share one cached file.
+                    using var sha = SHA256.Create();
+                    var urlHash = BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(url))).Replace("-", "");
+                    localPath = Path.Combine(CacheDir, urlHash + "_" + fileName);
+                    // An existing file with the same name is reused without downloading; the name
+                    // includes a hash of the URL, so different URLs get different cached files.
                     if (!File.Exists(localPath))
                     {
                         var data = await _httpClient.GetByteArrayAsync(url).ConfigureAwait(false);
