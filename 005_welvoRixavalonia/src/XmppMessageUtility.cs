@@ -448,7 +448,7 @@ namespace welvorix.avalonia
                 {
                     // Deduplicate
                     if (!string.IsNullOrEmpty(info.MessageId) &&
-                        existingSummary.MessageList.Any(m => m.StanzaId == info.MessageId && m.Text == info.Body))
+                        existingSummary.MessageList.Any(m => m.StanzaId == info.MessageId && m.Text == msg.Text))
                     {
                         Console.WriteLine($"[GROUP-MSG] DEDUP: skipping msgId={info.MessageId}");
                         return;
@@ -697,6 +697,7 @@ namespace welvorix.avalonia
         }
 
         private TaskCompletionSource<XmppUploadSlotInfo>? _uploadSlotTcs;
+        private readonly SemaphoreSlim _uploadSlotLock = new SemaphoreSlim(1, 1);
         private static readonly HttpClient _httpClient = new HttpClient(new SocketsHttpHandler());
 
         public async Task SendFileAsync(int profileId, string jid, string filePath, MessageSummary summary, string bodyText = null, CancellationToken cancellationToken = default)
@@ -712,20 +713,30 @@ namespace welvorix.avalonia
                 _log.LogInformation($"[XMPP-UPLOAD] SendFileAsync: profileId={profileId}, jid={jid}, file={fileName}, size={fileSize}, type={contentType}, exists={File.Exists(filePath)}");
 
                 // Request upload slot from server
-                _uploadSlotTcs = new TaskCompletionSource<XmppUploadSlotInfo>();
-                _regControl.XmppRequestUploadSlot(profileId, fileName, fileSize, contentType);
-                _log.LogInformation("[XMPP-UPLOAD] XmppRequestUploadSlot called, waiting for slot...");
+                await _uploadSlotLock.WaitAsync(cancellationToken);
+                XmppUploadSlotInfo slot;
+                try
+                {
+                    var slotTcs = new TaskCompletionSource<XmppUploadSlotInfo>();
+                    _uploadSlotTcs = slotTcs;
+                    _regControl.XmppRequestUploadSlot(profileId, fileName, fileSize, contentType);
+                    _log.LogInformation("[XMPP-UPLOAD] XmppRequestUploadSlot called, waiting for slot...");
 
-                // Wait for the upload slot (with timeout)
-                using var timeoutCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
-                // The 30-second limit covers only the wait for the slot. The PUT below is bounded
-                // just by the caller's token.
-                timeoutCts.CancelAfter(TimeSpan.FromSeconds(30));
-                // When either the 30-second timeout or the caller's token fires, the pending slot
-                // task is cancelled. Awaiting it then throws OperationCanceledException, which the
-                // catch below reports as an upload-slot timeout.
-                timeoutCts.Token.Register(() => _uploadSlotTcs.TrySetCanceled());
-                var slot = await _uploadSlotTcs.Task;
+                    // Wait for the upload slot (with timeout)
+                    using var timeoutCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+                    // The 30-second limit covers only the wait for the slot. The PUT below is bounded
+                    // just by the caller's token.
+                    timeoutCts.CancelAfter(TimeSpan.FromSeconds(30));
+                    // When either the 30-second timeout or the caller's token fires, the pending slot
+                    // task is cancelled. Awaiting it then throws OperationCanceledException, which the
+                    // catch below reports as an upload-slot timeout.
+                    timeoutCts.Token.Register(() => slotTcs.TrySetCanceled());
+                    slot = await slotTcs.Task;
+                }
+                finally
+                {
+                    _uploadSlotLock.Release();
+                }
 
                 // A slot with no PUT URL means the server cannot accept the upload. The user is
                 // told, and nothing is sent.
