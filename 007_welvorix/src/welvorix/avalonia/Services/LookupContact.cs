@@ -44,10 +44,8 @@ namespace welvorix.avalonia.Services
                                 }
                                 catch ( Exception )
                                 {
-                                    // If normalising throws, the detail is treated as equal to the
-                                    // searched number, so a phone-number detail that fails to
-                                    // normalise matches any lookup.
-                                    strippedDetail = phoneNumber;
+                                    // If normalising throws, the detail is compared as written.
+                                    strippedDetail = pd.Detail;
                                 }
 
                                 // Phone details match the already normalised phoneNumber argument;
