@@ -26,12 +26,17 @@ namespace welvorix.avalonia.Services
         }
 
         /// <summary>
-        /// Only checks for non-empty input; the characters themselves are not examined.
+        /// Returns true only for non-empty input made up entirely of digits.
         /// </summary>
         public bool isNumeric(string sstring)
         {
             if (sstring == null || sstring.Length == 0)
                 return false;
+            foreach (char c in sstring)
+            {
+                if (!char.IsDigit(c))
+                    return false;
+            }
             return true;
         }
 
