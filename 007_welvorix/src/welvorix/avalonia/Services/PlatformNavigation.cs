@@ -192,7 +192,7 @@ namespace welvorix.avalonia.Services
             // In a cloud session, navigation happens only when the first config has at least one
             // brand profile. An initialised cloud config without brand profiles therefore reaches
             // this point but navigates nowhere. A non-cloud session always navigates.
-            if ((config != null && config.brandProfile.Count() != 0) || !isCloud)
+            if ((config != null && (config.brandProfile?.Count() ?? 0) != 0) || !isCloud)
             {
                 parameters.Add("profile", p);
                 parameters.Add("NewProfile", true);
@@ -582,6 +582,7 @@ namespace welvorix.avalonia.Services
 
         public void NavigateToCallScreen(CallDisplayInfo info)
         {
+            int? reservedCallKey = null;
             try
             {
                 var navigationParameters = new NavigationParameters();
@@ -627,6 +628,7 @@ namespace welvorix.avalonia.Services
                             _nativelogger.LogInfo($"NavigateToCallScreen: duplicate suppressed for callId={callKey}");
                             return;
                         }
+                        reservedCallKey = callKey;
                     }
                     _nativelogger.LogInfo("NavigateToCallScreen: mobile path entered");
                     CloseMobileDrawer();
@@ -673,8 +675,11 @@ namespace welvorix.avalonia.Services
             catch (Exception ex)
             {
                 // An exception thrown before the dispatch, for example a missing MainView region,
-                // leaves callKey in the pending set. Later requests for that call are then
-                // suppressed.
+                // releases the reserved callKey so later requests for that call can proceed.
+                if (reservedCallKey.HasValue)
+                {
+                    lock (_pendingCallNavigateLock) { _pendingCallNavigates.Remove(reservedCallKey.Value); }
+                }
                 Console.WriteLine(ex.Message);
             }
         }
