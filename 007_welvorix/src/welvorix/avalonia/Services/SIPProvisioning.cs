@@ -119,7 +119,7 @@ public class SIPProvisioning : ISIPProvisioning
     {
         // Every account gets a disabled notification before it is deleted, so listeners see the
         // account go away.
-        foreach (Profile profile in _settingsService.SIPAccounts)
+        foreach (Profile profile in _settingsService.SIPAccounts.ToList())
         {
             _regControl.SendAccountDisabledNotification(profile);
             _regControl.DeleteSIPAccount(profile);
@@ -132,7 +132,7 @@ public class SIPProvisioning : ISIPProvisioning
     /// </summary>
     private void HandleProvisionedAccounts()
     {
-        foreach (Profile profile in _settingsService.SIPAccounts)
+        foreach (Profile profile in _settingsService.SIPAccounts.ToList())
         {
             _regControl.SendAccountDisabledNotification(profile);
             _regControl.DeleteSIPAccount(profile);
@@ -602,6 +602,15 @@ public class SIPProvisioning : ISIPProvisioning
 
                             _ea.GetEvent<SignInResultEvent>().Publish(true);
                         }
+                        else
+                        {
+                            _log.LogError("Whitelabel with ext prov: server returned null object");
+                            if (!reprovision)
+                            {
+                                _ea.GetEvent<SignInResultEvent>().Publish(false);
+                                _ea.GetEvent<ShowErrorMessageEvent>().Publish("Provider not found on server");
+                            }
+                        }
                     }
                     else
                     {
@@ -877,6 +886,13 @@ public class SIPProvisioning : ISIPProvisioning
 
         // A completed task can still carry a null object. The indexers below assume it does not.
         ParseObject? pobj = task.Result;
+        if (pobj == null)
+        {
+            _log.LogError("HandleServerResult: server returned null object");
+            _ea.GetEvent<SignInResultEvent>().Publish(false);
+            _ea.GetEvent<ShowErrorMessageEvent>().Publish("Provider not found on server");
+            return;
+        }
 
         int oldversion = _config.version;
         _log.LogInformation("SessionCloud version =" + oldversion);
