@@ -21,7 +21,7 @@ namespace WelvoRix.Services
 
         /// <summary>
         /// Any failure here is swallowed, leaving _playbackDevice possibly null; GetVolume and
-        /// SetVolume would then throw.
+        /// SetVolume then look up the default device again before use.
         /// </summary>
         public AudioDetector(IEventAggregator ea)
         {
@@ -117,7 +117,7 @@ namespace WelvoRix.Services
         public int GetVolume() 
         {      
             // The scalar runs 0.0 to 1.0 and truncation rounds down, e.g. 0.457 gives 45.
-            return (int)(_playbackDevice.AudioEndpointVolume.MasterVolumeLevelScalar * 100);
+            return (int)(PlaybackDevice().AudioEndpointVolume.MasterVolumeLevelScalar * 100);
         }
 
         public void SetVolume(int volumeLevel)
@@ -128,10 +128,23 @@ namespace WelvoRix.Services
                 throw new ArgumentException("Volume must be between 0 and 100!");
             }
 
-            _playbackDevice.AudioEndpointVolume.MasterVolumeLevelScalar = (volumeLevel / 100f);
+            PlaybackDevice().AudioEndpointVolume.MasterVolumeLevelScalar = (volumeLevel / 100f);
         }
 
         private MMDevice _playbackDevice;
+
+        private MMDevice PlaybackDevice()
+        {
+            if (_playbackDevice == null)
+            {
+                if (_enumerator == null)
+                {
+                    _enumerator = new MMDeviceEnumerator();
+                }
+                _playbackDevice = _enumerator.GetDefaultAudioEndpoint(DataFlow.Render, Role.Multimedia);
+            }
+            return _playbackDevice;
+        }
 
         /// <summary>
         /// True once a default playback device was found.
