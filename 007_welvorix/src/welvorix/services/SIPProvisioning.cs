@@ -328,10 +328,10 @@ namespace WelvoRix.Services
                                     Application.Current.Dispatcher.Invoke(
                                       () =>
                                       {
-                                          // These deletes run synchronously while SIPAccounts is
-                                          // being enumerated. The success branch below defers them
+                                          // These deletes run synchronously over a copy of
+                                          // SIPAccounts. The success branch below defers them
                                           // instead.
-                                          foreach (Profile p in _settingsService.SIPAccounts)
+                                          foreach (Profile p in _settingsService.SIPAccounts.Cast<Profile>().ToList())
                                           {
                                               _regControl.SendAccountDisabledNotification(p);
                                               _regControl.DeleteSIPAccount(p);
@@ -992,7 +992,7 @@ namespace WelvoRix.Services
                 //privateip is opposite of normal to simulate wifi behaviour- so default is to replace privateip address
                 if ((string)provDict["push_simulate_nat"] != null)
                 {
-                    if (privatepushstatus == "Enabled")
+                    if ((string)provDict["push_simulate_nat"] == "Enabled")
                     {
                         profile.privateip = true;
                     }
