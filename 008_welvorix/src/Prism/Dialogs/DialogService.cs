@@ -33,15 +33,19 @@ namespace Prism.Dialogs
             => ShowDialog(name, new DialogParameters(), callback, "");
         public void ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult>? callback)
             => ShowDialog(name, parameters, callback, "");
-        public void Show(string name) => ShowDialog(name);
-        public void Show(string name, Action<IDialogResult>? callback) => ShowDialog(name, callback);
+        public void Show(string name) => ShowDialogCore(name, new DialogParameters(), null, "", false);
+        public void Show(string name, Action<IDialogResult>? callback) => ShowDialogCore(name, new DialogParameters(), callback, "", false);
         public void Show(string name, IDialogParameters parameters, Action<IDialogResult>? callback)
-            => ShowDialog(name, parameters, callback);
+            => ShowDialogCore(name, parameters, callback, "", false);
         public void Show(string name, IDialogParameters parameters, Action<IDialogResult>? callback, string windowName)
-            => ShowDialog(name, parameters, callback, windowName);
+            => ShowDialogCore(name, parameters, callback, windowName, false);
 
         public void ShowDialog(string name, IDialogParameters parameters,
             Action<IDialogResult>? callback, string windowName)
+            => ShowDialogCore(name, parameters, callback, windowName, true);
+
+        private void ShowDialogCore(string name, IDialogParameters parameters,
+            Action<IDialogResult>? callback, string windowName, bool modal)
         {
             if (!_dialogs.TryGetValue(name, out var entry))
                 throw new InvalidOperationException($"Dialog '{name}' not registered.");
@@ -93,7 +97,7 @@ namespace Prism.Dialogs
             Dispatcher.UIThread.Post(() =>
             {
                 vm.OnDialogOpened(parameters);
-                ShowOnTopLevel(host);
+                ShowOnTopLevel(host, modal);
             });
         }
 
@@ -104,11 +108,12 @@ namespace Prism.Dialogs
             return new Window { Width = 400, Height = 300, WindowStartupLocation = WindowStartupLocation.CenterOwner };
         }
 
-        private static void ShowOnTopLevel(Window host)
+        private static void ShowOnTopLevel(Window host, bool modal)
         {
-            // Shown modal to the main window when there is one; if the host is the main window
-            // itself, or none exists, it is shown modeless.
-            if (Application.Current?.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime d
+            // When modal is requested it is shown modal to the main window when there is one; if
+            // modal is not requested, the host is the main window itself, or none exists, it is
+            // shown modeless.
+            if (modal && Application.Current?.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime d
                 && d.MainWindow is { } owner && !ReferenceEquals(host, owner))
                 host.ShowDialog(owner);
             else host.Show();
