@@ -113,7 +113,8 @@ namespace Prism.Navigation.Regions
             }
             catch (Exception ex)
             {
-                var ctx = new NavigationContext(null!, new Uri(source, UriKind.RelativeOrAbsolute), parameters);
+                var uri = Uri.TryCreate(source, UriKind.RelativeOrAbsolute, out var parsed) ? parsed : new Uri(string.Empty, UriKind.Relative);
+                var ctx = new NavigationContext(null!, uri, parameters);
                 navigationCallback(new NavigationResult(ctx, ex));
             }
         }
