@@ -7,11 +7,7 @@ public class Constants
 
     public const string DeviceiOS = "ios";
     public const string DeviceAndroid = "android";
-    /// <summary>
-    /// DeviceWindows holds the same value as DeviceiOS, so comparing a device string cannot tell
-    /// the two apart.
-    /// </summary>
-    public const string DeviceWindows = "ios";
+    public const string DeviceWindows = "windows";
 
     public const string StandardOnly = "StandardOnly";
     public const string Off = "Off";
