@@ -276,7 +276,9 @@ namespace welvorix.core
                 var ip = ResolveSipHostToIp(resolvedHost);
                 // If resolution fails the proxy stays empty.
                 if (!string.IsNullOrEmpty(ip))
-                    InteropProfile.Proxy = explicitPort > 0 ? $"{ip}:{explicitPort}" : ip;
+                    InteropProfile.Proxy = explicitPort > 0
+                        ? (ip.Contains(':') && !ip.StartsWith("[") ? $"[{ip}]:{explicitPort}" : $"{ip}:{explicitPort}")
+                        : ip;
             }
             InteropProfile.Subdomain = p.Subdomain ?? "";
             InteropProfile.StunServer = p.StunServer ?? "";
