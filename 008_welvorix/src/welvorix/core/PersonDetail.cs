@@ -13,7 +13,7 @@ public class PersonDetail : INotifyPropertyChanged
     {
         get { return _detailName;}
         set { _detailName = value;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ContactDetail)));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DetailName)));
         }
     }
 
