@@ -44,11 +44,17 @@ public class SortableObservableCollection<T> : ObservableCollection<T>
         // lazily.
         var sortedItemsList = sortedItems.ToList();
 
-        foreach (var item in sortedItemsList)
+        for (var i = 0; i < sortedItemsList.Count; i++)
         {
-            // IndexOf finds the first equal item, so with duplicate or equal-comparing items
-            // several entries map to one slot and the final order may not match the sort.
-            Move(IndexOf(item), sortedItemsList.IndexOf(item));
+            // Slots before i already hold their sorted items, so the item is searched from i on;
+            // this keeps duplicate or equal-comparing items in separate slots.
+            var item = sortedItemsList[i];
+            var oldIndex = i;
+            while (!EqualityComparer<T>.Default.Equals(Items[oldIndex], item))
+            {
+                oldIndex++;
+            }
+            Move(oldIndex, i);
         }
     }
 }
