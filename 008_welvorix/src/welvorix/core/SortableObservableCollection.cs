@@ -49,12 +49,13 @@ namespace welvorix.core
             // the items are being moved.
             var sortedItemsList = sortedItems.ToList();
 
-            foreach (var item in sortedItemsList)
+            for (int i = 0; i < sortedItemsList.Count; i++)
             {
+                var item = sortedItemsList[i];
                 // Each item is moved to its sorted index. Every Move raises its own
                 // collection-changed notification, so bound views see individual moves rather than
-                // a reset. IndexOf finds the first equal item.
-                Move(IndexOf(item), sortedItemsList.IndexOf(item));
+                // a reset. The search starts at the target index, past the items already placed.
+                Move(Items.Skip(i).ToList().IndexOf(item) + i, i);
             }
         }
     }
