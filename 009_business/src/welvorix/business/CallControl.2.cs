@@ -1153,6 +1153,7 @@ namespace WelvoRix.Business
             if (info != null && info.mp3FileName != null && info.recording == true && info.recordBtnActive == false)
             {
                 RecordCallTimerStart(callId);
+                _sipcontrol.StartCallRecording(info.mp3FileName, callId);
                 {
                     string filename = info.mp3FileName;
                     info.mp3FileName = filename;
@@ -1648,8 +1649,8 @@ namespace WelvoRix.Business
         }
 
         /// <summary>
-        /// Unlike the other native callbacks, this one has no catch. A profile matching no account
-        /// leaves p null, and the AccountName read then throws.
+        /// Unlike the other native callbacks, this one has no catch. A refer for a profile that
+        /// matches no account is ignored.
         /// </summary>
         public async void ReferReceived(IntPtr IntPtrRemoteAor, IntPtr IntPtrRemoteUser, IntPtr IntPtrDisplayName, int callId, int profile, int origCallId)
         {
@@ -1682,6 +1683,10 @@ namespace WelvoRix.Business
 
             
 
+            if (p == null)
+            {
+                return;
+            }
             WelvoRix.Core.CallDisplayInfo info = new WelvoRix.Core.CallDisplayInfo();
             info.profileId = profile;
             info.accountName = p.AccountName;
