@@ -196,9 +196,12 @@ namespace welvorix.business {
             {
             Avalonia.Threading.Dispatcher.UIThread.Post(() => { 
             try {
-                    if (CallDisplayList.Contains(cc))
+                    lock (_incomingCallLock)
                     {
-                        CallDisplayList.Remove(cc);
+                        if (CallDisplayList.Contains(cc))
+                        {
+                            CallDisplayList.Remove(cc);
+                        }
                     }
 
                     if (CallDisplayList.Count == 0)
@@ -577,7 +580,10 @@ namespace welvorix.business {
                 cc.calledPartyString = info.calledPartyString;
                 cc.AccountName = info.accountName;
 
-                CallDisplayList.Add(cc);
+                lock (_incomingCallLock)
+                {
+                    CallDisplayList.Add(cc);
+                }
 
                 // The first call in an empty list becomes the current call mode. Later calls leave
                 // _callmode pointing at the earlier call.
@@ -1957,8 +1963,8 @@ namespace welvorix.business {
             }
         }
         /// <summary>
-        /// Unlike the other callbacks, nothing here is guarded. An unmatched profile throws on pm,
-        /// and the exception propagates into the native caller.
+        /// Unlike the other callbacks, nothing here is wrapped in a try. A refer for an unmatched
+        /// profile is dropped.
         /// </summary>
         public void ReferReceived(IntPtr IntPtrRemoteAor, IntPtr IntPtrRemoteUser, IntPtr IntPtrDisplayName, int callId, int profile, int origCallId)
         {
@@ -1989,6 +1995,9 @@ namespace welvorix.business {
                     break;
                 }
             }
+
+            if (pm == null)
+                return;
 
             CallDisplayInfo info = new CallDisplayInfo();
             info.profileId = profile;
