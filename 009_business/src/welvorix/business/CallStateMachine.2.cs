@@ -175,7 +175,7 @@ public class CallStateMachine
 
                         // Video flags follow the profile; with SIP video off, every video and
                         // speaker flag is cleared even if the remote side offered video.
-                        if (profileData.EnableSipVideo)
+                        if (profileData != null && profileData.EnableSipVideo)
                         {
                             callerInfo.videoEnabled = true;
                             callerInfo.offerVideo = true;
@@ -442,7 +442,7 @@ public class CallStateMachine
                 // instead of through control.
                 control.InformObserverOfStatus(CallDisplayState.CALL_ENDED, callId);
                 var callerInfo = control.CallDisplayList.FindItem(callId);
-                if (callerInfo.Connection != null)
+                if (callerInfo != null && callerInfo.Connection != null)
                 {
                     var service = ContainerLocator.Container.Resolve<ICallKit>();
                     service.SetDisconnected(callerInfo, DisconnectReason.Remote);
