@@ -120,7 +120,7 @@ public class CallStateMachine
                     info.videoActive = vidin;
 
                     // support auto video
-                    if (pr.EnableSipVideo)
+                    if (pr != null && pr.EnableSipVideo)
                     {
                         info.videoEnabled = true;
                         // Video is offered and sent only if the incoming SDP had video active;
@@ -1278,7 +1278,7 @@ public class CallStateMachine
 
                         bool blockprimary = false;
 
-                        var efffected = endedControl.Settings.GetProfile(endedInfo.profileId);
+                        var efffected = endedInfo != null ? endedControl.Settings.GetProfile(endedInfo.profileId) : null;
 
                         if (efffected != null)
                         {
@@ -1320,7 +1320,8 @@ public class CallStateMachine
                     }
                     // Sent for every ended call, whether or not other calls remain in the display
                     // list.
-                    endedControl.CallEndedNotification(endedInfo);
+                    if (endedInfo != null)
+                        endedControl.CallEndedNotification(endedInfo);
                 });
 
                 // Drops this call's machine from the list before the posted UI work runs, so later
