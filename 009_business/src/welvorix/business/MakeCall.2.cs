@@ -136,10 +136,9 @@ namespace WelvoRix.Business
                 Profile profile = _settings.ActiveProfile();
 
                 
-                // Single throws if the active profile has no entry or more than one entry. That
-                // exception is swallowed and the call is silently not placed. A null DisplayState
-                // skips the account check.
-                AccountInfo info = _regcontrol.DisplayState?.Single(x => x.profileId == profile.ProfileId);
+                // The first entry for the active profile is used. A missing entry or a null
+                // DisplayState skips the account check.
+                AccountInfo info = _regcontrol.DisplayState?.FirstOrDefault(x => x.profileId == profile.ProfileId);
 
                 if (info != null)
                 {
@@ -170,8 +169,8 @@ namespace WelvoRix.Business
                         if (Rule.Contains("?"))
                         {
                             // A pattern containing ? is matched as a prefix with no end anchor.
-                            // For example, "0?" becomes ^0*, which matches every string.
-                            Rule = Rule.Replace("?", "*");
+                            // For example, "0?" becomes ^0.*, which matches any number starting with 0.
+                            Rule = Rule.Replace("?", ".*");
                             pattern = "^" + Rule;
                         }
                         else
@@ -188,9 +187,8 @@ namespace WelvoRix.Business
                             if (rule.PrefixRemove != "")
                             {
                                 string pre = rule.PrefixRemove;
-                                // The prefix length is removed from the start whenever the prefix
-                                // appears anywhere in the number, not only at the start.
-                                if (newText.IndexOf(pre) != -1)
+                                // The prefix is removed only when the number starts with it.
+                                if (newText.StartsWith(pre))
                                 {
                                     newText = newText.Substring(pre.Length);
                                 }
