@@ -22,8 +22,12 @@ namespace WelvoRix.Business
 
         protected virtual void Dispose(bool disposing)
         {
-            // The handle is destroyed unconditionally, so calling Dispose twice destroys it twice.
-            MediaCoreNative.DestroyMediaCore(handle);
+            // The handle is destroyed once and then cleared, so later calls do nothing.
+            if (handle != IntPtr.Zero)
+            {
+                MediaCoreNative.DestroyMediaCore(handle);
+                handle = IntPtr.Zero;
+            }
         }
 
         public void Dispose()
