@@ -21,8 +21,12 @@ namespace WelvoRix.Business
 
         protected virtual void Dispose(bool disposing)
         {
-            // The handle is destroyed on every Dispose call, with no guard against a second call.
-            MediaModuleNative.DestroyMediaDeviceModule(handle);
+            // The handle is destroyed on the first Dispose call and cleared afterwards.
+            if (handle != IntPtr.Zero)
+            {
+                MediaModuleNative.DestroyMediaDeviceModule(handle);
+                handle = IntPtr.Zero;
+            }
         }
 
         public void Dispose()
