@@ -262,7 +262,7 @@ namespace welvorix.business
 					{
 						if (config.pushserverIP != "")
 						{
-							if (preferences.resolvedpush != null && preferences.resolvedpush != "")
+							if (preferences.resolvedpush != null && preferences.resolvedpush != "" && preferences.resolvedpush != PUSHAUTO)
 							{
 								// A resolved push host takes priority over the configured
 								// pushserverIP. Either way the tunnel goes to port 6000, for
