@@ -9,6 +9,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Security.Cryptography;
+using System.Threading.Tasks;
 
 using Avalonia.Controls;
 using Avalonia.Input;
@@ -130,12 +131,12 @@ namespace welvorix.business
         /// Order matters here: the blocked accounts are withdrawn from push first, and then the
         /// given profile is queued for normal registration.
         /// </summary>
-        public void SyncBlockedRegPushAccounts(int profileId)
+        public async void SyncBlockedRegPushAccounts(int profileId)
         {
             try
             {
                 // We've blocked a new profile from using registration push
-                PushUnregisterBlockedReg();
+                await PushUnregisterBlockedRegAsync();
 
                 // Re-register that account for standard push
                 RegInitEvent rev = new RegInitEvent(profileId);
@@ -149,6 +150,11 @@ namespace welvorix.business
         /// on the synchronization context instead of reaching the caller's catch.
         /// </summary>
         public async void PushUnregisterBlockedReg()
+        {
+            await PushUnregisterBlockedRegAsync();
+        }
+
+        private async Task PushUnregisterBlockedRegAsync()
         {
             Preferences prefs = UserPreferences;
             var pushprofid = new List<int>();
