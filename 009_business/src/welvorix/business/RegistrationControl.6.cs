@@ -9,6 +9,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.Json;
 
@@ -62,8 +63,8 @@ namespace welvorix.business
                     if (!string.IsNullOrEmpty(ms.Jid))
                     {
                         var since = ms.MessageList.Count > 0
-                            ? ms.Date.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ")
-                            : DateTime.UtcNow.AddDays(-7).ToString("yyyy-MM-ddTHH:mm:ssZ");
+                            ? ms.Date.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture)
+                            : DateTime.UtcNow.AddDays(-7).ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
                         Console.WriteLine($"[XMPP-MAM] Querying MAM: jid={ms.Jid}, since={since}");
                         _sipcontrol.XmppQueryMam(xmppProfileId, ms.Jid, since, false);
                     }
