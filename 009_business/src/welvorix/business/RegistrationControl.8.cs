@@ -384,9 +384,8 @@ public partial class RegistrationControl : IRegistrationControl, IConcurrentMess
                 {
                     if (error.MessageId == handle)
                     {
-                        // A failure leaves Error false, as on success, and only records the status
-                        // code.
-                        error.Error = false;
+                        // A failure sets Error true and records the status code.
+                        error.Error = true;
                         error.Code = code;
                     }
                 }
