@@ -460,7 +460,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 			{
 				if(c.privatePush && c.pushserverIP != "")
 				{
-					if(prefs.resolvedpush != null && prefs.resolvedpush != "")
+					if(prefs.resolvedpush != null && prefs.resolvedpush != "" && prefs.resolvedpush != PUSHAUTO)
 					{
 						p.OutboundDomain = $"{prefs.resolvedpush}:6000";
 						p.OutboundEnabled = true;
@@ -1192,6 +1192,8 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 	/// </summary>
 	public async void PushUnregisterBlockedReg()
 	{
+		try
+		{
 		List<int> unregIds = new List<int>();
 
 		Preferences prefs = UserPreferences;
@@ -1221,6 +1223,11 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 		if(unregIds.Count > 0)
 		{
 			await _pushservice.UnregisterPushAccount(url, unregIds);
+		}
+		}
+		catch (Exception e)
+		{
+			_log.LogInformation(e.StackTrace);
 		}
 	}
 	
@@ -1437,9 +1444,17 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 		if(pm != null && pm.Count == 1)
 		{
 			var p = pm.First();
+			if(p.BusyLampInfo.Count == 0)
+			{
+				p.BusyLampInfo.Add(new BLFInfo());
+			}
 			p.BusyLampInfo.First().State = BLFState.kBS_Error;
 			p.BusyLampInfo.First().Entity = blfUser;
 			p.BusyLampInfo.First().Error = String.Format("{0}", statusCode);
+			
+			_contactsService.UpdateContact(p);
+			
+			_ea.GetEvent<UpdateBLFStatus>().Publish(p);
 		}
 	}
 	/// <summary>
@@ -2272,8 +2287,9 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
         mProcessingConnectionEvent = true;
         
         // With more than five connection events waiting, the whole backlog is dropped, including
-        // the event just added. Only events queued after this point are handled.
-        if(mConnectionEventQueue.Count > 5)
+        // the event just added, unless it holds a shutdown or app exit event. Only events queued
+        // after this point are handled.
+        if(mConnectionEventQueue.Count > 5 && !mConnectionEventQueue.Any(x => x is ShutdownEvent || x is AppExit))
         {
             mConnectionEventQueue.Clear();  
         }        
