@@ -1018,12 +1018,12 @@ namespace welvorix.business
                 {
                     if (dnslist.Count == 2)
                     {
-                        var tmpstr1 = dnslist[0];
-                        var tmpstr2 = dnslist[1];
+                        mDns1 = dnslist[0]?.ToString();
+                        mDns2 = dnslist[1]?.ToString();
                     }
                     else if (dnslist.Count == 1)
                     {
-                        var tmpstr1 = dnslist[0];
+                        mDns1 = dnslist[0]?.ToString();
 
                         if (preferences.nameserver2 != "")
                         {
