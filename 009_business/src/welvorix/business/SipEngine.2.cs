@@ -12,7 +12,7 @@ public class SipEngine : IDisposable
     private IntPtr handle = IntPtr.Zero;
 
     /// <summary>
-    /// Each Dispose path calls DestroyEngine on the handle, which is not cleared afterwards. A
+    /// This Dispose path calls DestroyEngine on the handle, which is not cleared afterwards. A
     /// second call passes the same handle again, so callers need to dispose only once.
     /// </summary>
     protected virtual void Dispose(Boolean disposing)
@@ -27,7 +27,11 @@ public class SipEngine : IDisposable
     
     public void Dispose()
     {
-        SipEngineNative.DestroyEngine(handle);
+        if (handle != IntPtr.Zero)
+        {
+            SipEngineNative.DestroyEngine(handle);
+            handle = IntPtr.Zero;
+        }
         GC.SuppressFinalize(this);
     }
 
