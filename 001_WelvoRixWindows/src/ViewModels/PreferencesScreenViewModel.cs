@@ -692,9 +692,9 @@ namespace WelvoRix.Windows.ViewModels
                 _settingsService.GetCameraDevices(CameraDevices);
 
                 // A stored MediaIndex is reused as the combo position only when it is not -1 and a
-                // freshly enumerated device still carries that index; otherwise the first entry
-                // (0) is selected, so an unplugged device falls back rather than pointing past the
-                // list.
+                // freshly enumerated device with the stored UniqueId still carries that index;
+                // otherwise the first entry (0) is selected, so an unplugged device falls back
+                // rather than pointing past the list.
                 if (UserPreferences.HeadsetPlayoutSelection.MediaIndex != -1 &&
                     HeadsetPlayoutDevices.Any(i => i.MediaIndex == UserPreferences.HeadsetPlayoutSelection.MediaIndex &&
                         i.UniqueId == UserPreferences.HeadsetPlayoutSelection.UniqueId))
@@ -707,7 +707,8 @@ namespace WelvoRix.Windows.ViewModels
                 }
 
                 if (UserPreferences.HeadsetRecordSelection.MediaIndex != -1 &&
-                    HeadsetRecordDevices.Any(i => i.MediaIndex == UserPreferences.HeadsetRecordSelection.MediaIndex))
+                    HeadsetRecordDevices.Any(i => i.MediaIndex == UserPreferences.HeadsetRecordSelection.MediaIndex &&
+                        i.UniqueId == UserPreferences.HeadsetRecordSelection.UniqueId))
                 {
                     HeadsetRecordSelectedItem = UserPreferences.HeadsetRecordSelection.MediaIndex;
                 }
@@ -717,7 +718,8 @@ namespace WelvoRix.Windows.ViewModels
                 }
 
                 if (UserPreferences.SpeakerPlayoutSelection.MediaIndex != -1 &&
-                    SpeakerPlayoutDevices.Any(i => i.MediaIndex == UserPreferences.SpeakerPlayoutSelection.MediaIndex))
+                    SpeakerPlayoutDevices.Any(i => i.MediaIndex == UserPreferences.SpeakerPlayoutSelection.MediaIndex &&
+                        i.UniqueId == UserPreferences.SpeakerPlayoutSelection.UniqueId))
                 {
                     SpeakerPlayoutSelectedItem = UserPreferences.SpeakerPlayoutSelection.MediaIndex;
                 }
@@ -727,7 +729,8 @@ namespace WelvoRix.Windows.ViewModels
                 }
 
                 if (UserPreferences.SpeakerRecordSelection.MediaIndex != -1 &&
-                    SpeakerRecordDevices.Any(i => i.MediaIndex == UserPreferences.SpeakerRecordSelection.MediaIndex))
+                    SpeakerRecordDevices.Any(i => i.MediaIndex == UserPreferences.SpeakerRecordSelection.MediaIndex &&
+                        i.UniqueId == UserPreferences.SpeakerRecordSelection.UniqueId))
                 {
                     SpeakerRecordSelectedItem = UserPreferences.SpeakerRecordSelection.MediaIndex;
                 }
@@ -737,7 +740,8 @@ namespace WelvoRix.Windows.ViewModels
                 }
 
                 if (UserPreferences.OnRingPlayoutSelection.MediaIndex != -1 &&
-                    OnRingPlayoutDevices.Any(i => i.MediaIndex == UserPreferences.OnRingPlayoutSelection.MediaIndex))
+                    OnRingPlayoutDevices.Any(i => i.MediaIndex == UserPreferences.OnRingPlayoutSelection.MediaIndex &&
+                        i.UniqueId == UserPreferences.OnRingPlayoutSelection.UniqueId))
                 {
                     OnRingPlayoutSelectedItem = UserPreferences.OnRingPlayoutSelection.MediaIndex;
                 }
@@ -747,7 +751,8 @@ namespace WelvoRix.Windows.ViewModels
                 }
 
                 if (UserPreferences.CameraDeviceSelection.MediaIndex != -1 &&
-                    CameraDevices.Any(i => i.MediaIndex == UserPreferences.CameraDeviceSelection.MediaIndex))
+                    CameraDevices.Any(i => i.MediaIndex == UserPreferences.CameraDeviceSelection.MediaIndex &&
+                        i.UniqueId == UserPreferences.CameraDeviceSelection.UniqueId))
                 {
                     CameraDeviceSelectedItem = UserPreferences.CameraDeviceSelection.MediaIndex;
                 }
