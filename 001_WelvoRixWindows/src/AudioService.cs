@@ -336,8 +336,9 @@ namespace WelvoRix.Windows
 
         /// <summary>
         /// Both device lists must be non-empty or this throws before anything is set. A stored
-        /// index missing from its list falls back to device 0. For example, a saved headset playout
-        /// index of 3 with only indices 0–2 present selects 0.
+        /// index missing from its list, or held there by a device with another UniqueId, falls back
+        /// to device 0. For example, a saved headset playout index of 3 with only indices 0–2
+        /// present selects 0.
         /// </summary>
         public void SetAudioDevice()
             {
@@ -362,7 +363,7 @@ namespace WelvoRix.Windows
             if (pref.SpeakerMode == true)
                 {
                 var index = pref.SpeakerPlayoutSelection.MediaIndex;
-                var device = rdevices.Any(i => i.MediaIndex == index);
+                var device = rdevices.Any(i => i.MediaIndex == index && i.UniqueId == pref.SpeakerPlayoutSelection.UniqueId);
                 if (device)
                     {
                     Settings.SetPlayoutDevice(index);
@@ -373,7 +374,7 @@ namespace WelvoRix.Windows
                     }
 
                 var recordindex = pref.SpeakerRecordSelection.MediaIndex;
-                var recorddevice = devices.Any(i => i.MediaIndex == recordindex);
+                var recorddevice = devices.Any(i => i.MediaIndex == recordindex && i.UniqueId == pref.SpeakerRecordSelection.UniqueId);
                 if (recorddevice)
                     {
                     Settings.SetRecordingDevice(recordindex);
@@ -386,7 +387,7 @@ namespace WelvoRix.Windows
             else
                 {
                 var index = pref.HeadsetPlayoutSelection.MediaIndex;
-                var device = rdevices.Any(i => i.MediaIndex == index);
+                var device = rdevices.Any(i => i.MediaIndex == index && i.UniqueId == pref.HeadsetPlayoutSelection.UniqueId);
                 if (device)
                     {
                     Settings.SetPlayoutDevice(index);
@@ -397,7 +398,7 @@ namespace WelvoRix.Windows
                     }
 
                 var recordindex = pref.HeadsetRecordSelection.MediaIndex;
-                var recorddevice = devices.Any(i => i.MediaIndex == recordindex);
+                var recorddevice = devices.Any(i => i.MediaIndex == recordindex && i.UniqueId == pref.HeadsetRecordSelection.UniqueId);
                 if (recorddevice)
                     {
                     Settings.SetRecordingDevice(recordindex);
@@ -437,7 +438,7 @@ namespace WelvoRix.Windows
 
 
             // Unlike audio, an empty camera list does not throw. Index 0 is passed instead.
-            var device = devices.Any(i => i.MediaIndex == index);
+            var device = devices.Any(i => i.MediaIndex == index && i.UniqueId == pref.CameraDeviceSelection.UniqueId);
             if (device)
                 {
                 Settings.SetCameraDevice( qindex,  index);
