@@ -971,12 +971,10 @@ namespace welvorix.services.interfaces
         }
         void MuteAudio()
         {
+            bool muting = !MuteState;
             foreach (CallDisplayInfo info in CallList)
             {
-                // MuteState is read anew on each loop pass and flipped inside the loop, so with
-                // two calls the first is muted and the second unmuted; with one call it toggles as
-                // expected.
-                if (!MuteState)
+                if (muting)
                 {
                     MuteEvent muteCall = new MuteEvent(info.callId.First());
                     _backgroundService.SendCallEvent(muteCall);
