@@ -50,6 +50,18 @@ public class CallCollectionTests
         Assert.Same(merged, h.Calls.CallDisplayList.Single());
     }
 
+    [AvaloniaFact]
+    public void MuteOnAMergedGroupMutesTheWholeGroup()
+    {
+        using var h = new BusinessHarness();
+        var (merged, _, _) = MergedCalls(h);
+
+        merged.MuteBtnCommand.Execute();
+        Assert.True(merged.MuteState);
+        merged.MuteBtnCommand.Execute();
+        Assert.False(merged.MuteState);
+    }
+
     /// <summary>Call 1002 answered and held, call 1003 answered, then Merge on the active group.</summary>
     static (CallCollection merged, int id1, int id2) MergedCalls(BusinessHarness h)
     {
