@@ -83,6 +83,30 @@ public partial class WelvoRixLibraryTests
         Assert.Contains(12, h.StatesOf(id));
     }
 
+    [AvaloniaFact]
+    public void MuteOnMergedCallsMutesTheWholeGroup()
+    {
+        using var h = new WpfCallsHarness();
+        int first = h.ConnectedOutgoingCall("1002");
+        // In-call screen, Hold; then Add call and the dial pad.
+        h.CallEvent("HoldEvent", first);
+        h.WaitFor(() => h.StatesOf(first).Contains(6), "first call held");
+        h.Publish("WelvoRix.Services.Interfaces.CallModeNotification", h.CallMode(0));
+        int second = h.ConnectedOutgoingCall("1003");
+
+        // In-call screen, Merge on the active call.
+        dynamic active = ((IEnumerable)h.Calls.CallDisplayList).Cast<dynamic>().Single(c => (int)c.CallList[0].callId[0] == second);
+        active.MergeCallsCommand.Execute();
+        h.WaitFor(() => h.Calls.CallDisplayList.Count == 1, "calls merged");
+        dynamic merged = h.Calls.CallDisplayList[0];
+        Assert.Equal(2, (int)merged.CallList.Count);
+
+        merged.MuteBtnCommand.Execute();
+        Assert.True((bool)merged.MuteState);
+        merged.MuteBtnCommand.Execute();
+        Assert.False((bool)merged.MuteState);
+    }
+
     sealed class WpfCallsHarness : IDisposable
     {
         public readonly dynamic Ea = New("Prism.Core", "Prism.Events.EventAggregator");
