@@ -39,7 +39,7 @@ public partial class CallStatistics : UserControl
     {
         if (_safeAreaFrame != null)
         {
-            _safeAreaFrame.Background = _previousSafeAreaBackground ?? Brushes.White;
+            _safeAreaFrame.Background = _previousSafeAreaBackground;
         }
 
         // Clearing both lets a later attach capture afresh, and a detach with no frame found
