@@ -355,7 +355,11 @@ namespace welvorix.avalonia
 
             Task.Run(async () => {
                 await Task.Delay(500);
-                DialNum = "";
+                await Dispatcher.UIThread.InvokeAsync(() =>
+                {
+                    DialNum = "";
+                    FilterChanged();
+                });
 
                 // The call bar is hidden only if no calls remain once the delay has passed.
                 if (_callControl.CallDisplayList.Count == 0)
@@ -386,7 +390,11 @@ namespace welvorix.avalonia
 
             Task.Run(async () => {
                 await Task.Delay(500);
-                DialNum = "";
+                await Dispatcher.UIThread.InvokeAsync(() =>
+                {
+                    DialNum = "";
+                    FilterChanged();
+                });
             });
 
             var callModeDetails = new CallModeDetails
