@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Linq;
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
@@ -19,6 +20,8 @@ public partial class MessageDetailTablet : UserControl
     private IEventAggregator _ea;
     private bool _scrollScheduled;
     private ScrollViewer _scrollViewer;
+    private MessageDetailViewModel? _vm;
+    private PropertyChangedEventHandler? _vmPropertyChanged;
 
     public MessageDetailTablet(IEventAggregator ea)
     {
@@ -35,6 +38,11 @@ public partial class MessageDetailTablet : UserControl
             RoutingStrategies.Tunnel | RoutingStrategies.Bubble, handledEventsToo: false);
         DataContextChanged += (s, e) =>
         {
+            if (_vm != null && _vmPropertyChanged != null)
+                _vm.PropertyChanged -= _vmPropertyChanged;
+            _vm = null;
+            _vmPropertyChanged = null;
+
             if (DataContext is MessageDetailViewModel vm)
             {
                 // Watch for appended messages so a new message arriving while we were scrolled to the
@@ -49,9 +57,8 @@ public partial class MessageDetailTablet : UserControl
 
                 ScrollToEnd();
 
-                // A new lambda is attached on every DataContext change and none is ever removed,
-                // so a view model that is assigned twice drives the player twice.
-                vm.PropertyChanged += (sender, args) =>
+                // The handler is kept so it can be removed when the DataContext changes.
+                _vmPropertyChanged = (sender, args) =>
                 {
                     if (args.PropertyName == nameof(MessageDetailViewModel.VideoLocalPath))
                     {
@@ -72,6 +79,8 @@ public partial class MessageDetailTablet : UserControl
                         }
                     }
                 };
+                vm.PropertyChanged += _vmPropertyChanged;
+                _vm = vm;
             }
         };
     }
