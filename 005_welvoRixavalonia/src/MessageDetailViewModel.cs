@@ -448,11 +448,11 @@ namespace welvorix.avalonia
                 else if (!string.IsNullOrEmpty(msg.Jid))
                 {
                     Console.WriteLine($"[SendImage] XMPP path: profileId={msg.XmppProfileId}, jid={msg.Jid}");
-                    _uploadCts = new CancellationTokenSource();
+                    var cts = _uploadCts = new CancellationTokenSource();
                     try
                     {
                         await _xmppMsgUtility!.SendFileAsync(msg.XmppProfileId, msg.Jid, imagePath, msg,
-                            bodyText, _uploadCts.Token);
+                            bodyText, cts.Token);
                         Console.WriteLine("[SendImage] XMPP upload completed OK");
                         success = true;
                     }
@@ -460,7 +460,7 @@ namespace welvorix.avalonia
                     catch (Exception ex) { failReason = $"XMPP upload failed: {ex.Message}"; Console.WriteLine($"[SendImage] XMPP error: {ex}"); }
                     finally
                     {
-                        _uploadCts.Dispose(); _uploadCts = null;
+                        cts.Dispose(); if (_uploadCts == cts) _uploadCts = null;
                         IsFileUploading = false;
                     }
                 }
