@@ -185,7 +185,9 @@ namespace welvorix.avalonia
                 {
                     // Drops the refresh if the view was detached (which nulls _insetsManager) or
                     // re-attached to another insets manager after it was scheduled.
-                    if (ReferenceEquals(_insetsManager, insetsManager))
+                    // On iOS the seeded margin stays until the platform reports its padding.
+                    if (ReferenceEquals(_insetsManager, insetsManager)
+                        && !(OperatingSystem.IsIOS() && insetsManager.SafeAreaPadding == default))
                     {
                         ApplySafeAreaPadding(insetsManager.SafeAreaPadding);
                     }
