@@ -950,8 +950,10 @@ public class MainPageViewModel : ViewModelBase
     private void LocalGenericConfiguration(bool credentialsPresent)
     {
         var config = Config;
-        // Existing accounts are replaced only when the link supplies at least one account.
-        if (_settingsService.CredentialsProvider().Scheme == "scloc" && _settingsService.CredentialsProvider().SipAccounts.Length > 0)
+        // Existing accounts are replaced only when the link supplies at least one account, and
+        // only when a setup follows below.
+        if ((credentialsPresent || Config.initialised) &&
+            _settingsService.CredentialsProvider().Scheme == "scloc" && _settingsService.CredentialsProvider().SipAccounts.Length > 0)
         {
             foreach(var account in _settingsService.SIPAccounts)
             {
