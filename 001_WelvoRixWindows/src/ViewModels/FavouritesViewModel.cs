@@ -512,7 +512,7 @@ namespace WelvoRix.Windows.ViewModels
 
             // A non-PersonModel item gives null and the next line throws.
             PersonModel person = item as PersonModel;
-            return ((person.Favorite && person.FirstName.Contains(Filter, StringComparison.CurrentCultureIgnoreCase)));
+            return ((person.Favorite && (person.FirstName ?? "").Contains(Filter, StringComparison.CurrentCultureIgnoreCase)));
 
         }
 
