@@ -360,12 +360,12 @@ namespace WelvoRix.Windows.ViewModels
                 PersonModel person = item as PersonModel;
                 if (SelectedGroup == PersonGroup.NoGroupGuid)
                 {
-                    return person.FirstName.Contains(Filter, StringComparison.CurrentCultureIgnoreCase);
+                    return (person.FirstName ?? "").Contains(Filter, StringComparison.CurrentCultureIgnoreCase);
                 }
                 else
                 {
                     return (person.Groups.Any(x => x.GroupIdentifier == SelectedGroup) &&
-                            person.FirstName.Contains(Filter, StringComparison.CurrentCultureIgnoreCase));
+                            (person.FirstName ?? "").Contains(Filter, StringComparison.CurrentCultureIgnoreCase));
                 }
             }
             catch (Exception )
