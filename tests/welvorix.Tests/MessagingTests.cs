@@ -187,6 +187,26 @@ public class MessagingTests
         Assert.Equal(welvorix.avalonia.Resources.Languages.AppResources.Busy, view.PresenceStatus);
     }
 
+    /// <summary>Only the part before '@' is shown for editing; the buddy's own server stays in its address.</summary>
+    [AvaloniaFact]
+    public void AnEditedBuddyKeepsItsOwnServer()
+    {
+        using var m = new MessagingHarness();
+        m.XmppAccounts[0].AccountEnabled = true;
+        var buddy = PersonModel.CreatePerson();
+        buddy.FirstName = "Bob";
+        buddy.XmppJid = "bob@jabber.example";
+        var view = new AddXmppBuddyViewModel(m.Reg, m.Settings, Fake.Of<IRegionManager>(new()), m.Contacts, m.Ea);
+        view.OnNavigatedTo(new NavigationContext(null, new Uri("AddXmppBuddyDialog", UriKind.Relative),
+            new NavigationParameters { { "Contact", buddy } }));
+
+        view.DisplayName = "Bobby";
+        view.AddCommand.Execute();
+
+        Assert.Equal("bob@jabber.example", buddy.XmppJid);
+        Assert.Equal("Bobby", buddy.FullName);
+    }
+
     [AvaloniaFact]
     public void RoomIsCreatedInvitedToAndLeft()
     {
