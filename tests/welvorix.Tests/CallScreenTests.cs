@@ -26,13 +26,13 @@ public class CallScreenTests
         public readonly DialPadViewModel Pad;
         public readonly InCallScreenViewModel InCall;
 
-        public Screens()
+        public Screens(params CallSummary[] recents)
         {
             var settings = Fake.Of<ISettingsService>(new()
             {
                 ["UserPreferences"] = _ => new ObservableCollection<Preferences> { H.Prefs },
                 ["Config"] = _ => new ObservableCollection<Config> { H.Config },
-                ["CallSummaries"] = _ => new ObservableCollection<CallSummary>(),
+                ["CallSummaries"] = _ => new ObservableCollection<CallSummary>(recents),
             });
             var contacts = Fake.Of<IContactsService>(new() { ["Contacts"] = _ => new ObservableCollection<PersonModel>() });
             Pad = new DialPadViewModel(H.Bs, contacts, H.Ea, settings, H.Dial, H.Calls, Fake.Of<IPlatformNavigation>(new()));
@@ -116,6 +116,24 @@ public class CallScreenTests
 
         Assert.Empty(s.InCall.Calls);
         Assert.DoesNotContain("call ", s.H.Far("list"));
+    }
+
+    /// <summary>The call button on an empty pad fills it with the newest number called out, here a call
+    /// out within a newer incoming conversation, and places no call.</summary>
+    [AvaloniaFact]
+    public void EmptyPadRecallsTheNewestNumberCalled()
+    {
+        var older = new CallSummary { Number = "1002", Type = CallType.OUTGOING, Date = DateTime.Now.AddHours(-1) };
+        var newer = new CallSummary { Number = "1004", Type = CallType.INCOMING, Date = DateTime.Now };
+        newer.CallDetailList.Add(new CallDetail { number = "1003", callType = CallType.OUTGOING });
+        newer.CallDetailList.Add(new CallDetail { number = "1004", callType = CallType.INCOMING });
+        using var s = new Screens(older, newer);
+
+        s.Pad.MakeCallCommand.Execute("Voice");
+        s.H.Pump();
+
+        Assert.Equal("1003", s.Pad.DialNum);
+        Assert.Empty(s.InCall.Calls);
     }
 
     [AvaloniaFact]
