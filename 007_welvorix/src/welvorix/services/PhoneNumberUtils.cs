@@ -25,13 +25,18 @@ namespace WelvoRix.Services
 
         #region Number Checking
         /// <summary>
-        /// Despite the name, this only checks that the string is neither null nor empty. "abc"
-        /// returns true.
+        /// True only for a non-empty string made up entirely of digits.
         /// </summary>
         public bool isNumeric(string sstring)
       {
          if ( sstring == null || sstring.Length == 0 )
             return false;
+
+         foreach ( char c in sstring )
+         {
+            if ( !char.IsDigit(c) )
+               return false;
+         }
 
          return true;
       }
