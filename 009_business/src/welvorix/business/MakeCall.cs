@@ -43,7 +43,7 @@ namespace welvorix.business
 		}
 
 		/// <summary>
-		/// Returns true for any non-empty string; the loop does nothing.
+		/// Returns true only for a non-empty string of digits.
 		/// </summary>
 		public bool isNumeric (string sstring)
 		{
@@ -52,7 +52,10 @@ namespace welvorix.business
 
 			int len = sstring.Length;
 			for(int i=0; i < len; i++)
-			{}
+			{
+				if(!char.IsDigit(sstring[i]))
+					return false;
+			}
 			return true;
 		}
 
