@@ -13,11 +13,7 @@ namespace welvorix.core
         // Device Types
         public const string DeviceiOS = "ios";
         public const string DeviceAndroid = "android";
-        /// <summary>
-        /// DeviceWindows and DeviceiOS hold the same text, so a comparison on that string cannot
-        /// tell the two apart.
-        /// </summary>
-        public const string DeviceWindows = "ios";
+        public const string DeviceWindows = "windows";
 
         public const string StandardOnly = "StandardOnly";
         public const string Off = "Off";
