@@ -1396,7 +1396,7 @@ public class SIPProvisioning : ISIPProvisioning
 
             if ((string)provisioningdict["push_simulate_nat"] != null)
             {
-                if (privpush == "Enabled")
+                if ((string)provisioningdict["push_simulate_nat"] == "Enabled")
                 {
                     profile.privateip = true;
                 }
