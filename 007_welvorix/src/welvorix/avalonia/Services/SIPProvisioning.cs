@@ -757,6 +757,7 @@ public class SIPProvisioning : ISIPProvisioning
                         {
                             // server returned null object — account not found
                             _log.LogError("Whitelabel: GetWhitelabelObject returned null");
+                            _ea.GetEvent<SignInResultEvent>().Publish(false);
                             _ea.GetEvent<ShowErrorMessageEvent>().Publish("Provider not found on server");
                         }
                     }
