@@ -209,6 +209,12 @@ namespace WelvoRix.Services
                 {
                     //SetConfiguration returns the global config for displaying any version updates and applies/deletes all SIP profiles and external supplied config
                     ParseObject obj = t.Result;
+                    if (obj == null)
+                    {
+                        _ea.GetEvent<SignInResultEvent>().Publish(false);
+                        _ea.GetEvent<ShowErrorMessageEvent>().Publish(_errorResource.GetString("ServerErrorMessage"));
+                        return;
+                    }
                     _log.LogInformation($"Whitelabel with ext prov.. received config from server");
 
                     // Kept before _config.version is overwritten, so the "newer version" test
@@ -651,6 +657,12 @@ namespace WelvoRix.Services
                       Application.Current.Dispatcher.Invoke(() =>
                       {
                         ParseObject obj = t.Result;
+                        if (obj == null)
+                        {
+                            _ea.GetEvent<SignInResultEvent>().Publish(false);
+                            _ea.GetEvent<ShowErrorMessageEvent>().Publish(_errorResource.GetString("ServerErrorMessage"));
+                            return;
+                        }
 
                         var oldversion = _config.version;
 
