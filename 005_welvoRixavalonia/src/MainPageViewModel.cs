@@ -1389,7 +1389,7 @@ public class MainPageViewModel : ViewModelBase
         _log.LogInformation("ShowSipLogin: sessioncloud={SC}, initialised={Init}", sessionCloud, config.initialised);
         // With session cloud the login form is filled from the first brand profile; otherwise it
         // starts blank.
-        if (sessionCloud && config.brandProfile.Count() != 0)
+        if (sessionCloud && (config.brandProfile?.Count() ?? 0) != 0)
         {
             profile = new Profile(config.brandProfile.First());
         }
