@@ -77,7 +77,7 @@ public class ProvisioningServicesTests : IAsyncLifetime
         new(Fake.Of<ICommandLineArgumentsProvider>(new() { ["Arguments"] = _ => new List<string> { "welvorix" }.Concat(args).ToList().AsReadOnly() }), _appConfig);
 
     /// <summary>Signs in as the login screen does and runs the UI thread's jobs until the result comes.</summary>
-    private (bool? signedIn, string error) SignIn(string code, string password)
+    private (bool? signedIn, string error) SignIn(string code, string password, IParseService parse = null)
     {
         // A second sign-in in one test goes through the same services, as the app's reprovision does.
         var settings = _settings ??= Settings();
@@ -89,7 +89,7 @@ public class ProvisioningServicesTests : IAsyncLifetime
 
         // The registration control stores a saved profile as the real one does.
         var registration = Fake.Of<IRegistrationControl>(new() { ["SaveProfiles"] = a => { settings.UpdateSIPAccount((Profile)a[0]); return null; } });
-        var provisioning = _provisioning ??= new SIPProvisioning(settings, settings.CredentialsProvider(), registration, new ParseService(), _ea,
+        var provisioning = _provisioning ??= new SIPProvisioning(settings, settings.CredentialsProvider(), registration, parse ?? new ParseService(), _ea,
             new ErrorMessageResource(), new DeviceId(), Fake.Of<IPhoneBookService>(new()), NullLogger<SIPProvisioning>.Instance, new DummyLogger());
         bool? signedIn = null;
         string error = null;
@@ -173,6 +173,16 @@ public class ProvisioningServicesTests : IAsyncLifetime
         Assert.False(signedIn);
         Assert.Contains("Invalid username or password.", error);
         Assert.False(Assert.Single(Settings().Config).initialised);
+    }
+
+    [AvaloniaFact]
+    public void SignInThatTheServerAnswersWithNoProviderFailsWithAMessage()
+    {
+        // The provisioning function answers without an object.
+        var (signedIn, error) = SignIn("acme", "alice-pass", Fake.Of<IParseService>(new()));
+
+        Assert.False(signedIn);
+        Assert.Equal("Provider not found on server", error);
     }
 
     [AvaloniaFact]
