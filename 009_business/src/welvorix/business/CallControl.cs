@@ -1321,6 +1321,7 @@ namespace welvorix.business {
             if (info != null && info.mp3FileName!=null && info.recording==true && info.recordBtnActive==false)
             {
                 RecordCallTimerStart(callId);
+                _sipcontrol.StartCallRecording(info.mp3FileName, callId);
                 String filePath =  info.mp3FileName;                
                 info.mp3FileName = filePath;
                 info.mp3File = false;
