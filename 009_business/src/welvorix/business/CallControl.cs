@@ -180,7 +180,10 @@ namespace welvorix.business {
 
         public void AddToCallList(CallCollection cc)
         {
-            CallDisplayList.Add(cc);
+            lock (_incomingCallLock)
+            {
+                CallDisplayList.Add(cc);
+            }
             _ea.GetEvent<RefreshCallListEvent>().Publish(cc);            
         }
 
