@@ -1956,11 +1956,9 @@ namespace welvorix.business {
         {
             try
             {
-                _registrationControl.PushUnregisterBlockedReg();
-
-                RegInitEvent rie = new RegInitEvent(profileId); // this will re-register with only blocked reg push as push account
-
-                _backgroundService.SendRegistrationEvent(rie); 
+                // The registration control sends the RegInitEvent only after the push unregister
+                // has finished; this will re-register with only blocked reg push as push account
+                _registrationControl.SyncBlockedRegPushAccounts(profileId);
             }
             catch (System.Exception)
             {
