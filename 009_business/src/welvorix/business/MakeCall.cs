@@ -151,9 +151,9 @@ namespace welvorix.business
 
 			 				if(pattern.Contains("?")) 
 							{						/* if using variable lenth match we need to */
-								// A '?' makes the match prefix-only, with '?' as a regex
-								// quantifier, e.g. "9x?" matches any number starting with 9.
-								pattern = pattern.Replace("?","*");	/* match from start */
+								// A '?' makes the match prefix-only and stands for any rest,
+								// e.g. "9x?" matches any number of two or more starting with 9.
+								pattern = pattern.Replace("?",".*");	/* match from start */
 								pattern = "^"+pattern;
 							}
 							else
@@ -167,11 +167,8 @@ namespace welvorix.business
 								matchFound = true;
 								if (item.PrefixRemove != "") {
 									string valueToRemove = item.PrefixRemove;
-									int indexOfStr = number.IndexOf(valueToRemove);
-									if (indexOfStr != -1) {
-										// The prefix is cut from the start by its length even if
-										// found elsewhere, e.g. remove "9" from "0912" gives
-										// "912".
+									// The prefix is cut only when the number starts with it.
+									if (number.StartsWith(valueToRemove)) {
 										number = number.Substring(valueToRemove.Length);
 									}
 					
