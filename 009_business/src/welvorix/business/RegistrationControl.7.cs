@@ -608,8 +608,8 @@ public partial class RegistrationControl : IRegistrationControl, welvorix.core.I
 
     /// <summary>
     /// Marks a contact's busy lamp as errored with the status code as text. It acts only when
-    /// exactly one contact matches. Unlike the notify path, it saves nothing and publishes no
-    /// event.
+    /// exactly one contact matches. As on the notify path, the contact is saved and the change
+    /// published.
     /// </summary>
     public void IncomingBLFError(IntPtr user, int statusCode)
     {
@@ -624,6 +624,8 @@ public partial class RegistrationControl : IRegistrationControl, welvorix.core.I
             person.BusyLampInfo.First().State = BLFState.Error;
             person.BusyLampInfo.First().Entity = user_str;
             person.BusyLampInfo.First().Error = string.Format("{0}", statusCode);
+            _contactsService.UpdateContact(person);
+            _ea.GetEvent<UpdateBLFStatus>().Publish(person);
         }
     }
 
