@@ -765,7 +765,7 @@ namespace welvorix.business
 				return config.pushserverIP;
 			}
 			var resolved = UserPreferences.resolvedpush;
-			if (!string.IsNullOrEmpty(resolved))
+			if (!string.IsNullOrEmpty(resolved) && resolved != PUSHAUTO)
 			{
 				return resolved;
 			}
