@@ -74,6 +74,19 @@ public class BusinessTests
     }
 
     [AvaloniaFact]
+    public void AQuestionMarkDialRuleRewritesOnlyTheNumbersStartingWithItsPrefix()
+    {
+        using var h = new BusinessHarness();
+        h.Accounts[0].DialRules.Add(new DialRule { Name = "national", MatchPattern = "0?", PrefixRemove = "0", PrefixAdd = "+44" });
+        h.StartRegistered();
+
+        h.Dial.DialNumber("1002", "", Guid.Empty, "1002", false, false);
+        h.Dial.DialNumber("01234", "", Guid.Empty, "01234", false, false);
+
+        Assert.Equal(new[] { "1002", "+441234" }, h.Calls.CallDisplayList.Select(cc => cc.CallList.Single().dialledNumber));
+    }
+
+    [AvaloniaFact]
     public void IncomingCallIsAnswered()
     {
         using var h = new BusinessHarness();

@@ -107,10 +107,24 @@ public partial class WelvoRixLibraryTests
         Assert.False((bool)merged.MuteState);
     }
 
+    [AvaloniaFact]
+    public void AQuestionMarkDialRuleRewritesOnlyTheNumbersStartingWithItsPrefix()
+    {
+        using var h = new WpfCallsHarness();
+        h.AddDialRule("0?", "0", "+44");
+
+        h.Dial.DialNumber("1002", "1002", Guid.Empty, "1002", false, false, null, null);
+        h.Dial.DialNumber("01234", "01234", Guid.Empty, "01234", false, false, null, null);
+
+        Assert.Equal(new[] { "1002", "+441234" },
+            ((IEnumerable)h.Calls.CallDisplayList).Cast<dynamic>().Select(cc => (string)cc.CallList[0].dialledNumber));
+    }
+
     sealed class WpfCallsHarness : IDisposable
     {
         public readonly dynamic Ea = New("Prism.Core", "Prism.Events.EventAggregator");
         public readonly dynamic Reg, Calls, Dial;
+        readonly dynamic _profile;
         readonly ConcurrentQueue<(object Handler, object Message)> _queue = new();
         readonly Dictionary<int, object> _handlers = new();
         readonly List<object> _updates = new();
@@ -127,6 +141,7 @@ public partial class WelvoRixLibraryTests
             profile.ProfileId = 1; profile.AccountName = "Test"; profile.Username = "1001"; profile.Password = "secret";
             profile.Domain = "127.0.0.1"; profile.Subdomain = ""; profile.Transport = "UDP"; profile.AccountEnabled = true;
             dynamic prefs = New("WelvoRix.Core", "WelvoRix.Core.Preferences");
+            _profile = profile;
             prefs.resolvedpush = "127.0.0.1";
             object accounts = Collection("Profile", profile), preferences = Collection("Preferences", prefs),
                 config = Collection("Config", New("WelvoRix.Core", "WelvoRix.Core.Config"));
@@ -179,6 +194,13 @@ public partial class WelvoRixLibraryTests
             Far("answer " + id);
             WaitFor(() => StatesOf(id).Contains(5), "connected");
             return id;
+        }
+
+        public void AddDialRule(string pattern, string remove, string add)
+        {
+            dynamic rule = New("WelvoRix.Core", "WelvoRix.Core.DialRule");
+            rule.MatchPattern = pattern; rule.PrefixRemove = remove; rule.PrefixAdd = add;
+            _profile.DialRules.Add(rule);
         }
 
         public object CallMode(int mode) => Activator.CreateInstance(T("WelvoRix.Services.Interfaces", "WelvoRix.Services.Interfaces.CallModeDetails"),
