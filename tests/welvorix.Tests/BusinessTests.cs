@@ -163,6 +163,7 @@ public class BusinessTests
         long failed = h.Reg.SendSimpleMessage("sip:1003@127.0.0.1", 1, "again");
         var failedError = h.Pending(failed);
         h.WaitFor(() => failedError.Code == 488, "failure echo");
+        Assert.True(failedError.Error);
     }
 }
 
