@@ -45,7 +45,7 @@ namespace WelvoRix.Business
         {
             if (sstring == null) return false;
             if (sstring.Length == 0) return false;
-            return true;
+            return sstring.All(char.IsDigit);
         }
 
 
