@@ -1541,7 +1541,7 @@ namespace welvorix.avalonia
                     var lastMsgDate = SelectedMessage.MessageList!.Any()
                         ? SelectedMessage.MessageList!.Max(m => m.Date).ToUniversalTime()
                         : DateTime.UtcNow.AddDays(-7);
-                    var sinceUtc = lastMsgDate.ToString("yyyy-MM-ddTHH:mm:ssZ");
+                    var sinceUtc = lastMsgDate.ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture);
                     _registrationControl!.XmppQueryMam(
                         SelectedMessage.XmppProfileId,
                         SelectedMessage.Jid,
