@@ -40,9 +40,9 @@ namespace welvorix.avalonia
 
         private void CloseVideoWindow(CallDisplayInfo info)
         {
-            // Only the first entry of callId is compared, so it must hold at least one;
-            // notifications for other calls leave this dialog open.
-            if (info.callId.First() == CallId)
+            // Every entry of callId is checked, so this dialog closes when its call is listed
+            // anywhere; an empty list and notifications for other calls leave it open.
+            if (info.callId.Contains(CallId))
             {
                 CloseDialog("true");
             }
