@@ -36,6 +36,7 @@ public partial class ContactsScreenTablet : UserControl
 
     private void ContactsScreenTablet_Loaded(object? sender, EventArgs e)
     {
+        this.Loaded -= ContactsScreenTablet_Loaded;
         // The region is attached on Loaded, and each detail view is registered under the region
         // name set here.
         RegionManager.SetRegionManager(ContactDetailView, _regionManager);
