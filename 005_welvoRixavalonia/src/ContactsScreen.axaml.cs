@@ -26,6 +26,7 @@ public partial class ContactsScreen : UserControl
 
     private void ContactsScreen_Loaded(object? sender, EventArgs e)
     {
+        this.Loaded -= ContactsScreen_Loaded;
         //NOTE: views have to get registered to show up in the detail region
         //once EditContact is displayed once it will show up even when the
         //user resizes the screen and MasterDetailView switches to single view mode
