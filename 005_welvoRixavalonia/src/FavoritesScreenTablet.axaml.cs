@@ -32,6 +32,7 @@ public partial class FavoritesScreenTablet : UserControl
 
     private void FavoritesScreenTablet_Loaded(object? sender, EventArgs e)
     {
+        Loaded -= FavoritesScreenTablet_Loaded;
         // The region name set here must match the string each view is registered under below.
         RegionManager.SetRegionManager(FavoritesDetailView, _regionManager);
         RegionManager.SetRegionName(FavoritesDetailView, "FavoritesDetailView");
