@@ -36,6 +36,7 @@ public partial class DialPadTablet : UserControl
 
     private void DialpadTablet_Loaded(object sender, EventArgs e)
     {
+        this.Loaded -= DialpadTablet_Loaded;
         // register the class instance with this view
         RegionManager.SetRegionManager(DialpadIncallView, this._regionManager); 
   
