@@ -127,6 +127,22 @@ public class ContactsRecentsTests : IDisposable
         Assert.Equal(PersonGroup.NoGroupGuid, screen.SelectedGroup.GroupIdentifier);
     }
 
+    /// <summary>A group is not renamed to the name another group already has.</summary>
+    [AvaloniaFact]
+    public void AGroupIsNotRenamedToATakenName()
+    {
+        _contacts.UpdateGroup(new Group { Name = "Team" + _tag });
+        _contacts.UpdateGroup(new Group { Name = "Crew" + _tag });
+        var team = _contacts.Groups.Single(g => g.Name == "Team" + _tag);
+
+        var rename = new RenameGroupViewModel(_contacts, _ea, new StringResource());
+        rename.OnDialogOpened(new DialogParameters { { "group", team } });
+        rename.RenamedGroup.Name = "Crew" + _tag;
+        rename.SaveGroupCommand.Execute();
+
+        Assert.Single(_db.GetGroups(), g => g.Name == "Crew" + _tag);
+    }
+
     /// <summary>A contact taken out of a group, and a deleted group, leave no membership row behind.</summary>
     [AvaloniaFact]
     public void GroupMembershipsEndWhenTheContactIsTakenOutOrTheGroupDeleted()
@@ -254,6 +270,14 @@ public class ContactsRecentsTests : IDisposable
 
         detail.DeleteCallSummaryCommand.Execute();
         Assert.DoesNotContain(Listed(), c => c.Name == "Missed" + _tag);
+
+        // Messaging a recent call from a saved contact opens one new message, to the contact.
+        var opened = new List<object>();
+        _ea.GetEvent<LaunchNewMessage>().Subscribe(opened.Add, true);
+        _ea.GetEvent<LaunchRecentsNewMessage>().Subscribe(opened.Add, true);
+        var ann = Add("Ann", "1001");
+        recents.MessageCommand.Execute(new CallSummary { Name = ann.FullName, Number = "1001", Contact = ann });
+        Assert.Same(ann, Assert.Single(opened));
     }
 
     /// <summary>A call that rings and is hung up by the far end before it is answered is a missed call.</summary>
@@ -323,6 +347,56 @@ public class ContactsRecentsTests : IDisposable
 
         Assert.Equal(before, _contacts.Contacts.Count);
         Assert.Single(errors);
+    }
+
+    /// <summary>
+    /// The remote phone book of each SIP account goes into one group: a contact that one account's
+    /// directory holds stays when another account imports, and one that leaves every directory is
+    /// removed, also while an account has no phone book at all.
+    /// </summary>
+    [AvaloniaFact]
+    public void RemotePhoneBookKeepsEachAccountsContactsAndDropsRemovedOnes()
+    {
+        var books = new Dictionary<string, string[]> { ["1001"] = new[] { "a1", "a2" }, ["1002"] = new[] { "b1" } };
+        var accounts = new System.Collections.ObjectModel.ObservableCollection<Profile>(
+            new[] { "1001", "1002", "1003" }.Select(u => new Profile { Username = u, Domain = "127.0.0.1" }));
+        var config = new Config { remotePhoneBookEnabled = true, remotePhoneBookDisplayName = "Directory" + _tag, operatorcode = "op" };
+        var settings = Fake.Of<ISettingsService>(new()
+        {
+            ["SIPAccounts"] = _ => accounts,
+            ["Config"] = _ => new System.Collections.ObjectModel.ObservableCollection<Config> { config },
+            ["AppConfig"] = _ => Fake.Of<IAppConfiguration>(new() { ["SessionCloudType"] = _ => "SessionCloud" }),
+        });
+        // 1003 has no phone book: the server refuses it.
+        var parse = Fake.Of<IParseService>(new()
+        {
+            ["ParseRemotePhoneBook"] = a => books.TryGetValue((string)((IDictionary<string, object>)a[0])["sipusername"], out var ids)
+                ? Task.FromResult<object>(ids.Select(id => (object)new Dictionary<string, object>
+                    { ["Id"] = id + _tag, ["Checksum"] = "1", ["FirstName"] = id + _tag, ["LastName"] = "Remote", ["MobileNumber"] = new List<object> { "2001" } }).ToList())
+                : Task.FromException<object>(new Exception("Invalid username or password.")),
+        });
+        // The directory's group is kept from an earlier start.
+        _contacts.UpdateGroup(new Group { Name = config.remotePhoneBookDisplayName });
+        var phoneBook = new RemotePhoneBookService(settings, parse, _contacts, _ea, NullLogger<RemotePhoneBookService>.Instance);
+        string[] Listed() => _contacts.Contacts.Where(p => p.RemoteContactId?.EndsWith(_tag) == true).Select(p => p.RemoteContactId[..2]).OrderBy(x => x).ToArray();
+        void Fetch(string user, string[] expected)
+        {
+            phoneBook.RequestRemotePhoneBook("op", "", user, "", "127.0.0.1");
+            var end = DateTime.UtcNow.AddSeconds(10);
+            // The import and its pruning are queued to the UI thread from the fetch's continuation;
+            // the list is read again a little later so that a pruning after the import is seen.
+            do { Thread.Sleep(100); Dispatcher.UIThread.RunJobs(); }
+            while (!Listed().SequenceEqual(expected) && DateTime.UtcNow < end);
+            Thread.Sleep(300);
+            Dispatcher.UIThread.RunJobs();
+            Assert.Equal(expected, Listed());
+        }
+
+        Fetch("1001", new[] { "a1", "a2" });
+        Fetch("1002", new[] { "a1", "a2", "b1" });
+        Fetch("1003", new[] { "a1", "a2", "b1" });
+        books["1001"] = new[] { "a2" };
+        Fetch("1001", new[] { "a2", "b1" });
     }
 
     /// <summary>An interface whose members do nothing and return defaults; onCall sees each call.</summary>
