@@ -46,6 +46,27 @@ public class MessagingTests
         m.WaitFor(() => error.Code == 488, "failure echo");
     }
 
+    /// <summary>
+    /// A SIP buddy has no primary detail and can still be messaged: picked from the list, or opening
+    /// the new-message screen for it, its SIP address becomes the recipient.
+    /// </summary>
+    [AvaloniaFact]
+    public void AContactWithoutAPrimaryDetailIsTakenAsARecipient()
+    {
+        using var m = new MessagingHarness();
+        var cy = PersonModel.CreatePerson();
+        cy.FirstName = "Cy";
+        cy.ContactDetails.Add(new PersonDetail(ContactDetail.Softphone, "1003@127.0.0.1", PersonDetailType.SipAddress));
+
+        var picked = m.NewMessage();
+        picked.ContactSelectedCommand.Execute(cy);
+        Assert.Equal("1003@127.0.0.1", Assert.Single(picked.PeopleChips).Number);
+
+        var opened = m.NewMessage();
+        opened.OnNavigatedTo(new NavigationContext(null, new Uri("NewMessageTablet", UriKind.Relative), new NavigationParameters { { "person", cy } }));
+        Assert.Equal("1003@127.0.0.1", Assert.Single(opened.PeopleChips).Number);
+    }
+
     [AvaloniaFact]
     public void IncomingSmsIsGroupedByConversationAndListed()
     {
