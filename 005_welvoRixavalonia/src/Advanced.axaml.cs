@@ -11,7 +11,7 @@ namespace welvorix.avalonia
     {
         private static System.Action<object?>? bug;
         // No Advanced.axaml exists (the page is mobile only; the desktop shows AdvancedTablet): the
-        // constructor in Advanced.2.axaml.cs has nothing to load.
+        // constructor in Advanced.Resources.cs has nothing to load.
         private void InitializeComponent()
         {
         }
