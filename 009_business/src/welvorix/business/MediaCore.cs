@@ -1,38 +1,50 @@
+using welvorix.core;
 using System;
+using System.Runtime.InteropServices;
+using System.Threading;
 
 namespace welvorix.business
 {
 	/// <summary>
-	/// Owns a native media core handle; Dispose destroys it once and zeroes it so repeat calls do
-	/// nothing.
+	/// Owns the native media core handle; it must outlive any SipEngine built from it.
 	/// </summary>
-	public class  MediaCore : IDisposable
+	public class MediaCore : IDisposable
 	{
-		IntPtr handle;
+		private IntPtr handle;
 
-		public IntPtr Handle() {
+		protected virtual void Dispose(Boolean disposing)
+		{
+			// The atomic swap makes repeated Dispose destroy the native media core at most once.
+			var mediacore = Interlocked.Exchange(ref handle, IntPtr.Zero);
+
+			if (mediacore != IntPtr.Zero)
+				MediaCoreNative.DestroyMediaCore(mediacore);
+		}
+
+		public IntPtr Handle()
+		{
 			return handle;
 		}
 
-    		// Specific cleanup for derived class
-    		protected virtual void Dispose(bool disposing){
-			if (handle != IntPtr.Zero) {
-				MediaCoreNative.DestroyMediaCore(handle);
-				handle = IntPtr.Zero;
-			}
-		}
-
-    		// Public Dispose method
-    		public void Dispose(){
+		// Implement IDisposable.
+		public void Dispose()
+		{
 			Dispose(true);
-			// There is no finalizer, so an undisposed instance never destroys its handle.
-			GC.SuppressFinalize(this); // Prevent finalizer from running
+			GC.SuppressFinalize(this);
 		}
-
 
 		public MediaCore()
 		{
 			handle = MediaCoreNative.CreateMediaCore();
 		}
+	}
+
+	internal static class MediaCoreNative
+	{
+		[DllImport("engine", CallingConvention = CallingConvention.Cdecl)]
+		internal static extern IntPtr CreateMediaCore();
+
+		[DllImport("engine", CallingConvention = CallingConvention.Cdecl)]
+		internal static extern void DestroyMediaCore(IntPtr ptr);
 	}
 }
