@@ -1,1378 +1,741 @@
-using System;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace welvorix.avalonia
 {
+    /// <summary>
+    /// First migration: creates the tables at the state the later migrations build on: the tables
+    /// of this migration's target model, with the BLF table, PersonModels.BusyLamp and
+    /// SIPAccounts.ConfigId that the model holds and no later migration adds.
+    /// </summary>
+    [DbContext(typeof(MauiDataContext))]
+    [Migration("20201001000000_init")]
     public partial class init : Migration
     {
         /// <summary>
-        /// Snapshot of the model as it stood when this migration was created. The migration tooling
-        /// compares this snapshot with the current model to work out the next migration, so it must
-        /// not be edited by hand to reflect later model changes; a mismatch makes the next
-        /// migration add or drop the wrong columns.
+        /// EF Core creates migrations through reflection, which needs a public parameterless
+        /// constructor.
         /// </summary>
-        protected override void BuildTargetModel(ModelBuilder modelBuilder)
+        public init()
         {
-            // Marks the tooling version that produced this snapshot. It is metadata only and has
-            // no effect on the database schema.
-            modelBuilder
-                .HasAnnotation("ProductVersion", "3.1.2");
+        }
 
-            // Entities are referenced by their full type name as a string rather than by CLR type.
-            // Renaming or moving a class in welvorix.core therefore does not update this snapshot,
-            // and the next migration sees it as a drop of one table and the creation of another.
-            modelBuilder.Entity("welvorix.core.AudioCodecView", b =>
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.CreateTable(
+                name: "Groups",
+                columns: table => new
                 {
-                    // Every key in this snapshot is an INTEGER column with ValueGeneratedOnAdd. On
-                    // SQLite that makes it the rowid alias, so the database assigns the value on
-                    // insert. Code should leave Id at zero for new rows; a nonzero value is
-                    // written as given and can collide with an existing row.
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    // Foreign key to a Profile row. It is non-nullable and the relationship below
-                    // cascades, so a codec row cannot exist without its profile and is deleted
-                    // along with it.
-                    b.Property<int>("AudioProfileId")
-                        .HasColumnType("INTEGER");
-
-                    // SQLite has no boolean type. Bools are stored as INTEGER 0 or 1 throughout
-                    // this schema.
-                    b.Property<bool>("CodecEnabled")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("CodecName")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    // Presumably the codec's position in the profile's preference order. Nothing
-                    // in the schema enforces uniqueness or a contiguous range, so two rows may
-                    // share a number and readers must pick their own tie-break.
-                    b.Property<int>("SequenceNo")
-                        .HasColumnType("INTEGER");
-
-                    b.HasKey("Id");
-
-                    // An index on every foreign key column keeps cascade deletes and
-                    // parent-to-children lookups from scanning the whole child table.
-                    b.HasIndex("AudioProfileId");
-
-                    b.ToTable("AudioCodecView");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    GroupIdentifier = table.Column<Guid>(type: "TEXT", nullable: false),
+                    Name = table.Column<string>(type: "TEXT", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_Groups", x => x.Id);
                 });
 
-            modelBuilder.Entity("welvorix.core.CallDetail", b =>
+            migrationBuilder.CreateTable(
+                name: "MessageSummaries",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    b.Property<int>("CallSummaryId")
-                        .HasColumnType("INTEGER");
-
-                    // Guid columns are stored as TEXT on SQLite. Comparisons and sorting are
-                    // therefore string-based, and a Guid written in a different text format by
-                    // other code would not match.
-                    b.Property<Guid>("ContactIdentifier")
-                        .HasColumnType("TEXT");
-
-                    // This name starts with a lowercase letter, and the column name is taken
-                    // exactly as written here. A different casing in a raw SQL query will still
-                    // match because SQLite identifiers are case-insensitive, but a different
-                    // casing on the CLR property counts as a rename in the next migration.
-                    b.Property<int>("callId")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<int>("callType")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("endCallState")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    // DateTime is stored as TEXT in ISO-like form. Ordering by this column works
-                    // as string ordering only when every value uses the same format and offset;
-                    // mixed local and UTC values sort wrongly.
-                    b.Property<DateTime>("endDate")
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("filePlaying")
-                        .HasColumnType("INTEGER");
-
-                    // IsRequired gives a NOT NULL column. An unforwarded call must still store a
-                    // value such as an empty string, otherwise the insert fails with a constraint
-                    // error.
-                    b.Property<string>("forwardNumber")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("forwarded")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("name")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("number")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("phonetype")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    // Plain integer with no relationship configured in this snapshot. Deleting a
-                    // Profile leaves this value pointing at a missing row, and nothing here
-                    // cascades or rejects it.
-                    b.Property<int>("profileId")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("recordFile")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("recordFileName")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("remoteUser")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("sipAccount")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("sipAddress")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<DateTime>("startdate")
-                        .HasColumnType("TEXT");
-
-                    b.HasKey("Id");
-
-                    b.HasIndex("CallSummaryId");
-
-                    b.ToTable("CallDetail");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    Date = table.Column<DateTime>(type: "TEXT", nullable: false),
+                    Name = table.Column<string>(type: "TEXT", nullable: false),
+                    Profile = table.Column<int>(type: "INTEGER", nullable: false),
+                    Text = table.Column<string>(type: "TEXT", nullable: false),
+                    newMsgCnt = table.Column<int>(type: "INTEGER", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_MessageSummaries", x => x.Id);
                 });
 
-            modelBuilder.Entity("welvorix.core.CallSummary", b =>
+            migrationBuilder.CreateTable(
+                name: "PersonModels",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    // Nullable foreign key: a call summary may exist without a linked contact. The
-                    // relationship below sets no delete behavior and no constraint name, so it
-                    // takes the provider default for an optional link rather than a cascade.
-                    b.Property<int?>("ContactId")
-                        .HasColumnType("INTEGER");
-
-                    // Stored alongside ContactId, so a summary can hold both an integer link and a
-                    // Guid. The schema does not keep the two consistent; an update to one must
-                    // also update the other.
-                    b.Property<Guid>("ContactIdentifier")
-                        .HasColumnType("TEXT");
-
-                    b.Property<DateTime>("Date")
-                        .HasColumnType("TEXT");
-
-                    // Name and Number carry no IsRequired flag, so unlike most strings in this
-                    // schema they may be NULL. Readers must handle null here.
-                    b.Property<string>("Name")
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("Number")
-                        .HasColumnType("TEXT");
-
-                    b.Property<int>("Type")
-                        .HasColumnType("INTEGER");
-
-                    b.HasKey("Id");
-
-                    b.HasIndex("ContactId");
-
-                    // The table name is plural, while most other tables keep the entity name. Raw
-                    // SQL must use the names given in ToTable, not the class names.
-                    b.ToTable("CallSummaries");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    ContactIdentifier = table.Column<Guid>(type: "TEXT", nullable: false),
+                    BusyLamp = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Favorite = table.Column<bool>(type: "INTEGER", nullable: false),
+                    FirstName = table.Column<string>(type: "TEXT", nullable: true),
+                    Image = table.Column<byte[]>(type: "BLOB", nullable: true),
+                    LastName = table.Column<string>(type: "TEXT", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_PersonModels", x => x.Id);
                 });
 
-            modelBuilder.Entity("welvorix.core.Config", b =>
+            migrationBuilder.CreateTable(
+                name: "Preferences",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    // Image columns are nullable BLOBs. An unbranded config can leave them NULL,
-                    // and the whole byte array is loaded whenever the row is read unless the query
-                    // projects it away.
-                    b.Property<byte[]>("AboutImage")
-                        .HasColumnType("BLOB");
-
-                    b.Property<string>("CallBtnColor")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<byte[]>("IncallImage")
-                        .HasColumnType("BLOB");
-
-                    b.Property<byte[]>("LogoImage")
-                        .HasColumnType("BLOB");
-
-                    b.Property<string>("ThemeColor")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("accountName")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("allowRecording")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("allowVideo")
-                        .HasColumnType("INTEGER");
-
-                    // Required foreign key to a Profile with cascade delete, as set below.
-                    // Deleting the referenced Profile deletes this Config row, and with it its
-                    // help links and push servers in turn.
-                    b.Property<int>("brandProfileId")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<int>("brandedConfig")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("cloudid")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("contactemail")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("externalProvisioning")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("externalPush")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("incomingCallMode")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("initialised")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("licensed")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("logobackgroundcolor")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("logotextcolor")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("operatorcode")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("passwordPlaceholder")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<int>("preconfiguredType")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("privatePush")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("provisionBackgroundColor")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("provisionButtonColor")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("provisionTextColor")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("provisioningURL")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("provisioning_errmsg")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    // Credentials stored as plain TEXT columns. Anything that can read the
-                    // database file can read these values.
-                    b.Property<string>("provisioningpassword")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("provisioningusername")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("pushserverIP")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("qrCodeText")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("qrCodeTextColor")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("sessioncloud")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("softwareversion")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("tlsverify")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("unlimitedLicense")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("updateprovisioning")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("useEncryption")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("useG729")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("useLog")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("useQRCode")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("useSMS")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("useTunnel")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("usernamePlaceholder")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("usesubdomains")
-                        .HasColumnType("INTEGER");
-
-                    // Integer with no range or uniqueness constraint. Any check on it is done in
-                    // code, not in the database.
-                    b.Property<int>("version")
-                        .HasColumnType("INTEGER");
-
-                    b.HasKey("Id");
-
-                    b.HasIndex("brandProfileId");
-
-                    b.ToTable("Config");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    EchoCancellation = table.Column<bool>(type: "INTEGER", nullable: false),
+                    SpeakerMode = table.Column<bool>(type: "INTEGER", nullable: false),
+                    customdns = table.Column<bool>(type: "INTEGER", nullable: false),
+                    language = table.Column<string>(type: "TEXT", nullable: false),
+                    licensed = table.Column<bool>(type: "INTEGER", nullable: false),
+                    nameserver1 = table.Column<string>(type: "TEXT", nullable: false),
+                    nameserver2 = table.Column<string>(type: "TEXT", nullable: false),
+                    playRingtone = table.Column<bool>(type: "INTEGER", nullable: false),
+                    siplog = table.Column<bool>(type: "INTEGER", nullable: false),
+                    verifytls = table.Column<bool>(type: "INTEGER", nullable: false),
+                    videoQuality = table.Column<string>(type: "TEXT", nullable: false),
+                    CameraDeviceSelection_DeviceName = table.Column<string>(type: "TEXT", nullable: true),
+                    CameraDeviceSelection_MediaIndex = table.Column<int>(type: "INTEGER", nullable: true),
+                    CameraDeviceSelection_UniqueId = table.Column<string>(type: "TEXT", nullable: true),
+                    HeadsetPlayoutSelection_DeviceName = table.Column<string>(type: "TEXT", nullable: true),
+                    HeadsetPlayoutSelection_MediaIndex = table.Column<int>(type: "INTEGER", nullable: true),
+                    HeadsetPlayoutSelection_UniqueId = table.Column<string>(type: "TEXT", nullable: true),
+                    HeadsetRecordSelection_DeviceName = table.Column<string>(type: "TEXT", nullable: true),
+                    HeadsetRecordSelection_MediaIndex = table.Column<int>(type: "INTEGER", nullable: true),
+                    HeadsetRecordSelection_UniqueId = table.Column<string>(type: "TEXT", nullable: true),
+                    OnRingPlayoutSelection_DeviceName = table.Column<string>(type: "TEXT", nullable: true),
+                    OnRingPlayoutSelection_MediaIndex = table.Column<int>(type: "INTEGER", nullable: true),
+                    OnRingPlayoutSelection_UniqueId = table.Column<string>(type: "TEXT", nullable: true),
+                    SpeakerPlayoutSelection_DeviceName = table.Column<string>(type: "TEXT", nullable: true),
+                    SpeakerPlayoutSelection_MediaIndex = table.Column<int>(type: "INTEGER", nullable: true),
+                    SpeakerPlayoutSelection_UniqueId = table.Column<string>(type: "TEXT", nullable: true),
+                    SpeakerRecordSelection_DeviceName = table.Column<string>(type: "TEXT", nullable: true),
+                    SpeakerRecordSelection_MediaIndex = table.Column<int>(type: "INTEGER", nullable: true),
+                    SpeakerRecordSelection_UniqueId = table.Column<string>(type: "TEXT", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_Preferences", x => x.Id);
                 });
 
-            modelBuilder.Entity("welvorix.core.DialRule", b =>
+            migrationBuilder.CreateTable(
+                name: "SIPAccounts",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    // Deleting a Profile cascades to its dial rules. The same holds for its audio
-                    // and video codec rows and for any Config that points at it, so one profile
-                    // delete can remove rows from several tables at once.
-                    b.Property<int>("DialRuleProfileId")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("MatchPattern")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("Name")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("NewRule")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("PrefixAdd")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("PrefixRemove")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.HasKey("Id");
-
-                    b.HasIndex("DialRuleProfileId");
-
-                    b.ToTable("DialRule");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    AccountEnabled = table.Column<bool>(type: "INTEGER", nullable: false),
+                    AccountName = table.Column<string>(type: "TEXT", nullable: false),
+                    Authuser = table.Column<string>(type: "TEXT", nullable: false),
+                    AutoSendVideo = table.Column<bool>(type: "INTEGER", nullable: false),
+                    AutoSpeakerOn = table.Column<bool>(type: "INTEGER", nullable: false),
+                    CallerId = table.Column<string>(type: "TEXT", nullable: false),
+                    CallerIdMethod = table.Column<string>(type: "TEXT", nullable: false),
+                    Config = table.Column<bool>(type: "INTEGER", nullable: false),
+                    ConfigId = table.Column<int>(type: "INTEGER", nullable: true),
+                    DTMFMode = table.Column<string>(type: "TEXT", nullable: false),
+                    Displayname = table.Column<string>(type: "TEXT", nullable: false),
+                    Domain = table.Column<string>(type: "TEXT", nullable: false),
+                    EnableSipSMS = table.Column<bool>(type: "INTEGER", nullable: false),
+                    EnableSipVideo = table.Column<bool>(type: "INTEGER", nullable: false),
+                    EnableTunnel = table.Column<bool>(type: "INTEGER", nullable: false),
+                    EnableUdpKeepalives = table.Column<bool>(type: "INTEGER", nullable: false),
+                    EncryptAudio = table.Column<string>(type: "TEXT", nullable: false),
+                    ForwardTo = table.Column<string>(type: "TEXT", nullable: false),
+                    GlobalIP = table.Column<bool>(type: "INTEGER", nullable: false),
+                    GlobalIP3g = table.Column<bool>(type: "INTEGER", nullable: false),
+                    IPVersion = table.Column<string>(type: "TEXT", nullable: false),
+                    IncomingCallerId = table.Column<string>(type: "TEXT", nullable: false),
+                    IncomingCalls = table.Column<bool>(type: "INTEGER", nullable: false),
+                    NAT64 = table.Column<bool>(type: "INTEGER", nullable: false),
+                    NewAccount = table.Column<bool>(type: "INTEGER", nullable: false),
+                    OfferSipVideo = table.Column<bool>(type: "INTEGER", nullable: false),
+                    OutboundDomain = table.Column<string>(type: "TEXT", nullable: false),
+                    OutboundEnabled = table.Column<bool>(type: "INTEGER", nullable: false),
+                    OutboundTransport = table.Column<string>(type: "TEXT", nullable: false),
+                    Password = table.Column<string>(type: "TEXT", nullable: false),
+                    ProfileId = table.Column<int>(type: "INTEGER", nullable: false),
+                    ProvisionPassword = table.Column<string>(type: "TEXT", nullable: false),
+                    ProvisionUsername = table.Column<string>(type: "TEXT", nullable: false),
+                    Proxy = table.Column<string>(type: "TEXT", nullable: false),
+                    ProxyRequire = table.Column<bool>(type: "INTEGER", nullable: false),
+                    ProxyRequireNortel = table.Column<bool>(type: "INTEGER", nullable: false),
+                    PushSingleRegister = table.Column<bool>(type: "INTEGER", nullable: false),
+                    PushSynchRegister = table.Column<bool>(type: "INTEGER", nullable: false),
+                    RInstance = table.Column<string>(type: "TEXT", nullable: false),
+                    RTPPortEnd = table.Column<int>(type: "INTEGER", nullable: false),
+                    RTPPortStart = table.Column<int>(type: "INTEGER", nullable: false),
+                    RegExpiry = table.Column<int>(type: "INTEGER", nullable: false),
+                    SipPort = table.Column<int>(type: "INTEGER", nullable: false),
+                    SipTraversal = table.Column<string>(type: "TEXT", nullable: false),
+                    StaticIP = table.Column<string>(type: "TEXT", nullable: false),
+                    Stun3GEnabled = table.Column<bool>(type: "INTEGER", nullable: false),
+                    StunEnabled = table.Column<bool>(type: "INTEGER", nullable: false),
+                    StunServer = table.Column<string>(type: "TEXT", nullable: false),
+                    Subdomain = table.Column<string>(type: "TEXT", nullable: false),
+                    SubscribeMWI = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Transport = table.Column<string>(type: "TEXT", nullable: false),
+                    TunnelIP = table.Column<string>(type: "TEXT", nullable: false),
+                    UdpInterval = table.Column<int>(type: "INTEGER", nullable: false),
+                    Username = table.Column<string>(type: "TEXT", nullable: false),
+                    VoicemailNo = table.Column<string>(type: "TEXT", nullable: false),
+                    active = table.Column<bool>(type: "INTEGER", nullable: false),
+                    balanceCheck = table.Column<string>(type: "TEXT", nullable: false),
+                    balanceUrl = table.Column<string>(type: "TEXT", nullable: false),
+                    blockregpushcall = table.Column<bool>(type: "INTEGER", nullable: false),
+                    ignoreDisplayName = table.Column<bool>(type: "INTEGER", nullable: false),
+                    privateip = table.Column<bool>(type: "INTEGER", nullable: false),
+                    rinst = table.Column<int>(type: "INTEGER", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_SIPAccounts", x => x.Id);
+                    table.ForeignKey(
+                        name: "FK_SIPAccounts_Config_ConfigId",
+                        column: x => x.ConfigId,
+                        principalTable: "Config",
+                        principalColumn: "Id");
                 });
 
-            modelBuilder.Entity("welvorix.core.Group", b =>
+            migrationBuilder.CreateTable(
+                name: "TextMessage",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    // This Guid is not declared as a key or as unique, and PersonGroup below
-                    // refers to it without a foreign key. A group can be deleted while membership
-                    // rows still name its Guid; those rows must be cleaned up in code.
-                    b.Property<Guid>("GroupIdentifier")
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("Name")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.HasKey("Id");
-
-                    // Groups has no relationships in this snapshot. Deleting a group never
-                    // cascades to PersonGroup.
-                    b.ToTable("Groups");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    MessageSummaryId = table.Column<int>(type: "INTEGER", nullable: false),
+                    Date = table.Column<DateTime>(type: "TEXT", nullable: false),
+                    Incoming = table.Column<bool>(type: "INTEGER", nullable: false),
+                    RemoteUser = table.Column<string>(type: "TEXT", nullable: false),
+                    Text = table.Column<string>(type: "TEXT", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_TextMessage", x => x.Id);
+                    table.ForeignKey(
+                        name: "MsgSummary_FK",
+                        column: x => x.MessageSummaryId,
+                        principalTable: "MessageSummaries",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
                 });
 
-            modelBuilder.Entity("welvorix.core.HelpLink", b =>
+            migrationBuilder.CreateTable(
+                name: "TextMessageNumberDetail",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    b.Property<int>("ConfigId")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("Link")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("Title")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.HasKey("Id");
-
-                    b.HasIndex("ConfigId");
-
-                    b.ToTable("HelpLink");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    MessageSummaryId = table.Column<int>(type: "INTEGER", nullable: false),
+                    ContactId = table.Column<Guid>(type: "TEXT", nullable: false),
+                    Name = table.Column<string>(type: "TEXT", nullable: false),
+                    Number = table.Column<string>(type: "TEXT", nullable: false),
+                    Phonetype = table.Column<string>(type: "TEXT", nullable: false),
+                    ProfileId = table.Column<int>(type: "INTEGER", nullable: false),
+                    sipAddress = table.Column<string>(type: "TEXT", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_TextMessageNumberDetail", x => x.Id);
+                    table.ForeignKey(
+                        name: "MsgSummaryTN_FK",
+                        column: x => x.MessageSummaryId,
+                        principalTable: "MessageSummaries",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
                 });
 
-            modelBuilder.Entity("welvorix.core.MessageError", b =>
+            migrationBuilder.CreateTable(
+                name: "BLFInfo",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    b.Property<int>("Code")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("Error")
-                        .HasColumnType("INTEGER");
-
-                    // A long value in an INTEGER column. SQLite integers are 64-bit, so the full
-                    // range of long fits.
-                    b.Property<long>("MessageId")
-                        .HasColumnType("INTEGER");
-
-                    // Foreign key to TextMessage with cascade. The whole chain cascades: deleting
-                    // a MessageSummary removes its TextMessage rows, and removing those removes
-                    // their MessageError rows.
-                    b.Property<int>("TextMessageId")
-                        .HasColumnType("INTEGER");
-
-                    b.HasKey("Id");
-
-                    b.HasIndex("TextMessageId");
-
-                    b.ToTable("MessageError");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    PersonModelId = table.Column<int>(type: "INTEGER", nullable: false),
+                    State = table.Column<int>(type: "INTEGER", nullable: false),
+                    Entity = table.Column<string>(type: "TEXT", nullable: true),
+                    Remote = table.Column<string>(type: "TEXT", nullable: true),
+                    Local = table.Column<string>(type: "TEXT", nullable: true),
+                    Domain = table.Column<string>(type: "TEXT", nullable: true),
+                    From = table.Column<string>(type: "TEXT", nullable: true),
+                    Error = table.Column<string>(type: "TEXT", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_BLFInfo", x => x.Id);
+                    table.ForeignKey(
+                        name: "BLFInfo_FK",
+                        column: x => x.PersonModelId,
+                        principalTable: "PersonModels",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
                 });
 
-            modelBuilder.Entity("welvorix.core.MessageSummary", b =>
+            migrationBuilder.CreateTable(
+                name: "CallSummaries",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    b.Property<DateTime>("Date")
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("Name")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    // Stored as a bare int with no relationship. Deleting the Profile it names
-                    // leaves this value unchanged.
-                    b.Property<int>("Profile")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("Text")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    // Count of unread messages kept in this row. Nothing in the schema derives it
-                    // from TextMessage rows, so code that adds messages or marks them read must
-                    // update it itself.
-                    b.Property<int>("newMsgCnt")
-                        .HasColumnType("INTEGER");
-
-                    b.HasKey("Id");
-
-                    b.ToTable("MessageSummaries");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    ContactId = table.Column<int>(type: "INTEGER", nullable: true),
+                    ContactIdentifier = table.Column<Guid>(type: "TEXT", nullable: false),
+                    Date = table.Column<DateTime>(type: "TEXT", nullable: false),
+                    Name = table.Column<string>(type: "TEXT", nullable: true),
+                    Number = table.Column<string>(type: "TEXT", nullable: true),
+                    Type = table.Column<int>(type: "INTEGER", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_CallSummaries", x => x.Id);
+                    table.ForeignKey(
+                        name: "FK_CallSummaries_PersonModels_ContactId",
+                        column: x => x.ContactId,
+                        principalTable: "PersonModels",
+                        principalColumn: "Id");
                 });
 
-            modelBuilder.Entity("welvorix.core.PersonDetail", b =>
+            migrationBuilder.CreateTable(
+                name: "PersonDetail",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("Detail")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    // DetailName and DetailType are ints, likely enum values. The schema does not
-                    // restrict the range, and reordering the enum members in code silently changes
-                    // the meaning of rows already stored.
-                    b.Property<int>("DetailName")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<int>("DetailType")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<int>("PersonModelId")
-                        .HasColumnType("INTEGER");
-
-                    // No constraint limits a person to one primary detail. Code that sets this
-                    // flag must clear it on the person's other details itself.
-                    b.Property<bool>("PrimaryDetail")
-                        .HasColumnType("INTEGER");
-
-                    b.HasKey("Id");
-
-                    b.HasIndex("PersonModelId");
-
-                    b.ToTable("PersonDetail");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    PersonModelId = table.Column<int>(type: "INTEGER", nullable: false),
+                    Detail = table.Column<string>(type: "TEXT", nullable: false),
+                    DetailName = table.Column<int>(type: "INTEGER", nullable: false),
+                    DetailType = table.Column<int>(type: "INTEGER", nullable: false),
+                    PrimaryDetail = table.Column<bool>(type: "INTEGER", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_PersonDetail", x => x.Id);
+                    table.ForeignKey(
+                        name: "DetailPM_FK",
+                        column: x => x.PersonModelId,
+                        principalTable: "PersonModels",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
                 });
 
-            modelBuilder.Entity("welvorix.core.PersonGroup", b =>
+            migrationBuilder.CreateTable(
+                name: "PersonGroup",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    // Refers to Group.GroupIdentifier by value only. No foreign key is declared,
-                    // and duplicate membership rows are not prevented.
-                    b.Property<Guid>("GroupIdentifier")
-                        .HasColumnType("TEXT");
-
-                    b.Property<int>("GroupPersonModelId")
-                        .HasColumnType("INTEGER");
-
-                    b.HasKey("Id");
-
-                    b.HasIndex("GroupPersonModelId");
-
-                    b.ToTable("PersonGroup");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    GroupPersonModelId = table.Column<int>(type: "INTEGER", nullable: false),
+                    GroupIdentifier = table.Column<Guid>(type: "TEXT", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_PersonGroup", x => x.Id);
+                    table.ForeignKey(
+                        name: "GroupPM_FK",
+                        column: x => x.GroupPersonModelId,
+                        principalTable: "PersonModels",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
                 });
 
-            modelBuilder.Entity("welvorix.core.PersonModel", b =>
+            migrationBuilder.CreateTable(
+                name: "ShortcutKey",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    b.Property<Guid>("ContactIdentifier")
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("Favorite")
-                        .HasColumnType("INTEGER");
-
-                    // First and last name are nullable. A contact may have neither, so display
-                    // code needs a fallback.
-                    b.Property<string>("FirstName")
-                        .HasColumnType("TEXT");
-
-                    b.Property<byte[]>("Image")
-                        .HasColumnType("BLOB");
-
-                    b.Property<string>("LastName")
-                        .HasColumnType("TEXT");
-
-                    b.HasKey("Id");
-
-                    // Deleting a PersonModel cascades to its PersonDetail and PersonGroup rows.
-                    // CallSummary rows that point at it depend on the optional relationship's
-                    // default delete behavior instead.
-                    b.ToTable("PersonModels");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    PreferencesId = table.Column<int>(type: "INTEGER", nullable: false),
+                    Action = table.Column<string>(type: "TEXT", nullable: false),
+                    ActionString = table.Column<string>(type: "TEXT", nullable: false),
+                    Alt = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Character = table.Column<char>(type: "TEXT", nullable: false),
+                    Ctrl = table.Column<bool>(type: "INTEGER", nullable: false),
+                    KeyCombination = table.Column<string>(type: "TEXT", nullable: false),
+                    KeyEnabled = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Shift = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Win = table.Column<bool>(type: "INTEGER", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_ShortcutKey", x => x.Id);
+                    table.ForeignKey(
+                        name: "ShortcutKeys_FK",
+                        column: x => x.PreferencesId,
+                        principalTable: "Preferences",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
                 });
 
-            modelBuilder.Entity("welvorix.core.Preferences", b =>
+            migrationBuilder.CreateTable(
+                name: "AudioCodecView",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("EchoCancellation")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("SpeakerMode")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("customdns")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("language")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("licensed")
-                        .HasColumnType("INTEGER");
-
-                    // NOT NULL even when customdns is off. An empty string has to be stored when
-                    // no name server is set.
-                    b.Property<string>("nameserver1")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("nameserver2")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("playRingtone")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("siplog")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("verifytls")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("videoQuality")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.HasKey("Id");
-
-                    b.ToTable("Preferences");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    AudioProfileId = table.Column<int>(type: "INTEGER", nullable: false),
+                    CodecEnabled = table.Column<bool>(type: "INTEGER", nullable: false),
+                    CodecName = table.Column<string>(type: "TEXT", nullable: false),
+                    SequenceNo = table.Column<int>(type: "INTEGER", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AudioCodecView", x => x.Id);
+                    table.ForeignKey(
+                        name: "AudioProfile_FK",
+                        column: x => x.AudioProfileId,
+                        principalTable: "SIPAccounts",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
                 });
 
-            // The entity is named Profile but is mapped to the SIPAccounts table. Raw SQL must use
-            // SIPAccounts.
-            modelBuilder.Entity("welvorix.core.Profile", b =>
+            migrationBuilder.CreateTable(
+                name: "Config",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("AccountEnabled")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("AccountName")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("Authuser")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("AutoSendVideo")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("AutoSpeakerOn")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("CallerId")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("CallerIdMethod")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    // Boolean named Config. It is unrelated to the Config table and has no link to
-                    // it.
-                    b.Property<bool>("Config")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("DTMFMode")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("Displayname")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("Domain")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("EnableSipSMS")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("EnableSipVideo")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("EnableTunnel")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("EnableUdpKeepalives")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("EncryptAudio")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("ForwardTo")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("GlobalIP")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("GlobalIP3g")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("IPVersion")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("IncomingCallerId")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("IncomingCalls")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("NAT64")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("NewAccount")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("OfferSipVideo")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("OutboundDomain")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("OutboundEnabled")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("OutboundTransport")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("Password")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    // Separate from the Id key and not unique or linked in this schema. Do not
-                    // treat it as the row's identity.
-                    b.Property<int>("ProfileId")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("ProvisionPassword")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("ProvisionUsername")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("Proxy")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("ProxyRequire")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("ProxyRequireNortel")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("PushSingleRegister")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("PushSynchRegister")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("RInstance")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    // Nothing in the schema requires RTPPortStart to be no greater than
-                    // RTPPortEnd, or either to be a valid port number. Validation happens in code.
-                    b.Property<int>("RTPPortEnd")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<int>("RTPPortStart")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<int>("RegExpiry")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<int>("SipPort")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("SipTraversal")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("StaticIP")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("Stun3GEnabled")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("StunEnabled")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("StunServer")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("Subdomain")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("SubscribeMWI")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("Transport")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("TunnelIP")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<int>("UdpInterval")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("Username")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("VoicemailNo")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("active")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("balanceCheck")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("balanceUrl")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("blockregpushcall")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("ignoreDisplayName")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("privateip")
-                        .HasColumnType("INTEGER");
-
-                    // Integer separate from the RInstance text column. The schema does not keep
-                    // the two in step.
-                    b.Property<int>("rinst")
-                        .HasColumnType("INTEGER");
-
-                    b.HasKey("Id");
-
-                    b.ToTable("SIPAccounts");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    brandProfileId = table.Column<int>(type: "INTEGER", nullable: false),
+                    AboutImage = table.Column<byte[]>(type: "BLOB", nullable: true),
+                    CallBtnColor = table.Column<string>(type: "TEXT", nullable: false),
+                    IncallImage = table.Column<byte[]>(type: "BLOB", nullable: true),
+                    LogoImage = table.Column<byte[]>(type: "BLOB", nullable: true),
+                    ThemeColor = table.Column<string>(type: "TEXT", nullable: false),
+                    accountName = table.Column<string>(type: "TEXT", nullable: false),
+                    allowRecording = table.Column<bool>(type: "INTEGER", nullable: false),
+                    allowVideo = table.Column<bool>(type: "INTEGER", nullable: false),
+                    brandedConfig = table.Column<int>(type: "INTEGER", nullable: false),
+                    cloudid = table.Column<string>(type: "TEXT", nullable: false),
+                    contactemail = table.Column<string>(type: "TEXT", nullable: false),
+                    externalProvisioning = table.Column<bool>(type: "INTEGER", nullable: false),
+                    externalPush = table.Column<bool>(type: "INTEGER", nullable: false),
+                    incomingCallMode = table.Column<string>(type: "TEXT", nullable: false),
+                    initialised = table.Column<bool>(type: "INTEGER", nullable: false),
+                    licensed = table.Column<bool>(type: "INTEGER", nullable: false),
+                    logobackgroundcolor = table.Column<string>(type: "TEXT", nullable: false),
+                    logotextcolor = table.Column<string>(type: "TEXT", nullable: false),
+                    operatorcode = table.Column<string>(type: "TEXT", nullable: false),
+                    passwordPlaceholder = table.Column<string>(type: "TEXT", nullable: false),
+                    preconfiguredType = table.Column<int>(type: "INTEGER", nullable: false),
+                    privatePush = table.Column<bool>(type: "INTEGER", nullable: false),
+                    provisionBackgroundColor = table.Column<string>(type: "TEXT", nullable: false),
+                    provisionButtonColor = table.Column<string>(type: "TEXT", nullable: false),
+                    provisionTextColor = table.Column<string>(type: "TEXT", nullable: false),
+                    provisioningURL = table.Column<string>(type: "TEXT", nullable: false),
+                    provisioning_errmsg = table.Column<string>(type: "TEXT", nullable: false),
+                    provisioningpassword = table.Column<string>(type: "TEXT", nullable: false),
+                    provisioningusername = table.Column<string>(type: "TEXT", nullable: false),
+                    pushserverIP = table.Column<string>(type: "TEXT", nullable: false),
+                    qrCodeText = table.Column<string>(type: "TEXT", nullable: false),
+                    qrCodeTextColor = table.Column<string>(type: "TEXT", nullable: false),
+                    sessioncloud = table.Column<bool>(type: "INTEGER", nullable: false),
+                    softwareversion = table.Column<string>(type: "TEXT", nullable: false),
+                    tlsverify = table.Column<bool>(type: "INTEGER", nullable: false),
+                    unlimitedLicense = table.Column<bool>(type: "INTEGER", nullable: false),
+                    updateprovisioning = table.Column<bool>(type: "INTEGER", nullable: false),
+                    useEncryption = table.Column<bool>(type: "INTEGER", nullable: false),
+                    useG729 = table.Column<bool>(type: "INTEGER", nullable: false),
+                    useLog = table.Column<bool>(type: "INTEGER", nullable: false),
+                    useQRCode = table.Column<bool>(type: "INTEGER", nullable: false),
+                    useSMS = table.Column<bool>(type: "INTEGER", nullable: false),
+                    useTunnel = table.Column<bool>(type: "INTEGER", nullable: false),
+                    usernamePlaceholder = table.Column<string>(type: "TEXT", nullable: false),
+                    usesubdomains = table.Column<bool>(type: "INTEGER", nullable: false),
+                    version = table.Column<int>(type: "INTEGER", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_Config", x => x.Id);
+                    table.ForeignKey(
+                        name: "FK_Config_SIPAccounts_brandProfileId",
+                        column: x => x.brandProfileId,
+                        principalTable: "SIPAccounts",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
                 });
 
-            modelBuilder.Entity("welvorix.core.PushServer", b =>
+            migrationBuilder.CreateTable(
+                name: "DialRule",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    b.Property<int>("ConfigId")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("Domain")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("Region")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.HasKey("Id");
-
-                    b.HasIndex("ConfigId");
-
-                    b.ToTable("PushServer");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    DialRuleProfileId = table.Column<int>(type: "INTEGER", nullable: false),
+                    MatchPattern = table.Column<string>(type: "TEXT", nullable: false),
+                    Name = table.Column<string>(type: "TEXT", nullable: false),
+                    NewRule = table.Column<bool>(type: "INTEGER", nullable: false),
+                    PrefixAdd = table.Column<string>(type: "TEXT", nullable: false),
+                    PrefixRemove = table.Column<string>(type: "TEXT", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_DialRule", x => x.Id);
+                    table.ForeignKey(
+                        name: "DialRuleProfile_FK",
+                        column: x => x.DialRuleProfileId,
+                        principalTable: "SIPAccounts",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
                 });
 
-            modelBuilder.Entity("welvorix.core.ShortcutKey", b =>
+            migrationBuilder.CreateTable(
+                name: "VideoCodecView",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("Action")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("ActionString")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("Alt")
-                        .HasColumnType("INTEGER");
-
-                    // A char stored as TEXT. The provider converts it to a one-character string
-                    // and back.
-                    b.Property<char>("Character")
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("Ctrl")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("KeyCombination")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("KeyEnabled")
-                        .HasColumnType("INTEGER");
-
-                    // Foreign key to Preferences with cascade: deleting a Preferences row deletes
-                    // its shortcut keys.
-                    b.Property<int>("PreferencesId")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("Shift")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("Win")
-                        .HasColumnType("INTEGER");
-
-                    b.HasKey("Id");
-
-                    b.HasIndex("PreferencesId");
-
-                    b.ToTable("ShortcutKey");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    VideoProfileId = table.Column<int>(type: "INTEGER", nullable: false),
+                    CodecEnabled = table.Column<bool>(type: "INTEGER", nullable: false),
+                    CodecName = table.Column<string>(type: "TEXT", nullable: false),
+                    SequenceNo = table.Column<int>(type: "INTEGER", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_VideoCodecView", x => x.Id);
+                    table.ForeignKey(
+                        name: "VideoProfile_FK",
+                        column: x => x.VideoProfileId,
+                        principalTable: "SIPAccounts",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
                 });
 
-            modelBuilder.Entity("welvorix.core.TextMessage", b =>
+            migrationBuilder.CreateTable(
+                name: "MessageError",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    b.Property<DateTime>("Date")
-                        .HasColumnType("TEXT");
-
-                    b.Property<bool>("Incoming")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<int>("MessageSummaryId")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("RemoteUser")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("Text")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.HasKey("Id");
-
-                    b.HasIndex("MessageSummaryId");
-
-                    b.ToTable("TextMessage");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    TextMessageId = table.Column<int>(type: "INTEGER", nullable: false),
+                    Code = table.Column<int>(type: "INTEGER", nullable: false),
+                    Error = table.Column<bool>(type: "INTEGER", nullable: false),
+                    MessageId = table.Column<long>(type: "INTEGER", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_MessageError", x => x.Id);
+                    table.ForeignKey(
+                        name: "TextMsg_FK",
+                        column: x => x.TextMessageId,
+                        principalTable: "TextMessage",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
                 });
 
-            modelBuilder.Entity("welvorix.core.TextMessageNumberDetail", b =>
+            migrationBuilder.CreateTable(
+                name: "CallDetail",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    // Despite the name, this is a Guid with no foreign key, not the integer
-                    // ContactId used on CallSummary. It is not checked against PersonModel.
-                    b.Property<Guid>("ContactId")
-                        .HasColumnType("TEXT");
-
-                    b.Property<int>("MessageSummaryId")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("Name")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("Number")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<string>("Phonetype")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<int>("ProfileId")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("sipAddress")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.HasKey("Id");
-
-                    b.HasIndex("MessageSummaryId");
-
-                    b.ToTable("TextMessageNumberDetail");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    CallSummaryId = table.Column<int>(type: "INTEGER", nullable: false),
+                    ContactIdentifier = table.Column<Guid>(type: "TEXT", nullable: false),
+                    callId = table.Column<int>(type: "INTEGER", nullable: false),
+                    callType = table.Column<int>(type: "INTEGER", nullable: false),
+                    endCallState = table.Column<string>(type: "TEXT", nullable: false),
+                    endDate = table.Column<DateTime>(type: "TEXT", nullable: false),
+                    filePlaying = table.Column<bool>(type: "INTEGER", nullable: false),
+                    forwardNumber = table.Column<string>(type: "TEXT", nullable: false),
+                    forwarded = table.Column<bool>(type: "INTEGER", nullable: false),
+                    name = table.Column<string>(type: "TEXT", nullable: false),
+                    number = table.Column<string>(type: "TEXT", nullable: false),
+                    phonetype = table.Column<string>(type: "TEXT", nullable: false),
+                    profileId = table.Column<int>(type: "INTEGER", nullable: false),
+                    recordFile = table.Column<bool>(type: "INTEGER", nullable: false),
+                    recordFileName = table.Column<string>(type: "TEXT", nullable: false),
+                    remoteUser = table.Column<string>(type: "TEXT", nullable: false),
+                    sipAccount = table.Column<string>(type: "TEXT", nullable: false),
+                    sipAddress = table.Column<string>(type: "TEXT", nullable: false),
+                    startdate = table.Column<DateTime>(type: "TEXT", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_CallDetail", x => x.Id);
+                    table.ForeignKey(
+                        name: "Summary_FK",
+                        column: x => x.CallSummaryId,
+                        principalTable: "CallSummaries",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
                 });
 
-            modelBuilder.Entity("welvorix.core.VideoCodecView", b =>
+            migrationBuilder.CreateTable(
+                name: "HelpLink",
+                columns: table => new
                 {
-                    b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("INTEGER");
-
-                    b.Property<bool>("CodecEnabled")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<string>("CodecName")
-                        .IsRequired()
-                        .HasColumnType("TEXT");
-
-                    b.Property<int>("SequenceNo")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<int>("VideoProfileId")
-                        .HasColumnType("INTEGER");
-
-                    b.HasKey("Id");
-
-                    b.HasIndex("VideoProfileId");
-
-                    b.ToTable("VideoCodecView");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    ConfigId = table.Column<int>(type: "INTEGER", nullable: false),
+                    Link = table.Column<string>(type: "TEXT", nullable: false),
+                    Title = table.Column<string>(type: "TEXT", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_HelpLink", x => x.Id);
+                    table.ForeignKey(
+                        name: "Config_FK",
+                        column: x => x.ConfigId,
+                        principalTable: "Config",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
                 });
 
-            modelBuilder.Entity("welvorix.core.AudioCodecView", b =>
+            migrationBuilder.CreateTable(
+                name: "PushServer",
+                columns: table => new
                 {
-                    // The navigation names CodecsWifiArray and VideoCodecsWifiArray must match the
-                    // properties on Profile exactly. The constraint names declared here become the
-                    // foreign key names in the generated SQL.
-                    b.HasOne("welvorix.core.Profile", "AudioProfile")
-                        .WithMany("CodecsWifiArray")
-                        .HasForeignKey("AudioProfileId")
-                        .OnDelete(DeleteBehavior.Cascade)
-                        .IsRequired()
-                        .HasConstraintName("AudioProfile_FK");
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    ConfigId = table.Column<int>(type: "INTEGER", nullable: false),
+                    Domain = table.Column<string>(type: "TEXT", nullable: false),
+                    Region = table.Column<string>(type: "TEXT", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_PushServer", x => x.Id);
+                    table.ForeignKey(
+                        name: "ConfigPushservers_FK",
+                        column: x => x.ConfigId,
+                        principalTable: "Config",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
                 });
 
-            modelBuilder.Entity("welvorix.core.CallDetail", b =>
-                {
-                    b.HasOne("welvorix.core.CallSummary", "Summary")
-                        .WithMany("CallDetailList")
-                        .HasForeignKey("CallSummaryId")
-                        .OnDelete(DeleteBehavior.Cascade)
-                        .IsRequired()
-                        .HasConstraintName("Summary_FK");
-                });
+            migrationBuilder.CreateIndex(
+                name: "IX_AudioCodecView_AudioProfileId",
+                table: "AudioCodecView",
+                column: "AudioProfileId");
 
-            modelBuilder.Entity("welvorix.core.CallSummary", b =>
-                {
-                    // WithMany() with no argument means PersonModel has no collection of call
-                    // summaries. The link can only be navigated from the summary side.
-                    b.HasOne("welvorix.core.PersonModel", "Contact")
-                        .WithMany()
-                        .HasForeignKey("ContactId");
-                });
+            migrationBuilder.CreateIndex(
+                name: "IX_BLFInfo_PersonModelId",
+                table: "BLFInfo",
+                column: "PersonModelId");
 
-            modelBuilder.Entity("welvorix.core.Config", b =>
-                {
-                    // WithMany() with no argument means Profile has no navigation back to the
-                    // configs that brand it.
-                    b.HasOne("welvorix.core.Profile", "brandProfile")
-                        .WithMany()
-                        .HasForeignKey("brandProfileId")
-                        .OnDelete(DeleteBehavior.Cascade)
-                        .IsRequired();
-                });
+            migrationBuilder.CreateIndex(
+                name: "IX_CallDetail_CallSummaryId",
+                table: "CallDetail",
+                column: "CallSummaryId");
 
-            modelBuilder.Entity("welvorix.core.DialRule", b =>
-                {
-                    b.HasOne("welvorix.core.Profile", "DialRuleProfile")
-                        .WithMany("DialRules")
-                        .HasForeignKey("DialRuleProfileId")
-                        .OnDelete(DeleteBehavior.Cascade)
-                        .IsRequired()
-                        .HasConstraintName("DialRuleProfile_FK");
-                });
+            migrationBuilder.CreateIndex(
+                name: "IX_CallSummaries_ContactId",
+                table: "CallSummaries",
+                column: "ContactId");
 
-            modelBuilder.Entity("welvorix.core.HelpLink", b =>
-                {
-                    b.HasOne("welvorix.core.Config", "Parent")
-                        .WithMany("helplinks")
-                        .HasForeignKey("ConfigId")
-                        .OnDelete(DeleteBehavior.Cascade)
-                        .IsRequired()
-                        .HasConstraintName("Config_FK");
-                });
+            migrationBuilder.CreateIndex(
+                name: "IX_Config_brandProfileId",
+                table: "Config",
+                column: "brandProfileId");
 
-            modelBuilder.Entity("welvorix.core.MessageError", b =>
-                {
-                    b.HasOne("welvorix.core.TextMessage", "TextMsg")
-                        .WithMany("MessageErrors")
-                        .HasForeignKey("TextMessageId")
-                        .OnDelete(DeleteBehavior.Cascade)
-                        .IsRequired()
-                        .HasConstraintName("TextMsg_FK");
-                });
+            migrationBuilder.CreateIndex(
+                name: "IX_DialRule_DialRuleProfileId",
+                table: "DialRule",
+                column: "DialRuleProfileId");
 
-            modelBuilder.Entity("welvorix.core.PersonDetail", b =>
-                {
-                    b.HasOne("welvorix.core.PersonModel", "DetailPersonModel")
-                        .WithMany("ContactDetails")
-                        .HasForeignKey("PersonModelId")
-                        .OnDelete(DeleteBehavior.Cascade)
-                        .IsRequired()
-                        .HasConstraintName("DetailPM_FK");
-                });
+            migrationBuilder.CreateIndex(
+                name: "IX_HelpLink_ConfigId",
+                table: "HelpLink",
+                column: "ConfigId");
 
-            modelBuilder.Entity("welvorix.core.PersonGroup", b =>
-                {
-                    b.HasOne("welvorix.core.PersonModel", "GroupPersonModel")
-                        .WithMany("Groups")
-                        .HasForeignKey("GroupPersonModelId")
-                        .OnDelete(DeleteBehavior.Cascade)
-                        .IsRequired()
-                        .HasConstraintName("GroupPM_FK");
-                });
+            migrationBuilder.CreateIndex(
+                name: "IX_MessageError_TextMessageId",
+                table: "MessageError",
+                column: "TextMessageId");
 
-            modelBuilder.Entity("welvorix.core.Preferences", b =>
-                {
-                    // Owned type stored as columns of the Preferences table itself, with names
-                    // prefixed by the navigation name, for example
-                    // CameraDeviceSelection_DeviceName. There is no separate table, and the key is
-                    // the owner's Id.
-                    b.OwnsOne("welvorix.core.MediaDeviceInfo", "CameraDeviceSelection", b1 =>
-                        {
-                            b1.Property<int>("PreferencesId")
-                                .HasColumnType("INTEGER");
+            migrationBuilder.CreateIndex(
+                name: "IX_PersonDetail_PersonModelId",
+                table: "PersonDetail",
+                column: "PersonModelId");
 
-                            // NOT NULL inside an owned type. Saving Preferences with this device
-                            // selection set but its name null fails.
-                            b1.Property<string>("DeviceName")
-                                .IsRequired()
-                                .HasColumnType("TEXT");
+            migrationBuilder.CreateIndex(
+                name: "IX_PersonGroup_GroupPersonModelId",
+                table: "PersonGroup",
+                column: "GroupPersonModelId");
 
-                            b1.Property<int>("MediaIndex")
-                                .HasColumnType("INTEGER");
+            migrationBuilder.CreateIndex(
+                name: "IX_PushServer_ConfigId",
+                table: "PushServer",
+                column: "ConfigId");
 
-                            b1.Property<string>("UniqueId")
-                                .IsRequired()
-                                .HasColumnType("TEXT");
+            migrationBuilder.CreateIndex(
+                name: "IX_ShortcutKey_PreferencesId",
+                table: "ShortcutKey",
+                column: "PreferencesId");
 
-                            b1.HasKey("PreferencesId");
+            migrationBuilder.CreateIndex(
+                name: "IX_SIPAccounts_ConfigId",
+                table: "SIPAccounts",
+                column: "ConfigId");
 
-                            b1.ToTable("Preferences");
+            migrationBuilder.CreateIndex(
+                name: "IX_TextMessage_MessageSummaryId",
+                table: "TextMessage",
+                column: "MessageSummaryId");
 
-                            b1.WithOwner()
-                                .HasForeignKey("PreferencesId");
-                        });
+            migrationBuilder.CreateIndex(
+                name: "IX_TextMessageNumberDetail_MessageSummaryId",
+                table: "TextMessageNumberDetail",
+                column: "MessageSummaryId");
 
-                    // Each of the six device selections reuses MediaDeviceInfo under its own
-                    // navigation name, giving six column prefixes. Renaming a navigation renames
-                    // all of its columns in the next migration.
-                    b.OwnsOne("welvorix.core.MediaDeviceInfo", "HeadsetPlayoutSelection", b1 =>
-                        {
-                            b1.Property<int>("PreferencesId")
-                                .HasColumnType("INTEGER");
+            migrationBuilder.CreateIndex(
+                name: "IX_VideoCodecView_VideoProfileId",
+                table: "VideoCodecView",
+                column: "VideoProfileId");
+        }
 
-                            b1.Property<string>("DeviceName")
-                                .IsRequired()
-                                .HasColumnType("TEXT");
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropTable(
+                name: "BLFInfo");
 
-                            b1.Property<int>("MediaIndex")
-                                .HasColumnType("INTEGER");
+            migrationBuilder.DropTable(
+                name: "AudioCodecView");
 
-                            b1.Property<string>("UniqueId")
-                                .IsRequired()
-                                .HasColumnType("TEXT");
+            migrationBuilder.DropTable(
+                name: "CallDetail");
 
-                            b1.HasKey("PreferencesId");
+            migrationBuilder.DropTable(
+                name: "DialRule");
 
-                            b1.ToTable("Preferences");
+            migrationBuilder.DropTable(
+                name: "Groups");
 
-                            b1.WithOwner()
-                                .HasForeignKey("PreferencesId");
-                        });
+            migrationBuilder.DropTable(
+                name: "HelpLink");
 
-                    b.OwnsOne("welvorix.core.MediaDeviceInfo", "HeadsetRecordSelection", b1 =>
-                        {
-                            b1.Property<int>("PreferencesId")
-                                .HasColumnType("INTEGER");
+            migrationBuilder.DropTable(
+                name: "MessageError");
 
-                            b1.Property<string>("DeviceName")
-                                .IsRequired()
-                                .HasColumnType("TEXT");
+            migrationBuilder.DropTable(
+                name: "PersonDetail");
 
-                            b1.Property<int>("MediaIndex")
-                                .HasColumnType("INTEGER");
+            migrationBuilder.DropTable(
+                name: "PersonGroup");
 
-                            b1.Property<string>("UniqueId")
-                                .IsRequired()
-                                .HasColumnType("TEXT");
+            migrationBuilder.DropTable(
+                name: "PushServer");
 
-                            b1.HasKey("PreferencesId");
+            migrationBuilder.DropTable(
+                name: "ShortcutKey");
 
-                            b1.ToTable("Preferences");
+            migrationBuilder.DropTable(
+                name: "TextMessageNumberDetail");
 
-                            b1.WithOwner()
-                                .HasForeignKey("PreferencesId");
-                        });
+            migrationBuilder.DropTable(
+                name: "VideoCodecView");
 
-                    b.OwnsOne("welvorix.core.MediaDeviceInfo", "OnRingPlayoutSelection", b1 =>
-                        {
-                            b1.Property<int>("PreferencesId")
-                                .HasColumnType("INTEGER");
+            migrationBuilder.DropTable(
+                name: "CallSummaries");
 
-                            b1.Property<string>("DeviceName")
-                                .IsRequired()
-                                .HasColumnType("TEXT");
+            migrationBuilder.DropTable(
+                name: "TextMessage");
 
-                            b1.Property<int>("MediaIndex")
-                                .HasColumnType("INTEGER");
+            migrationBuilder.DropTable(
+                name: "Config");
 
-                            b1.Property<string>("UniqueId")
-                                .IsRequired()
-                                .HasColumnType("TEXT");
+            migrationBuilder.DropTable(
+                name: "Preferences");
 
-                            b1.HasKey("PreferencesId");
+            migrationBuilder.DropTable(
+                name: "PersonModels");
 
-                            b1.ToTable("Preferences");
+            migrationBuilder.DropTable(
+                name: "MessageSummaries");
 
-                            b1.WithOwner()
-                                .HasForeignKey("PreferencesId");
-                        });
-
-                    b.OwnsOne("welvorix.core.MediaDeviceInfo", "SpeakerPlayoutSelection", b1 =>
-                        {
-                            b1.Property<int>("PreferencesId")
-                                .HasColumnType("INTEGER");
-
-                            b1.Property<string>("DeviceName")
-                                .IsRequired()
-                                .HasColumnType("TEXT");
-
-                            b1.Property<int>("MediaIndex")
-                                .HasColumnType("INTEGER");
-
-                            b1.Property<string>("UniqueId")
-                                .IsRequired()
-                                .HasColumnType("TEXT");
-
-                            b1.HasKey("PreferencesId");
-
-                            b1.ToTable("Preferences");
-
-                            b1.WithOwner()
-                                .HasForeignKey("PreferencesId");
-                        });
-
-                    b.OwnsOne("welvorix.core.MediaDeviceInfo", "SpeakerRecordSelection", b1 =>
-                        {
-                            b1.Property<int>("PreferencesId")
-                                .HasColumnType("INTEGER");
-
-                            b1.Property<string>("DeviceName")
-                                .IsRequired()
-                                .HasColumnType("TEXT");
-
-                            b1.Property<int>("MediaIndex")
-                                .HasColumnType("INTEGER");
-
-                            b1.Property<string>("UniqueId")
-                                .IsRequired()
-                                .HasColumnType("TEXT");
-
-                            b1.HasKey("PreferencesId");
-
-                            b1.ToTable("Preferences");
-
-                            b1.WithOwner()
-                                .HasForeignKey("PreferencesId");
-                        });
-                });
-
-            // Required link to Config with cascade. Push servers and help links are deleted with
-            // their Config, which is itself deleted when its brand Profile is deleted.
-            modelBuilder.Entity("welvorix.core.PushServer", b =>
-                {
-                    b.HasOne("welvorix.core.Config", "Parent")
-                        .WithMany("pushservers")
-                        .HasForeignKey("ConfigId")
-                        .OnDelete(DeleteBehavior.Cascade)
-                        .IsRequired()
-                        .HasConstraintName("ConfigPushservers_FK");
-                });
-
-            modelBuilder.Entity("welvorix.core.ShortcutKey", b =>
-                {
-                    b.HasOne("welvorix.core.Preferences", "Parent")
-                        .WithMany("ShortcutKeys")
-                        .HasForeignKey("PreferencesId")
-                        .OnDelete(DeleteBehavior.Cascade)
-                        .IsRequired()
-                        .HasConstraintName("ShortcutKeys_FK");
-                });
-
-            modelBuilder.Entity("welvorix.core.TextMessage", b =>
-                {
-                    b.HasOne("welvorix.core.MessageSummary", "MsgSummary")
-                        .WithMany("MessageList")
-                        .HasForeignKey("MessageSummaryId")
-                        .OnDelete(DeleteBehavior.Cascade)
-                        .IsRequired()
-                        .HasConstraintName("MsgSummary_FK");
-                });
-
-            modelBuilder.Entity("welvorix.core.TextMessageNumberDetail", b =>
-                {
-                    // A second cascading child collection of MessageSummary alongside MessageList.
-                    // Deleting a summary removes its recipient number rows too.
-                    b.HasOne("welvorix.core.MessageSummary", "MsgSummary")
-                        .WithMany("MessageNumbersList")
-                        .HasForeignKey("MessageSummaryId")
-                        .OnDelete(DeleteBehavior.Cascade)
-                        .IsRequired()
-                        .HasConstraintName("MsgSummaryTN_FK");
-                });
-
-            modelBuilder.Entity("welvorix.core.VideoCodecView", b =>
-                {
-                    b.HasOne("welvorix.core.Profile", "VideoProfile")
-                        .WithMany("VideoCodecsWifiArray")
-                        .HasForeignKey("VideoProfileId")
-                        .OnDelete(DeleteBehavior.Cascade)
-                        .IsRequired()
-                        .HasConstraintName("VideoProfile_FK");
-                });
-#pragma warning restore 612, 618
+            migrationBuilder.DropTable(
+                name: "SIPAccounts");
         }
     }
 }
