@@ -518,7 +518,7 @@ namespace welvorix.business {
             long fileSize,
             [MarshalAs(UnmanagedType.LPUTF8Str)] string contentType);
 
-        // ---- vCard-based avatars #0054 ----
+        // ---- vCard-based avatars ----
 
         [DllImport("engine", CallingConvention = CallingConvention.Cdecl)]
         internal static extern void XmppRequestVcard(IntPtr ptr, int profileId,

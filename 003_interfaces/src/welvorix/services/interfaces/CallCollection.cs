@@ -518,7 +518,7 @@ namespace welvorix.services.interfaces
                 if (ReferId != null)
                 {
                     CallDisplayInfo refinfo = ReferId.CallList.First();
-                    // singlenum and cancel should always be true here for attended transfer command #228
+                    // singlenum and cancel should always be true here for attended transfer command
                     TransferCall transferCall = new TransferCall(refinfo.dialledNumber, info.callId.First(), true, refinfo.callId.First());
                     _backgroundService.SendCallEvent(transferCall);
                 }
@@ -611,7 +611,7 @@ namespace welvorix.services.interfaces
                 if (ReferId != null)
                 {
                     CallDisplayInfo refinfo = ReferId.CallList.First();
-                    // singlenum and cancel should always be true here for attended transfer command #228
+                    // singlenum and cancel should always be true here for attended transfer command
                     TransferCall transferCall = new TransferCall(refinfo.dialledNumber, info.callId.First(), true, refinfo.callId.First());
                     _backgroundService.SendCallEvent(transferCall);
                 }
@@ -642,7 +642,7 @@ namespace welvorix.services.interfaces
                     if (ReferId != null)
                     {
                         CallDisplayInfo refinfo = ReferId.CallList.First();
-                        // singlenum and cancel should always be true here for attended transfer command #228
+                        // singlenum and cancel should always be true here for attended transfer command
                         TransferCall transferCall = new TransferCall(refinfo.dialledNumber, info.callId.First(), true, refinfo.callId.First());
                         _backgroundService.SendCallEvent(transferCall);
                     }
