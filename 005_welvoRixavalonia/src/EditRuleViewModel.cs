@@ -103,11 +103,11 @@ namespace welvorix.avalonia
         {
             // Without a "profile" parameter the previous profile is kept.
             if (navigationContext.Parameters.ContainsKey("profile")) {
-                SIPProfile = (Profile)navigationContext.Parameters.GetValue<Profile>("profile");
+                SIPProfile = navigationContext.Parameters.GetValue<Profile>("profile");
             }
 
             if (navigationContext.Parameters.ContainsKey("rule")) {
-                DialPlanRule = (DialRule)navigationContext.Parameters.GetValue<DialRule>("rule");
+                DialPlanRule = navigationContext.Parameters.GetValue<DialRule>("rule");
                 // Falls back to English text when the resource has no entry.
                 Title = (_stringResource.GetString("EditRule") ?? "Edit Rule");
                 RuleExists = true;

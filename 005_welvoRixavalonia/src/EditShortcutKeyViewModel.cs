@@ -73,7 +73,7 @@ namespace welvorix.avalonia
 
         public override void OnNavigatedTo(NavigationContext navigationContext) {
             if (navigationContext.Parameters.ContainsKey("key")) {
-                ShortcutKey = (ShortcutKey)navigationContext.Parameters.GetValue<ShortcutKey>("key");                
+                ShortcutKey = navigationContext.Parameters.GetValue<ShortcutKey>("key");                
             }
         }
 

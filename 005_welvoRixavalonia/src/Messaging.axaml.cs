@@ -38,9 +38,8 @@ public partial class Messaging : UserControl
         while(control is not Grid) 
             control = (Control)control.Parent;
 
-        if (control.DataContext is MessageSummary dataContext)
+        if (control.DataContext is MessageSummary message)
         {
-            MessageSummary message = (MessageSummary)dataContext;
             ((MessagingViewModel)DataContext).SelectedItemChangedCommand.Execute(message);
         }
     }

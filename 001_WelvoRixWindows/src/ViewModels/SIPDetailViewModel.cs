@@ -118,7 +118,7 @@ namespace WelvoRix.Windows.ViewModels
             SelectedIndex = 0;
             deleteRuleCommand.DeleteRuleCommand.RegisterCommand(DeleteDialRuleCommand);
             _deleteRuleCommands = deleteRuleCommand;
-            bool sessioncloud = (bool)AppSettings.Get<bool>("sessioncloud");
+            bool sessioncloud = AppSettings.Get<bool>("sessioncloud");
             if (sessioncloud) {
 
                 SessionCloud = true;

@@ -97,7 +97,7 @@ namespace WelvoRix.Business
             // Only EngineEvent messages are routed to this handler. ProcessEventHandler ignores
             // any other id.
             WelvoRix.Core.ConcurrentMessage.MessageId[] msginfo = { WelvoRix.Core.ConcurrentMessage.MessageId.Call };
-            _backgroundService.RegisterMessageHandler(msginfo, (WelvoRix.Core.IConcurrentMessageHandler)this);
+            _backgroundService.RegisterMessageHandler(msginfo, this);
 
             _userPreferences = _settings.UserPreferences.FirstOrDefault();
         }

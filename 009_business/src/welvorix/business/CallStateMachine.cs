@@ -69,7 +69,7 @@ public class CallStateMachine
             }
             else if (ev.Id() == EventId.INCOMING_CALL)
             {
-                control.NativeLogger.LogInfo((string)$"CSM StateIdle: INCOMING_CALL callId={callId}");
+                control.NativeLogger.LogInfo($"CSM StateIdle: INCOMING_CALL callId={callId}");
                 control.InitRingingDevice();
 
                 var info = control.CallDisplayList.FindItem(callId);
@@ -200,7 +200,7 @@ public class CallStateMachine
             ICallBase? newState = null;
             try
             {
-                control.NativeLogger.LogInfo((string)$"CSM StateIncomingCall: event={ev.Id()} callId={callId}");
+                control.NativeLogger.LogInfo($"CSM StateIncomingCall: event={ev.Id()} callId={callId}");
                 var info = control.CallDisplayList.FindItem(callId);
                 var cc = control.CallDisplayList.FindCollection(callId);
 
@@ -239,13 +239,13 @@ public class CallStateMachine
 
                     if (cs.CallState() == CallDisplayState.INCOMINGCALL)
                     {
-                        control.NativeLogger.LogInfo((string)$"CSM RINGING: callId={callId} inBackground={control.GetInBackground()}");
+                        control.NativeLogger.LogInfo($"CSM RINGING: callId={callId} inBackground={control.GetInBackground()}");
 
                         // Cannot happen after the earlier null guard; kept as a second guard
                         // before the ringing handling.
                         if (info == null)
                         {
-                            control.NativeLogger.LogInfo((string)$"CSM RINGING: WARNING - info is null for callId={callId}, skipping RINGING handling");
+                            control.NativeLogger.LogInfo($"CSM RINGING: WARNING - info is null for callId={callId}, skipping RINGING handling");
                             return newState;
                         }
 
@@ -265,7 +265,7 @@ public class CallStateMachine
                             return newState;
                         }
 
-                        control.NativeLogger.LogInfo((string)$"CSM RINGING: TelecomMode={pref.TelecomMode} isIOS={OperatingSystem.IsIOS()}");
+                        control.NativeLogger.LogInfo($"CSM RINGING: TelecomMode={pref.TelecomMode} isIOS={OperatingSystem.IsIOS()}");
                         if (OperatingSystem.IsIOS())
                         {
                             try
@@ -286,7 +286,7 @@ public class CallStateMachine
 
                                 if (pref.TelecomMode == "Disabled")
                                 {
-                                    control.NativeLogger.LogInfo((string)$"CSM RINGING: foreground + TelecomDisabled → HandleIncomingCall");
+                                    control.NativeLogger.LogInfo($"CSM RINGING: foreground + TelecomDisabled → HandleIncomingCall");
                                     control.HandleIncomingCall(info);
                                 }
                                 else
@@ -303,7 +303,7 @@ public class CallStateMachine
                             }
                             else // on Android this is a notification screen not causing window focus loss
                             {
-                                control.NativeLogger.LogInfo((string)$"CSM RINGING: BACKGROUND path");
+                                control.NativeLogger.LogInfo($"CSM RINGING: BACKGROUND path");
                                 control.InformObserverOfStatus(CallDisplayState.RINGING, callId, info.videoActive, info.sendingVideo);
                                 info.inBackground = true;
 
@@ -361,7 +361,7 @@ public class CallStateMachine
                     }
                     else if (cs.CallState() == CallDisplayState.ESTABLISHED)
                     {
-                        control.NativeLogger?.LogInfo((string)$"CSM StateIncomingCall: ESTABLISHED callId={callId}");
+                        control.NativeLogger?.LogInfo($"CSM StateIncomingCall: ESTABLISHED callId={callId}");
                         // If the call was established with no accept handled here, the in-call
                         // screen opens on its own on mobile.
                         if (cc != null)
@@ -420,7 +420,7 @@ public class CallStateMachine
                 else if (ev.Id() == EventId.ACCEPT_CALL)
                 {
                     var info_ = (welvorix.core.Events.AcceptCallEvent)ev;
-                    control.NativeLogger?.LogInfo((string)$"CSM StateIncomingCall: ACCEPT_CALL callId={callId}");
+                    control.NativeLogger?.LogInfo($"CSM StateIncomingCall: ACCEPT_CALL callId={callId}");
                     // Accept comes first, then the ringing stops, so the ringtone never cuts out
                     // before the engine answers.
                     control.AcceptCall(callId, info_.AcceptVideo());
@@ -488,7 +488,7 @@ public class CallStateMachine
                 }
                 else if (ev.Id() == EventId.END_CALL)
                 {
-                    control.NativeLogger?.LogInfo((string)$"[DEBUG-HANGUP] StateIncomingCall END_CALL callId={callId}");
+                    control.NativeLogger?.LogInfo($"[DEBUG-HANGUP] StateIncomingCall END_CALL callId={callId}");
                     control.EndCall(callId);
                     // callkit: reset
                     if (info != null)
@@ -504,7 +504,7 @@ public class CallStateMachine
                 }
                 else if (ev.Id() == EventId.SHUTDOWN)
                 {
-                    control.NativeLogger?.LogInfo((string)$"[DEBUG-HANGUP] StateIncomingCall SHUTDOWN callId={callId}");
+                    control.NativeLogger?.LogInfo($"[DEBUG-HANGUP] StateIncomingCall SHUTDOWN callId={callId}");
 
                     // callkit: reset
                     if (info != null)
@@ -884,7 +884,7 @@ public class CallStateMachine
                     }
                     else if (csc.CallState() == CallDisplayState.CALL_ENDED)
                     {
-                        control.NativeLogger?.LogInfo((string)$"[DEBUG-HANGUP] StateEstablished CALL_ENDED callId={callId} code={code} text={text}");
+                        control.NativeLogger?.LogInfo($"[DEBUG-HANGUP] StateEstablished CALL_ENDED callId={callId} code={code} text={text}");
                         control.CallTimerStop(callId);
 
                         if (cc.CallList.Count == 1)

@@ -158,7 +158,7 @@ public class RSM
                     var store = ((SubscriptionEvent)ev).Store();
                     // The ProfileId of the event is used, not p, so the notification view can be
                     // updated for a profile other than the one this machine instance is driving.
-                    int profile = ((RegMachineEvent)(SubscriptionEvent)ev).ProfileId();
+                    int profile = ((SubscriptionEvent)ev).ProfileId();
                     control.UpdateNotificationView(store, profile);
                 }
             }
@@ -298,7 +298,7 @@ public class RSM
                         break;
                     case EventId.SUBSCRIPTION:
                         var store = ((SubscriptionEvent)ev).Store();
-                        int profile = ((RegMachineEvent)(SubscriptionEvent)ev).ProfileId();
+                        int profile = ((SubscriptionEvent)ev).ProfileId();
                         control.UpdateNotificationView(store, profile);
                         break;
                 }

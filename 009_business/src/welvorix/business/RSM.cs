@@ -164,7 +164,7 @@ namespace welvorix.business
                         var store = ((SubscriptionEvent)ev).Store();
                         // The profile id comes from the event itself, so the message-waiting
                         // counts update for that account even if it differs from p.
-                        var profileId = ((RegMachineEvent)((SubscriptionEvent)ev)).ProfileId();
+                        var profileId = ((SubscriptionEvent)ev).ProfileId();
                         control.UpdateNotificationView(store, profileId);
                     }
                 }
@@ -316,7 +316,7 @@ namespace welvorix.business
                     else if (ev.Id() == EventId.SUBSCRIPTION)
                     {
                         var store = ((SubscriptionEvent)ev).Store();
-                        var profileId = ((RegMachineEvent)((SubscriptionEvent)ev)).ProfileId();
+                        var profileId = ((SubscriptionEvent)ev).ProfileId();
                         control.UpdateNotificationView(store, profileId);
                     }
                 }

@@ -449,7 +449,7 @@ namespace welvorix.business
                     // changes, and the foreground watchdog is cancelled.
                     case EventId.BACKGROUND_EVENT:
                         // Connected → Background: do NOT destroy external SIP endpoints.
-                        if (_connectionPhase != 0) {
+                        if (_connectionPhase != ConnectionPhase.Idle) {
                             _connectionPhase = ConnectionPhase.Background;
                         }
                         CancelForegroundWatchdog();

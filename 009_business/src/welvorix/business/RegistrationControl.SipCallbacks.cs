@@ -397,8 +397,8 @@ public partial class RegistrationControl : IRegistrationControl, IConcurrentMess
         // Stamped before anything else so other code reading the last success time sees it as soon
         // as the callback runs.
         LastRegisterSuccessUtc = DateTime.UtcNow;
-        SipEngine.SipEngineLog((string?)$"SIP callback: RegisterSuccess profile={profile} code={code}");
-        _nativeLogger!.LogInfo((string?)$"SIP callback: RegisterSuccess profile={profile} code={code}");
+        SipEngine.SipEngineLog($"SIP callback: RegisterSuccess profile={profile} code={code}");
+        _nativeLogger!.LogInfo($"SIP callback: RegisterSuccess profile={profile} code={code}");
         Service.SendRegistrationEvent(new core.Events.Registration(profile, RegistrationDisplayState.REGISTERED));
 
         // Single-use fallback: if PushConnect was deferred because registration wasn't ready yet, fire it now.
@@ -522,28 +522,28 @@ public partial class RegistrationControl : IRegistrationControl, IConcurrentMess
 
     public void ReRegisterCallback(int profile, int code)
     {
-        Console.WriteLine((string?)$"SIP callback: ReRegister profile={profile} code={code}");
-        _nativeLogger!.LogInfo((string?)$"SIP callback: ReRegister profile={profile} code={code}");
+        Console.WriteLine($"SIP callback: ReRegister profile={profile} code={code}");
+        _nativeLogger!.LogInfo($"SIP callback: ReRegister profile={profile} code={code}");
         Service.SendRegistrationEvent(new core.Events.Registration(profile, RegistrationDisplayState.REREGISTER));
     }
     public void RegisterRetryCallback(int profile, int code)
     {
-        Console.WriteLine((string?)$"SIP callback: RegisterRetry profile={profile} code={code}");
-        _nativeLogger!.LogInfo((string?)$"SIP callback: RegisterRetry profile={profile} code={code}");
+        Console.WriteLine($"SIP callback: RegisterRetry profile={profile} code={code}");
+        _nativeLogger!.LogInfo($"SIP callback: RegisterRetry profile={profile} code={code}");
     }
 
     public void RegisterFailureCallback(int profile, int statuscode)
     {
-        Console.WriteLine((string?)$"SIP callback: RegisterFailure profile={profile} code={statuscode}");
-        _nativeLogger!.LogInfo((string?)$"SIP callback: RegisterFailure profile={profile} code={statuscode}");
+        Console.WriteLine($"SIP callback: RegisterFailure profile={profile} code={statuscode}");
+        _nativeLogger!.LogInfo($"SIP callback: RegisterFailure profile={profile} code={statuscode}");
 
         Service.SendRegistrationEvent(new core.Events.Registration(profile, RegistrationDisplayState.REGISTER_ERROR, statuscode));
     }
 
     public void RegisterRemoveCallback(int profile, int code)
     {
-        Console.WriteLine((string?)$"SIP callback: RegisterRemove profile={profile} code={code}");
-        _nativeLogger!.LogInfo((string?)$"SIP callback: RegisterRemove profile={profile} code={code}");
+        Console.WriteLine($"SIP callback: RegisterRemove profile={profile} code={code}");
+        _nativeLogger!.LogInfo($"SIP callback: RegisterRemove profile={profile} code={code}");
         Service.SendRegistrationEvent(new core.Events.Registration(profile, RegistrationDisplayState.NOT_REGISTERED));
     }
 

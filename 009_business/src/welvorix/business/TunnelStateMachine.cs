@@ -40,7 +40,7 @@ namespace welvorix.business
 
 				// Leaves Init only on logout when tunnelling and incoming calls are both on, so
 				// push registration starts only for profiles that want it.
-				if ((EventId)ev.Id() == EventId.TUNNEL_REG_INIT)
+				if (ev.Id() == EventId.TUNNEL_REG_INIT)
 				{
 					if (control.UsingTunneling(profileId) && control.EnabledIncomingCalls(profileId))
 					{ 
@@ -88,7 +88,7 @@ namespace welvorix.business
 
 					// A push-registered event that reports anything other than TunnelRegistered
 					// keeps this state.
-					if ((EventId) ev.Id() == EventId.TUNNEL_REGISTRATION)
+					if (ev.Id() == EventId.TUNNEL_REGISTRATION)
 					{
 						if (((TunnelRegistration)ev).RegDisplayState() == RegistrationDisplayState.REGISTERED)
 						{ 
@@ -96,19 +96,19 @@ namespace welvorix.business
 						}
 					}
 					else
-					if ((EventId)ev.Id() == EventId.TUNNEL_REGISTER_RETRY)
+					if (ev.Id() == EventId.TUNNEL_REGISTER_RETRY)
 					{
 						newstate = new StateTunnelRegisterRetry();
 					}
 					else
-					if ((EventId)ev.Id() == EventId.TUNNEL_REG_INIT)
+					if (ev.Id() == EventId.TUNNEL_REG_INIT)
 					{
 						// A repeat logout re-enters this state, which sends the push connect
 						// again.
 						newstate = new StateTunnelNotRegistered();
 					}
 					else
-					if ((EventId)ev.Id() == EventId.TUNNEL_REG_RESET)
+					if (ev.Id() == EventId.TUNNEL_REG_RESET)
 					{
 						newstate = new StateTunnelInit();
 					}
@@ -133,7 +133,7 @@ namespace welvorix.business
 					try
 					{
 
-						if ((EventId)ev.Id() == EventId.TUNNEL_REGISTRATION)
+						if (ev.Id() == EventId.TUNNEL_REGISTRATION)
 						{
 							RegistrationDisplayState regstate = ((TunnelRegistration)ev).RegDisplayState();
 							if (regstate == RegistrationDisplayState.REGISTERED)
@@ -149,17 +149,17 @@ namespace welvorix.business
 							}
 						}
 						else
-						if ((EventId)ev.Id() == EventId.TUNNEL_REGISTER_RETRY)
+						if (ev.Id() == EventId.TUNNEL_REGISTER_RETRY)
 						{
 							newstate = new StateTunnelRegisterRetry();
 						}
 						else
-						if ((EventId)ev.Id() == EventId.TUNNEL_REG_INIT)
+						if (ev.Id() == EventId.TUNNEL_REG_INIT)
 						{
 							newstate = new StateTunnelNotRegistered();
 						}
 						else
-						if ((EventId)ev.Id() == EventId.TUNNEL_REG_RESET)
+						if (ev.Id() == EventId.TUNNEL_REG_RESET)
 						{
 							newstate = new StateTunnelInit();
 						}
@@ -187,7 +187,7 @@ namespace welvorix.business
 					try
 					{
 
-						if ((EventId)ev.Id() == EventId.TUNNEL_REGISTRATION)
+						if (ev.Id() == EventId.TUNNEL_REGISTRATION)
 						{
 							RegistrationDisplayState regstate = ((TunnelRegistration)ev).RegDisplayState();
 							if (regstate == RegistrationDisplayState.REGISTERED)
@@ -201,7 +201,7 @@ namespace welvorix.business
 							}
 						}
 						else
-						if ((EventId)ev.Id() == EventId.TUNNEL_REG_INIT)
+						if (ev.Id() == EventId.TUNNEL_REG_INIT)
 						{
 							// if we're done, we might be allowed to unregister if the logoff came between a previous
 							// push registration, and a retry push registration.
@@ -215,7 +215,7 @@ namespace welvorix.business
 							}
 						}
 						else
-						if ((EventId)ev.Id() == EventId.TUNNEL_REG_RESET)
+						if (ev.Id() == EventId.TUNNEL_REG_RESET)
 						{
 							newstate = new StateTunnelInit();
 						}
