@@ -1,5 +1,5 @@
 // Added for the WPF program's services (WelvoRix.Services): the platform log the call and
-// registration code write to, written from the desktop program's DummyLogger (007).
+// registration code write to, written from the desktop program's DummyLogger (005).
 using System;
 using System.IO;
 using WelvoRix.Services.Interfaces;

@@ -1,5 +1,5 @@
 // Added for the WPF program's services (WelvoRix.Services): the push registration
-// RegistrationControl calls, written from the desktop program's DummyPushService (007); push is
+// RegistrationControl calls, written from the desktop program's DummyPushService (005); push is
 // not supported on Windows, so every call succeeds and does nothing.
 using System.Collections.Generic;
 using System.Threading.Tasks;
