@@ -1,5 +1,5 @@
 // Stands in for the Parse SDK's namespaces Parse.Infrastructure.Control, .Execution and .Data:
-// 009 names them in using directives and calls nothing of them, so they only have to exist.
+// welvorix.business names them in using directives and calls nothing of them, so they only have to exist.
 namespace Parse.Infrastructure.Control
 {
     internal static class NamespaceAnchor
