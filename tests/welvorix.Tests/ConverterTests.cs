@@ -1,4 +1,8 @@
+using System.Collections.ObjectModel;
 using System.Globalization;
+using Avalonia.Headless.XUnit;
+using Avalonia.Media;
+using NAudio.Wave;
 using Xunit;
 using welvorix.avalonia;
 using welvorix.core;
@@ -6,8 +10,9 @@ using welvorix.core;
 namespace welvorix.Tests;
 
 /// <summary>
-/// Shared converters whose rules the screens rest on: the back button of a detail page, and the
-/// duration column of a recent call.
+/// Shared converters whose rules the screens rest on: the back button of a detail page, the
+/// duration column of a recent call, the call buttons' background, a favourite's lamp and a
+/// recording's slider.
 /// </summary>
 public class ConverterTests
 {
@@ -31,5 +36,15 @@ public class ConverterTests
         var text = new TimeDurationStringConverter().Convert(detail, typeof(string), null, CultureInfo.InvariantCulture);
 
         Assert.Equal("3m 2s", text);
+    }
+
+    [AvaloniaFact]
+    public void ACallButtonShowsWhetherItIsSelected()
+    {
+        var converter = new ButtonSelectedColourConverter();
+        Color Background(bool selected) => ((ISolidColorBrush)converter.Convert(selected, typeof(IBrush), null, CultureInfo.InvariantCulture)).Color;
+
+        Assert.Equal(Color.Parse("#D7D7D7"), Background(true));
+        Assert.Equal(Color.Parse("#EDEDED"), Background(false));
     }
 }

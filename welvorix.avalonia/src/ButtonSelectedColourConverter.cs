@@ -13,7 +13,7 @@ using welvorix.services.interfaces;
 namespace welvorix.avalonia;
 
 /// <summary>
-/// Meant to pick a background brush for a selected or unselected button.
+/// Picks a background brush for a selected or unselected button.
 /// </summary>
 public class ButtonSelectedColourConverter : IValueConverter
 {
@@ -21,26 +21,23 @@ public class ButtonSelectedColourConverter : IValueConverter
     {
         if (value is bool selected && selected)
         {
-            // The brush built inside InvokeAsync is discarded, and the binding always receives
-            // DoNothing, so the target keeps its current value.
-            Dispatcher.UIThread.InvokeAsync(() =>
+            // The brush is built on the UI thread and handed to the binding.
+            return Dispatcher.UIThread.Invoke(() =>
             {
                 return new SolidColorBrush()
                 {
                     Color = Color.Parse("#D7D7D7")
                 };
             });
-            return BindingOperations.DoNothing;
         }
         // Reached for false, null or any non-bool value alike.
-        Dispatcher.UIThread.InvokeAsync(() =>
+        return Dispatcher.UIThread.Invoke(() =>
         {
             return new SolidColorBrush()
             {
                 Color = Color.Parse("#EDEDED")
             };
         });
-        return BindingOperations.DoNothing;
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
