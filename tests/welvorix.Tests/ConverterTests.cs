@@ -47,4 +47,15 @@ public class ConverterTests
         Assert.Equal(Color.Parse("#D7D7D7"), Background(true));
         Assert.Equal(Color.Parse("#EDEDED"), Background(false));
     }
+
+    [AvaloniaFact]
+    public void AFavouriteRingingShowsOrangeAndOnACallGreen()
+    {
+        var converter = new MergedStatusColorConverter();
+        Color Lamp(BLFState state) => ((ISolidColorBrush)converter.Convert(
+            new object[] { new ObservableCollection<BLFInfo> { new BLFInfo { State = state } }, null, true, false }, typeof(IBrush), null, CultureInfo.InvariantCulture)).Color;
+
+        Assert.Equal(Color.Parse("#FF9800"), Lamp(BLFState.Ringing));
+        Assert.Equal(Color.Parse("#4CAF50"), Lamp(BLFState.Talking));
+    }
 }

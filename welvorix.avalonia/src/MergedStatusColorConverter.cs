@@ -58,8 +58,8 @@ namespace welvorix.avalonia
 
                 if (blfItem != null)
                 {
-                    if (blfItem.State == BLFState.Talking) return Orange;
-                    if (blfItem.State == BLFState.Ringing) return Green;
+                    if (blfItem.State == BLFState.Talking) return Green;
+                    if (blfItem.State == BLFState.Ringing) return Orange;
                     // A BLF entry in any state other than confirmed or early is gray, and presence
                     // is never checked.
                     return Gray;
