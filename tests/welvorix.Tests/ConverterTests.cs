@@ -58,4 +58,19 @@ public class ConverterTests
         Assert.Equal(Color.Parse("#FF9800"), Lamp(BLFState.Ringing));
         Assert.Equal(Color.Parse("#4CAF50"), Lamp(BLFState.Talking));
     }
+
+    [AvaloniaFact]
+    public void ARecordingFoundAgainInTheRecordingsFolderGivesTheSliderItsLength()
+    {
+        // The stored path names a folder the recording is no longer in; the file is in the recordings folder.
+        Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify));
+        var file = Path.Combine(EnvironmentUtils.GetFolderPath(true), "rec-1001-moved.wav");
+        using (var writer = new WaveFileWriter(file, new WaveFormat(8000, 16, 1)))
+            writer.Write(new byte[32000], 0, 32000);
+        try
+        {
+            Assert.Equal(2, new RecordingMaxValueConverter().Convert("/home/old/Documents/rec-1001-moved.wav", typeof(double), null, CultureInfo.InvariantCulture));
+        }
+        finally { File.Delete(file); }
+    }
 }

@@ -4,6 +4,7 @@ using Prism.Ioc;
 using System;
 using System.Globalization;
 using System.IO;
+using welvorix.core;
 using welvorix.services.interfaces;
 
 namespace welvorix.avalonia
@@ -16,7 +17,7 @@ namespace welvorix.avalonia
         public override object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
         {
 
-            var wavFilePath = value as string;
+            var wavFilePath = RecordingPathResolver.Resolve(value as string);
             if (wavFilePath != null && File.Exists(wavFilePath))
             {
                 var audioUtils = ContainerLocator.Container.Resolve<IAudioDetector>();
