@@ -1,5 +1,6 @@
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
+using System.Text.Json.Nodes;
 using Avalonia.Headless.XUnit;
 using Avalonia.Threading;
 using Microsoft.Data.Sqlite;
@@ -123,6 +124,19 @@ public class ProvisioningServicesTests : IAsyncLifetime
         var brand = Assert.Single(Assert.Single(_settings.Config).brandProfile);
         Assert.Equal("acme.test", brand.Domain);
         Assert.NotEmpty(brand.CodecsWifiArray);
+    }
+
+    [AvaloniaFact]
+    public void SignInKeepsThePrefixesOfTheProvidersDialRules()
+    {
+        var provisioning = _server.Accounts.FindByAccountName("acme").Config["settings"]!["provisioning"]!;
+        provisioning["ruleslist"] = new JsonArray(new JsonObject { ["Name"] = "intl", ["MatchNumber"] = "00", ["PrefixAdd"] = "+", ["PrefixRemove"] = "00" });
+
+        Assert.True(SignIn("acme", "alice-pass").signedIn);
+        _provisioning.HandleLocalProvisionedSettings(new[] { new ProvisioningInfo { SipUsername = "1001", SipPassword = "secret", Domain = "acme.test" } });
+
+        var rule = Assert.Single(Assert.Single(Settings().SIPAccounts).DialRules);
+        Assert.Equal(("00", "+", "00"), (rule.MatchPattern, rule.PrefixAdd, rule.PrefixRemove));
     }
 
     [AvaloniaFact]

@@ -2089,11 +2089,11 @@ public class SIPProvisioning : ISIPProvisioning
                         {
                             rule.MatchPattern = (string)row[key]!;
                         }
-                        else if (key == "MatchNumber")
+                        else if (key == "PrefixAdd")
                         {
                             rule.PrefixAdd = (string)row[key]!;
                         }
-                        else if (key == "MatchNumber")
+                        else if (key == "PrefixRemove")
                         {
                             rule.PrefixRemove = (string)row[key]!;
                         }
