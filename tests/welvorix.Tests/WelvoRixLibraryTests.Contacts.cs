@@ -45,4 +45,22 @@ public partial class WelvoRixLibraryTests
         dynamic next = NewIn("WelvoRix.Services", "WelvoRix.Services.ContactsService", NewIn("WelvoRix.Services", "WelvoRix.Services.DbContextService"));
         Assert.Equal("Ann Lee", (string)next.Contacts[0].FullName);
     });
+
+    [Fact]
+    public void SavingAContactThatAnotherStartDeletedFails() => OnANewDatabase(() =>
+    {
+        dynamic contacts = NewIn("WelvoRix.Services", "WelvoRix.Services.ContactsService", NewIn("WelvoRix.Services", "WelvoRix.Services.DbContextService"));
+        dynamic person = NewIn("WelvoRix.Core", "WelvoRix.Core.PersonModel");
+        person.FirstName = "Ann";
+        contacts.UpdateContact(person);
+        contacts.SaveChanges();
+        dynamic next = NewIn("WelvoRix.Services", "WelvoRix.Services.ContactsService", NewIn("WelvoRix.Services", "WelvoRix.Services.DbContextService"));
+        next.RemoveContact(next.Contacts[0]);
+        next.SaveChanges();
+
+        // The edit is not stored: the caller hears of it.
+        person.LastName = "Lee";
+        contacts.UpdateContact(person);
+        Assert.ThrowsAny<Exception>(() => { contacts.SaveChanges(); });
+    });
 }

@@ -69,7 +69,7 @@ namespace WelvoRix.Services
 
         public void SaveChanges() 
         {
-            _database.SaveChanges();
+            _database.SaveChanges().GetAwaiter().GetResult();
         }
         
         public ContactsService(IDbContextService database) 

@@ -381,7 +381,7 @@ namespace WelvoRix.Services
         {
             lock (this)
             {
-                _database.SaveChanges();
+                _database.SaveChanges().GetAwaiter().GetResult();
             }
         }
 
