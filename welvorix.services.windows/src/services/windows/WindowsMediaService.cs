@@ -783,8 +783,8 @@ namespace welvorix.services.windows
                 var pref = _settings.UserPreferences?.FirstOrDefault();
 
                 string account = _appConfig.AccountName();
-                // Here the account name is a folder: "<folder>\acct\CustomRingtone.wav".
-                string fname = EnvironmentUtils.GetFolderPath(false) + "\\" + account + "\\CustomRingtone.wav";
+                // The same file as PlayRingtone's: "<folder>\acctCustomRingtone.wav".
+                string fname = EnvironmentUtils.GetFolderPath(false) + "\\" + account + "CustomRingtone.wav";
 
                 if (fname != null && pref != null && pref.usecustomringtone )
                 {
