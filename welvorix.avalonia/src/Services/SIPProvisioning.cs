@@ -689,6 +689,8 @@ public class SIPProvisioning : ISIPProvisioning
                             bool ret = SetConfiguration(pobj, type, "", "");
                             if (!ret)
                             {
+                                _ea.GetEvent<SignInResultEvent>().Publish(false);
+                                _ea.GetEvent<ShowErrorMessageEvent>().Publish("Failed to apply provider settings");
                                 return;
                             }
 

@@ -294,11 +294,13 @@ namespace WelvoRix.Services
 
 
                     // If SetConfiguration rejects the object, for example because
-                    // whitelabelwingraphics is missing or some value throws, the sign-in ends with
-                    // no result event and no error message.
+                    // whitelabelwingraphics is missing or some value throws, the sign-in fails with
+                    // the server error message.
                     if (!SetConfiguration(obj, type, code, password))
                     {
                         // Registration not valid
+                        _ea.GetEvent<SignInResultEvent>().Publish(false);
+                        _ea.GetEvent<ShowErrorMessageEvent>().Publish(_errorResource.GetString("ServerErrorMessage"));
                         return;
                     }
 
@@ -497,6 +499,7 @@ namespace WelvoRix.Services
                             if (!SetConfiguration(obj, type, "", ""))
                             {
                                 // Registration not valid
+                                _ea.GetEvent<ShowErrorMessageEvent>().Publish(_errorResource.GetString("ServerErrorMessage"));
                                 return;
                             }
 
@@ -730,9 +733,11 @@ namespace WelvoRix.Services
                                 _config.externalsip.Add(externalsipaccount);
                             }
                         }
-                        // Rejection ends the sign-in without publishing any result.
+                        // Rejection ends the sign-in with the server error message.
                         if (!SetConfiguration(obj, type, code, password))
                         {
+                            _ea.GetEvent<SignInResultEvent>().Publish(false);
+                            _ea.GetEvent<ShowErrorMessageEvent>().Publish(_errorResource.GetString("ServerErrorMessage"));
                             return;
                         }
 
@@ -1876,6 +1881,7 @@ namespace WelvoRix.Services
             }
             catch (Exception e)
             {
+                _log.LogError(e, "SIPProvisioning SetConfiguration FAILED");
                 return false;
             }
             
