@@ -451,12 +451,11 @@ private int profile_;
 						break;
 					}
 
-			// Note that ADD_TRANSPORT removes transports and REMOVE_TRANSPORT adds them.
 			case EventId.ADD_TRANSPORTS:
-				control.RemoveTransports();
+				control.AddTransports();
 				break;
 			case EventId.REMOVE_TRANSPORTS:
-				control.AddTransports();
+				control.RemoveTransports();
 				break;
 
 			case EventId.EXIT:
