@@ -58,10 +58,7 @@ public partial class Events
     
     public class UnregisterTimer : RegMachineEvent
     {
-        /// <summary>
-        /// The constructor is private, so code outside this class cannot create this event.
-        /// </summary>
-        UnregisterTimer(int profileId) : base(EventId.UNREGISTER_TIMER, profileId) { }
+        public UnregisterTimer(int profileId) : base(EventId.UNREGISTER_TIMER, profileId) { }
     }
 
     public class ReregisterTimer : RegMachineEvent 

@@ -488,7 +488,7 @@ namespace WelvoRix.Core
 
         public class UnregisterTimer : RegMachineEvent
         {
-            private UnregisterTimer(int profileId) : base(EventId.UNREGISTER_TIMER, profileId)
+            public UnregisterTimer(int profileId) : base(EventId.UNREGISTER_TIMER, profileId)
             {
             }
         }
