@@ -149,6 +149,22 @@ public class BusinessTests
     }
 
     [AvaloniaFact]
+    public void ATunnelEventWhoseHandlerThrowsIsDroppedAndTheQueueDrains()
+    {
+        using var h = new BusinessHarness();
+        h.Accounts[0].EnableTunnel = true;
+        h.Bs.SendConnectionEvent(new AppStart());
+        h.Pump();
+
+        // Entering the registered tunnel state reads DisplayState at the profile id (1), past its
+        // only entry, and throws.
+        h.Bs.SendTunnelEvent(new StartTunnelRegEvent(1));
+        h.Bs.SendTunnelEvent(new TunnelRegistration(1, RegistrationDisplayState.REGISTERED));
+        var drain = Task.Run(h.Bs.ProcessMessage);
+        Assert.True(drain.Wait(TimeSpan.FromSeconds(5)), "tunnel queue drained");
+    }
+
+    [AvaloniaFact]
     public void SipMessageIsSentAndItsResultEchoed()
     {
         using var h = new BusinessHarness();

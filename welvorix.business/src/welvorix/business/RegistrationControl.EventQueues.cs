@@ -114,7 +114,7 @@ namespace welvorix.business
             TunnelStateEvent ev = null;
             // The event at the back stays queued until it reports it is finished. Processing stops
             // at the first event that is not ready, which keeps tunnel events in strict order; a
-            // later call resumes from that event.
+            // later call resumes from that event. An event that throws is logged and dropped.
             mProcessingTunnelEvent = true;
             while(mTunnelEventQueue.Any()) {
                 try {
@@ -136,6 +136,7 @@ namespace welvorix.business
                     }
                 } catch(Exception ex) {
                     _log.LogInformation(ex.StackTrace);
+                    mTunnelEventQueue.Remove(ev);
                 }
             }
             mProcessingTunnelEvent = false;    

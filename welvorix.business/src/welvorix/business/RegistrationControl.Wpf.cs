@@ -2371,6 +2371,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 			catch (Exception e)
 		    {
  				_log.LogInformation(e.StackTrace);
+ 				mTunnelEventQueue.Remove(el);
             }
         }
         mProcessingTunnelEvent  = false;
@@ -2413,6 +2414,7 @@ public class RegistrationControl : IRegistrationControl, IConcurrentMessageHandl
 			catch (Exception e)
 		    {
 				_log.LogInformation(e.StackTrace);
+				mEventQueue.Remove(el);
             }
         }
         mProcessingEvent = false;
