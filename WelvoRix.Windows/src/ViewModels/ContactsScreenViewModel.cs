@@ -309,9 +309,10 @@ namespace WelvoRix.Windows.ViewModels
 
         private void DeleteGroup()
         {
-            // Single throws when the "All" group is selected, since its identifier is not in
-            // Groups, or when identifiers repeat.
-            Group record = _contactsService.Groups.Single (x => x.GroupIdentifier == SelectedGroup);
+            // Nothing is offered when the "All" group is selected, since its identifier is not in
+            // Groups.
+            Group record = _contactsService.Groups.FirstOrDefault (x => x.GroupIdentifier == SelectedGroup);
+            if (record == null) return;
             DialogParameters parameters = new DialogParameters { { "group", record } };
             _dialogService.ShowDialog("DeleteGroup", parameters, r =>
             {
@@ -327,7 +328,8 @@ namespace WelvoRix.Windows.ViewModels
 
         private void RenameGroup()
         {
-            Group record = _contactsService.Groups.Single(x => x.GroupIdentifier == SelectedGroup);
+            Group record = _contactsService.Groups.FirstOrDefault(x => x.GroupIdentifier == SelectedGroup);
+            if (record == null) return;
             DialogParameters parameters = new DialogParameters { { "group", record } };
             _dialogService.ShowDialog("RenameGroup", parameters, r =>
             {
