@@ -218,9 +218,8 @@ namespace WelvoRix.Windows.ViewModels
                 if (msum.MessageNumbersList.Count > 0)
                 {
                     // Compares the first number of each summary with the contact's first number
-                    // detail; First throws if the contact has no number, and that is not caught
-                    // here.
-                    if (msum.MessageNumbersList.First().Number == contact.ContactDetails.First(x => x.DetailType == PersonDetailType.PhoneNumber).Detail)
+                    // detail; a contact with no number matches none and starts a new message.
+                    if (msum.MessageNumbersList.First().Number == contact.ContactDetails.FirstOrDefault(x => x.DetailType == PersonDetailType.PhoneNumber)?.Detail)
                     {
                         msums.Add(msum);
                     }

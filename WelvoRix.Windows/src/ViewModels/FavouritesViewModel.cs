@@ -182,8 +182,8 @@ namespace WelvoRix.Windows.ViewModels
                 if (item.MessageNumbersList.Count != 0)
                 {
                     // The contact's first Telephone detail is compared with each summary's first
-                    // number; First throws if the contact has no telephone.
-                    if (item.MessageNumbersList.First().Number == contact.ContactDetails.First(x => x.DetailType == Core.PersonDetailType.PhoneNumber).Detail)
+                    // number; a contact with no telephone matches none and starts a new message.
+                    if (item.MessageNumbersList.First().Number == contact.ContactDetails.FirstOrDefault(x => x.DetailType == Core.PersonDetailType.PhoneNumber)?.Detail)
                     {
                         MessageList.Add(item);
                     }

@@ -215,9 +215,9 @@ namespace WelvoRix.Windows.ViewModels
             foreach (var messages in Messages)
             {
                 if (messages.MessageNumbersList.Count == 0) continue;
-                // The contact must carry at least one phone detail, because First throws
-                // otherwise; its first phone detail is the number compared.
-                if (messages.MessageNumbersList.First().Number == contact.ContactDetails.First(x => x.DetailType == PersonDetailType.PhoneNumber).Detail)
+                // The contact's first phone detail is the number compared; a contact with none
+                // matches no conversation and starts a new message.
+                if (messages.MessageNumbersList.First().Number == contact.ContactDetails.FirstOrDefault(x => x.DetailType == PersonDetailType.PhoneNumber)?.Detail)
                 {
                     msgs.Add(messages);
                 }
