@@ -179,6 +179,7 @@ namespace WelvoRix.Windows.ViewModels
             {
                 PersonModel contact = summary.Contact;
                 MessageContact(contact);
+                return;
             }
 
             var msgs = new ObservableCollection<MessageSummary>();
