@@ -36,6 +36,7 @@ namespace WelvoRix.Windows.ViewModels
         private ICollectionView _groupsView;
 
         public ObservableCollection<PersonModel> People { get; set; }
+        public ICollectionView PeopleView => _peopleView;
         public ObservableCollection<MessageSummary> Messages { get; set; }
         
         public ObservableCollection<Group> NoGroup
@@ -146,9 +147,9 @@ namespace WelvoRix.Windows.ViewModels
                 NoGroup.Add (all);
                 SelectedGroup = all.GroupIdentifier;
             }
-            // The default view is shared by every consumer of the same People collection, so
-            // filter and sort set here also apply to the undocked copy.
-            _peopleView = CollectionViewSource.GetDefaultView(People);
+            // Each copy, docked or undocked, gets its own view of People, so its filter and sort
+            // apply to its own list only.
+            _peopleView = new ListCollectionView(People);
             _groupsView = CollectionViewSource.GetDefaultView(Groups);
             if (_peopleView != null)
             {
@@ -157,8 +158,6 @@ namespace WelvoRix.Windows.ViewModels
                 _peopleView.Filter = GroupFilter;
                 _peopleView.SortDescriptions.Add(new SortDescription("FullName", ListSortDirection.Ascending));
             }
-            // Runs even when _peopleView is null, where it would throw; the null check above
-            // guards only the filter setup.
             _peopleView.Refresh ();
             _groupsView.Refresh ();
             ActiveProfile = settingsService.ActiveProfile();
@@ -264,7 +263,7 @@ namespace WelvoRix.Windows.ViewModels
             {
                 if (r.Result == ButtonResult.OK)
                 {
-                    CollectionViewSource.GetDefaultView(People).Refresh();
+                    _peopleView.Refresh();
                 }
             }, "DockableWindow");
         }
@@ -320,7 +319,7 @@ namespace WelvoRix.Windows.ViewModels
                     // After deletion the selection falls back to "All", so the filter never points
                     // at a removed group.
                     SelectedGroup = PersonGroup.NoGroupGuid;
-                    CollectionViewSource.GetDefaultView(People).Refresh();
+                    _peopleView.Refresh();
                 }
             }, "NoLogoWindow");
         }
@@ -334,7 +333,7 @@ namespace WelvoRix.Windows.ViewModels
             {
                 if (r.Result == ButtonResult.OK)
                 {
-                    CollectionViewSource.GetDefaultView(People).Refresh();
+                    _peopleView.Refresh();
                 }
             }, "NoLogoWindow");
         }
@@ -396,7 +395,7 @@ namespace WelvoRix.Windows.ViewModels
                 {
                     if (r.Result == ButtonResult.OK)
                     {
-                        CollectionViewSource.GetDefaultView(People).Refresh();
+                        _peopleView.Refresh();
                     }
                 }, "NoLogoWindow");
             }
@@ -414,7 +413,7 @@ namespace WelvoRix.Windows.ViewModels
                 {
                     if (r.Result == ButtonResult.OK)
                     {
-                        CollectionViewSource.GetDefaultView(People).Refresh();
+                        _peopleView.Refresh();
                     }
                 }, "NoLogoWindow");
             }
@@ -430,7 +429,7 @@ namespace WelvoRix.Windows.ViewModels
             {
                 if (r.Result == ButtonResult.OK)
                 {
-                    CollectionViewSource.GetDefaultView(People).Refresh();
+                    _peopleView.Refresh();
                 }
             }, "NoLogoWindow");
         }
