@@ -25,6 +25,7 @@ namespace WelvoRix.Windows.ViewModels
         private IErrorMessageResource _errorResource;
 
         public ObservableCollection<PersonModel> People { get; set; }
+        public ICollectionView PeopleView => _peopleView;
 
         private bool _sendEnabled;
         public bool SendEnabled
@@ -137,9 +138,9 @@ namespace WelvoRix.Windows.ViewModels
             _errorResource = errorResource;
 
             People = _contactsService.Contacts;
-            // The default view is shared by every binding to the same People collection, so the
-            // filter and sort set here apply to all of them.
-            _peopleView = CollectionViewSource.GetDefaultView(People);
+            // Each window gets its own view of People, so the filter and sort set here apply to
+            // its own list only.
+            _peopleView = new ListCollectionView(People);
             _ea = ea;
 
             if (_peopleView != null)
