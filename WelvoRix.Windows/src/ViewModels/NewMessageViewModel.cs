@@ -100,7 +100,7 @@ namespace WelvoRix.Windows.ViewModels
         public bool PersonFilter(object item)
         {
             // Matches on first name only, ignoring case; an empty Filter matches every contact.
-            return (item as PersonModel).FirstName.Contains(Filter, StringComparison.CurrentCultureIgnoreCase);
+            return ((item as PersonModel).FirstName ?? "").Contains(Filter, StringComparison.CurrentCultureIgnoreCase);
         }
 
         /// <summary>
