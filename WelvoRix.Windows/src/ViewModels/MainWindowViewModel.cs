@@ -178,9 +178,9 @@ namespace WelvoRix.Windows.ViewModels
                 accountInfo = new AccountInfo();
                 // This replaces the AccountInfo created on the line above. SingleOrDefault returns
                 // null when the profile has no display state and throws when it has more than one.
-                // A null result makes the log line below throw before RegState is updated.
+                // A null result is logged with an empty status and RegState is still updated.
                 accountInfo = _registrationControl.DisplayState.SingleOrDefault(x => x.profileId == active_profile.ProfileId);
-                _log.LogInformation($"MainVew update to reg status  Profile: {re._profile.ToString()} status: {accountInfo.state.ToString()}");
+                _log.LogInformation($"MainVew update to reg status  Profile: {re._profile.ToString()} status: {accountInfo?.state.ToString()}");
 
                 RegState = re._state;
             }
