@@ -352,16 +352,23 @@ namespace WelvoRix.Windows.ViewModels
 
             // The theme colour is read again from the first config entry. A null entry throws
             // here, outside any try. The colour string is parsed by WPF's ColorConverter, for
-            // example "#FF2196F3" or a named colour such as "Red". An unparsable value throws.
+            // example "#FF2196F3" or a named colour such as "Red". An unparsable value leaves the
+            // theme unchanged.
             string ThemeColour = (_settingsService.Config).FirstOrDefault().ThemeColor;
 
             if (ThemeColour != null && ThemeColour != "")
             {
-                System.Windows.Media.Color color = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(ThemeColour);
-                // The primary and secondary colours are both set to the single configured colour.
-                _theme.SetPrimaryColor(color);
-                _theme.SetSecondaryColor(color);
-                _paletteHelper.SetTheme(_theme);
+                try
+                {
+                    System.Windows.Media.Color color = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(ThemeColour);
+                    // The primary and secondary colours are both set to the single configured colour.
+                    _theme.SetPrimaryColor(color);
+                    _theme.SetSecondaryColor(color);
+                    _paletteHelper.SetTheme(_theme);
+                }
+                catch (FormatException)
+                {
+                }
             }
         }
 
