@@ -1542,13 +1542,19 @@ namespace welvorix.avalonia
 
                     // ThemeColor must hold at least six hex digits after an optional '#'.
                     // DarkenColor reads only the first six, so an eight-digit value would have its
-                    // first pair read as red.
-                    brandColour.Color = Color.Parse(cc.ThemeColor);
-                    accentColour.Color = Color.Parse(cc.ThemeColor);
-                    brandPointerColour.Color = Color.Parse(DarkenColor(cc.ThemeColor, 0.7));
-                    accentPointerColour.Color = Color.Parse(DarkenColor(cc.ThemeColor, 0.7));
-                    brandPressedColour.Color = Color.Parse(DarkenColor(cc.ThemeColor, 0.9));
-                    accentPressedColour.Color = Color.Parse(DarkenColor(cc.ThemeColor, 0.9));
+                    // first pair read as red. A value that is not one stops the shading there, and the start goes on.
+                    try
+                    {
+                        brandColour.Color = Color.Parse(cc.ThemeColor);
+                        accentColour.Color = Color.Parse(cc.ThemeColor);
+                        brandPointerColour.Color = Color.Parse(DarkenColor(cc.ThemeColor, 0.7));
+                        accentPointerColour.Color = Color.Parse(DarkenColor(cc.ThemeColor, 0.7));
+                        brandPressedColour.Color = Color.Parse(DarkenColor(cc.ThemeColor, 0.9));
+                        accentPressedColour.Color = Color.Parse(DarkenColor(cc.ThemeColor, 0.9));
+                    }
+                    catch (FormatException)
+                    {
+                    }
                 }
             }
             else
