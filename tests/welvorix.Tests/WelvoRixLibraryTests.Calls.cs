@@ -120,6 +120,22 @@ public partial class WelvoRixLibraryTests
             ((IEnumerable)h.Calls.CallDisplayList).Cast<dynamic>().Select(cc => (string)cc.CallList[0].dialledNumber));
     }
 
+    [AvaloniaFact]
+    public void ATunnelEventWhoseHandlerThrowsIsDroppedAndTheQueueDrains()
+    {
+        using var h = new WpfCallsHarness();
+        // The account becomes a tunnel account and joins the tunnel machines, as a new one does.
+        dynamic profile = h.Reg.Settings.ActiveProfile();
+        profile.EnableTunnel = true;
+        h.Reg.AddProfileToTMList(profile);
+        Assert.True(h.TunnelEvent("StartTunnelRegEvent", 1), "tunnel start handled");
+
+        // A tunnel report of REGISTERED (the account's own state): entering the registered tunnel
+        // state reads DisplayState at the profile id (1), past its only entry, and throws.
+        object registered = h.Reg.DisplayState[0].state;
+        Assert.True(h.TunnelEvent("TunnelRegistration", 1, registered), "tunnel queue drained");
+    }
+
     sealed class WpfCallsHarness : IDisposable
     {
         public readonly dynamic Ea = New("Prism.Core", "Prism.Events.EventAggregator");
@@ -207,6 +223,14 @@ public partial class WelvoRixLibraryTests
             Enum.ToObject(T("WelvoRix.Services.Interfaces", "WelvoRix.Services.Interfaces.CallMode"), mode), null, null);
 
         public void CallEvent(string type, params object[] args) => Send(6, New("WelvoRix.Core", "WelvoRix.Core.Events+" + type, args));
+
+        /// <summary>Sends a tunnel event and runs the queue off the UI thread; false if it has not returned within 5 s.</summary>
+        public bool TunnelEvent(string type, params object[] args)
+        {
+            Send(3, New("WelvoRix.Core", "WelvoRix.Core.Events+" + type, args));
+            return Task.Run(() => { while (_queue.TryDequeue(out var m)) ((dynamic)m.Handler).ProcessEventHandler((dynamic)m.Message); })
+                .Wait(TimeSpan.FromSeconds(5));
+        }
 
         public void Publish(string type, object payload) => GetEvent(type).Publish((dynamic)payload);
 
