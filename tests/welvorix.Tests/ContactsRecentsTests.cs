@@ -278,6 +278,21 @@ public class ContactsRecentsTests : IDisposable
         var ann = Add("Ann", "1001");
         recents.MessageCommand.Execute(new CallSummary { Name = ann.FullName, Number = "1001", Contact = ann });
         Assert.Same(ann, Assert.Single(opened));
+
+        // A saved contact with only a SIP address is messaged from the list and the detail while a conversation exists.
+        var chat = new MessageSummary { Name = "Bob", Text = "hi", Date = DateTime.Now };
+        chat.MessageNumbersList.Add(new TextMessageNumberDetail { Name = "Bob", Number = "1002" });
+        settings.MessageSummaries.Add(chat);
+        var sip = PersonModel.CreatePerson();
+        sip.FirstName = "Sip" + _tag;
+        sip.ContactDetails.Add(new PersonDetail(ContactDetail.Sip, "sip:1003@acme.test", PersonDetailType.SipAddress));
+        recents.MessageCommand.Execute(new CallSummary { Name = sip.FullName, Number = "1003", Contact = sip });
+        detail.MessageCommand.Execute(new CallSummary { Name = sip.FullName, Number = "1003", Contact = sip });
+        Assert.Equal(new object[] { ann, sip, sip }, opened);
+        var navigated = new List<string>();
+        new FavoritesScreenViewModel(Empty<IBackgroundService>(), _contacts, Empty<ILookupContact>(), settings, _ea, Empty<ICallControl>(), Empty<IMakeCall>(),
+            new StringResource(), Empty<IRegionManager>((m, a) => navigated.Add(a![0] + "/" + a[1]))).MessageCommand.Execute(sip);
+        Assert.Contains("MasterDetailView/MessagingTablet", navigated);
     }
 
     /// <summary>A call that rings and is hung up by the far end before it is answered is a missed call.</summary>

@@ -201,11 +201,11 @@ namespace welvorix.avalonia
             Messages = _settingsService.MessageSummaries;
             foreach (MessageSummary ms in Messages) 
             {
-                // Summaries with no numbers are skipped. First below throws if the contact has no
-                // Voice detail, and nothing here catches it.
+                // Summaries with no numbers are skipped. A contact with no Voice detail matches
+                // no summary.
                 if (ms.MessageNumbersList.Count > 0)
                 {
-                    if (ms.MessageNumbersList.First().Number == contact.ContactDetails.First(x => x.DetailType == PersonDetailType.PhoneNumber).Detail)
+                    if (ms.MessageNumbersList.First().Number == contact.ContactDetails.FirstOrDefault(x => x.DetailType == PersonDetailType.PhoneNumber)?.Detail)
                     {
                          filtered.Add(ms);
                     }

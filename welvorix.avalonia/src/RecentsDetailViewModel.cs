@@ -392,10 +392,9 @@ namespace welvorix.avalonia
             {
                 if (m.MessageNumbersList.Count > 0)
                 {
-                    // Compares against the contact's first Phone detail. First throws
-                    // InvalidOperationException when the contact has no phone detail, and nothing
-                    // here catches it.
-                    if (m.MessageNumbersList.First().Number == contact.ContactDetails.First(x => x.DetailType == PersonDetailType.PhoneNumber).Detail)
+                    // Compares against the contact's first Phone detail; a contact with no phone
+                    // detail matches no conversation.
+                    if (m.MessageNumbersList.First().Number == contact.ContactDetails.FirstOrDefault(x => x.DetailType == PersonDetailType.PhoneNumber)?.Detail)
                     {
                         OrderedCollection.Add(m);
                     }

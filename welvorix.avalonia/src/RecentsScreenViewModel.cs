@@ -467,9 +467,9 @@ namespace welvorix.avalonia
             foreach (MessageSummary message in Messages)
             {
                 if (message.MessageNumbersList.Count == 0) continue;
-                // The contact must have at least one Telephone detail, otherwise First throws.
+                // A contact with no Telephone detail matches no message summary.
                 // Only the first number of each message summary is compared.
-                if (message.MessageNumbersList.First().Number == contact.ContactDetails.First(x=> x.DetailType == PersonDetailType.PhoneNumber).Detail)
+                if (message.MessageNumbersList.First().Number == contact.ContactDetails.FirstOrDefault(x=> x.DetailType == PersonDetailType.PhoneNumber)?.Detail)
                 {
                     messages.Add(message);
                 }
