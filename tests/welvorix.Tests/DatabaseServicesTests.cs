@@ -139,6 +139,23 @@ public class DatabaseServicesTests : IDisposable
         Assert.True(Eventually(() => Settings().MessageSummaries.Any(m => m.MessageList.Single().Text == "hello")));
     }
 
+    [AvaloniaFact]
+    public void AHelpLinkRemovedWhenTheDatabaseCannotBeOpenedFailsQuietly()
+    {
+        var settings = Settings();
+        settings.UpdateConfig(new Config { accountName = "acme" });
+        var link = new HelpLink { ConfigId = settings.Config.Single().Id, Title = "Help", Link = "https://help.test" };
+        settings.AddHelpLink(link);
+        // The database file is gone and a folder stands in its place.
+        SqliteConnection.ClearAllPools();
+        var path = DbConstants.DatabasePath(_appConfig.AccountName());
+        File.Delete(path);
+        Directory.CreateDirectory(path);
+
+        settings.RemoveHelpLink(link);
+        Dispatcher.UIThread.RunJobs();
+    }
+
     [Fact]
     public void ANewDatabaseGetsEveryMigrationAndTheTablesOfTheModel()
     {

@@ -207,16 +207,23 @@ public class MauiDbContextService : IDbContextService
     }
 
     /// <summary>
-    /// This method has no try block, so a failed lookup or save is not handled here.
+    /// As an async void method, a failed lookup or save is logged here instead of being passed back.
     /// </summary>
     public async void RemoveHelpLink(HelpLink h)
     {
-        using MauiDataContext dbcontext = new MauiDataContext(_appConfig.AccountName());
-        var exists = await dbcontext.HelpLink.FindAsync(h.Id);
-        if (exists != null)
+        try
         {
-            dbcontext.HelpLink.Remove(exists);
-            await dbcontext.SaveChangesAsync();
+            using MauiDataContext dbcontext = new MauiDataContext(_appConfig.AccountName());
+            var exists = await dbcontext.HelpLink.FindAsync(h.Id);
+            if (exists != null)
+            {
+                dbcontext.HelpLink.Remove(exists);
+                await dbcontext.SaveChangesAsync();
+            }
+        }
+        catch (Exception ex)
+        {
+            _log.LogInformation(ex.Message);
         }
     }
 
