@@ -14,6 +14,7 @@ using NetSparkleUpdater.Enums;
 using NetSparkleUpdater.SignatureVerifiers;
 using NetSparkleUpdater.UI.Avalonia;
 using Prism.Events;
+using Prism.Ioc;
 using Prism.Navigation.Regions;
 using welvorix.core;
 using welvorix.services.interfaces;
@@ -57,6 +58,9 @@ namespace welvorix.avalonia
             _regionManager = regionManager;
             _settingsService = settingsService;
             _ea = ea;
+            // The Windows host registers the package update check (App.RegisterTypes).
+            if (OperatingSystem.IsWindows())
+                _checkUpdates = ContainerLocator.Container.Resolve<ICheckForUpdates>();
             
             Loaded += MainWindow_Loaded;
 
