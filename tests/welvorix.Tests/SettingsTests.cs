@@ -328,6 +328,28 @@ public class SettingsTests
     }
 
     [Avalonia.Headless.XUnit.AvaloniaFact]
+    public void LinkDesktopSendsTheCredentialsToTheProvisioningHostItKnows()
+    {
+        // The provisioning host is a listener here; the phone's host gives the scanner and the sender.
+        var known = new TcpListener(IPAddress.Loopback, 0);
+        known.Start();
+        var before = Environment.GetEnvironmentVariable("WELVORIX_PROVISIONING_HOST");
+        Environment.SetEnvironmentVariable("WELVORIX_PROVISIONING_HOST", "127.0.0.1:" + ((IPEndPoint)known.LocalEndpoint).Port);
+        var registry = (Prism.Ioc.IContainerRegistry)Prism.Ioc.ContainerLocator.Current;
+        registry.RegisterInstance(Fake.Of<IBarCodeScanner>(new() { ["ScanAsync"] = _ => Task.FromResult<object>("https://cloud.provisioning.example/pair/abc") }));
+        registry.Register<welvorix.avalonia.Services.MobilePairingSendService>();
+        var vm = new SettingsScreenViewModel(Regions(), Settings(), Fake.Of<IStringResource>(new()), _ea,
+            Fake.Of<IDialogService>(new()), Fake.Of<ISubscriptionService>(new())) { Config = new Config { operatorcode = "alice:acme", provisioningpassword = "alice-pass" } };
+
+        vm.NavigateCommand.Execute("LinkDesktop");
+
+        var reached = known.AcceptTcpClientAsync().Wait(TimeSpan.FromSeconds(10));
+        known.Stop();
+        Environment.SetEnvironmentVariable("WELVORIX_PROVISIONING_HOST", before);
+        Assert.True(reached);
+    }
+
+    [Avalonia.Headless.XUnit.AvaloniaFact]
     public void EverySettingsPageOpensInTheSettingsDetailRegion()
     {
         var regions = Prism.Ioc.ContainerLocator.Container.Resolve<IRegionManager>();

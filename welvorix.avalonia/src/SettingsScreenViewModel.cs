@@ -294,13 +294,14 @@ namespace welvorix.avalonia
                 var scanResult = await barcodeScanner.ScanAsync();
                 var url = scanResult?.ToString() ?? string.Empty;
 
-                string desktopAddress;
+                // The credentials go only to the provisioning host this program knows, the one its
+                // own pairing code names; the scanned code gives the session id alone.
+                string desktopAddress = Environment.GetEnvironmentVariable("WELVORIX_PROVISIONING_HOST") ?? "cloud.provisioning.example";
                 string sessionId;
 
                 if (url.StartsWith("https://") && url.Contains("/pair/"))
                 {
                     var uri = new Uri(url);
-                    desktopAddress = uri.Host;
                     sessionId = uri.AbsolutePath.Substring("/pair/".Length);
                 }
                 else if (url.StartsWith("scpair:"))
@@ -308,7 +309,6 @@ namespace welvorix.avalonia
                     var rest = url.Substring("scpair".Length + 1); // strip "scpair:"
                     var slashIdx = rest.IndexOf('/');
                     if (slashIdx < 0) return;
-                    desktopAddress = rest.Substring(0, slashIdx);
                     sessionId = rest.Substring(slashIdx + 1);
                 }
                 else
