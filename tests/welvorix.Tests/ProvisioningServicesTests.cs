@@ -137,6 +137,8 @@ public class ProvisioningServicesTests : IAsyncLifetime
 
         var rule = Assert.Single(Assert.Single(Settings().SIPAccounts).DialRules);
         Assert.Equal(("00", "+", "00"), (rule.MatchPattern, rule.PrefixAdd, rule.PrefixRemove));
+        // After a restart an account added from the brand profile (SIP accounts "+") takes them too.
+        Assert.Equal("+", Assert.Single(new Profile(Settings().Config.Single().brandProfile.Single()).DialRules).PrefixAdd);
     }
 
     [AvaloniaFact]

@@ -824,8 +824,8 @@ public class MauiDbContextService : IDbContextService
 
     public void RefreshConfig()
     {
-        // Reloaded as GetConfig loads it, brand profile codecs included: copies of the brand
-        // profile (the SIP login's new account) take its codecs.
+        // Reloaded as GetConfig loads it, brand profile codecs and dial rules included: copies of
+        // the brand profile (the SIP login's new account) take them.
         _isConfigLoaded = false;
         GetConfig();
     }
@@ -848,6 +848,8 @@ public class MauiDbContextService : IDbContextService
                         .ThenInclude(x => x.VideoCodecsWifiArray)
                     .Include(x => x.brandProfile)
                         .ThenInclude(x => x.VideoCodecsMobileArray)
+                    .Include(x => x.brandProfile)
+                        .ThenInclude(x => x.DialRules)
                     .Include(x => x.helplinks)
                     .Include(x => x.pushservers)
                     .Load();
