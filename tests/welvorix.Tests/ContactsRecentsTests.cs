@@ -343,13 +343,15 @@ public class ContactsRecentsTests : IDisposable
     [AvaloniaFact]
     public void VCardImportReadsNamesAndNumbers()
     {
-        var vcf = File(".vcf", $"BEGIN:VCARD\r\nVERSION:3.0\r\nN:Lee;Ann{_tag};;;\r\nFN:Ann{_tag} Lee\r\nTEL;TYPE=CELL:1001\r\nEND:VCARD\r\n");
+        // The given and family names stand; a card with a formatted name alone takes its last word as the last name.
+        var vcf = File(".vcf", $"BEGIN:VCARD\r\nVERSION:3.0\r\nN:Lee;Ann{_tag};Marie;;\r\nFN:Ann{_tag} Marie Lee\r\nTEL;TYPE=CELL:1001\r\nEND:VCARD\r\n"
+            + $"BEGIN:VCARD\r\nVERSION:3.0\r\nFN:Bob{_tag} Ray Day\r\nTEL;TYPE=CELL:1002\r\nEND:VCARD\r\n");
 
         Importer(new List<string>()).ImportContacts(vcf, null, AppendContactsOption.Append);
 
-        var ann = Assert.Single(Mine(_contacts.Contacts));
-        Assert.Equal("Lee", ann.LastName);
-        Assert.Equal("1001", ann.ContactDetails.Single(d => d.PrimaryDetail).Detail);
+        var imported = Mine(_contacts.Contacts).OrderBy(p => p.FirstName).ToList();
+        Assert.Equal(new[] { ("Ann" + _tag, "Lee"), ("Bob" + _tag, "Day") }, imported.Select(p => (p.FirstName, p.LastName)));
+        Assert.Equal("1001", imported[0].ContactDetails.Single(d => d.PrimaryDetail).Detail);
     }
 
     [AvaloniaFact]

@@ -179,8 +179,8 @@ public class BrowseContacts
     }
 
     /// <summary>
-    /// The formatted name wins over the given and family names: "Ann Marie Lee" gives first name
-    /// "Ann" and last name "Marie".
+    /// The formatted name is read only when the card has no given or family name: "Ann Marie Lee" gives
+    /// first name "Ann" and last name "Lee".
     /// </summary>
     private void ImportVCF(string location, Group group)
     {
@@ -190,12 +190,12 @@ public class BrowseContacts
             PersonModel contact = PersonModel.CreatePerson();
             contact.FirstName = card.GivenName ?? "";
             contact.LastName = card.FamilyName ?? "";
-            if (card.FormattedName != null)
+            if (card.FormattedName != null && card.GivenName == null && card.FamilyName == null)
             {
                 string[] names = card.FormattedName.Split(" ");
                 contact.FirstName = names[0];
                 if (names.Length > 1)
-                    contact.LastName = names[1];
+                    contact.LastName = names[names.Length - 1];
             }
             foreach (var email in card.EmailAddresses ?? new EmailAddressCollection())
                 contact.ContactDetails.Add(new PersonDetail(ContactDetail.Email, email.Email.Address, PersonDetailType.Email));

@@ -702,14 +702,14 @@ namespace WelvoRix.Windows.ViewModels
                     {
                         contact.LastName = card.FamilyName;
                     }
-                    if (card.FormattedName != null)
+                    if (card.FormattedName != null && card.GivenName == null && card.FamilyName == null)
                     {
-                        // FormattedName wins over Given/FamilyName when present. "Ann Marie Lee"
-                        // gives FirstName "Ann" and LastName "Marie".
+                        // FormattedName is read only when the card has no Given/FamilyName. "Ann Marie Lee"
+                        // gives FirstName "Ann" and LastName "Lee".
                         string[] names = card.FormattedName.Split(" ");
                         contact.FirstName = names[0];
                         if (names.Length > 1)
-                            contact.LastName = names[1];
+                            contact.LastName = names[names.Length - 1];
                     }
 
                     EmailAddressCollection emails = card.EmailAddresses;
